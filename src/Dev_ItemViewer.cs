@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Holds no code.
+/// </summary>
+public class Dev_ItemViewer : MonoBehaviour
+{
+   
+}

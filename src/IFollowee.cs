@@ -1,0 +1,7 @@
+/// <summary>
+/// Implemented by things a FollowBaby follows; the follower is passed in.
+/// </summary>
+public interface IFollowee
+{
+	void FetchTarget(FollowBaby f);
+}

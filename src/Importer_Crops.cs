@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Empty component with no behavior.
+/// </summary>
+internal class Importer_Crops : MonoBehaviour
+{
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// This asset carries no data.
+/// </summary>
+public class LocalizationLibrary : ScriptableObject
+{
+}
