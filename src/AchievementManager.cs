@@ -46,4 +46,6 @@ public class AchievementManager : MonoBehaviour
     }
 
     public static AchievementManager instance;
+
+    public static bool disableAchievements;
 }

@@ -1,10 +1,9 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using NumberLibrary;
+using static NumberLibrary;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
-using Rewired;
 using UnityEngine.Networking;
 using TMPro;
 using Prime31.ZestKit;
@@ -112,7 +111,7 @@ public class AlphaTesterVerify : UI_Panel, IRecordInstance
         switch (DeveloperSettings.Get().authType)
         {
             default:
-            case DeveloperSettings.AuthType.legacy:
+            case DeveloperSettings.AuthType.legacy_steamID: case DeveloperSettings.AuthType.legacy_partnerMicrosoft:
                 return "err_legacy";
             case DeveloperSettings.AuthType.partner_internal:
                 return closedAlphaKeyKey

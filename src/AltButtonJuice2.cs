@@ -221,7 +221,7 @@ public class AltButtonJuice2 : MonoBehaviour
     /// </summary>
     private float RotateAmt()
     {
-        if (MetaManager.I().ControlScheme() != ControlScheme.gamepad)
+        if (MetaManager.I().ControlScheme() != DeveloperSettings.ControlScheme.controller)
         {
             return rotateAmt;
         }

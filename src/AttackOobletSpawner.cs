@@ -2,7 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using Prime31.ZestKit;
-using NumberLibrary;
+using static NumberLibrary;
 
 public class AttackOobletSpawner : MonoBehaviour
 {

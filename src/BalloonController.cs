@@ -8,7 +8,7 @@ using UnityEngine;
 /// </summary>
 public class BalloonController : MonoBehaviour
 {
-    private Player controller;
+    private Rewired.Player controller;
     public Transform balloon;
     private Transform dampingHelper;
     public Transform lookBasket;
@@ -45,7 +45,7 @@ public class BalloonController : MonoBehaviour
         ropeD[0].LookAt(ropeD[1]);
     }
 
-    public Player Controller()
+    public Rewired.Player Controller()
     {
         if (controller == null)
         {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
-using Rewired;
 
 /// <summary>
 /// A move card in the battle hand; each frame it eases its visual root toward a target chosen by
@@ -180,5 +179,5 @@ public class BattleCardInHand : MonoBehaviour
         target.transform.localScale = to.localScale;
     }
 
-    public enum CardState {available, chosen, hidden, inactive, selected}
+    public enum CardState {available, chosen, hidden, inactive, selected, chosen_butOpened}
 }

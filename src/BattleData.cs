@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Battle.BH_sub;
 
 [System.Serializable]
 public class BattleData
@@ -102,7 +101,7 @@ public class BattleData
 	/// </summary>
 	public BattleableOoblet GetPrimaryWildOoblet(){
 		for (int i = 0; i < involvedOoblets.Count; i++){
-			if(involvedOoblets[i].battleOobletType == BattleableOoblet.BattleOobletType.wild ||
+			if(involvedOoblets[i].battleOobletType == BattleableOoblet.BattleOobletType.primaryWild_fromHerd ||
 				involvedOoblets[i].battleOobletType == BattleableOoblet.BattleOobletType.primaryAgressor ||
 				involvedOoblets[i].battleOobletType == BattleableOoblet.BattleOobletType.primaryWild_fromShrine
 				){

@@ -296,7 +296,7 @@ public class BattleHandler : MonoBehaviour {
 
 	void TeleportNPC(Transform hook, NPCName whom)
 	{
-        if (whom == NPCName.none)
+        if (whom == NPCName.nobody)
         {
             return;
         }
@@ -1772,7 +1772,7 @@ public class BattleHandler : MonoBehaviour {
     bool WildBattle()
     {
         return BD().plan.battleType == BattlePlan.BattleType.aggressiveWild
-            || BD().plan.battleType == BattlePlan.BattleType.wild
+            || BD().plan.battleType == BattlePlan.BattleType.voluntaryWild
             || BD().plan.battleType == BattlePlan.BattleType.specialWild;
     }
 

@@ -1,5 +1,3 @@
-using Quariro;
-using Rewired;
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -54,7 +54,7 @@ public class BattleMoveSet : ScriptableObject, SaveableClass
         }
     }
 
-    public static BattleMoveSet ClonedMoveset_Simple(BattleMoveSet src, int level)
+    public static BattleMoveSet ClonedMoveset_Simple(BattleMoveSet src, int level = -1)
     {
         // The asset is instantiated so that changing unlock flags does not touch the source asset.
         BattleMoveSet clone = Instantiate<BattleMoveSet>(src);

@@ -1,4 +1,3 @@
-using Rewired;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -358,7 +357,7 @@ public class BattleMove_New : ReferenceableObject
         return str;
     }
 
-    public string GetDescription(MoveInBattle moveInBattle, int moveLevel)
+    public string GetDescription(MoveInBattle moveInBattle = null, int moveLevel = 0)
     {
         return GetDescription(moveInBattle, GetLvl(moveLevel));
     }

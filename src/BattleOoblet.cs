@@ -138,7 +138,7 @@ public class BattleOoblet : OobletBehaviour
         if (_usingEffect[(int)BattleMove_New.BattleMoveDo.fluster])
         {
             _usingEffect[(int)BattleMove_New.BattleMoveDo.busy] = false;
-            _usingEffect[(int)BattleMove_New.BattleMoveDo.inspire] = false;
+            _usingEffect[(int)BattleMove_New.BattleMoveDo.hype] = false;
         }
         for (int i=0; i < _usingEffect.Length; i++)
         {

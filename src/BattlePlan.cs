@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System;
-using Quariro;
 
 /// <summary>
 /// Holds the opponents for one battle, along with how they were made and where everyone stood
@@ -198,7 +197,7 @@ public class BattlePlan
         for (int i = 0; i < numberOfParticipants; i++)
         {
             plannedOpponents[i] = new BattleableOoblet(ooblets[i].GetStats(),
-                1, i == 0 ? BattleableOoblet.BattleOobletType.specialAgressor : BattleableOoblet.BattleOobletType.wildFriend);
+                1, i == 0 ? BattleableOoblet.BattleOobletType.primaryAgressor : BattleableOoblet.BattleOobletType.wildFriend);
             plannedOpponents[i].oob.level = 0;
             spawnJustForBattle[i] = true;
         }
@@ -265,7 +264,7 @@ public class BattlePlan
         plannedOpponents = new BattleableOoblet[numberOfParticipants];
         spawnJustForBattle = new bool[plannedOpponents.Length];
         // am_trebie is fixed at true, so the lead is always wildTreabie.
-        plannedOpponents[0] = new BattleableOoblet(srcOoblet, 1, am_trebie ? BattleableOoblet.BattleOobletType.wildTreabie : BattleableOoblet.BattleOobletType.primaryAgressor);
+        plannedOpponents[0] = new BattleableOoblet(srcOoblet, 1, am_trebie ? BattleableOoblet.BattleOobletType.primaryWild_fromShrine : BattleableOoblet.BattleOobletType.primaryAgressor);
         for (int i = 1; i < numberOfParticipants; i++)
         {
             OobletStats stat;

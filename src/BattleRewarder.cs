@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using Prime31.ZestKit;
 
 /// <summary>
 /// Runs the post-battle seed sequence: the wild creature walks to the arena centre, the player

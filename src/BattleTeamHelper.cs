@@ -546,7 +546,7 @@ public class BattleTeam
         return null;
     }
 
-    public void ReDealHand(bool biggerHand)
+    public void ReDealHand(bool biggerHand = false)
     {
         // Index 0 of the default tables means one opponent.
         int opponents = BattleHandler.I().participantsNumber - 1;
@@ -1160,7 +1160,7 @@ public class MoveInBattle
         // Self-targeting moves can still be played when no target is found.
         if ((possibleTargets == null || possibleTargets.Count == 0))
         {
-            bool requiresTargets = ((this.move).targetType != BattleMove_New.TargetType.selftarget);
+            bool requiresTargets = ((this.move).targetType != BattleMove_New.TargetType.legacy_self);
             if (requiresTargets)
             {
                 return 3;

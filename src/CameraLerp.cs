@@ -416,7 +416,7 @@ public class CameraLerp : MonoBehaviour
 
     float SceneOrientation()
     {
-        if (GameManager.I().WhatSceneAreWeIn() == SceneTag.none)
+        if (GameManager.I().WhatSceneAreWeIn() == SceneTag.notApplicable)
         {
             return 0f;
         }

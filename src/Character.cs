@@ -37,7 +37,7 @@ public class OobletAnimationGroup
     /// </summary>
     public float DanceMultiplier(OobletSpeciesData.RigType rigType)
     {
-        if(rigType == OobletSpeciesData.RigType.stubby)
+        if(rigType == OobletSpeciesData.RigType.stubbyBoy)
         {
             return danceMultiplier;
         }
@@ -54,7 +54,7 @@ public class OobletAnimationGroup
     public AnimationClip Get(OobletSpeciesData.RigType rigType, OobletSpecies species)
     {
         AnimationClip ret = null;
-        if(rigType == OobletSpeciesData.RigType.stubby)
+        if(rigType == OobletSpeciesData.RigType.stubbyBoy)
         {
             ret = Stubby(species);
         }
@@ -77,7 +77,7 @@ public class OobletAnimationArray
     /// </summary>
     public AnimationClip Get(OobletSpeciesData.RigType rigType)
     {
-        if(rigType == OobletSpeciesData.RigType.stubby)
+        if(rigType == OobletSpeciesData.RigType.stubbyBoy)
         {
             return stubby[Random.Range(0, stubby.Length)];
         }else

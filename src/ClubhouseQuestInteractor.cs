@@ -14,7 +14,7 @@ public class ClubhouseQuestInteractor : MonoBehaviour, IInteractable, IStandHelp
 
     public void DetermineAction(PlayerInteraction i)
     {
-        if (i.btnPress == PlayerController.ButtonPress.A_Down)
+        if (i.btnPress == (int)PlayerInteraction.ButtonPress.primary)
             i.completeAction += LookAtClubhouseQuests;
     }
 

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-using Oobcoop;
 
 /// <summary>
 /// A recipe is itself an item. Its display name is built from the output item's name, not from its

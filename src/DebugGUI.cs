@@ -6,7 +6,6 @@ using TileStuff;
 using TownProjects;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using Rewired;
 using Environment = System.Environment;
 
 
@@ -143,7 +142,7 @@ public class DebugGUI : MonoBehaviour
 		foreach (var a in asd)
 		{
 			if (a.GetType() == typeof(ServiceManager)) continue;
-			if (a.GetType() == typeof(InputManager)) continue;
+			if (a.GetType() == typeof(InputController)) continue;
 			if (a.GetType() == typeof(DataManager)) continue;
 			// This condition applies only to the next line, so it is the TOC holder alone whose
 			// survival depends on the build type.
@@ -603,7 +602,7 @@ public class DebugGUI : MonoBehaviour
 	/// Queues an on-screen error. An empty text forces the exception details into the message.
 	/// Identical messages already in the list are not added twice.
 	/// </summary>
-	public static void OobletsException(string text, Exception e, bool logException = false)
+	public static void OobletsException(string text, Exception e = null, bool logException = false)
 	{
 		
 		if (text == null || text == "")

@@ -12,7 +12,7 @@ public class Debugbox : MonoBehaviour, IInteractable
 
 	public void DetermineAction(PlayerInteraction i)
 	{
-		if (i.btnPress == PlayerInteraction.ButtonPress.primary)
+		if (i.btnPress == (int)PlayerInteraction.ButtonPress.primary)
 		{
 			i.completeAction += this.OpenDebugBox;
 		}
@@ -20,7 +20,7 @@ public class Debugbox : MonoBehaviour, IInteractable
 
 	public void OpenDebugBox(PlayerInteraction i)
 	{
-		UIManager.I().GetPanel<UI_DebugBox>(null, UIPanelType.Full).Init();
+		UIManager.I().GetPanel<UI_DebugBox>(null, 0).Init();
 	}
 
 	public string[] FetchHeaders()

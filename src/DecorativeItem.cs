@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using Oobcoop;
 
 public class DecorativeItem : CollectableItem
 {

@@ -1,7 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using Prime31.ZestKit;
-using ItemLibrary;
+using static ItemLibrary;
 using UnityEngine;
 
 /// <summary>

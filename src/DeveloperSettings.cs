@@ -71,7 +71,7 @@ public class DeveloperSettings : ScriptableObject
     /// Achievements need a Steam build type and also must not be disabled at runtime on
     /// AchievementController.
     /// </summary>
-    public static bool UseAchievements() {return SteamBuild() && AchievementController.disableAchievements == false;}
+    public static bool UseAchievements() {return SteamBuild() && AchievementManager.disableAchievements == false;}
 
     public bool whenChoosingRandomOobletForceSpecies;
     public OobletSpecies species;

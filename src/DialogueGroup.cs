@@ -48,7 +48,7 @@ public class DialogueGroup : ReferenceableObject
 		List<NPCName> list = new List<NPCName>();
 		for (int i = 0; i < this.nodes.Length; i++)
 		{
-			if (this.nodes[i].secondaryNPC != NPCName.none && !list.Contains(this.nodes[i].secondaryNPC))
+			if (this.nodes[i].secondaryNPC != NPCName.nobody && !list.Contains(this.nodes[i].secondaryNPC))
 			{
 				list.Add(this.nodes[i].secondaryNPC);
 			}
@@ -85,7 +85,7 @@ public class DialogueGroup : ReferenceableObject
 	/// Moves the active conversation to the node after current. When useOrDontUse is true the new
 	/// node is also performed.
 	/// </summary>
-	public void SetNextDialogueItem(DialogueGroup.DialogueNode current, int responseIndex, bool useOrDontUse = false)
+	public void SetNextDialogueItem(DialogueGroup.DialogueNode current, int responseIndex = 0, bool useOrDontUse = false)
 	{
 		DialogueGroup.DialogueNode dialogueNode = current;
 		// Spoken lines branch on the reply the player picked, while every other node type works
@@ -222,7 +222,7 @@ public class DialogueGroup : ReferenceableObject
 					DialogueHelper.CloseIfInstanced();
 					// endDialogueCutscene returns the game to cutscene state and endDialogue
 					// returns it to explore.
-					DialogueHandler.I().EndDialogue((node.action == DialogueGroup.DialogueAction.endDialogue) ? GameManager.GameState.explore : GameManager.GameState.cutscene, true);
+					DialogueHandler.I().EndDialogue((node.action == DialogueGroup.DialogueAction.endDialogue) ? GameManager.GameState.normal : GameManager.GameState.cutscene, true);
 					DialogueHelper.talkyOrder = null;
 					NewCutsceneSystem.TreeEnded(false);
 				}
@@ -612,7 +612,7 @@ public class DialogueGroup : ReferenceableObject
 
 		public DialogueGroup.NodeType type;
 
-		public int gesture;
+		public DialogueGroup.DialogueGesture gesture;
 
 		public DialogueGroup.DialogueFX fx;
 

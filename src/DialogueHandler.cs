@@ -51,14 +51,14 @@ public class DialogueHandler : MonoBehaviour
         JustSpeak(whom, d, zoom, travelMode);
     }
 
-    public void JustSpeak(NPCName whom, DialogueGroup say, ZoomType zoom = ZoomType.none, TravelMode travelMode = TravelMode.playerStay)
+    public void JustSpeak(NPCName whom, DialogueGroup say, ZoomType zoom = ZoomType.none, TravelMode travelMode = TravelMode.playerStay, bool resetToDefaultNode = true)
     {
         if (say != null)
         {
             // Queue and progress must both be set before any begin call below, since those start
             // the dialogue shown.
             HijackTalkyOrder(say);
-            SetDealio(say, whom, true);
+            SetDealio(say, whom, resetToDefaultNode);
         }
         zoomDialogue = zoom;
         if (travelMode == TravelMode.playerWalk)

@@ -140,9 +140,9 @@ public class DialogueHelper : MonoBehaviour
             currentNode = DG().nodes[0];
 
 
-        if (currentNode.type == NodeType.speak) { startingNPCSpeakItem = true; }
+        if (currentNode.type == NodeType.dialogue) { startingNPCSpeakItem = true; }
 
-        if (currentNode.type == NodeType.speak || currentNode.type == NodeType.playerDialogue)
+        if (currentNode.type == NodeType.dialogue || currentNode.type == NodeType.playerDialogue)
         {
             NodeBegan_S(currentNode);
             this.CameraFocus();
@@ -169,7 +169,7 @@ public class DialogueHelper : MonoBehaviour
     /// </summary>
     NPCName GetNPCFromNode(DialogueNode node)
     {
-        if (node.type == NodeType.speak)
+        if (node.type == NodeType.dialogue)
             return GetNPCFromNPC(node.secondaryNPC);
 
         return NPCName.nobody;
@@ -188,7 +188,7 @@ public class DialogueHelper : MonoBehaviour
 
     public void PlayerHeadLook(DialogueNode node)
     {
-        if (node.type == NodeType.speak)
+        if (node.type == NodeType.dialogue)
         {
             NPCName realFace = DialogueGroup.whoIsCurrentlyTalking;
             if (node.secondaryNPC != NPCName.nobody)
@@ -206,7 +206,7 @@ public class DialogueHelper : MonoBehaviour
         Vector3 soundSource = Player.instance == null ? Vector3.zero : Player.instance.transform.position;
         AudioLibrary.VoiceTag voiceTag = AudioLibrary.Get().playerVoiceTag;
 
-        if (node.type == NodeType.speak)
+        if (node.type == NodeType.dialogue)
         {
             voiceTag = StaticDat().voiceTag;
             soundSource = NPCHeadPosition(node).position;
@@ -224,7 +224,7 @@ public class DialogueHelper : MonoBehaviour
 
     public void PerformGesture(DialogueNode node)
     {
-        if (node.type == NodeType.speak)
+        if (node.type == NodeType.dialogue)
         {
             NPCController responder = NPCController.Get(GetNPCFromNode(node));
             if (responder != null)
@@ -282,7 +282,7 @@ public class DialogueHelper : MonoBehaviour
 
         Transform hk;
 
-        if (currentNode.type == NodeType.speak)
+        if (currentNode.type == NodeType.dialogue)
             hk = NPCHeadPosition(currentNode);
         else
         {
@@ -422,14 +422,14 @@ public class DialogueHelper : MonoBehaviour
 
         if (player)
         {
-            if (DialogueHandler.zoomDialogue != DialogueHandler.ZoomType.noZoom)
+            if (DialogueHandler.zoomDialogue != DialogueHandler.ZoomType.none)
             { UIManager.I().GetPanel<UI_DialogueBubble_Player_Zoom>(null, 0).Write_Player(text); }
             else
             { UIManager.I().GetPanel<UI_DialogueBubble_Player>(null, 0).Write_Player(text); }
         }
         else
         {
-            if (DialogueHandler.zoomDialogue != DialogueHandler.ZoomType.noZoom)
+            if (DialogueHandler.zoomDialogue != DialogueHandler.ZoomType.none)
             {
                 UIManager.I().GetPanel<UI_DialogueBubble_NPC_Zoom>(null, 0).Write_NPC(text, who);
                 UI_DialogueBubble_NPC_Zoom.instance.SetResponses(responses, responsesPossible);

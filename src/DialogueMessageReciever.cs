@@ -1,5 +1,5 @@
 using Badges;
-using StickerRewardLibrary;
+using static StickerRewardLibrary;
 using System.Collections;
 using TownProjects;
 using UnityEngine;

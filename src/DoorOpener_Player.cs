@@ -1,5 +1,3 @@
-using Rewired.Utils.Platforms.Windows;
-using StateBranchData;
 using System.Collections;
 using UnityEngine;
 
@@ -51,7 +49,7 @@ public class DoorOpener_Player : MonoBehaviour
     {
         // A door with no scene and the tower room never open; the seed shop stays shut while the
         // lock feature flag is on.
-        if (leadsToScene == SceneTag.none) return false;
+        if (leadsToScene == SceneTag.notApplicable) return false;
 
         if (leadsToScene == SceneTag.mamoonia_towerRoom) return false;
 
@@ -218,7 +216,7 @@ public class DoorOpener_Player : MonoBehaviour
     /// </summary>
     public static void SeemsClosed(SceneTag scene)
     {
-        if (scene == SceneTag.none)
+        if (scene == SceneTag.notApplicable)
         {
             SeemsLocked();
             return;
@@ -248,7 +246,7 @@ public class DoorOpener_Player : MonoBehaviour
     static int timeTilOpen;
     static bool OpeningSoon(SceneTag scene)
     {
-        if (scene == SceneTag.none) return false;
+        if (scene == SceneTag.notApplicable) return false;
 
         // In ticks; opening at 480 with the clock at 420 gives 60, which counts as soon since it
         // is between 1 and 119.
@@ -259,7 +257,7 @@ public class DoorOpener_Player : MonoBehaviour
 
     static bool RecentlyClosed(SceneTag scene)
     {
-        if (scene == SceneTag.none) return false;
+        if (scene == SceneTag.notApplicable) return false;
 
         int timeSinceClosing = GameManager.I().timeOfDayInTicks - SceneInfo.Get(scene).openingHours.max;
         // Wraps across midnight with a 1440-tick day: closing at 1380 and clock at 30 gives 90.

@@ -5,8 +5,6 @@ using UnityEngine.UI;
 using TownProjects;
 using UnityEngine.SceneManagement;
 using TileStuff;
-using Rewired;
-using Quests;
 
 /// <summary>
 /// The player's plants are very dry. Player can water them and be shown how energy works.
@@ -89,7 +87,7 @@ public class EventChain_Cola_C : WorldEventChain
                 break;
             case EventState.endChain:
                 // End this chain before beginning the next one.
-                EventChainHelper.EndEC(EventChainType.colaC);
+                EventChainHelper.EndEC(EventChainType.colaC, this);
                 EventChainHelper.BeginEC(EventChainType.colaD);
                 break;
         }

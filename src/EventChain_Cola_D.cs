@@ -7,7 +7,6 @@ using UnityEngine.UI;
 using TownProjects;
 using UnityEngine.SceneManagement;
 using TileStuff;
-using Quests;
 
 /// <summary>
 /// Cola's first day of penpal service
@@ -91,7 +90,7 @@ public class EventChain_Cola_D : WorldEventChain
                 break;
             case EventState.endChain:
                 {
-                    EventChainHelper.EndEC(EventChainType.colaD);
+                    EventChainHelper.EndEC(EventChainType.colaD, this);
                 }
                 break;
         }

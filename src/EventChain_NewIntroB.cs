@@ -1,4 +1,3 @@
-using Quariro;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
@@ -269,7 +268,7 @@ public class EventChain_NewIntroB : WorldEventChain
 
     private void Update()
     {
-        if (GameManager.I().currentState != GameManager.GameState.normalGamePlay)
+        if (GameManager.I().currentState != GameManager.GameState.normal)
             return;
 
         if (Trigger("dontleave", TL())) DialogueHandler.I().JustSpeak(NPCName.playersOwnThoughts, EventLibrary.Get().newIntro.nonDefaultDialogues[0], DialogueHandler.ZoomType.none, DialogueHandler.TravelMode.playerStay, false);

@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using Quariro;
 using UnityEngine;
 
 /// <summary>
@@ -210,7 +209,7 @@ public class EventChain_NewIntroC : WorldEventChain
     private FollowBaby NewFollowBaby(string template, string positionTag)
     {
         Transform t = this.FindTransform(positionTag);
-        OobletTemplate o = OobletLibrary.Get().GetTemplate(template).Clone();
+        OobletStats o = OobletLibrary.Get().GetTemplate(template).Clone();
         FollowBaby oobo = OobletManager.I().MakePlayerOoblet(o).InstanceAsFollowBaby(t);
 
         oobo.doFollow = false;

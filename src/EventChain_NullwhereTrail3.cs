@@ -197,7 +197,7 @@ public class EventChain_NullwhereTrail3 : WorldEventChain
     {
         // Triggers and navigation are only checked in normal mode, so they wait while a cutscene
         // or dialogue is running.
-        if (GameManager.I().currentState != GameState.normalMode) return;
+        if (GameManager.I().currentState != GameManager.GameState.normal) return;
 
         switch (GameManager.I().WhatSceneAreWeIn())
         {

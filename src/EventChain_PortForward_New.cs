@@ -27,7 +27,7 @@ public class EventChain_PortForward_New : WorldEventChain
     public void Update()
     {
         if (GameManager.I().WhatSceneAreWeIn() != SceneTag.portForward) return;
-        if (GameManager.I().currentState != GameState.normalMode) return;
+        if (GameManager.I().currentState != GameManager.GameState.normal) return;
 
         // The state is set right after the dialogue starts, so the greeting runs once and not on
         // every frame.

@@ -67,7 +67,7 @@ public class FadeInFadeOut : MonoBehaviour {
         return canvasGroup;
     }
 
-        public IEnumerator BeginFadeToBlack(float time, float delay = 0, fademode fadeMode = fademode.both)
+        public IEnumerator BeginFadeToBlack(float time = 0.5f, float delay = 0, fademode fadeMode = fademode.both)
     {
 
         // Fades queue instead of overlapping, so a fade-out asked for during a fade-in waits for
@@ -131,7 +131,7 @@ public class FadeInFadeOut : MonoBehaviour {
 
     }
 
-    public IEnumerator BeginFadeToNotBlack(float time, float delay = 0, fademode fadeMode = fademode.both)
+    public IEnumerator BeginFadeToNotBlack(float time = 0.5f, float delay = 0, fademode fadeMode = fademode.both)
     {
 
         while (alreadyFading)

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using Oobcoop;
 
 public class FigurineItem : CollectableItem
 {

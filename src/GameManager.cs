@@ -117,7 +117,7 @@ public class GameManager : MonoBehaviour, SaveableClass
 		if (contents.ToLower() == "developer") return true;
 		return false;
 	}
-	public void CreateEventChains(bool firstTime, bool forceNullwhere, bool forceHalloween)
+	public void CreateEventChains(bool firstTime = false, bool forceNullwhere = false, bool forceHalloween = false)
 	{
 		EventChainHelper.Load(firstTime,forceNullwhere, forceHalloween);
 	}
@@ -899,7 +899,7 @@ public class GameManager : MonoBehaviour, SaveableClass
 		}
 
 						try{
-			if(mode == SceneTransition.TravelMode.nottle)
+			if(mode == SceneTransition.TravelMode.trueInstant)
 			{
 				CompleteLoadScene();
 				return;
@@ -1137,7 +1137,7 @@ public class GameManager : MonoBehaviour, SaveableClass
 		// Adds a 180-degree turn so the player faces out of the coop.
 		MakePlayer(lastCoopEnteredPositionRotation[0], Quaternion.Euler(lastCoopEnteredPositionRotation[1])*Quaternion.Euler(0,180,0)); 
 		Player.instance.SimpleArrive();
-		Player.instance.GetComponent<PlayerAnimator>().OverrideIdleAnimation(null);
+		Player.instance.GetComponent<PlayerAnimator>().OverrideIdleAnimation((AnimationClip)null);
 
 
 

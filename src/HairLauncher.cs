@@ -21,7 +21,7 @@ public class HairLauncher : MonoBehaviour, IInteractable
     public bool colour;
     public void DetermineAction(PlayerInteraction i)
     {
-        if (i.btnPress == InputController.Btn.confirm)
+        if (i.btnPress == (int)PlayerInteraction.ButtonPress.primary)
         {
             // facialHair is checked before colour, so when both are set the facial hair chooser
             // opens.

@@ -252,7 +252,7 @@ public class HelperMonkey : MonoBehaviour
 	/// <summary>
 	/// Squish and unsquish a thing
 	/// </summary>
-	public void PopThis(Transform t, bool hardSetSize = false, float hardSetSizeTo=1f)
+	public void PopThis(Transform t, bool hardSetSize = false, float hardSetSizeTo=1f, bool punch = true)
 	{
 		// Pop curves are read in x, y, z order from the first three entries of GraphicsLibrary's
 		// pop array.
@@ -751,7 +751,7 @@ public class HelperMonkey : MonoBehaviour
     }
 
     // randomisers
-    public static Quaternion GetRandomRotation(bool x, bool y, bool z)
+    public static Quaternion GetRandomRotation(bool x, bool y = true, bool z = false)
     {
         Vector3 rot = new Vector3();
         if (x) rot.x = UnityEngine.Random.Range(0f, 360f);
@@ -1331,7 +1331,7 @@ public class HelperMonkey : MonoBehaviour
         StartCoroutine(MeshItemGet_Routine(meshObj, Player.instance.head));
     }
 
-    public void NewItemGet_Player(OobletsItem itm, int variation)
+    public void NewItemGet_Player(OobletsItem itm, int variation = 0)
     {
         StartCoroutine(NewItemGet_Routine(itm, Player.instance.head, variation));
     }

@@ -103,7 +103,7 @@ public class HerdLog : SaveableClass
                 return; //abort spawn process if herd is dead, they should despawn.
             }
 
-            var randomSpawnPosition = HelperMonkey.GetRandomPositionInsideRadii(SceneInfo.Get(sceneIExistIn).wanderRadii[radiusGrp]);
+            var randomSpawnPosition = HelperMonkey.GetRandomPositionInsideRadii(new[] { SceneInfo.Get(sceneIExistIn).wanderRadii[radiusGrp] });
             GameObject g = os.oobletType.SpawnOoblet(os, randomSpawnPosition, Quaternion.identity);
 
             //if that oobletObject is a herd mate, destroy the herd mate on it and hand it a new one instead.

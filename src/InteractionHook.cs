@@ -40,7 +40,7 @@ public class InteractionHook : MonoBehaviour, IInteractable
         {
             return sp.loggedHook_special;
         }
-        if (sp.scene == SceneInfo.Scene.none || sp.scene != GameManager.I().WhatSceneAreWeIn())
+        if (sp.scene == SceneTag.notApplicable || sp.scene != GameManager.I().WhatSceneAreWeIn())
         {
             return null;
         }

@@ -182,7 +182,7 @@ public class InventoryContainer : SaveableClass
     /// Takes one at a time from the first matching cell, so a request can draw from several stacks.
     /// Units beyond what is held are skipped without any error.
     /// </summary>
-    public void ConsumeThis(CollectableItem itm, int amount)
+    public void ConsumeThis(CollectableItem itm, int amount = 1)
     {
         for (int i = 0; i < amount; i++)
         {
@@ -267,7 +267,7 @@ public class InventoryContainer : SaveableClass
     /// cell. Stats are logged on every path except the non-player path, and the add alert is
     /// skipped on the routed paths.
     /// </summary>
-    public void Add(CollectableItem item, int amt, bool showAlert = false)
+    public void Add(CollectableItem item, int amt, bool showAlert = false, bool allowDuplicateRows = false)
     {
         if (this.isPlayerInventory)
         {
@@ -330,7 +330,7 @@ public class InventoryContainer : SaveableClass
                     {
                         // A failed upgrade check drops the item. On success the code falls
                         // through, so the checks below also run for the same item.
-                        if (WorldItemManager.PlayerBuildingTemplate.CanBuyThisUpgrade(item) != WorldItemManager.PlayerBuildingTemplate.UpgradeResponse.success)
+                        if (WorldItemManager.PlayerBuildingTemplate.CanBuyThisUpgrade(item) != 0)
                         {
                             return;
                         }
@@ -382,7 +382,7 @@ public class InventoryContainer : SaveableClass
             // used, and only then is a new cell appended.
             this.CreateIfNull();
             InventoryCell inventoryCell = null;
-            InventoryCell cellContainingItem = this.GetCellContainingItem(item);
+            InventoryCell cellContainingItem = allowDuplicateRows ? null : this.GetCellContainingItem(item);
             if (cellContainingItem != null)
             {
                 cellContainingItem.amt += amt;
@@ -558,7 +558,7 @@ public class InventoryContainer : SaveableClass
     /// True only when a single cell holds at least amt; a split stack of 3 and 3 fails a check for
     /// 5. For the player, gummies are money, not cells.
     /// </summary>
-    public bool HasItem(CollectableItem item, int amt)
+    public bool HasItem(CollectableItem item, int amt = 1)
     {
         if (item.name == "GummiesItem" && this.isPlayerInventory)
         {

@@ -1,4 +1,3 @@
-using Rewired;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -145,7 +144,7 @@ public class InventoryManager : MonoBehaviour, SaveableClass
         mail2 = newMail;
     }
 
-    public void SendToFurnitureInventory(CollectableItem itm, int amt)
+    public void SendToFurnitureInventory(CollectableItem itm, int amt = 1)
     {
 
         if (furnitureInventory == null) furnitureInventory = new InventoryContainer();
@@ -154,7 +153,7 @@ public class InventoryManager : MonoBehaviour, SaveableClass
         furnitureInventory.Add(itm, amt, allowDuplicateRows: false);
     }
 
-    public void SendToDecorInventory(CollectableItem itm, int amt)
+    public void SendToDecorInventory(CollectableItem itm, int amt = 1)
     {
 
         if (decorInventory == null) decorInventory = new InventoryContainer();
@@ -572,7 +571,7 @@ public class InventoryManager : MonoBehaviour, SaveableClass
         {
             //cannot swap this onto player if all inventory slots won't fit in the new backpack being placed on (non-ragnarokable)
             string message = "Your pockets are too full to swap this!";
-            UIManager.I().GetPanel<UI_ErrorTip>().Init(message, panelSelfCloseTime: -1, allowXButton: false, setMessageToSelfClosing: true);
+            UIManager.I().GetPanel<UI_ErrorTip>().Init(message, overrideTimeoutInSeconds: -1);
             return false;
         }
         // One unit is taken from inventory before the old item is returned, so the freed cell can
@@ -639,7 +638,7 @@ public class InventoryManager : MonoBehaviour, SaveableClass
         if (!CanRemoveBackpack(itm))
         {
             string message = "Your pockets are too full to remove this!";
-            UIManager.I().GetPanel<UI_ErrorTip>().Init(message, panelSelfCloseTime: -1, allowXButton: false, setMessageToSelfClosing: true);
+            UIManager.I().GetPanel<UI_ErrorTip>().Init(message, overrideTimeoutInSeconds: -1);
             return;
         }
 
@@ -1002,7 +1001,7 @@ public class InventoryManager : MonoBehaviour, SaveableClass
         // Held properties are worked out first, but nothing is shown unless a player exists and
         // the game is in play.
         if (Player.instance == null) return;
-        if (GameManager.I().currentState != GameManager.GameState.inGame) return;
+        if (GameManager.I().currentState != GameManager.GameState.normal) return;
 
         if (properties == null)
             Player.instance.GetComponentInChildren<ToolJoint>().HideTool();

@@ -346,7 +346,8 @@ public class ItemLibrary : ScriptableObject
         _1x2,
         _2x1,
         _1x1,
-        _2x2plus1
+        _2x2plus1,
+        _0x0
     }
 
     public ItemFootprintData GetFootprint(Footprint i)

@@ -37,8 +37,8 @@ public class LanderBalloon : MonoBehaviour, IInteractable, IStandHelper
         // While the mamoonia tower project is in progress or complete, the boarding cutscene plays
         // first and the region picker opens only after its fade. Otherwise the picker opens at
         // once.
-        if (status == TownProjectStatus.InProgress ||
-                status == TownProjectStatus.Complete)
+        if (status == TownProjectStatus.active ||
+                status == TownProjectStatus.done)
         {
             NewCutsceneSystem.StaticGO(UnlockLibrary.Get().tp_gettingOnBalloon_mamoonia);
             NewCutsceneSystem.instance.endAction_afterFade += OpenUI;

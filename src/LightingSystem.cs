@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityStandardAssets.ImageEffects;
 using UnityEngine.UI;
 using TMPro;
-using Rewired;
 
 public class LightingSystem : MonoBehaviour
 {

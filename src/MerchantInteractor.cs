@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 
 using System;
-using Glumberland;
 
 public class MerchantInteractor : MonoBehaviour, IInteractable
 {
@@ -32,7 +31,7 @@ public class MerchantInteractor : MonoBehaviour, IInteractable
         {
             string visName = StaticNPCData.Get(merchant).visualName;
 
-            UIManager.I().GetPanel<UI_InfoDialog>().ShowText("I'm not around right now, come back later - npc".Replace("npc", visName), true, maxHorizontalSize: 700);
+            UIManager.I().GetPanel<UI_InfoDialog>().ShowText("I'm not around right now, come back later - npc".Replace("npc", visName), true, boxWidth: 700);
 
             return;
 

@@ -3,18 +3,6 @@ using UnityEngine.Networking;
 using System.Collections;
 using System.Collections.Generic;
 using OobSave;
-using Rewired;
-
-/// <summary>
-/// Contract for objects written into a save: savedIndex and isSaved carry per-save bookkeeping,
-/// Save() writes the object out.
-/// </summary>
-public interface SaveableClass
-{
-    int savedIndex { get; set; }
-    bool isSaved { get; set; }
-    void Save();
-}
 
 //globally accessible object for manager references and shared variables/triggers etc
 public class MetaManager : MonoBehaviour, SaveableClass

@@ -83,7 +83,7 @@ public class MusicManager : MonoBehaviour
 
         // After the delay the track fades out over 2 seconds. A results track follows only if XP
         // was earned, otherwise there is silence.
-        TransitionToThisMusic(didEarn ? AudioLibrary.Get().battleResults : MusicTag.None, 2f, 0f, .5f);
+        TransitionToThisMusic(didEarn ? AudioLibrary.Get().battleResults : MusicTag.none, 2f, 0f, .5f);
     }
 
     private AudioMixer Mixer()
@@ -196,14 +196,14 @@ public class MusicManager : MonoBehaviour
         }
 
         SceneTag scene = GameManager.I().WhatSceneAreWeIn();
-        if (scene == SceneTag.none)
+        if (scene == SceneTag.notApplicable)
             return -1;
 
         var ambience = AudioLibrary.Get().GetAmbienceFor(scene);
 
         MusicTag tag = ambience.RandomMusicBecauseItsTime();
 
-        if (tag == currentMusic || tag == MusicTag.None)
+        if (tag == currentMusic || tag == MusicTag.none)
         {
             return -1;
         }
@@ -288,7 +288,7 @@ public class MusicManager : MonoBehaviour
 
     public float Progress()
     {
-        if (currentMusic == MusicTag.None) return 0;
+        if (currentMusic == MusicTag.none) return 0;
 
         return trackStatuses[(int)currentMusic].masterSamples * 1f / (trackStatuses[(int)currentMusic].srcMat.clips[0].samples * 1f);
     }
@@ -328,7 +328,7 @@ public class MusicManager : MonoBehaviour
 
         var track = GetTrack(tag);
 
-        currentBPM = tag == MusicTag.None ? 0 : GetTrack(tag).bpmIfKnown;
+        currentBPM = tag == MusicTag.none ? 0 : GetTrack(tag).bpmIfKnown;
         // An unknown BPM, or None, defaults to 120.
         if (currentBPM == 0) currentBPM = 120;
 
@@ -342,7 +342,7 @@ public class MusicManager : MonoBehaviour
 
     public TrackStatus GetTrack(MusicTag tag)
     {
-        if (tag == MusicTag.None) return null;
+        if (tag == MusicTag.none) return null;
 
         if(trackStatuses == null || trackStatuses.Length == 0)
         {
@@ -366,7 +366,7 @@ public class MusicManager : MonoBehaviour
             yield return null;
         }
 
-        if(currentMusic != MusicTag.None)
+        if(currentMusic != MusicTag.none)
         {
             BeginFadeout((int)currentMusic);
 

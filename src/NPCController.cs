@@ -294,7 +294,7 @@ public class NPCController : MonoBehaviour, IInteractable, IFollowee
             return;
         }
 
-        if (GameManager.I().currentState != GameplayState.normal)
+        if (GameManager.I().currentState != GameManager.GameState.normal)
         {
             return;
         }
@@ -333,7 +333,7 @@ public class NPCController : MonoBehaviour, IInteractable, IFollowee
     private void Tick()
     {
         // the gameplay tension is dropped when the npcs show there's no more quests to do. hence the quest display going ahead of the above func.
-        if (GameManager.I().currentState == GameplayState.normal)
+        if (GameManager.I().currentState == GameManager.GameState.normal)
         {
             if (NPCStatus.Get(whom).MostRecentQuest() != null)
             {
@@ -440,7 +440,7 @@ public class NPCController : MonoBehaviour, IInteractable, IFollowee
         StartCoroutine(DestroyOnceOffscreenRoutine(wait));
     }
 
-    public IEnumerator DestroyOnceOffscreenRoutine(float wait)
+    public IEnumerator DestroyOnceOffscreenRoutine(float wait = 0)
     {
         yield return new WaitForSeconds(wait);
         // Waits until both the feet and a point 2 units above are off screen so the NPC never
@@ -496,12 +496,12 @@ public class NPCController : MonoBehaviour, IInteractable, IFollowee
             return;
         }
 
-        if (i.btnPress == Button.primaryAction)
+        if (i.btnPress == (int)PlayerInteraction.ButtonPress.primary)
         {
             i.completeAction += LaunchDialogue;
         }
 
-        if (i.btnPress == Button.secondaryAction)
+        if (i.btnPress == (int)PlayerInteraction.ButtonPress.secondary)
         {
             if (!giftable)
             {
@@ -523,7 +523,7 @@ public class NPCController : MonoBehaviour, IInteractable, IFollowee
 
     public void GiftItem(PlayerInteraction i)
     {
-        ItemTemplate gifted = i.hotbarItem.template;
+        CollectableItem gifted = i.hotbarItem.template;
         var hanked = NPCStatus.Get(whom).GiveHanker(i);
         if (hanked)
         {
@@ -702,7 +702,7 @@ public class NPCController : MonoBehaviour, IInteractable, IFollowee
             agentDriver.SwitchState(BehaviourType.journey, this);
             // Entering a journey resumes a path already in progress; only a stopped agent gets a
             // fresh walk from the current journey.
-            if (agentDriver.followPathStatus != AgentDriver.followingPathStatus.notMoving)
+            if (agentDriver.followPathStatus != AgentDriver.followingPathStatus.none)
             {
                 agentDriver.followPathStatus = AgentDriver.followingPathStatus.running;
             }
@@ -746,13 +746,13 @@ public class NPCController : MonoBehaviour, IInteractable, IFollowee
             return;
         }
 
-        agentDriver.SetDestination(hook, matchRotation ? AgentDriver.DriveRotationMode.turn : AgentDriver.DriveRotationMode.reflect, run);
+        agentDriver.SetDestination(hook, matchRotation ? AgentDriver.DriveRotationMode.matchHook : AgentDriver.DriveRotationMode.none, run);
     }
 
     public void MakeNPCStandForDialogue()
     {
         SwitchState(BehaviourType.talkingToPlayer);
-        if (agentDriver.followPathStatus != AgentDriver.followingPathStatus.notMoving)
+        if (agentDriver.followPathStatus != AgentDriver.followingPathStatus.none)
         {
             agentDriver.followPathStatus = AgentDriver.followingPathStatus.paused;
         }

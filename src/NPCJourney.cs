@@ -226,7 +226,7 @@ public class NPCJourney : ScriptableObject {
 		}
 
 		// Progress is measured only while the agent is not following a path.
-		if (npc.agentDriver.followPathStatus != NavMeshAgentDriver.FollowPathStatus.none) {
+		if (npc.agentDriver.followPathStatus != AgentDriver.followingPathStatus.none) {
 			return;
 		}
 		float dist2 = HelperMonkey.FlattenedDistance(seg.startHook.position, seg.endHook.position);

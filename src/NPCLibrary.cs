@@ -1,4 +1,3 @@
-using Quariro;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -92,5 +92,8 @@ public enum NPCName
 	nullwhere_boss,
 	nullwhere_glarence,
 	nullwhere_scalissa,
-	nullwhere_spookySteev
+	nullwhere_spookySteev,
+	rookie_franklyn,
+	rookie_ignis,
+	rookie_smol
 }

@@ -631,7 +631,7 @@ public class NPCStatus : ScriptableObject ,SaveableClass
 			return currentSchedule;
 		}
 
-		if (npc == NPCName.none) return null;
+		if (npc == NPCName.nobody) return null;
 
 		return StaticNPCData.Get(npc).GetDefaultSchedule(); 
     }
@@ -698,7 +698,7 @@ public class NPCStatus : ScriptableObject ,SaveableClass
 
 	public bool BeginJourney(SceneTag to, SceneTag from, string sceneHookFrom, string sceneHookTo)
 	{
-		if (to == SceneTag.none || from == SceneTag.none) return false;
+		if (to == SceneTag.notApplicable || from == SceneTag.notApplicable) return false;
 
         var journey = SceneDataLibrary.Get().FindJourney(from, to);
 		bool reverse = false;

@@ -14,7 +14,7 @@ public class NewAutoDestroy : MonoBehaviour
         ps.gameObject.AddComponent<NewAutoDestroy>().StopParticles(ps, wait);
     }
 
-    public static void Particles(GameObject root, float wait)
+    public static void Particles(GameObject root, float wait = 0f)
     {
         root.gameObject.AddComponent<NewAutoDestroy>().StopParticles_Multi(root, wait);
     }

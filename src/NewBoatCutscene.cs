@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections;
+using Prime31.ZestKit;
 
 public class NewBoatCutscene : MonoBehaviour
 {
@@ -125,6 +126,6 @@ public class NewBoatCutscene : MonoBehaviour
         Player.instance.ResumePlayerControl();
         Destroy(gameObject);
         // Destroy is deferred to the end of the frame, so this line still runs.
-        Player.instance.PA().OverrideIdleAnimation(null);
+        Player.instance.PA().OverrideIdleAnimation((AnimationClip)null);
     }
 }

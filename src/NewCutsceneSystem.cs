@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System;
-using Rewired;
 using System.Collections.Generic;
 
 public class NewCutsceneSystem : MonoBehaviour
@@ -147,7 +146,7 @@ public class NewCutsceneSystem : MonoBehaviour
         }
         GameManager.I().TransitionState(GameManager.GameState.cutscene, 0);
 
-        if (template.music != MusicClip.none)
+        if (template.music != MusicTag.none)
         {
             MusicManager.I().TransitionToThisMusic(template.music, 1.5f, 1.5f);
             didChangeMusic = true;
@@ -271,7 +270,7 @@ public class NewCutsceneSystem : MonoBehaviour
             yield return StartCoroutine(FadeInFadeOut.I().BeginFadeToBlack(0.5f,0.5f,FadeInFadeOut.fademode.both));
 
         currentCamFromCurrentNode = null;
-        DialogueHandler.I().EndDialogue(chain||!template.transitionToNormalState ? GameManager.GameState.cutscene : GameManager.GameState.player, true);
+        DialogueHandler.I().EndDialogue(chain||!template.transitionToNormalState ? GameManager.GameState.cutscene : GameManager.GameState.normal, true);
         yield return new WaitForSeconds(1f);
         if (template.resetEveryoneAtEnd)
         {
@@ -419,7 +418,7 @@ public class NewCutsceneSystem : MonoBehaviour
         if (instance != null)
         {
             NPCName actor = DialogueGroup.whoIsCurrentlyTalking;
-            if (node.secondaryNPC != NPCName.NONE)
+            if (node.secondaryNPC != NPCName.nobody)
             {
                 actor = node.secondaryNPC;
             }

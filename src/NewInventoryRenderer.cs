@@ -52,7 +52,7 @@ public class NewInventoryRenderer : MonoBehaviour
     }
 
     //This one auto goes to the inventory
-    public void Refresh(bool incGummies)
+    public void Refresh(bool incGummies = false)
     {
         if (gummiesBG != null)
             gummiesBG.SetActive(incGummies);

@@ -1,9 +1,6 @@
 using System;
 using System.Collections;
-using Quariro;
 using Prime31.ZestKit;
-using Rewired;
-using TinyTown;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 

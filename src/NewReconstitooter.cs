@@ -80,7 +80,7 @@ public class NewReconstitooter : MonoBehaviour, IInteractable {
     public void DetermineAction(PlayerInteraction i)
     {
         // While the town project is notAvailable, neither button registers an action at all.
-        if (TownProjectState.Get(TownProjects.TownProjectTag.reconstitooterNew).Status == TownProjects.TownProjectStatus.notAvailable)
+        if (TownProjectState.Get(TownProjects.TownProjectTag.reconstitooterNew).Status == TownProjects.TownProjectStatus.hidden)
         {
             return;
         }

@@ -208,7 +208,7 @@ public class NumberLibrary : ScriptableObject
     /// Rounds to quarters up to 1, halves up to 2, whole numbers above. With zeroMustMeanZero,
     /// small positive values show 0.25 instead of 0, e.g. 0.1 becomes "0.25".
     /// </summary>
-    public static string PrettyFloat(float val, bool zeroMustMeanZero)
+    public static string PrettyFloat(float val, bool zeroMustMeanZero = false)
 	{
 		//0, 1, 1.5, 2, 2.5, 3, 4, 5......
 		if(val <= 1)

@@ -121,7 +121,7 @@ public class OobletController : MonoBehaviour
         StartCoroutine( BounceRoutine() );
     }
 
-    public void Bounce(int index)
+    public void Bounce(int index = 5)
     {
         // -1 means no bounce and is skipped before it can index the clip list.
         if(index == -1 )

@@ -214,7 +214,7 @@ public class OobletDepositInteractor : MonoBehaviour, IInteractable, IStandHelpe
             return;
         }
         oobletChosen = playerOoblet;
-        UIManager.I().GetPanel<UI_ConfirmationDialog>(1).Init("Are you sure you want to send [oob] to the wildlands?".Replace("[oob]", oobletChosen.nickName));
+        UIManager.I().GetPanel<UI_ConfirmationDialog>(null, 1).Init("Are you sure you want to send [oob] to the wildlands?".Replace("[oob]", oobletChosen.nickName));
         UI_ConfirmationDialog.instance.action += ChooseOoblet;
     }
 

@@ -1,4 +1,4 @@
-using PlayerOoblet;
+using static PlayerOoblet;
 using System.Collections.Generic;
 using System.Linq;
 using TileStuff;
@@ -658,7 +658,7 @@ public class OobletJobHandler : MonoBehaviour
         }
         // Bare tiles (none) and farm tiles can be tilled if they are not yet tilled or planted. A
         // tile with no farm data counts as tillable.
-        if (tile.status == TileStatus.farm || tile.status == TileStatus.none)
+        if (tile.status == TileStatus.farm || tile.status == TileStatus.empty)
         {
             if (tile.FarmData() != null)
             {

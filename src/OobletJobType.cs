@@ -16,5 +16,6 @@ public enum OobletJobType
 	plant,
 	till,
 	process,
-	process_wait
+	process_wait,
+	fill
 }

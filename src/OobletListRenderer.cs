@@ -160,7 +160,7 @@ public class OobletListRenderer : MonoBehaviour
         {
             return;
         }
-        GameObject ooble = oobletStats.UIOoblet(1);
+        UIOoblet ooble = oobletStats.UIOoblet(1);
         ooble.BeDrawn(hook);
     }
 }

@@ -3,12 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using System;
 using Stats;
-using UI.Grumboire;
-using Ooblets.Accessories;
-using Ooblets.FollowBabies;
-using Ooblets.Detachers;
-using Ooblets.Surveying;
-using Ooblets.Foraging;
 
 public class OobletManager : MonoBehaviour, SaveableClass {
     public static OobletManager instance;
@@ -63,7 +57,7 @@ public class OobletManager : MonoBehaviour, SaveableClass {
     public void Init() {
         playerOoblets = new List<PlayerOoblet>();
     }
-    public int NumberOfFollowBabies(bool excludeTooSad) {
+    public int NumberOfFollowBabies(bool excludeTooSad = false) {
         // Entries that are null are skipped. Only the following status is counted.
         if (playerOoblets == null) return 0;
         int r = 0;
@@ -375,7 +369,7 @@ public class OobletManager : MonoBehaviour, SaveableClass {
             HKs[i] = r.transform.GetChild(i);
         }
         // Shuffling gives the deposited ooblets different spots on each visit to the scene.
-        HKs = HelperMonkey.RandomizeBuiltinArray(HKs);
+        HKs = HelperMonkey.RandomizeBuiltinArray(HKs, true);
 
         for (int i = 0; i < depositedOobletsInWildlands.Count; i++) {
             // Hooks are shuffled and reused in turn when there are more ooblets than hooks. With 4
@@ -395,7 +389,7 @@ public class OobletManager : MonoBehaviour, SaveableClass {
 
     //either hooktransform or position? shrug
     Vector3 HomebuddyPosition(OobletStats stats, OobletHerdData herd) {
-        if (stats.job != null && stats.job.jobType != JobType.notAJob && stats.job.jobLocation_tile != null) {
+        if (stats.job != null && stats.job.jobType != OobletJobType.none && stats.job.jobLocation_tile != null) {
             return stats.job.jobLocation_tile.position;
         }
         if (stats.MyCoop() != null) {

@@ -2,10 +2,9 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Quariro.Services;
+using Glumberland.Services;
 using Prime31.ZestKit;
 using AsyncOperation = UnityEngine.AsyncOperation;
-using RD;
 /// <summary>
 /// Interactable station where a helper researches the next unresearched ooblet; the statics hold
 /// the pending research target and its rewards between calls.
@@ -79,7 +78,7 @@ public class OobletScanner : MonoBehaviour, IInteractable
         }
         // Scanning needs the project status at doneWithTinstles or later; any status between
         // available and that does nothing.
-        if (TPStatus1() >= TownProjects.TownProjectStatus.doneWithTinstles) Scan();
+        if (TPStatus1() >= TownProjects.TownProjectStatus.doneTimer) Scan();
     }
 
     public void BeginScanTP()
@@ -146,7 +145,7 @@ public class OobletScanner : MonoBehaviour, IInteractable
         // Recording the research here means the next lookup skips this ooblet.
         ResearchThisOoblet(oob);
         Stats.Statistics.I().LogAction(Stats.ActionType.scanOoblet);
-        UIManager.I().GetPanel<UI_BetterLittleAlert>().Go("[ooblet] scan complete".Replace("[ooblet]", oob.oobletType.visualName), 100, Localization.GetWTxt("[key] Collected", true), UI_BetterLittleAlert.Type.FIGURINE, 250, playWithDelay: AudioLibrary.Get().scanComplete);
+        UIManager.I().GetPanel<UI_BetterLittleAlert>().Go("[ooblet] scan complete".Replace("[ooblet]", oob.oobletType.visualName), 100, "", 3, 250, sound: AudioLibrary.Get().scanComplete);
     }
 
     void ResearchThisOoblet(OobletStats oob)

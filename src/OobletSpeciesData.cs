@@ -1,4 +1,3 @@
-using Sirenix.OdinInspector;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -316,7 +315,7 @@ public class OobletSpeciesData: ReferenceableObject
 
     public enum RigType
     {
-        stubbyBoy, longLeg
+        stubbyBoy, longLeg, ghosty
     }
 
     /// <summary>
@@ -402,6 +401,7 @@ public class OobletSpeciesData: ReferenceableObject
         return res;
     }
 
+    public GameObject SpawnOoblet(OobletStats m, Vector3 position) { return SpawnOoblet(m, position, Quaternion.identity); }
 
     public GameObject SpawnOoblet(OobletStats m, Vector3 position, Quaternion rotation)
     {

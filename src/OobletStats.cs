@@ -29,6 +29,9 @@ public class OobletStats : ScriptableObject, SaveableClass
         oobcoop_new = 6,
         workingAtProcessor = 7,
         inWildlands = 8,
+        atWork = 9,
+        none = 11,
+        nursery = 12,
     }
 
     [HideInInspector]

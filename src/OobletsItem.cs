@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using Oobcoop;
 
 /// <summary>
 /// This is the base for every item. Subclasses override the virtual getters to change mesh, texture

@@ -1,4 +1,3 @@
-using RD;
 using Prime31.ZestKit;
 using UnityEngine;
 /// <summary>

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using DG.Tweening;
 using Prime31.ZestKit;
 
 public class PickupSpawner : MonoBehaviour

@@ -1,5 +1,3 @@
-using Quariro;
-using Rewired;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -147,7 +145,7 @@ public class PlaceItemHelper : MonoBehaviour
     {
         Refresh();
 
-        CameraLerp.instance.SwitchState(Quariro.GameManager.I().WhatSceneAreWeIn() == SceneTag.playerHouse ? "placement_minus90" : "placement");
+        CameraLerp.instance.SwitchState(GameManager.I().WhatSceneAreWeIn() == SceneTag.playerHouse ? "placement_minus90" : "placement");
         CameraLerp.instance.ChangeTarget(SceneData.instance.transform, false);
         // Hides the player only if it is visible now; ReturnToNormalState reverses this with the
         // opposite check.
@@ -156,7 +154,7 @@ public class PlaceItemHelper : MonoBehaviour
         Ooblets(false);
 
        
-        Quariro.GameManager.I().TransitionState(GameManager.GameState.furniturePlacement);
+        GameManager.I().TransitionState(GameManager.GameState.furniturePlacement);
     }
 
     /// <summary>
@@ -344,7 +342,7 @@ public class PlaceItemHelper : MonoBehaviour
 
     private TileStuff.TileObject_Furniture FurnAtPosition(Vector3 pos)
     {
-        TileStuff.TileData tile = TileStuff.TileManager.I().FindTile(Quariro.GameManager.I().WhatSceneAreWeIn(), pos);
+        TileStuff.TileData tile = TileStuff.TileManager.I().FindTile(GameManager.I().WhatSceneAreWeIn(), pos);
         if (tile == null) return null;
 
         if (tile.status == TileStuff.TileStatus.furniture)
@@ -464,7 +462,7 @@ public class PlaceItemHelper : MonoBehaviour
         {
             // A cancelled move must first succeed in putting the furniture back at its source; if
             // it fails, edit mode stays open rather than losing the item.
-            if (this.mode == EditMode.move &&  !TileStuff.TileManager.I().PlaceItem_New(placeItem, moveMode_sourcePosition, moveMode_sourceRotation % 4, Quariro.GameManager.I().WhatSceneAreWeIn()))
+            if (this.mode == EditMode.move &&  !TileStuff.TileManager.I().PlaceItem_New(placeItem, moveMode_sourcePosition, moveMode_sourceRotation % 4, GameManager.I().WhatSceneAreWeIn()))
             {
                 return;
             }
@@ -493,7 +491,7 @@ public class PlaceItemHelper : MonoBehaviour
                     {
                         // Rotation is reduced modulo 4 because nextPlacedItemRotation may grow
                         // past 3.
-                        if (!TileStuff.TileManager.I().PlaceItem_New(placeItem, rootPoint.position, WorldItemManager.I().nextPlacedItemRotation % 4, Quariro.GameManager.I().WhatSceneAreWeIn()))
+                        if (!TileStuff.TileManager.I().PlaceItem_New(placeItem, rootPoint.position, WorldItemManager.I().nextPlacedItemRotation % 4, GameManager.I().WhatSceneAreWeIn()))
                         {
                             return;
                         }
@@ -595,7 +593,7 @@ public class PlaceItemHelper : MonoBehaviour
         // Tiles are computed with the updated rotation, so wall items check the footprint facing
         // the wall.
         tiles = GetTilePositions_New(footprintData, WorldItemManager.I().nextPlacedItemRotation, rootPoint.position);
-        canPlace = CanThisBePlaced(tiles, Quariro.GameManager.I().WhatSceneAreWeIn(), placeItem.layer);
+        canPlace = CanThisBePlaced(tiles, GameManager.I().WhatSceneAreWeIn(), placeItem.layer);
 
         this.DisplayTiles();
 
@@ -694,7 +692,7 @@ public class PlaceItemHelper : MonoBehaviour
 
     public static void ReturnToNormalState()
     {
-        Quariro.GameManager.I().TransitionState(Quariro.GameManager.GameState.normal);
+        GameManager.I().TransitionState(GameManager.GameState.normal);
         CameraLerp.instance.DefaultState();
         CameraLerp.instance.ChangeTargetToPlayer();
         if (Player.instance.invisible) Player.instance.ToggleRenderers();

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using Oobcoop;
 
 public class PlaceableItem : CollectableItem
 {

@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
-using DG.Tweening;
 using Prime31.ZestKit;
 using TileStuff;
 using UnityEngine;
-using PixelCrushers.DialogueSystem;
 
 /// <summary>
 /// Interaction handler for placed furniture; behaviour is chosen from the item's tags, so item must

@@ -119,7 +119,7 @@ public class Player : MonoBehaviour, IFollowee
         return hasInteraction;
     }
 
-    public void Arrive(float distance) { StartCoroutine(ArriveRoutine(distance)); }
+    public void Arrive(float distance = 3) { StartCoroutine(ArriveRoutine(distance)); }
 
     public void SimpleArrive()
     {
@@ -287,7 +287,7 @@ public class Player : MonoBehaviour, IFollowee
 
         Debug.Log("<color=yellow>" + standRequirement + "</color>");
 
-        if (standRequirement == PlayerInteraction.StandRequirement.onTarget)
+        if (standRequirement == PlayerInteraction.StandRequirement.none)
         {
             interaction.Begin();
         }
@@ -328,7 +328,7 @@ public class Player : MonoBehaviour, IFollowee
         hasInteraction = false;
     }
 
-    public void SetPathTarget(Vector3 targetPosition, bool standNear, float standNearDistance)
+    public void SetPathTarget(Vector3 targetPosition, bool standNear = false, float standNearDistance = 0)
     {
         pathingTarget = targetPosition;
 
@@ -527,7 +527,7 @@ public class Player : MonoBehaviour, IFollowee
         return null;
     }
 
-    public void SetVelocity(Vector3 velo, bool requestSprint)
+    public void SetVelocity(Vector3 velo, bool requestSprint = false)
     {
         if (hoppingDown) return;
 

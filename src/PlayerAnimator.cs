@@ -100,12 +100,12 @@ public class PlayerAnimator : MonoBehaviour
     public void PerformGesture(DialogueGroup.DialogueGesture gesture, DialogueGroup.DialogueFX fx)
     {
         // This gesture plays no clip and only turns head look back on.
-        if (gesture == DialogueGroup.DialogueGesture.relaxedNoHeadLook)
+        if (gesture == DialogueGroup.DialogueGesture.none)
         {
             disallowHeadLook = false;
         }
 
-        if (animator != null && gesture != DialogueGroup.DialogueGesture.relaxedNoHeadLook)
+        if (animator != null && gesture != DialogueGroup.DialogueGesture.none)
         {
             // Indexes the library by the enum's integer value, so the gestures array must stay in
             // the same order as DialogueGesture.
@@ -451,7 +451,7 @@ public class PlayerAnimator : MonoBehaviour
         else
         {
             Interactable target = InputController.I().lookingAt;
-            if (cur != GameManager.GameState.playing)
+            if (cur != GameManager.GameState.normal)
             {
                 target = null;
             }

@@ -635,7 +635,7 @@ public class PlayerCreator : MonoBehaviour
     /// </summary>
     public Transform GetHook(WearableHook h)
     {
-        if (h == WearableHook.generic)
+        if (h == WearableHook.spine2)
             return spine2Hook;
         if (h == WearableHook.neck)
             return neckHook;

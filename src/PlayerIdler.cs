@@ -22,7 +22,7 @@ public class PlayerIdler : MonoBehaviour
 
     private void Update()
     {
-        if (GameManager.I().currentState != GameManager.GameState.playing)
+        if (GameManager.I().currentState != GameManager.GameState.normal)
         {
             // Outside play the timer keeps resetting, so an idle can never start during dialogue
             // or menus.

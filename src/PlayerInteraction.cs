@@ -45,6 +45,13 @@ public class PlayerInteraction
         specifyDistance,
         range
     }
+
+    public enum ButtonPress
+    {
+        primary,
+        secondary,
+        tertiary
+    }
     
     //tapAction is called when the action gets "hit"
     //completeAction is called when timesTapped = tapRequirement

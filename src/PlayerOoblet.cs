@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.Networking;
 using System.Collections.Generic;
+using OobSave;
 
 [System.Serializable]
 public class PlayerOoblet : SaveableClass

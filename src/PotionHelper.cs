@@ -160,7 +160,7 @@ public class PotionHelper : MonoBehaviour
         //ask a confirmation dialogue 
         oobletChosen = ooblet;
 
-        UIManager.I().GetPanel<UI_ConfirmationDialog>(1).Init("Are you sure you want to use [potion] on [oob]?".Replace("[oob]", oobletChosen.nickName).Replace("[potion]",GraphicsLibrary.Highlight(potionBeingUsed.template.DisplayName(false))));
+        UIManager.I().GetPanel<UI_ConfirmationDialog>(null, 1).Init("Are you sure you want to use [potion] on [oob]?".Replace("[oob]", oobletChosen.nickName).Replace("[potion]",GraphicsLibrary.Highlight(potionBeingUsed.template.DisplayName(false))));
 
 
         // Subscribes with +=; ConfirmPotion runs when the player accepts the dialog.

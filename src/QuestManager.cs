@@ -4,7 +4,6 @@ using UnityEngine;
 using System;
 using OobSave;
 using System.Linq;
-using static GenericLibrary;
 using static EventChain_NullwhereTrail3;
 
 /// <summary>
@@ -634,7 +633,7 @@ public class QuestManager : MonoBehaviour, SaveableClass
     bool Custom_AllCansRecycled()
     {
         int numInScene = Stats.Statistics.I().CountMysteryCansInScene(SceneTag.newBadgetown_whitebox);
-        int numCans = InventoryManager.PlayerInv().NumberOfThisItem(ItemLibrary.Get().trash);
+        int numCans = InventoryManager.PlayerInv().NumberOfThisItem(ItemLibrary.Get().trash as CollectableItem);
         int numDone = Stats.Statistics.I().GetCountOfAction(Stats.ActionType.reconstitootedACan);
 
         // True only once no mystery cans remain in the scene, none are carried, and more than 10

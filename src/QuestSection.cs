@@ -32,7 +32,7 @@ public class QuestSection : MonoBehaviour
         }
         else
         {
-            return QuestManager.I().GetHUDQuests(showType == ShowType.justHUD ? QuestData.HUDType.hud : QuestData.HUDType.dialogueOnly);
+            return QuestManager.I().GetHUDQuests(showType == ShowType.justHUD ? QuestData.HUDType.normalHUD : QuestData.HUDType.gotsaplopHUD);
         }
     }
 
@@ -163,7 +163,7 @@ public class QuestSection : MonoBehaviour
         NPCName npc = quest.npc;
         // The portrait is hidden when there is no NPC or showNPCHead is false; nothing here
         // re-enables it.
-        if (npc != NPCName.none && showNPCHead)
+        if (npc != NPCName.nobody && showNPCHead)
         {
             root.Find("portrait_bg/portrait").GetComponent<Image>().sprite = StaticNPCData.Get(npc).portrait;
             root.Find("portrait_bg/portrait").GetComponent<Image>().SetNativeSize();

@@ -243,7 +243,7 @@ public class QuestStatus : ScriptableObject, SaveableClass
 
     public void ItemBringAutoDesc()
     {
-        this.runtime_description = ((this.npc == NPCName.Unknown) ? "" : ("bring " + StaticNPCData.Get(this.npc).visualName + " "));
+        this.runtime_description = ((this.npc == NPCName.nobody) ? "" : ("bring " + StaticNPCData.Get(this.npc).visualName + " "));
 
 
         this.runtime_description += GetItemList();

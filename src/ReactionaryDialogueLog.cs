@@ -1,4 +1,3 @@
-using Quariro;
 using OobSave;
 using System.Collections.Generic;
 using System.Data.SqlTypes;

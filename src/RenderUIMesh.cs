@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using Prime31.ZestKit;
-using Spriter2UnityDX;
 using UnityEngine;
 using UnityEngine.TextCore;
 

@@ -93,7 +93,7 @@ public class RepeatInput : MonoBehaviour
     public int horiz;
     public int vert;
 
-    private Player controller;
+    private Rewired.Player controller;
     public static RepeatInput instance;
 
     private void Awake()
@@ -138,7 +138,7 @@ public class RepeatInput : MonoBehaviour
         }
     }
 
-    public Player Controller()
+    public Rewired.Player Controller()
     {
         if (controller == null)
         {

@@ -62,5 +62,8 @@ public enum SceneTag
 	newBadgetown_whitebox,
 	mamoonia_towerRoom,
 	figurineRoom,
-	nullwhere_towerRoom
+	nullwhere_towerRoom,
+	Town,
+	fireBiome_Home,
+	dungeon2_4
 }

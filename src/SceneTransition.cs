@@ -16,7 +16,7 @@ public class SceneTransition
     public float _timeBetweenFifo;
 
     public TravelMode _modeOfTravel;
-    public enum TravelMode { notApplicable, walk, simpleWalk, balloonOverworld, balloon, wake, fromSave, fromOobCoop, simplestWalk}
+    public enum TravelMode { notApplicable, walk, simpleWalk, balloonOverworld, balloon, wake, fromSave, fromOobCoop, simplestWalk, trueInstant}
 
     public string customEntrance;
 

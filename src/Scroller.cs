@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine.EventSystems;
-using Rewired;
 using UnityEngine;
 using UnityEngine.UI;
 using Prime31.ZestKit;

@@ -21,7 +21,7 @@ public class SendableMailData : ReferenceableObject
 
     [SerializeField] public ItemLibrary.ItemAndAmountGroup giftItems;
 
-    public SentMail Send(NPCName npc, int inDays)
+    public SentMail Send(NPCName npc, int inDays = 1)
     {
        return SentMail.SendMailMessage(this, npc, inDays);
     }

@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Quariro.Services;
+using Glumberland.Services;
 using Rewired;
 
 public class ServiceManager : MonoBehaviour
@@ -280,7 +280,7 @@ public class ServiceManager : MonoBehaviour
         // If none are bound, the no-controller panel opens.
         if (Service.SupportsMultipleUsers() && Service.RequiredControllerUserBinding())
         {
-            Player rewiredPlayer = GetRewiredPlayer();
+            Rewired.Player rewiredPlayer = GetRewiredPlayer();
             rewiredPlayer.controllers.ClearAllControllers();
             foreach (Joystick joystick in ReInput.controllers.Joysticks)
             {
@@ -308,7 +308,7 @@ public class ServiceManager : MonoBehaviour
         }
     }
 
-    void OnRewiredPlayerActiveControllerChanged(Player player, Controller controller)
+    void OnRewiredPlayerActiveControllerChanged(Rewired.Player player, Controller controller)
     {
         if(null != controller &&  controller.type == ControllerType.Joystick && 0 <= controller.id)
         {
@@ -338,7 +338,7 @@ public class ServiceManager : MonoBehaviour
         }
     }
 
-    public Player GetRewiredPlayer()
+    public Rewired.Player GetRewiredPlayer()
     {
         return ReInput.players.GetPlayer(0);
     }

@@ -1,5 +1,4 @@
 using Badges;
-using Rewired;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -151,7 +150,7 @@ public class ShopManager : MonoBehaviour, SaveableClass
     /// during another game state.
     /// </summary>
     IEnumerator ShopPackAddedRoutine(string shopName) {
-        while (GameManager.I().currentState != GameState.field) {
+        while (GameManager.I().currentState != GameManager.GameState.normal) {
             yield return null;
         }
 
@@ -464,7 +463,7 @@ public class ShopManager : MonoBehaviour, SaveableClass
             return false;
         }
 
-        if (item.item.displayType == PurchaseDisplayType.none) {
+        if (item.item.displayType == PurchaseDisplayType.notDefined) {
             return false;
         }
 

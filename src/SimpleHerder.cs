@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using UI_BattleBoard;
 using TileStuff;
 using UnityEngine;
 using UnityEngine.AI;

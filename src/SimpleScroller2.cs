@@ -1,4 +1,3 @@
-using Rewired;
 using UnityEngine;
 using Prime31.ZestKit;
 using UnityEngine.EventSystems;

@@ -294,7 +294,7 @@ public class StaticPickup : MonoBehaviour, IInteractable, IRepeatActionHelper
         i.energyCost = JobLibrary.Get().energyCost_snapBranch;
     }
 
-    public static void SetupAction_Rock(PlayerInteraction i, bool quicker)
+    public static void SetupAction_Rock(PlayerInteraction i, bool quicker = false)
     {
         i.GetRepeatActionHelper().tapRequirement = 3;
         i.repeatAction = true;

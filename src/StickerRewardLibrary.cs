@@ -71,7 +71,7 @@ public class StickerRewardLibrary : ScriptableObject
     public StickerReward GetStickerReward(StickerReward[] rewards)
     {
         StickerReward[] npcFilter = null;
-        if (filterNPC != NPCName.none)
+        if (filterNPC != NPCName.nobody)
         {
             npcFilter = StaticNPCData.Get(filterNPC).stickerRewards;
         }

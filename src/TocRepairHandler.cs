@@ -1,11 +1,11 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Quariro.Services;
+using Glumberland.Services;
 using OobSave;
 using TMPro;
 using UnityEngine;
-using Services = Quariro.Services;
+using Services = Glumberland.Services;
 
 public class TocRepairHandler : MonoBehaviour
 {
@@ -185,7 +185,7 @@ public class TocRepairHandler : MonoBehaviour
 
         message += "<color=red>WARNING: Please back up your save data before doing this!</color>";
 
-        UIManager.I().GetPanel<UI_ConfirmationDialog>(priority: 1).Init(message);
+        UIManager.I().GetPanel<UI_ConfirmationDialog>(index: 1).Init(message);
         UI_ConfirmationDialog.instance.action += Begin;
         UI_ConfirmationDialog.instance.cancelAction += CanceledAsk;
     }

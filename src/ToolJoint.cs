@@ -62,7 +62,7 @@ public class ToolJoint : MonoBehaviour
     public bool IgnoreProp(HoldableItemProperties prop)
     {
         if (prop == null) { return true; }
-        if (prop.holdType == HoldableItemProperties.HoldType.empty) { return true; }
+        if (prop.holdType == HoldableItemProperties.HoldType.none) { return true; }
         if (prop.holdType == HoldableItemProperties.HoldType.prefab && prop.prefab == null) return true;
         return false;
     }

@@ -62,7 +62,7 @@ public class ToolTippableUI : MonoBehaviour
             UI_Tooltip.instance.InstantClose();
         }
 
-        UIManager.I().GetPanel<UI_Tooltip>(version: panelType).ShowTooltip(transform.position, this);
+        UIManager.I().GetPanel<UI_Tooltip>(index: panelType).ShowTooltip(transform.position, this);
     }
 
     void OpenTTNew()

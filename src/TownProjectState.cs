@@ -39,7 +39,7 @@ public class WildlandsChallenge : SaveableClass
     /// it is done and createIfMissing is set. If creation throws, the slot is cleared so the result
     /// is null.
     /// </summary>
-    internal static WildlandsChallenge Get(bool createIfMissing)
+    internal static WildlandsChallenge Get(bool createIfMissing = false)
     {
         if (NoChallenge())
         {

@@ -32,7 +32,7 @@ public class TutorialTextObject
     public void ShowIfNotShowing()
     {
         TutorialTextLibrary.current = this;
-        if (npcSayingIt != NPCName.none)
+        if (npcSayingIt != NPCName.nobody)
         {
             // The first GetPanel call makes sure the bubble panel exists before its static
             // instance is read on the next line.
@@ -52,7 +52,7 @@ public class TutorialTextObject
     /// </summary>
     public void End()
     {
-        if (npcSayingIt == NPCName.none)
+        if (npcSayingIt == NPCName.nobody)
         {
             UI_TutorializedText.End();
             return;

@@ -19,7 +19,7 @@ public class UIPanelTween : ScriptableObject
         public float time;
         public float delay;
         public float value;
-        public ZestKit.EaseType easing;
+        public Prime31.ZestKit.EaseType easing;
         public string grpName;
 
         public float TotalTime()

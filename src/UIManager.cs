@@ -5,7 +5,6 @@ using UnityEngine.UI;
 using Prime31.ZestKit;
 using System;
 using UnityStandardAssets.ImageEffects;
-using Rewired;
 
 public class UIManager : MonoBehaviour
 {
@@ -276,13 +275,13 @@ public class UIManager : MonoBehaviour
 		}
 	}
 
-	public void SlideSection(Transform toSlide, Transform from, Transform to, bool onOrOff, float timeMultiplier = 1f)
+	public void SlideSection(Transform toSlide, Transform from, Transform to, bool onOrOff = true, float timeMultiplier = 1f)
 	{
 		// animate:
 		StartCoroutine(SlideSection_Routine(toSlide, from, to, onOrOff, timeMultiplier));
 	}
 
-	public void SlideSection_Instant(Transform toSlide, Transform to, bool onOrOff)
+	public void SlideSection_Instant(Transform toSlide, Transform to, bool onOrOff = true)
 	{
 		// Used to force instant panel redraws in special cases.
 		ZestKit.StopOn(toSlide);

@@ -162,7 +162,7 @@ public class UI_AlmanacFriends : UI_Panel, IRecordInstance, IGrumboirePage
             ;
 
         // Characters with no club show their own reason text instead of the club line.
-        clubhouse.text = c == Clubhouse.None ? StaticNPCData.Get(npc).noClubhouseReason : d;
+        clubhouse.text = c == Clubhouse.none ? StaticNPCData.Get(npc).noClubhouseReason : d;
     }
 
     public void DrawQuest(NPCStatus status)

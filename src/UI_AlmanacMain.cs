@@ -1,7 +1,6 @@
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using QCharacter;
 using System.Collections.Generic;
 
 public class UI_AlmanacMain : UI_Panel, IRecordInstance
@@ -111,7 +110,7 @@ public class UI_AlmanacMain : UI_Panel, IRecordInstance
         //portrait and color
         ColorQuest(root.Find("btn"),quests[index]);
 
-        if (quests[index].npc != NPCName.unset)
+        if (quests[index].npc != NPCName.nobody)
         {
             var portrait = root.Find("portrait").GetComponent<Image>();
             portrait.sprite = StaticNPCData.Get(quests[index].npc).portrait;

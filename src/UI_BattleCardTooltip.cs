@@ -14,7 +14,7 @@ public class UI_BattleCardTooltip : UI_Panel, IRecordInstance
 	/// Moves without a tooltip only clear shouldShow; the previous card reference is left as it is.
 	/// </summary>
 	public void Init(BattleCardInHand cattleCard) {
-		if (cattleCard.move.move.tooltip == BattleMove_New.BattleMoveTooltip.none) {
+		if (cattleCard.move.move.tooltip == BattleMove_New.BattleCardTooltip.none) {
 			shouldShow = false;
 			return;	
 		}

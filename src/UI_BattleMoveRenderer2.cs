@@ -62,7 +62,7 @@ public class UI_BattleMoveRenderer2 : MonoBehaviour
     public TMP_Text otugText;
 
     BattleLibrary.CardTemplate template;
-    public void Render(BattleMove_New move, bool greyOut, MoveInBattle moveID, int moveLevel)
+    public void Render(BattleMove_New move, bool greyOut = false, MoveInBattle moveID = null, int moveLevel = 0)
     {
         if(threeDee)
         {

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using Quariro;
 using Prime31.ZestKit;
 using TMPro;
 using static BattleHandler;
@@ -304,7 +303,7 @@ public class UI_BattleOobletSelector : UI_Panel, IRecordInstance {
         info.RefreshEffects();
     }
 
-    public void ActionPointsDepleted(int t) {
+    public void ActionPointsDepleted(int t = 0) {
         var info = t == 0 ? playerTeam_info : opponentTeam_info;
         info.ActionPointsDepleted();
     }

@@ -2,8 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using Quariro;
-using Quariro.Communication;
 using Prime31.ZestKit;
 using TMPro;
 
@@ -21,8 +19,8 @@ public class UI_BattleShowCard : UI_Panel, IRecordInstance {
     public static void ResetIfRunning() {
         switch (BattleHandler.I().battleState_new) {
             case BattleHandler.BattleState.opponentChooseMove:
-            case BattleHandler.BattleState.performingMove_fast:
-            case BattleHandler.BattleState.performingMove_slow:
+            case BattleHandler.BattleState.playerPerformMove:
+            case BattleHandler.BattleState.opponentPerformMove:
                 break;
             default:
                 if (instance != null) {

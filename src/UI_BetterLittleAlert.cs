@@ -97,7 +97,7 @@ public class UI_BetterLittleAlert : UI_Panel, IRecordInstance
     public EaseType ease2;
     public EaseType ease3;
 
-    public Alert Go(string message, float height, string id="", int color = 0, float width = 250f, float bonusDuration = 0f, AudioSequence sound = null)
+    public Alert Go(string message, float height = 50f, string id="", int color = 0, float width = 250f, float bonusDuration = 0f, AudioSequence sound = null)
     {
         Alert a = new Alert();
 

@@ -3,8 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using TMPro;
-using Quariro;
-using Quariro.Communication;
 using Prime31.ZestKit;
 
 /// <summary>
@@ -51,7 +49,7 @@ public class UI_ClubhouseChooser : UI_Panel, IRecordInstance {
     public void RenderClubHouseDetails(int index, Transform root) {
         Clubhouse ch = (Clubhouse)index;
         // Slot 0 (unset) keeps its template content.
-        if (ch == Clubhouse.unset) {
+        if (ch == Clubhouse.none) {
             return;
         }
 

@@ -1,5 +1,4 @@
 using UnityEngine.UI;
-using MyBox;
 using TMPro;
 using UnityEngine;
 

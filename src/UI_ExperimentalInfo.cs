@@ -1,8 +1,6 @@
 using UnityEngine;
 using TMPro;
 using UnityEngine.SceneManagement;
-using QAchievement;
-using DialogueEditor;
 
 public class UI_ExperimentalInfo : UI_Panel, IRecordInstance
 {

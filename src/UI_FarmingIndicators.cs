@@ -38,7 +38,7 @@ public class UI_FarmingIndicators : UI_Panel, IRecordInstance{
         return Player.instance.transform.Find("allPieces/Hips/Spine/Spine1/Spine2/LeftShoulder");
     }
 
-    public void ShowNoWater(float duration)
+    public void ShowNoWater(float duration = 1.5f)
     {
         StartCoroutine(ShowNoWaterRoutine(duration, GetShoulder()));
     }

@@ -340,6 +340,6 @@ public class UI_Fishing : UI_Panel, IRecordInstance
 
 	public enum State
 	{
-		chooseBait, readyToFish, fishing, showingCatch
+		chooseBait, readyToFish, fishing, showingCatch, closed
 	}
 }

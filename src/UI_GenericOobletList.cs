@@ -22,7 +22,7 @@ public class UI_GenericOobletList : UI_Panel, IRecordInstance
     public void Init
         (string tooltip, 
         Action<OobletStats> chooseAction, 
-        Action<OobletStats> cancelAction, 
+        Action<OobletStats> cancelAction = null, 
         bool hideHomebuddies = false)
     {
         // The module wants four tooltips, two per list; only the first, for follow babies, is used
@@ -50,7 +50,7 @@ public class UI_GenericOobletList : UI_Panel, IRecordInstance
     /// <summary>
     /// Every direct child is pushed to z = -v, so a larger v brings the layer nearer to the camera.
     /// </summary>
-    public void ModalLayerMoveForward(int v)
+    public void ModalLayerMoveForward(int v = 100)
     {
         for (int i = 0; i < transform.childCount; i++)
         {

@@ -1,4 +1,3 @@
-using SpriteGlow;
 using TMPro;
 using UnityEngine;
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using TMPro;
 using static UILibrary;
-using QDialogue;
 
 public class UI_GrumboireModal : UI_Panel, IRecordInstance
 {

@@ -1,6 +1,5 @@
 using static UILibrary;
 using UnityEngine;
-using QCharacter;
 
 public class UI_GrumboireNewOoblets : UI_Panel, IRecordInstance, IGrumboirePage
 {

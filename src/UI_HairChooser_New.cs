@@ -84,8 +84,8 @@ public class UI_HairChooser_New : UI_Panel, IRecordInstance {
 	private HairMeshItem[] GetHairs() {
 		var hairs = new System.Collections.Generic.List<HairMeshItem>();
 
-		var facialHairDisplayType = ItemType.DisplayType.facialHair;
-		var regularHairDisplayType = ItemType.DisplayType.hair;
+		var facialHairDisplayType = PurchaseDisplayType.facialhair;
+		var regularHairDisplayType = PurchaseDisplayType.hair;
 
 		// choose from player's inventory, first
 

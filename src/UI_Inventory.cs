@@ -594,7 +594,7 @@ public class UI_Inventory : UI_Panel, IRecordInstance, IGrumboirePage
     {
         // Deletion happens only in DoDelete, after the confirmation dialog fires its action.
         string msg = string.Format("Delete <color=#4be8c1>{0}</color>?", cellLastSelected_forContextMenu.template.DisplayName());
-        UIManager.I().GetPanel<UI_ConfirmationDialog>(1).Init(msg);
+        UIManager.I().GetPanel<UI_ConfirmationDialog>(null, 1).Init(msg);
         UI_ConfirmationDialog.instance.action += DoDelete;
     }
 

@@ -3,7 +3,6 @@ using UnityEngine;
 using System;
 using UnityEngine.UI;
 using TMPro;
-using Magicules;
 
 public class UI_ItemDescriber : MonoBehaviour
 {

@@ -60,7 +60,7 @@ public class UI_LinearMeter : MonoBehaviour {
 		}
 	}
 
-	public void HardSet(float v, float mv) {
+	public void HardSet(float v, float mv = 1f) {
 		this.value = v;
 		this.maxValue = mv;
 		// Here a maxValue of 0 gives infinity or NaN. The clamp only helps when clamp is set.

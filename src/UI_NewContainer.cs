@@ -1,6 +1,5 @@
 using Glumberland.Services;
 using ProBuilder2.Common;
-using Rewired;
 using System;
 using TileStuff;
 using UnityEngine;
@@ -155,7 +154,7 @@ public class UI_NewContainer : UI_Panel, IRecordInstance
 
 	private void FitFitters()
 	{
-		MyContentSizeFitter.RefitThese(fitter1);
+		MyContentSizeFitter.RefitThese(new[] { fitter1 });
 	}
 
 	#endregion

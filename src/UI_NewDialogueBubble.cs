@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using TMPro;
 using UnityEngine.UI;
-using Fungus;
 using UnityEngine.EventSystems;
 
 public class UI_NewDialogueBubble : UI_Panel

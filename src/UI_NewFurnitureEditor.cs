@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
+using TileStuff;
 
 public class UI_NewFurnitureEditor : UI_Panel, IRecordInstance
 {
@@ -361,7 +362,7 @@ public class UI_NewFurnitureEditor : UI_Panel, IRecordInstance
 
 	bool openedViaGrumboire;
 
-	public static bool TryFurnish(bool viaGrumboire)
+	public static bool TryFurnish(bool viaGrumboire = false)
 	{
 		var currentScene = GameManager.I().WhatSceneAreWeIn();
 		// Grumboire overrides the scene check, but the decorate toggle is still required.

@@ -1,7 +1,6 @@
 using UnityEngine;
 using TMPro;
 using UnityEngine.UI;
-using Magicules;
 
 public class UI_NewItemDescriber : MonoBehaviour
 {
@@ -83,7 +82,7 @@ public class UI_NewItemDescriber : MonoBehaviour
         RenderIngredient(recipe, index, root, true);
     }
 
-    public static void RenderIngredient(CraftingRecipe rec, int index, Transform root, bool allowIncludeContainers)
+    public static void RenderIngredient(CraftingRecipe rec, int index, Transform root, bool allowIncludeContainers = false)
     {
         // The oven's combined inventories are counted only when the caller allows it, an oven
         // exists and the includeContainers setting is on; otherwise only the player inventory

@@ -165,7 +165,7 @@ public class UI_NewMainMenu : UI_Panel, IRecordInstance
 		GameManager.I().day = -1;
 		var scene = StartingScenario.Get().defaultScene;
 
-		if (ss.gameInitType == StartingScenario.GameInitType.editingScene)
+		if (ss.gameInitType == StartingScenario.GameInitType.quickstart_debug)
 		{
 			GameManager.I().sceneTransition = new SceneTransition(scene, 0.4f, 0.4f, SceneTransition.TravelMode.walk);
 			// The editing scene type enters through "null" and initialises the scenario itself

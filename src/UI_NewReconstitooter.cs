@@ -1,6 +1,4 @@
-using DutchGames.INVENTORY;
 using System;
-using Feedback;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
+using TileStuff;
 
 /// <summary>
 /// Coop screen. It assigns ooblets to slots (one per coop level) and up to 3 seed groups, shows the

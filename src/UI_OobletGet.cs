@@ -2,12 +2,10 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using TMPro;
-using Prime31.MessageKit;
 using UnityEngine;
 using UnityEngine.UI;
 using Prime31.ZestKit;
 using Random = UnityEngine.Random;
-using DutchGames.INVENTORY;
 
 public class UI_OobletGet : UI_Panel, IRecordInstance
 {

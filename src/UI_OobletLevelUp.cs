@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using TMPro;
-using Prime31.MessageKit;
 using UnityEngine;
 using UnityEngine.UI;
 using Prime31.ZestKit;

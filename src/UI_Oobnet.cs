@@ -1,4 +1,3 @@
-using DutchGames.INVENTORY;
 using System;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,10 +1,8 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using OobleLib;
 using TMPro;
 using UnityEngine.UI;
-using MoreMountains.Feedbacks;
 using Prime31.ZestKit;
 
 /// <summary>

@@ -1,4 +1,4 @@
-using Quariro.Services;
+using Glumberland.Services;
 using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;

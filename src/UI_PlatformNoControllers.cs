@@ -1,5 +1,4 @@
 using Glumberland.Services;
-using MoreMountains.Tools;
 using Rewired;
 using TMPro;
 using UnityEngine;

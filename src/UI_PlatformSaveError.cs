@@ -1,6 +1,5 @@
 using System;
 using Glumberland.Services;
-using Rewired;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

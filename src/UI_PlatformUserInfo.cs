@@ -63,7 +63,7 @@ public class UI_PlatformUserInfo : UI_Panel, IRecordInstance {
     public void ShowPlatformUserModal () {
         UIManager.I().TogglePauseAllPanels(true);
 
-        ServiceManager.Manager.ShowSignInModelAndSetupUser (force: true, (success, user) => {
+        ServiceManager.Manager.ShowSignInModelAndSetupUser (forceSignIn: true, (success, user) => {
             if (success) {
                 if (null != user) {
                     OobSave.OobletsTOC.LoadIfNull(() => {

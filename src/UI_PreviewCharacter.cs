@@ -1,4 +1,3 @@
-using Quariro;
 using UnityEngine;
 
 public class UI_PreviewCharacter : UI_Panel , IRecordInstance {

@@ -209,7 +209,7 @@ public class UI_Processor : UI_Panel, IRecordInstance
         {
             return;
         }
-        game.UIOoblet(0, mirror: false).BeDrawn(oobletHook);
+        game.UIOoblet(0, renderAsGleamyIfApplicable: false).BeDrawn(oobletHook);
     }
 
     public void ClickInput()
@@ -292,11 +292,11 @@ public class UI_Processor : UI_Panel, IRecordInstance
 
     public static bool BusyOoblet(OobletStats oob)
     {
-        // Any status other than available or none counts as busy and shows an error with a sound.
+        // Any status other than atHome or none counts as busy and shows an error with a sound.
         bool busy = true;
         switch (oob.status)
         {
-            case OobletStats.Status.available:
+            case OobletStats.Status.atHome:
                 busy = false;
                 break;
             case OobletStats.Status.none:

@@ -1,4 +1,3 @@
-using DalbeZa;
 using TMPro;
 using UnityEngine;
 

@@ -66,7 +66,7 @@ public class UI_QueuedAlert : UI_Panel , IRecordInstance {
 			return false;
 		}
 
-		if (GameManager.I().currentState != GameManager.State.overworld) {
+		if (GameManager.I().currentState != GameManager.GameState.normal) {
 			return false;
 		}
 

@@ -4,6 +4,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using static Prime31.ZestKit.ZestKit;
+using Prime31.ZestKit;
 using static UnityEngine.Mathf;
 
 /// <summary>

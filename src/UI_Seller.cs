@@ -5,6 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using static UnityEngine.Mathf;
 using static Prime31.ZestKit.ZestKit;
+using Prime31.ZestKit;
 using Stats;
 
 /// <summary>

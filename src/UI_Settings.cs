@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using TMPro;
-using UnityEngine.UI.Extensions;
 
 public class UI_Settings : UI_Panel
 {

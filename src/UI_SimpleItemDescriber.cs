@@ -1,7 +1,6 @@
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using DalbeZa;
 
 public class UI_SimpleItemDescriber : MonoBehaviour
 {

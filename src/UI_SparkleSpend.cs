@@ -2,13 +2,8 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using TMPro;
-using Rewired;
 using Rewired.Integration.UnityUI;
 using UnityEngine.SceneManagement;
-using BundleCode;
-using static BundleCode.BundleMeshItem;
-using StraySpark;
-using StraySpark.Localization;
 using UnityEngine.UI;
 using Badges;
 
@@ -211,14 +206,14 @@ public class UI_SparkleSpend : UI_Panel, IRecordInstance
         }
         itmName.GetComponent<TMP_Text>().color = colorb;
     }
-    void DrawRecipe(BundleCode.Reward rew, RenderUIMesh msh)
+    void DrawRecipe(Reward rew, RenderUIMesh msh)
     {
         CraftingRecipe cra = rew.item as CraftingRecipe;
         msh.sizeMultiplier = cra.outItem.itm.GetSparkleSpendMultiplier();
 
         msh.Render(cra.outItem.itm.GetUIMesh(), GraphicsLibrary.Get().biggerSwatch);
     }
-    void DrawItem(BundleCode.Reward rew, Transform itemTypeRoot, RenderUIMesh msh)
+    void DrawItem(Reward rew, Transform itemTypeRoot, RenderUIMesh msh)
     {
         OobletsItem itmu = rew.item;
         itemTypeRoot.gameObject.SetActive(true);

@@ -1,10 +1,5 @@
 using UnityEngine;
-using BundleCode;
-using TerrainGeneration;
 using TMPro;
-using static BundleCode.BundleMeshItem;
-using StraySpark;
-using StraySpark.Localization;
 
 /// <summary>
 /// Celebration panel shown when a town task is completed, with the celebrating NPC and the task

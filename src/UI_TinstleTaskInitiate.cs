@@ -1,9 +1,5 @@
 using UnityEngine;
-using BundleCode;
 using TMPro;
-using Rewired;
-using StraySpark;
-using StraySpark.Localization;
 using TownProjects;
 
 /// <summary>

@@ -53,7 +53,7 @@ public class UI_TinstleTasks_New : UI_Panel, IRecordInstance
     {
         // Locked tasks (status 2) do nothing when chosen.
         if (Status(TownProjectState.Get(showThese[index])) == 2) { return; }
-        UIManager.I().GetPanel<UI_TinstleTaskInitiate>(version: 1).Init_NoCam(showThese[index]);
+        UIManager.I().GetPanel<UI_TinstleTaskInitiate>(index: 1).Init_NoCam(showThese[index]);
         UI_TinstleTaskInitiate.instance.NoButton();
         UI_TinstleTaskInitiate.instance.DisplayBeaconMessage();
     }

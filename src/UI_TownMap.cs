@@ -105,9 +105,9 @@ public class UI_TownMap : UI_Panel, IRecordInstance
         {
             TownProject tp = TownProject.Get(tag);
             TownProjectStatus status = tp.Status();
-            bool showThisTask = status == TownProjectStatus.found
+            bool showThisTask = status == TownProjectStatus.available
                                 || status == TownProjectStatus.active
-                                || status == TownProjectStatus.reqUnmet;
+                                || status == TownProjectStatus.locked;
             if (showThisTask)
             {
                 availableTownProjects.Add(tag);
@@ -242,7 +242,7 @@ public class UI_TownMap : UI_Panel, IRecordInstance
         }
 
         SceneTag nPCStatus_currentScene = nPCStatus.currentScene;
-        if (nPCStatus_currentScene == SceneTag.none)
+        if (nPCStatus_currentScene == SceneTag.notApplicable)
         {
             DrawPos(Vector3.zero, rectTransform);
             return;

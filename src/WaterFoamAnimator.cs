@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Rewired;
 using UnityEngine;
 using UnityEngine.AI;
 using UnityEngine.EventSystems;

@@ -102,7 +102,7 @@ public class WorkOoblet : OobletBehaviour
         {
             case OobletJobType.water:
                 return GraphicsLibrary.Get().work_waterLoop;
-            case OobletJobType.dig:
+            case OobletJobType.till:
             case OobletJobType.fill:
                 return GraphicsLibrary.Get().work_dirtLoop;
         }

@@ -43,6 +43,12 @@ public class WorldEventChain : MonoBehaviour
         return QuestManager.I().eventChain_customBools[boolIndex];
     }
 
+    // Named slots of the custom bool array; 0 and 1 are taken by EventChain_TownProjects.
+    public static class ValueKey
+    {
+        public const int SCOOP_has_money_been_given = 2;
+    }
+
     void Awake()
     {
         // The chain survives scene loads, so its state and scene callbacks carry across

@@ -2,13 +2,10 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
-using Rewired;
 using TileStuff;
-using PersistentStuff;
 using OobSave;
 
 using static HelperMonkey;
-using static HelperMathematician;
 
 
 public class WorldItemManager : MonoBehaviour, SaveableClass {
@@ -454,7 +451,7 @@ public class WorldItemManager : MonoBehaviour, SaveableClass {
                 output = playerHouse.innerFloor;
                 playerHouse.innerFloor = dec;
                 break;
-            case PlayerBuildingDecor.DecorType.paint:
+            case PlayerBuildingDecor.DecorType.innerWalls:
                 output = playerHouse.innerWalls_covering;
                 playerHouse.innerWalls_covering = dec;
                 break;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using HelperMonkeyNamespace;
 using TownProjects;
 using UnityEngine;
 
@@ -361,7 +360,7 @@ public class WorldManager : MonoBehaviour, SaveableClass
 				if (townProject != null && townProject.ShouldBeCompleted())
 				{
 					townProjects[i].BeDone();
-					UI_QueuedAlert.NewAlert_B("Town project: townProject is complete! Go you!".Replace("townProject", GraphicsLibrary.Get().HighlightRichText_Yellow(townProject.projectDescription)), 0.1f, doMark: true);
+					UI_QueuedAlert.NewAlert_B("Town project: townProject is complete! Go you!".Replace("townProject", GraphicsLibrary.Get().HighlightRichText_Yellow(townProject.projectDescription)), 0.1f, durationAsMultiplierOfMessageLength: true);
 				}
 			}
 		}
@@ -624,7 +623,7 @@ public class WorldManager : MonoBehaviour, SaveableClass
 			// Nulls the saved badgetownWilds log by a fixed index so that the Get call below
 			// creates a fresh one. This is only right if slot 54 is badgetownWilds in SceneTag.
 			regionLogs[54] = null;
-			RegionLog.Get(SceneTag.badgetownWilds, instantiateIfNoSaveData: true);
+			RegionLog.Get(SceneTag.badgetownWilds, createIfMissing: true);
 		}
 	}
 
@@ -999,7 +998,7 @@ public class WorldManager : MonoBehaviour, SaveableClass
 		FollowBaby followBaby = m.oobletType.SpawnOoblet(m, npc.transform.position + npc.transform.right).AddComponent<FollowBaby>();
 		followBaby.myIndex = index;
 		followBaby.transform.position = followBaby.PosNextToNPC(npc);
-		followBaby.Init(atHome: true, npc);
+		followBaby.Init(follow: true, npc);
 		return followBaby;
 	}
 

@@ -38,7 +38,7 @@ namespace OobSave
 			// Without a target, a new GameObject is made to host the component.
 			if(bd == null)
 				bd = new GameObject().AddComponent<BadgeManager>();
-			bd.badgeStates = SM().GetLoadedObjects_ToArray(badgeStates, SD().listOfBadgesBadgeState);
+			bd.badgeStates = SM().GetLoadedObjects_ToArray<BadgeState, BadgesBadgeState_Save>(badgeStates, SD().listOfBadgesBadgeState);
 			bd.badgeGreetingsUsed = badgeGreetingsUsed;
 				// A null array leaves the target's existing reward list untouched rather than
 				// clearing it.

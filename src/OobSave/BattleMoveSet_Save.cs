@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using SkrillaGoblin;
 
 namespace OobSave
 {
@@ -42,7 +41,7 @@ namespace OobSave
 				// its name right away.
 				bms.name = name;
 			}
-			bms.moves = SM().GetLoadedObjects_ToArray(moves, SD().listOfBattleMoveSetSetMove);
+			bms.moves = SM().GetLoadedObjects_ToArray<BattleMoveSet.SetMove, BattleMoveSetSetMove_Save>(moves, SD().listOfBattleMoveSetSetMove);
 			bms.notes = notes;
 			bms.numberOfUpgradesDone = numberOfUpgradesDone;
 			bms.name = name;

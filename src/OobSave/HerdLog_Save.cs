@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Herding;
 
 namespace OobSave
 {
@@ -47,14 +46,14 @@ namespace OobSave
 			if(hl == null)
 				hl = new HerdLog();
 			hl.herdName = herdName;
-			hl.ooblets = SM().GetLoadedObjects_ToArray(ooblets, SD().listOfOobletStats);
+			hl.ooblets = SM().GetLoadedObjects_ToArray<OobletStats, OobletStats_Save>(ooblets, SD().listOfOobletStats);
 			hl.defeated = defeated;
 			// The scene is stored as its enum number, so SceneTag order must stay stable.
 			hl.sceneIExistIn = (SceneTag)sceneIExistIn;
 			hl.herdIndex = herdIndex;
 			hl.radiusGrp = radiusGrp;
 			hl.battleSize = battleSize;
-			hl.battleParticipants = SM().GetLoadedObjects_ToArray(battleParticipants, SD().listOfOobletStats);
+			hl.battleParticipants = SM().GetLoadedObjects_ToArray<OobletStats, OobletStats_Save>(battleParticipants, SD().listOfOobletStats);
 			loaded = hl;
 			isLoaded = true;
 		} 

@@ -33,7 +33,7 @@ namespace OobSave
 			if(ic == null)
 				ic = new InventoryContainer();
 			// The item list is replaced with newly resolved cells from the save.
-			ic.itms = SM().GetLoadedObjects_ToList(itms, SD().listOfInventoryCell);
+			ic.itms = SM().GetLoadedObjects_ToList<InventoryCell, InventoryCell_Save>(itms, SD().listOfInventoryCell);
 			ic.isPlayerInventory = isPlayerInventory;
 			loaded = ic;
 			isLoaded = true;

@@ -1,5 +1,5 @@
 using Glumberland.Services;
-using Glumberland.Services.Services;
+using static Glumberland.Services.Services;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -105,7 +105,7 @@ namespace OobSave
                 }
             });
         }
-        public static void WriteFile_TOC(System.Action onComplete)
+        public static void WriteFile_TOC(System.Action onComplete = null)
         {
             string json = "";
             try
@@ -430,7 +430,7 @@ namespace OobSave
                 obj.Save();
             return obj.savedIndex;
         }
-        public List<TLoad> GetLoadedObjects_ToList<TLoad, TSave>(int[] ids, List<TSave> listOfSaves) where TLoad : SaveableClass where TSave : SaveyDavey
+        public List<TLoad> GetLoadedObjects_ToList<TLoad, TSave>(int[] ids, List<TSave> listOfSaves) where TLoad : class, SaveableClass where TSave : SaveyDavey
         {
             if (ids == null || listOfSaves == null)
                 return null;
@@ -443,13 +443,13 @@ namespace OobSave
             }
             return list;
         }
-        public TLoad[] GetLoadedObjects_ToArray<TLoad, TSave>(int[] ids, List<TSave> listOfSaves) where TLoad : SaveableClass where TSave : SaveyDavey
+        public TLoad[] GetLoadedObjects_ToArray<TLoad, TSave>(int[] ids, List<TSave> listOfSaves) where TLoad : class, SaveableClass where TSave : SaveyDavey
         {
             if (ids == null)
                 return null;
             return GetLoadedObjects_ToList<TLoad, TSave>(ids, listOfSaves).ToArray();
         }
-        public TLoad GetLoadedObject<TLoad, TSave>(int id, List<TSave> listOfSaves) where TLoad : SaveableClass where TSave : SaveyDavey
+        public TLoad GetLoadedObject<TLoad, TSave>(int id, List<TSave> listOfSaves) where TLoad : class, SaveableClass where TSave : SaveyDavey
         {
             // For saves newer than 3025 a stored id of 0 means a field that was unset when the
             // save was written. Index 0 is only the padding slot, so null is returned rather than

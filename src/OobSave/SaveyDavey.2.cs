@@ -1,6 +1,3 @@
-using Quariro.AdminTools;
-using Oobhealth.TitleMenu;
-using Oobstats;
 using System;
 using System.Collections.Generic;
 using System.Runtime.Serialization.Formatters.Binary;
@@ -9,7 +6,6 @@ using UnityEngine.UI;
 using TMPro;
 using UnityEngine.Events;
 using System.Linq;
-using MasterSaver;
 
 namespace OobSave
 {

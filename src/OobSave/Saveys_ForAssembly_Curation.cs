@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using static OobSave.SaveyDavey;
 using static PlayerOoblet;
-using static TownProjects;
+using TownProjects;
 
 namespace OobSave
 {
@@ -82,7 +82,7 @@ namespace OobSave
             }
 
             a.lostABattle = lostABattle;
-            a.ooblets = SM().GetLoadedObjects_ToArray(ooblets, SD().listOfOobletStats);
+            a.ooblets = SM().GetLoadedObjects_ToArray<OobletStats, OobletStats_Save>(ooblets, SD().listOfOobletStats);
 
             // loaded and isLoaded are set only after all fields are assigned.
             loaded = a;
@@ -492,18 +492,18 @@ namespace OobSave
                 {
                     a.currentClubhouseQuests = SM().GetLoadedObjects_ToArray<QuestStatus, QuestStatus_Save>(currentClubhouseQuests, SD().listOfQuestStatus);
                     a.currentClubhouseQuestIndices = currentClubhouseQuestIndices;
-                    a.npcStatuses = SM().GetLoadedObjects_ToArray(npcStatuses, SD().listOfNPCStatus);
-                    a.discoveryItems = SM().GetLoadedObjects_ToList(discoveryItems, SD().listOfRegionDataDiscoveryItem_Data);
+                    a.npcStatuses = SM().GetLoadedObjects_ToArray<NPCStatus, NPCStatus_Save>(npcStatuses, SD().listOfNPCStatus);
+                    a.discoveryItems = SM().GetLoadedObjects_ToList<RegionData.DiscoveryItem_Data, RegionDataDiscoveryItem_Data_Save>(discoveryItems, SD().listOfRegionDataDiscoveryItem_Data);
 
                     a.wildlandsLevel = wildlandsLevel;
                     a.wildlandsPoints = wildlandsPoints;
 
-                    a.regionLogs = SM().GetLoadedObjects_ToArray(regionLogs, SD().listOfRegionLog);
+                    a.regionLogs = SM().GetLoadedObjects_ToArray<RegionLog, RegionLog_Save>(regionLogs, SD().listOfRegionLog);
 
                     a.scenesWeveBeenIn = scenesWeveBeenIn;
                     a.lastBattleTrack = lastBattleTrack;
 
-                    a.questBoardQuests = SM().GetLoadedObjects_ToList(questBoardQuests, SD().listOfQuestBoardQuest);
+                    a.questBoardQuests = SM().GetLoadedObjects_ToList<QuestBoardQuest, QuestBoardQuest_Save>(questBoardQuests, SD().listOfQuestBoardQuest);
                     a.questBoardTier = questBoardTier;
                     a.reconstitooterLvl = reconstitooterLvl;
                     a.oobletTiers = oobletTiers;
@@ -516,9 +516,9 @@ namespace OobSave
                     {
                         a.blockedScenes.Add((SceneTag)blockedScenes[i]);
                     }
-                    a.townProjects = SM().GetLoadedObjects_ToArray(townProjects, SD().listOfTownProjectState);
+                    a.townProjects = SM().GetLoadedObjects_ToArray<TownProjectState, TownProjectState_Save>(townProjects, SD().listOfTownProjectState);
 
-                    a.figurineGroups = SM().GetLoadedObjects_ToArray(figurineGroups, SD().listOfWorldManagerFigurineGroupStatus);
+                    a.figurineGroups = SM().GetLoadedObjects_ToArray<WorldManager.FigurineGroupStatus, WorldManagerFigurineGroupStatus_Save>(figurineGroups, SD().listOfWorldManagerFigurineGroupStatus);
 
                     a.currentTownProjectBundle = currentTownProjectBundle;
                     a.currentBundleComplete = currentBundleComplete;
@@ -533,13 +533,13 @@ namespace OobSave
                     }
 
                     a.tournamentPrizes = LoadRefs_ToArray<CollectableItem>(tournamentPrizes);
-                    a.danceBarnPracticeMatches = SM().GetLoadedObjects_ToArray(danceBarnPracticeMatches, SD().listOfDanceBarnPracticeMatch);
+                    a.danceBarnPracticeMatches = SM().GetLoadedObjects_ToArray<DanceBarnPracticeMatch, DanceBarnPracticeMatch_Save>(danceBarnPracticeMatches, SD().listOfDanceBarnPracticeMatch);
 
-                    a.rugnoliasResearch = SM().GetLoadedObjects_ToList(rugnoliasResearch, SD().listOfWorldManagerResearchOoblet);
+                    a.rugnoliasResearch = SM().GetLoadedObjects_ToList<WorldManager.ResearchOoblet, WorldManagerResearchOoblet_Save>(rugnoliasResearch, SD().listOfWorldManagerResearchOoblet);
 
                     a.reactionaryDialogueLog = SM().GetLoadedObject<ReactionaryDialogueLog, ReactionaryDialogueLog_Save>(reactionaryDialogueLog, SD().listOfReactionaryDialogueLog);
 
-                    a.reconstitooters = SM().GetLoadedObjects_ToList(reconstitooters, SD().listOfRegionDataReconstitooterData);
+                    a.reconstitooters = SM().GetLoadedObjects_ToList<RegionData.ReconstitooterData, RegionDataReconstitooterData_Save>(reconstitooters, SD().listOfRegionDataReconstitooterData);
 
                     a.hankerNPCs = new List<NPCName>();
                     for (int i = 0; i < (hankerNPCs == null ? 0 : hankerNPCs.Length); i++)

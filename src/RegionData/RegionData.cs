@@ -1,9 +1,6 @@
 using System;
 using UnityEngine;
 using System.Collections.Generic;
-using Oobka;
-using NodeCanvas.DialogueTrees;
-using NodeCanvas.Framework;
 using Prime31.ZestKit;
 using TownProjects;
 using UnityEngine.Events;

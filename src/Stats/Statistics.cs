@@ -85,7 +85,7 @@ namespace Stats
         /// The clothing and accessory counters add the amount every time. The collected set records
         /// each item only once. Exact type checks mean subclasses don't count.
         /// </summary>
-        public void LogCollectionOfItem(CollectableItem itm, int amount)
+        public void LogCollectionOfItem(CollectableItem itm, int amount = 1)
         {
             if (itemsPlayerHasCollected == null)
                 itemsPlayerHasCollected = new List<CollectableItem>();
@@ -198,7 +198,7 @@ namespace Stats
             la.lastChange = OobletsTime.Now();
         }
 
-        public void LogAction_SpecificDetails(ActionType action, int details, int number)
+        public void LogAction_SpecificDetails(ActionType action, int details, int number = 1)
         {
             LogAction_SpecificDetails(action, details, number, loggedActions);
             LogAction_SpecificDetails(action, details, number, loggedActionsSinceSleep);
@@ -254,7 +254,7 @@ namespace Stats
 
             LogAction(ActionType.winBattle, 1);
 
-            if (battleType == BattlePlan.BattleType.aggressiveWild || battleType == BattlePlan.BattleType.standByWild)
+            if (battleType == BattlePlan.BattleType.aggressiveWild || battleType == BattlePlan.BattleType.voluntaryWild)
             {
                 LogAction(ActionType.wildOobletDefeated, 1);
             }

@@ -1,8 +1,7 @@
 using OobSave;
 using UnityEngine;
 using static PlayerOoblet;
-using static TileObject_Data;
-using static TileObject_Farm;
+using static TileStuff.TileObject_Farm;
 
 namespace TileStuff
 {
@@ -237,7 +236,7 @@ namespace TileStuff
             weediness = 0;
         }
 
-        public void BecomeNotWeedy(PlayerInteraction i)
+        public void BecomeNotWeedy(PlayerInteraction i = null)
         {
             if (IsWeedy())
             {

@@ -459,7 +459,7 @@ namespace TileStuff
         {
             DialogueHandler.I().JustSpeak_String(NPCName.playersOwnThoughts, "That's enough...", DialogueHandler.ZoomType.none, DialogueHandler.TravelMode.playerStay);
         }
-        public void Till(PlayerInteraction i)
+        public void Till(PlayerInteraction i = null)
         {                
             Stats.Statistics.I().LogAction(Stats.ActionType.tileTilled, 1);
             tilled = true;

@@ -126,7 +126,7 @@ namespace TileStuff
         /// coop is empty, it writes 0 instead, which clears a bonus set earlier. Levels outside 1
         /// to 5 also give 0.
         /// </summary>
-        public void RefreshOobcoopBonus(bool forceZero)
+        public void RefreshOobcoopBonus(bool forceZero = false)
         {
             int bonus = 0;
 

@@ -2,5 +2,5 @@ namespace TileStuff {
 	/// <summary>
 	/// empty is the default value of an unset TileStatus.
 	/// </summary>
-	public enum TileStatus { empty, farm, furniture };
+	public enum TileStatus { empty, farm, furniture, buildable };
 }

@@ -1,0 +1,172 @@
+// Stand-in for UnityEngine's Animator, Animation (legacy) and their state types: parameters and the last played state are kept; nothing is posed.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public struct AnimatorStateInfo
+    {
+        internal string stateName;
+        internal float startTime, stateLength, stateSpeed;
+        internal bool unscaled;
+
+        public int fullPathHash => Animator.StringToHash(stateName ?? "");
+        public int shortNameHash => Animator.StringToHash(stateName ?? "");
+        public int nameHash => shortNameHash;
+        public float length => stateLength;
+        public float speed => stateSpeed;
+        public float normalizedTime => stateLength <= 0f || stateName == null ? 0f : ((unscaled ? Time.unscaledTime : Time.time) - startTime) * stateSpeed / stateLength;
+        public bool IsName(string name) => stateName != null && (stateName == name || name.EndsWith("." + stateName));
+        public bool IsTag(string tag) => false;
+    }
+
+    public class StateMachineBehaviour : ScriptableObject
+    {
+        public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
+        public virtual void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
+        public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
+    }
+
+    public class Animator : Behaviour
+    {
+        readonly Dictionary<int, float> floats = new Dictionary<int, float>();
+        readonly Dictionary<int, int> ints = new Dictionary<int, int>();
+        readonly Dictionary<int, bool> bools = new Dictionary<int, bool>();
+        readonly HashSet<int> triggers = new HashSet<int>();
+        readonly Dictionary<int, float> layerWeights = new Dictionary<int, float>();
+        readonly Dictionary<int, string> stateNames = new Dictionary<int, string>();
+        readonly Dictionary<int, AnimatorStateInfo> current = new Dictionary<int, AnimatorStateInfo>();
+
+        public static int StringToHash(string name)
+        {
+            unchecked
+            {
+                int h = (int)2166136261;
+                foreach (char c in name) h = (h ^ c) * 16777619;
+                return h;
+            }
+        }
+
+        public RuntimeAnimatorController runtimeAnimatorController;
+        public float speed = 1f;
+        public AnimatorUpdateMode updateMode;
+        public bool applyRootMotion;
+        public bool isInitialized => runtimeAnimatorController != null;
+        public int layerCount => 1 + (layerWeights.Count > 0 ? MaxLayer() : 0);
+
+        int MaxLayer() { int m = 0; foreach (var k in layerWeights.Keys) if (k > m) m = k; return m; }
+
+        public void SetFloat(string name, float value) => floats[StringToHash(name)] = value;
+        public void SetFloat(int id, float value) => floats[id] = value;
+        public float GetFloat(string name) => GetFloat(StringToHash(name));
+        public float GetFloat(int id) => floats.TryGetValue(id, out var v) ? v : 0f;
+        public void SetInteger(string name, int value) => ints[StringToHash(name)] = value;
+        public void SetInteger(int id, int value) => ints[id] = value;
+        public int GetInteger(string name) => GetInteger(StringToHash(name));
+        public int GetInteger(int id) => ints.TryGetValue(id, out var v) ? v : 0;
+        public void SetBool(string name, bool value) => bools[StringToHash(name)] = value;
+        public void SetBool(int id, bool value) => bools[id] = value;
+        public bool GetBool(string name) => GetBool(StringToHash(name));
+        public bool GetBool(int id) => bools.TryGetValue(id, out var v) && v;
+        public void SetTrigger(string name) => triggers.Add(StringToHash(name));
+        public void SetTrigger(int id) => triggers.Add(id);
+        public void ResetTrigger(string name) => triggers.Remove(StringToHash(name));
+        public void ResetTrigger(int id) => triggers.Remove(id);
+        public bool IsTriggerSet(string name) => triggers.Contains(StringToHash(name));
+
+        public void SetLayerWeight(int layerIndex, float weight) => layerWeights[layerIndex] = weight;
+        public float GetLayerWeight(int layerIndex) => layerWeights.TryGetValue(layerIndex, out var w) ? w : (layerIndex == 0 ? 1f : 0f);
+
+        public void Play(string stateName) => Play(stateName, -1, float.NegativeInfinity);
+        public void Play(string stateName, int layer) => Play(stateName, layer, float.NegativeInfinity);
+        public void Play(string stateName, int layer, float normalizedTime)
+        {
+            float len = 1f;
+            if (runtimeAnimatorController is AnimatorOverrideController o && o[stateName] != null) len = o[stateName].length;
+            bool unscaled = updateMode == AnimatorUpdateMode.UnscaledTime;
+            float now = unscaled ? Time.unscaledTime : Time.time;
+            float start = float.IsNegativeInfinity(normalizedTime) ? now : now - normalizedTime * len / (speed == 0f ? 1f : speed);
+            stateNames[StringToHash(stateName)] = stateName;
+            current[layer < 0 ? 0 : layer] = new AnimatorStateInfo { stateName = stateName, startTime = start, stateLength = len, stateSpeed = speed, unscaled = unscaled };
+        }
+        public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity) =>
+            Play(stateNames.TryGetValue(stateNameHash, out var n) ? n : stateNameHash.ToString(), layer, normalizedTime);
+        public void CrossFade(string stateName, float normalizedTransitionDuration, int layer = -1, float normalizedTimeOffset = float.NegativeInfinity) =>
+            Play(stateName, layer, normalizedTimeOffset);
+        public void CrossFadeInFixedTime(string stateName, float fixedTransitionDuration, int layer = -1, float fixedTimeOffset = 0f) =>
+            Play(stateName, layer, float.NegativeInfinity);
+
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => current.TryGetValue(layerIndex, out var s) ? s : default;
+        public bool IsInTransition(int layerIndex) => false;
+
+        public void SetIKPosition(AvatarIKGoal goal, Vector3 goalPosition) { }
+        public void SetIKRotation(AvatarIKGoal goal, Quaternion goalRotation) { }
+        public void SetIKPositionWeight(AvatarIKGoal goal, float value) { }
+        public void SetIKRotationWeight(AvatarIKGoal goal, float value) { }
+        public void Update(float deltaTime) { }
+        public void Rebind() { }
+    }
+
+    public class AnimationState
+    {
+        internal Animation owner;
+        internal float startTime;
+        internal bool playing;
+        public string name { get; internal set; }
+        public AnimationClip clip { get; internal set; }
+        public float speed { get; set; } = 1f;
+        public bool enabled { get; set; }
+        public float weight { get; set; } = 1f;
+        public WrapMode wrapMode { get; set; }
+        public float length => clip != null ? clip.length : 0f;
+        public float time
+        {
+            get => playing ? (Time.time - startTime) * speed : 0f;
+            set => startTime = Time.time - (speed == 0f ? 0f : value / speed);
+        }
+        public float normalizedTime { get => length > 0f ? time / length : 0f; set => time = value * length; }
+        internal bool IsPlaying =>
+            playing && (wrapMode == WrapMode.Loop || wrapMode == WrapMode.PingPong || wrapMode == WrapMode.ClampForever ||
+                        (clip != null && (clip.wrapMode == WrapMode.Loop || clip.wrapMode == WrapMode.PingPong)) || speed == 0f || time < length);
+    }
+
+    public class Animation : Behaviour
+    {
+        readonly Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
+
+        public AnimationClip clip;
+        public bool playAutomatically = true;
+        public WrapMode wrapMode;
+
+        AnimationState State(string name, AnimationClip c)
+        {
+            if (!states.TryGetValue(name, out var s)) states[name] = s = new AnimationState { owner = this, name = name, wrapMode = wrapMode };
+            if (c != null) s.clip = c;
+            return s;
+        }
+
+        // Any name gives a state (placeholder prefabs may not list their clips); the default clip backs the state of its name.
+        public AnimationState this[string name] => name == null ? null : State(name, clip != null && clip.name == name ? clip : null);
+
+        public void AddClip(AnimationClip c, string newName) => State(newName, c);
+        public AnimationClip GetClip(string name) => this[name]?.clip;
+        public int GetClipCount() => states.Count;
+
+        public bool Play() => clip != null && Play(clip.name);
+        public bool Play(PlayMode mode) => Play();
+        public bool Play(string animation, PlayMode mode = PlayMode.StopSameLayer)
+        {
+            var s = this[animation];
+            if (s == null) return false;
+            foreach (var o in states.Values) o.playing = false;
+            s.playing = true; s.enabled = true; s.startTime = Time.time;
+            return true;
+        }
+        public void CrossFade(string animation, float fadeLength = 0.3f, PlayMode mode = PlayMode.StopSameLayer) => Play(animation, mode);
+        public void Stop() { foreach (var s in states.Values) { s.playing = false; s.enabled = false; } }
+        public void Stop(string name) { if (states.TryGetValue(name, out var s)) { s.playing = false; s.enabled = false; } }
+        public bool IsPlaying(string name) => states.TryGetValue(name, out var s) && s.IsPlaying;
+        public bool isPlaying { get { foreach (var s in states.Values) if (s.IsPlaying) return true; return false; } }
+        public void Rewind() { foreach (var s in states.Values) s.startTime = Time.time; }
+        public void Sample() { }
+    }
+}

@@ -1,0 +1,33 @@
+// Stand-in for UnityEngine's Canvas and CanvasGroup: settings are kept (as fields, so Instantiate and asset files carry them).
+namespace UnityEngine
+{
+    public class Canvas : Behaviour
+    {
+        public RenderMode renderMode;
+        public Camera worldCamera;
+        public float planeDistance = 100f;
+        public int sortingOrder;
+        public bool overrideSorting;
+        public string sortingLayerName = "Default";
+        public float scaleFactor = 1f;
+        public bool isRootCanvas => transform.parent == null || transform.parent.GetComponentInParent<Canvas>() == null;
+        public Canvas rootCanvas
+        {
+            get
+            {
+                Canvas root = this;
+                for (Transform t = transform.parent; t != null; t = t.parent) { var c = t.GetComponent<Canvas>(); if (c != null) root = c; }
+                return root;
+            }
+        }
+    }
+
+    public class CanvasGroup : Behaviour
+    {
+        [SerializeField] float m_Alpha = 1f;
+        public float alpha { get => m_Alpha; set => m_Alpha = Mathf.Clamp01(value); }
+        public bool interactable = true;
+        public bool blocksRaycasts = true;
+        public bool ignoreParentGroups;
+    }
+}

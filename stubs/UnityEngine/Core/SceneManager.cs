@@ -1,0 +1,156 @@
+// Stand-in for UnityEngine.SceneManagement: scenes hold root objects; loads run in Engine.Frame().
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine.SceneManagement
+{
+    public enum LoadSceneMode { Single, Additive }
+
+    public class LoadSceneParameters
+    {
+        public LoadSceneMode loadSceneMode;
+        public LoadSceneParameters(LoadSceneMode mode) { loadSceneMode = mode; }
+    }
+
+    internal sealed class SceneData
+    {
+        static int nextHandle = 1;
+        public readonly int handle = nextHandle++;
+        public string name;
+        public int buildIndex = -1;
+        public bool loaded = true;
+    }
+
+    public struct Scene : IEquatable<Scene>
+    {
+        internal readonly SceneData data;
+        internal Scene(SceneData d) { data = d; }
+
+        public string name => data?.name;
+        public int buildIndex => data?.buildIndex ?? -1;
+        public bool isLoaded => data != null && data.loaded;
+        public string path => data == null ? "" : "Assets/Scenes/" + data.name + ".unity";
+        public int handle => data?.handle ?? 0;
+        public bool IsValid() => data != null;
+        public int rootCount => GetRootGameObjects().Length;
+        public GameObject[] GetRootGameObjects()
+        {
+            var d = data;
+            return d == null ? new GameObject[0] : Engine.LiveGameObjects().Where(g => g.sceneData == d && g.transform.parent == null).ToArray();
+        }
+        public void GetRootGameObjects(List<GameObject> roots) { roots.Clear(); roots.AddRange(GetRootGameObjects()); }
+
+        public bool Equals(Scene other) => data == other.data;
+        public override bool Equals(object obj) => obj is Scene s && Equals(s);
+        public override int GetHashCode() => handle;
+        public static bool operator ==(Scene a, Scene b) => a.data == b.data;
+        public static bool operator !=(Scene a, Scene b) => a.data != b.data;
+        public override string ToString() => name;
+    }
+
+    public static class SceneManager
+    {
+        internal static readonly List<SceneData> loaded = new List<SceneData>();
+        internal static SceneData active;
+        internal static SceneData ddol;
+
+        public static event UnityEngine.Events.UnityAction<Scene, LoadSceneMode> sceneLoaded;
+        public static event UnityEngine.Events.UnityAction<Scene> sceneUnloaded;
+        public static event UnityEngine.Events.UnityAction<Scene, Scene> activeSceneChanged;
+
+        internal static void Reset()
+        {
+            loaded.Clear();
+            ddol = new SceneData { name = "DontDestroyOnLoad" };
+            active = new SceneData { name = "Untitled" };
+            loaded.Add(active);
+        }
+
+        static SceneManager() { Reset(); }
+        internal static SceneData ActiveSceneData => active ?? loaded.FirstOrDefault() ?? ddol;
+        internal static SceneData DontDestroyScene => ddol;
+
+        internal static int RootIndex(Transform t) =>
+            Array.IndexOf(new Scene(t.gameObject.sceneData).GetRootGameObjects(), t.gameObject);
+
+        public static int sceneCount => loaded.Count;
+        public static int sceneCountInBuildSettings => Engine.BuildScenes.Count;
+        public static Scene GetActiveScene() => new Scene(ActiveSceneData);
+        public static Scene GetSceneAt(int index) => new Scene(loaded[index]);
+        public static Scene GetSceneByName(string name) => new Scene(loaded.FirstOrDefault(s => string.Equals(s.name, name, StringComparison.OrdinalIgnoreCase)));
+        public static Scene GetSceneByBuildIndex(int index) => new Scene(loaded.FirstOrDefault(s => s.buildIndex == index));
+        public static bool SetActiveScene(Scene scene)
+        {
+            if (scene.data == null || !scene.data.loaded) return false;
+            var old = new Scene(active);
+            active = scene.data;
+            if (old.data != active) activeSceneChanged?.Invoke(old, scene);
+            return true;
+        }
+
+        public static void LoadScene(string sceneName) => LoadScene(sceneName, LoadSceneMode.Single);
+        public static void LoadScene(string sceneName, LoadSceneMode mode) => Engine.QueueSceneLoad(sceneName, mode, new AsyncOperation());
+        public static void LoadScene(int sceneBuildIndex) => LoadScene(Engine.SceneNameOf(sceneBuildIndex), LoadSceneMode.Single);
+        public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode) => LoadScene(Engine.SceneNameOf(sceneBuildIndex), mode);
+        public static void LoadScene(string sceneName, LoadSceneParameters p) => LoadScene(sceneName, p.loadSceneMode);
+
+        public static AsyncOperation LoadSceneAsync(string sceneName) => LoadSceneAsync(sceneName, LoadSceneMode.Single);
+        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
+        {
+            var op = new AsyncOperation();
+            Engine.QueueSceneLoad(sceneName, mode, op);
+            return op;
+        }
+        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) => LoadSceneAsync(Engine.SceneNameOf(sceneBuildIndex), LoadSceneMode.Single);
+        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode) => LoadSceneAsync(Engine.SceneNameOf(sceneBuildIndex), mode);
+
+        public static AsyncOperation UnloadSceneAsync(string sceneName) => UnloadSceneAsync(GetSceneByName(sceneName));
+        public static AsyncOperation UnloadSceneAsync(int sceneBuildIndex) => UnloadSceneAsync(GetSceneByBuildIndex(sceneBuildIndex));
+        public static AsyncOperation UnloadSceneAsync(Scene scene)
+        {
+            var op = new AsyncOperation();
+            if (scene.data == null || !scene.data.loaded) return null;
+            Engine.QueueSceneUnload(scene.data, op);
+            return op;
+        }
+
+        public static void MoveGameObjectToScene(GameObject go, Scene scene)
+        {
+            if (go != null && go.IsLive && scene.data != null && go.transform.parent == null) go.MoveToScene(scene.data);
+        }
+
+        internal static SceneData BeginLoad(string name, LoadSceneMode mode)
+        {
+            var old = loaded.ToArray();
+            var data = new SceneData { name = name, buildIndex = Engine.BuildScenes.FindIndex(n => string.Equals(n, name, StringComparison.OrdinalIgnoreCase)) };
+            loaded.Add(data);
+            if (mode == LoadSceneMode.Single || active == null || !active.loaded) SetActiveScene(new Scene(data));
+            if (mode == LoadSceneMode.Single)
+                foreach (var s in old) Unload(s);
+            return data;
+        }
+
+        internal static void EndLoad(SceneData data, LoadSceneMode mode)
+        {
+            if (sceneLoaded == null) return;
+            foreach (UnityEngine.Events.UnityAction<Scene, LoadSceneMode> h in sceneLoaded.GetInvocationList())
+            {
+                try { h(new Scene(data), mode); }
+                catch (Exception e) { Engine.ReportException(e, "sceneLoaded"); }
+            }
+        }
+
+        internal static void Unload(SceneData s)
+        {
+            foreach (var go in Engine.LiveGameObjects().Where(g => g.sceneData == s && g.transform.parent == null).ToArray())
+                Engine.DestroyNow(go);
+            s.loaded = false;
+            loaded.Remove(s);
+            if (active == s) active = loaded.FirstOrDefault();
+            sceneUnloaded?.Invoke(new Scene(s));
+        }
+
+        internal static void ClearEvents() { sceneLoaded = null; sceneUnloaded = null; activeSceneChanged = null; }
+    }
+}

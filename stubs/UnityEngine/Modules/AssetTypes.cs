@@ -1,0 +1,285 @@
+// Stand-in for UnityEngine's asset types (Sprite, Material, Mesh, textures, clips, controllers...): blank placeholders that keep what is set.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class Shader : Object
+    {
+        static readonly Dictionary<string, Shader> found = new Dictionary<string, Shader>();
+        static readonly Dictionary<string, float> globalFloats = new Dictionary<string, float>();
+        static readonly Dictionary<string, Color> globalColors = new Dictionary<string, Color>();
+
+        public static Shader Find(string name)
+        {
+            if (!found.TryGetValue(name, out var s)) found[name] = s = new Shader { name = name };
+            return s;
+        }
+        public static int PropertyToID(string name) => Animator.StringToHash(name);
+        public static void SetGlobalFloat(string name, float value) { globalFloats[name] = value; }
+        public static float GetGlobalFloat(string name) => globalFloats.TryGetValue(name, out var v) ? v : 0f;
+        public static void SetGlobalColor(string name, Color value) { globalColors[name] = value; }
+        public static Color GetGlobalColor(string name) => globalColors.TryGetValue(name, out var v) ? v : default;
+    }
+
+    public class Material : Object
+    {
+        Dictionary<string, Color> colors = new Dictionary<string, Color>();
+        Dictionary<string, float> floats = new Dictionary<string, float>();
+        Dictionary<string, Vector4> vectors = new Dictionary<string, Vector4>();
+        Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
+        Dictionary<string, Vector2> offsets = new Dictionary<string, Vector2>();
+        Dictionary<string, Vector2> scales = new Dictionary<string, Vector2>();
+        int owner;
+
+        // Instantiate copies an asset member by member, so a copy takes its own tables on first use.
+        Material Own()
+        {
+            if (owner != GetInstanceID())
+            {
+                owner = GetInstanceID();
+                colors = new Dictionary<string, Color>(colors); floats = new Dictionary<string, float>(floats);
+                vectors = new Dictionary<string, Vector4>(vectors); textures = new Dictionary<string, Texture>(textures);
+                offsets = new Dictionary<string, Vector2>(offsets); scales = new Dictionary<string, Vector2>(scales);
+            }
+            return this;
+        }
+
+        public Material() { }
+        public Material(Shader shader) { this.shader = shader; }
+        public Material(Material source) { name = source.name; CopyPropertiesFromMaterial(source); }
+
+        public Shader shader { get; set; }
+        public int renderQueue { get; set; } = -1;
+        public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
+        public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
+        public Vector2 mainTextureOffset { get => GetTextureOffset("_MainTex"); set => SetTextureOffset("_MainTex", value); }
+        public Vector2 mainTextureScale { get => GetTextureScale("_MainTex"); set => SetTextureScale("_MainTex", value); }
+
+        public void SetColor(string name, Color value) { Own().colors[name] = value; }
+        public Color GetColor(string name) => Own().colors.TryGetValue(name, out var v) ? v : Color.white;
+        public void SetFloat(string name, float value) { Own().floats[name] = value; }
+        public float GetFloat(string name) => Own().floats.TryGetValue(name, out var v) ? v : 0f;
+        public void SetVector(string name, Vector4 value) { Own().vectors[name] = value; }
+        public Vector4 GetVector(string name) => Own().vectors.TryGetValue(name, out var v) ? v : default;
+        public void SetTexture(string name, Texture value) { Own().textures[name] = value; }
+        public Texture GetTexture(string name) => Own().textures.TryGetValue(name, out var v) ? v : null;
+        public void SetTextureOffset(string name, Vector2 value) { Own().offsets[name] = value; }
+        public Vector2 GetTextureOffset(string name) => Own().offsets.TryGetValue(name, out var v) ? v : Vector2.zero;
+        public void SetTextureScale(string name, Vector2 value) { Own().scales[name] = value; }
+        public Vector2 GetTextureScale(string name) => Own().scales.TryGetValue(name, out var v) ? v : Vector2.one;
+        public bool HasProperty(string name) => Own().colors.ContainsKey(name) || floats.ContainsKey(name) || vectors.ContainsKey(name) || textures.ContainsKey(name);
+
+        public void CopyPropertiesFromMaterial(Material source)
+        {
+            shader = source.shader; renderQueue = source.renderQueue; source.Own(); owner = GetInstanceID();
+            colors = new Dictionary<string, Color>(source.colors); floats = new Dictionary<string, float>(source.floats);
+            vectors = new Dictionary<string, Vector4>(source.vectors); textures = new Dictionary<string, Texture>(source.textures);
+            offsets = new Dictionary<string, Vector2>(source.offsets); scales = new Dictionary<string, Vector2>(source.scales);
+        }
+    }
+
+    public class Texture : Object
+    {
+        public virtual int width { get; set; } = 256;
+        public virtual int height { get; set; } = 256;
+        public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
+    }
+
+    public class Texture2D : Texture
+    {
+        Color[] pixels;
+        int owner;
+
+        public Texture2D() { }
+        public Texture2D(int width, int height) { this.width = width; this.height = height; }
+        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) : this(width, height) { format = textureFormat; }
+
+        public TextureFormat format { get; private set; } = TextureFormat.RGBA32;
+
+        Color[] Pixels()
+        {
+            if (pixels == null || pixels.Length != width * height) pixels = new Color[width * height];
+            else if (owner != GetInstanceID()) pixels = (Color[])pixels.Clone();   // a copy made by Instantiate takes its own pixels
+            owner = GetInstanceID();
+            return pixels;
+        }
+
+        public Color GetPixel(int x, int y) => Pixels()[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)];
+        public void SetPixel(int x, int y, Color color) { if (x >= 0 && y >= 0 && x < width && y < height) Pixels()[y * width + x] = color; }
+        public Color[] GetPixels() => (Color[])Pixels().Clone();
+        public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
+        {
+            var result = new Color[blockWidth * blockHeight];
+            for (int j = 0; j < blockHeight; j++)
+                for (int i = 0; i < blockWidth; i++)
+                    result[j * blockWidth + i] = GetPixel(x + i, y + j);
+            return result;
+        }
+        public void SetPixels(Color[] colors) { Array.Copy(colors, Pixels(), Math.Min(colors.Length, Pixels().Length)); }
+        public void Apply() { }
+        public void ReadPixels(Rect source, int destX, int destY) { }
+        public byte[] EncodeToPNG() => Array.Empty<byte>();
+    }
+
+    public class RenderTexture : Texture
+    {
+        public static RenderTexture active { get; set; }
+        public RenderTexture() { }
+        public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; this.depth = depth; }
+        public int depth { get; set; }
+        public int antiAliasing { get; set; } = 1;
+    }
+
+    public class Sprite : Object
+    {
+        public Rect rect { get; private set; } = new Rect(0, 0, 100, 100);
+        public Texture2D texture { get; private set; }
+        public Vector2 pivot { get; private set; } = new Vector2(50, 50);
+        public float pixelsPerUnit { get; private set; } = 100f;
+        public Bounds bounds => new Bounds(new Vector3((rect.width / 2 - pivot.x) / pixelsPerUnit, (rect.height / 2 - pivot.y) / pixelsPerUnit, 0f),
+            new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0f));
+
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => Create(texture, rect, pivot, 100f);
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit) =>
+            new Sprite { texture = texture, rect = rect, pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height), pixelsPerUnit = pixelsPerUnit };
+    }
+
+    public struct CombineInstance
+    {
+        public Mesh mesh { get; set; }
+        public int subMeshIndex { get; set; }
+        public Matrix4x4 transform { get; set; }
+    }
+
+    public class Mesh : Object
+    {
+        // Arrays go in and out as copies, as in Unity.
+        Vector3[] verts = new Vector3[0], norms = new Vector3[0];
+        int[] tris = new int[0];
+        Vector2[] uvs = new Vector2[0];
+        Color[] cols = new Color[0];
+        Color32[] cols32 = new Color32[0];
+        static T[] Copy<T>(T[] a) => a == null ? new T[0] : (T[])a.Clone();
+        public Vector3[] vertices { get => Copy(verts); set => verts = Copy(value); }
+        public int[] triangles { get => Copy(tris); set => tris = Copy(value); }
+        public Vector3[] normals { get => Copy(norms); set => norms = Copy(value); }
+        public Vector2[] uv { get => Copy(uvs); set => uvs = Copy(value); }
+        public Color[] colors { get => Copy(cols); set => cols = Copy(value); }
+        public Color32[] colors32 { get => Copy(cols32); set => cols32 = Copy(value); }
+        public Bounds bounds { get; set; }
+        public int vertexCount => verts.Length;
+
+        public void Clear() { verts = new Vector3[0]; tris = new int[0]; norms = new Vector3[0]; uvs = new Vector2[0]; cols = new Color[0]; cols32 = new Color32[0]; }
+
+        public void RecalculateBounds()
+        {
+            if (verts.Length == 0) { bounds = default; return; }
+            Vector3 min = verts[0], max = verts[0];
+            foreach (var v in verts) { min = Vector3.Min(min, v); max = Vector3.Max(max, v); }
+            bounds = new Bounds((min + max) * 0.5f, max - min);
+        }
+
+        public void RecalculateNormals()
+        {
+            var n = new Vector3[verts.Length];
+            for (int i = 0; i + 2 < tris.Length; i += 3)
+            {
+                int a = tris[i], b = tris[i + 1], c = tris[i + 2];
+                Vector3 f = Vector3.Cross(verts[b] - verts[a], verts[c] - verts[a]);
+                n[a] += f; n[b] += f; n[c] += f;
+            }
+            for (int i = 0; i < n.Length; i++) n[i] = n[i].normalized;
+            norms = n;
+        }
+
+        public void CombineMeshes(CombineInstance[] combine) => CombineMeshes(combine, true, true);
+        public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes) => CombineMeshes(combine, mergeSubMeshes, true);
+        public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes, bool useMatrices)
+        {
+            var v = new List<Vector3>(); var t = new List<int>(); var u = new List<Vector2>();
+            foreach (var ci in combine)
+            {
+                if (ci.mesh == null) continue;
+                int offset = v.Count;
+                foreach (var p in ci.mesh.verts) v.Add(useMatrices ? ci.transform.MultiplyPoint3x4(p) : p);
+                foreach (var i in ci.mesh.tris) t.Add(i + offset);
+                var cu = ci.mesh.uvs;
+                for (int i = 0; i < ci.mesh.verts.Length; i++) u.Add(i < cu.Length ? cu[i] : Vector2.zero);
+            }
+            verts = v.ToArray(); tris = t.ToArray(); uvs = u.ToArray();
+            RecalculateBounds();
+        }
+    }
+
+    public class TextAsset : Object
+    {
+        public TextAsset() : this("") { }
+        public TextAsset(string text) { this.text = text; }
+        public string text { get; set; }
+        public byte[] bytes => System.Text.Encoding.UTF8.GetBytes(text ?? "");
+        public override string ToString() => text;
+    }
+
+    public class AudioClip : Object
+    {
+        public float length { get; set; } = 1f;
+        public int frequency { get; set; } = 44100;
+        public int samples => (int)(length * frequency);
+    }
+
+    public class Motion : Object { }
+
+    public class AnimationClip : Motion
+    {
+        public float length { get; set; } = 1f;
+        public float frameRate { get; set; } = 60f;
+        public WrapMode wrapMode { get; set; }
+        public bool legacy { get; set; }
+        public bool isLooping => wrapMode == WrapMode.Loop || wrapMode == WrapMode.PingPong;
+    }
+
+    public class Font : Object { }
+
+    public class PhysicMaterial : Object
+    {
+        public float bounciness { get; set; }
+        public float dynamicFriction { get; set; } = 0.6f;
+        public float staticFriction { get; set; } = 0.6f;
+    }
+
+    public class RuntimeAnimatorController : Object
+    {
+        public virtual AnimationClip[] animationClips => new AnimationClip[0];
+    }
+
+    public class AnimatorOverrideController : RuntimeAnimatorController
+    {
+        Dictionary<string, AnimationClip> overrides = new Dictionary<string, AnimationClip>();
+        int owner;
+
+        Dictionary<string, AnimationClip> Overrides()
+        {
+            if (owner != GetInstanceID()) { overrides = new Dictionary<string, AnimationClip>(overrides); owner = GetInstanceID(); }
+            return overrides;
+        }
+
+        public AnimatorOverrideController() { }
+        public AnimatorOverrideController(RuntimeAnimatorController controller) { runtimeAnimatorController = controller; }
+
+        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
+
+        public AnimationClip this[string name]
+        {
+            get => Overrides().TryGetValue(name, out var c) ? c : null;
+            set => Overrides()[name] = value;
+        }
+        public AnimationClip this[AnimationClip clip]
+        {
+            get => clip == null ? null : this[clip.name];
+            set { if (clip != null) this[clip.name] = value; }
+        }
+
+        public override AnimationClip[] animationClips => new List<AnimationClip>(Overrides().Values).ToArray();
+    }
+}

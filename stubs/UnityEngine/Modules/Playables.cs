@@ -1,0 +1,89 @@
+// Stand-in for UnityEngine.Playables and UnityEngine.Timeline: a director plays its asset for its duration on simulated time; nothing is animated.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine.Playables
+{
+    public enum PlayState { Paused = 0, Playing = 1 }
+    public enum DirectorWrapMode { Hold = 0, Loop = 1, None = 2 }
+
+    public class PlayableAsset : ScriptableObject
+    {
+        public virtual double duration => 0.0;
+    }
+
+    public class PlayableDirector : Behaviour
+    {
+        static readonly HashSet<PlayableDirector> playing = new HashSet<PlayableDirector>();
+        static readonly Action tick = Tick;
+        readonly Dictionary<Object, Object> bindings = new Dictionary<Object, Object>();
+
+        public PlayableAsset playableAsset;
+        public DirectorWrapMode extrapolationMode = DirectorWrapMode.None;
+        public bool playOnAwake = true;
+        public double time;
+        public double initialTime;
+        public double duration => playableAsset != null ? playableAsset.duration : 0.0;
+        public PlayState state { get; private set; } = PlayState.Paused;
+
+        public event Action<PlayableDirector> played;
+        public event Action<PlayableDirector> paused;
+        public event Action<PlayableDirector> stopped;
+
+        public void Play(PlayableAsset asset) { playableAsset = asset; Play(); }
+        public void Play()
+        {
+            if (state != PlayState.Playing) time = initialTime;
+            state = PlayState.Playing;
+            playing.Add(this);
+            ModuleTicker.Ensure(tick);
+            played?.Invoke(this);
+        }
+        public void Pause() { if (state == PlayState.Playing) { state = PlayState.Paused; paused?.Invoke(this); } }
+        public void Resume() { if (playing.Contains(this)) state = PlayState.Playing; }
+        public void Stop()
+        {
+            bool wasActive = playing.Remove(this);
+            state = PlayState.Paused;
+            time = initialTime;
+            if (wasActive) stopped?.Invoke(this);
+        }
+        public void Evaluate() { }
+
+        public void SetGenericBinding(Object key, Object value) { if (key != null) bindings[key] = value; }
+        public Object GetGenericBinding(Object key) => key != null && bindings.TryGetValue(key, out var v) ? v : null;
+
+        static void Tick()
+        {
+            foreach (var d in new List<PlayableDirector>(playing))
+            {
+                if (!d) { playing.Remove(d); continue; }
+                if (d.state != PlayState.Playing || !d.isActiveAndEnabled) continue;
+                d.time += Time.deltaTime;
+                if (d.time < d.duration) continue;
+                if (d.extrapolationMode == DirectorWrapMode.Loop && d.duration > 0) d.time %= d.duration;
+                else if (d.extrapolationMode == DirectorWrapMode.Hold) d.time = d.duration;
+                else d.Stop();
+            }
+        }
+    }
+}
+
+namespace UnityEngine.Timeline
+{
+    using UnityEngine.Playables;
+
+    public class TrackAsset : PlayableAsset
+    {
+        public bool muted;
+    }
+
+    public class TimelineAsset : PlayableAsset
+    {
+        public List<TrackAsset> tracks = new List<TrackAsset>();
+        public double fixedDuration;
+        public override double duration => fixedDuration;
+        public IEnumerable<TrackAsset> GetOutputTracks() => tracks;
+        public int outputTrackCount => tracks.Count;
+    }
+}
