@@ -46,11 +46,11 @@ public static class GameHost
 	static void BuildPreVerify()
 	{
 		var audio = Inactive("AudioManager");
-		AddSceneComponent<AudioManager>(audio).audioMixer = new AudioMixer { name = "MainMixer" };
+		audio.AddComponent<AudioManager>().audioMixer = new AudioMixer { name = "MainMixer" };
 		audio.SetActive(true);
 
 		var gm = Inactive("GameManager");
-		AddSceneComponent<GameManager>(gm);
+		gm.AddComponent<GameManager>();
 		gm.SetActive(true);
 	}
 
@@ -64,9 +64,10 @@ public static class GameHost
 
 		var root = Inactive("GameLoader");
 		root.AddComponent<Canvas>();
-		var loader = AddSceneComponent<GameLoader>(root);
+		var loader = root.AddComponent<GameLoader>();
 		loader.meter = Child(root, "meter").AddComponent<Image>();
-		loader.loadingText = Child(root, "loadingText").AddComponent<TextMeshProUGUI>();
+		var text = loader.loadingText = Child(root, "loadingText").AddComponent<TextMeshProUGUI>();
+		TMPro_EventManager.TEXT_CHANGED_EVENT.Add(o => { if (o == text) Console.WriteLine("[host] loading: " + text.text); });
 		loader.colors = new[] { new Color(0.98f, 0.85f, 0.6f), new Color(0.7f, 0.9f, 0.85f) };
 		loader.dancingOoblets = new[] { Child(root, "dancer0"), Child(root, "dancer1") };
 		foreach (var d in loader.dancingOoblets) d.SetActive(false);
@@ -77,33 +78,23 @@ public static class GameHost
 	static void BuildMainMenu()
 	{
 		var rig = Inactive("CameraRig");
-		var lerp = AddSceneComponent<CameraLerp>(rig);
+		var lerp = rig.AddComponent<CameraLerp>();
 		var pitch = Child(rig, "pitch");
 		var cam = Child(pitch, "Main Camera");
 		cam.tag = "MainCamera";
 		cam.AddComponent<Camera>();
 		cam.AddComponent<AudioListener>();
 		lerp.pitchController = pitch.transform;
-		lerp.twistController = pitch.transform;
 		lerp.cameraTransform = cam.transform;
 		lerp.cameraSetting = Resources.Load<CameraSetting>("CameraSettings/MainMenu");
 		rig.SetActive(true);
 
 		var mm = Inactive("NewMMController");
-		var controller = AddSceneComponent<NewMMController>(mm);
+		var controller = mm.AddComponent<NewMMController>();
 		controller.onAwake = true;
 		controller.mmVisuals = NewMMController.MMVisuals.none;
 		controller.cameraSettings = new CameraSetting[0];
 		mm.SetActive(true);
-	}
-
-	// A scene object comes out of deserialization: Unity leaves none of its serialized arrays, lists,
-	// strings or [Serializable] class fields null. Writing the fresh component to JSON and reading it back does the same.
-	static T AddSceneComponent<T>(GameObject go) where T : Component
-	{
-		var c = go.AddComponent<T>();
-		JsonUtility.FromJsonOverwrite(JsonUtility.ToJson(c), c);
-		return c;
 	}
 
 	static GameObject Inactive(string name)

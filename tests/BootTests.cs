@@ -3,6 +3,9 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
+// The engine stand-in is one static world per process: tests that boot it must not run side by side.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 public class BootTests
 {
 	[Fact]

@@ -75,18 +75,10 @@ namespace UnityEngine
         public bool isDone => done;
         public float progress => progressValue;
         public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
-        public event Action<AsyncOperation> completed
-        {
-            add { if (done) value(this); else onCompleted += value; }
-            remove { onCompleted -= value; }
-        }
-        Action<AsyncOperation> onCompleted;
         internal void Complete()
         {
             progressValue = 1f;
             done = true;
-            onCompleted?.Invoke(this);
         }
     }
 }

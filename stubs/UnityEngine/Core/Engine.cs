@@ -42,10 +42,12 @@ namespace UnityEngine
             live.Clear(); behaviours.Clear(); startQueue.Clear(); coroutines.Clear(); invokes.Clear(); destroyQueue.Clear(); sceneOps.Clear();
             SceneManager.ClearEvents();
             SceneManager.Reset();
-            Time.frame = 0; Time.scaledTime = Time.unscaledTimeValue = Time.fixedTimeValue = Time.levelLoadTime = 0f;
+            Time.frame = 0; Time.scaledTime = Time.unscaledTimeValue = Time.fixedTimeValue = 0f;
             Time.scaledDelta = Time.unscaledDelta = 0f; Time.timeScale = 1f; Time.inFixedStep = false;
             QuitRequested = false; quitNotified = false;
             ExceptionCount = 0; LastException = null;
+            Input.Reset();
+            AssetLoader.Clear();
         }
 
         public static void RequestQuit() => QuitRequested = true;
@@ -60,6 +62,7 @@ namespace UnityEngine
         public static void Frame()
         {
             Time.frame++;
+            Input.NewFrame();
             Time.unscaledDelta = FrameTime;
             Time.scaledDelta = FrameTime * Time.timeScale;
             if (Time.frame > 1) { Time.scaledTime += Time.scaledDelta; Time.unscaledTimeValue += Time.unscaledDelta; }
@@ -119,16 +122,6 @@ namespace UnityEngine
                 if (type.IsInstanceOfType(go)) yield return go;
                 foreach (var c in go.components.ToArray()) if (type.IsInstanceOfType(c)) yield return c;
             }
-        }
-
-        internal static Type FindType(string name)
-        {
-            foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
-            {
-                var t = asm.GetType(name);
-                if (t != null) return t;
-            }
-            return null;
         }
 
         // ---------- life cycle ----------
@@ -468,11 +461,12 @@ namespace UnityEngine
         public static void LoadSceneNow(string name, LoadSceneMode mode = LoadSceneMode.Single)
         {
             var data = SceneManager.BeginLoad(name, mode);
-            Time.levelLoadTime = Time.scaledTime;
             try { SceneBuilder?.Invoke(name); }
             catch (Exception e) { ReportException(e, "SceneBuilder " + name); }
             try { SceneManager.EndLoad(data, mode); }
             catch (Exception e) { ReportException(e, "sceneLoaded " + name); }
+            foreach (var mb in behaviours.ToArray())
+                if (!mb.destroyed && mb.go.activeInHierarchy) SendMessageTo(mb, "OnLevelWasLoaded", data.buildIndex);
         }
     }
 }

@@ -48,7 +48,6 @@ namespace UnityEngine
         public int layer { get; set; }
         public string tag { get => tagValue; set => tagValue = string.IsNullOrEmpty(value) ? "Untagged" : value; }
         public bool CompareTag(string tag) => tagValue == tag;
-        public bool isStatic { get; set; }
 
         public SceneManagement.Scene scene => new SceneManagement.Scene(sceneData);
 
@@ -101,6 +100,7 @@ namespace UnityEngine
                 foreach (var rtype in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
                     if (rtype != null && GetComponent(rtype) == null && !rtype.IsAbstract) AddComponent(rtype);
             var c = (Component)Activator.CreateInstance(type, true);
+            if (type.Assembly != typeof(GameObject).Assembly) SerialRules.FillEmpty(c);
             c.gameObject = this;
             components.Add(c);
             if (IsLive) Engine.ComponentAdded(c);
@@ -122,8 +122,6 @@ namespace UnityEngine
             foreach (var c in components) if (type.IsInstanceOfType(c)) return c;
             return null;
         }
-        public Component GetComponent(string type) => components.FirstOrDefault(c => c.GetType().Name == type);
-        public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
 
         public T[] GetComponents<T>() => components.OfType<T>().ToArray();
         public Component[] GetComponents(Type type) => components.Where(type.IsInstanceOfType).ToArray();
@@ -171,14 +169,6 @@ namespace UnityEngine
                 if (c != null) return c;
             }
             return null;
-        }
-        public T[] GetComponentsInParent<T>() => GetComponentsInParent<T>(false);
-        public T[] GetComponentsInParent<T>(bool includeInactive)
-        {
-            var list = new List<T>();
-            for (var t = transform; t != null; t = t.parent)
-                if (includeInactive || t.gameObject.activeInHierarchy) list.AddRange(t.gameObject.components.OfType<T>());
-            return list.ToArray();
         }
 
         // Messages

@@ -7,12 +7,6 @@ namespace UnityEngine.SceneManagement
 {
     public enum LoadSceneMode { Single, Additive }
 
-    public class LoadSceneParameters
-    {
-        public LoadSceneMode loadSceneMode;
-        public LoadSceneParameters(LoadSceneMode mode) { loadSceneMode = mode; }
-    }
-
     internal sealed class SceneData
     {
         static int nextHandle = 1;
@@ -31,9 +25,7 @@ namespace UnityEngine.SceneManagement
         public int buildIndex => data?.buildIndex ?? -1;
         public bool isLoaded => data != null && data.loaded;
         public string path => data == null ? "" : "Assets/Scenes/" + data.name + ".unity";
-        public int handle => data?.handle ?? 0;
         public bool IsValid() => data != null;
-        public int rootCount => GetRootGameObjects().Length;
         public GameObject[] GetRootGameObjects()
         {
             var d = data;
@@ -43,7 +35,7 @@ namespace UnityEngine.SceneManagement
 
         public bool Equals(Scene other) => data == other.data;
         public override bool Equals(object obj) => obj is Scene s && Equals(s);
-        public override int GetHashCode() => handle;
+        public override int GetHashCode() => data?.handle ?? 0;
         public static bool operator ==(Scene a, Scene b) => a.data == b.data;
         public static bool operator !=(Scene a, Scene b) => a.data != b.data;
         public override string ToString() => name;
@@ -75,11 +67,9 @@ namespace UnityEngine.SceneManagement
             Array.IndexOf(new Scene(t.gameObject.sceneData).GetRootGameObjects(), t.gameObject);
 
         public static int sceneCount => loaded.Count;
-        public static int sceneCountInBuildSettings => Engine.BuildScenes.Count;
         public static Scene GetActiveScene() => new Scene(ActiveSceneData);
         public static Scene GetSceneAt(int index) => new Scene(loaded[index]);
         public static Scene GetSceneByName(string name) => new Scene(loaded.FirstOrDefault(s => string.Equals(s.name, name, StringComparison.OrdinalIgnoreCase)));
-        public static Scene GetSceneByBuildIndex(int index) => new Scene(loaded.FirstOrDefault(s => s.buildIndex == index));
         public static bool SetActiveScene(Scene scene)
         {
             if (scene.data == null || !scene.data.loaded) return false;
@@ -93,7 +83,6 @@ namespace UnityEngine.SceneManagement
         public static void LoadScene(string sceneName, LoadSceneMode mode) => Engine.QueueSceneLoad(sceneName, mode, new AsyncOperation());
         public static void LoadScene(int sceneBuildIndex) => LoadScene(Engine.SceneNameOf(sceneBuildIndex), LoadSceneMode.Single);
         public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode) => LoadScene(Engine.SceneNameOf(sceneBuildIndex), mode);
-        public static void LoadScene(string sceneName, LoadSceneParameters p) => LoadScene(sceneName, p.loadSceneMode);
 
         public static AsyncOperation LoadSceneAsync(string sceneName) => LoadSceneAsync(sceneName, LoadSceneMode.Single);
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
@@ -106,18 +95,12 @@ namespace UnityEngine.SceneManagement
         public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode) => LoadSceneAsync(Engine.SceneNameOf(sceneBuildIndex), mode);
 
         public static AsyncOperation UnloadSceneAsync(string sceneName) => UnloadSceneAsync(GetSceneByName(sceneName));
-        public static AsyncOperation UnloadSceneAsync(int sceneBuildIndex) => UnloadSceneAsync(GetSceneByBuildIndex(sceneBuildIndex));
         public static AsyncOperation UnloadSceneAsync(Scene scene)
         {
             var op = new AsyncOperation();
             if (scene.data == null || !scene.data.loaded) return null;
             Engine.QueueSceneUnload(scene.data, op);
             return op;
-        }
-
-        public static void MoveGameObjectToScene(GameObject go, Scene scene)
-        {
-            if (go != null && go.IsLive && scene.data != null && go.transform.parent == null) go.MoveToScene(scene.data);
         }
 
         internal static SceneData BeginLoad(string name, LoadSceneMode mode)

@@ -9,13 +9,9 @@ namespace UnityEngine
         public static ScriptableObject CreateInstance(Type type)
         {
             var so = (ScriptableObject)Activator.CreateInstance(type, true);
+            SerialRules.FillEmpty(so);
             Engine.AwakeAsset(so);
             return so;
-        }
-        public static ScriptableObject CreateInstance(string className)
-        {
-            var t = Engine.FindType(className);
-            return t == null ? null : CreateInstance(t);
         }
     }
 }
