@@ -1,5 +1,6 @@
 // The start's boot routine: plays the part of the scenes (their root objects) and drives the engine stand-in's frames.
 using System;
+using System.Reflection;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Audio;
@@ -13,12 +14,31 @@ public static class GameHost
 	// Resets the engine and queues the first scene; it loads on the first frame.
 	public static void Boot()
 	{
-		Engine.Reset();
+		Reset();
 		Engine.SceneBuilder = BuildScene;
 		SceneManager.LoadScene(FirstScene);
 	}
 
 	public static int RunFrames(int n) => Engine.RunFrames(n);
+
+	// A world as a new process has it, with no scene: the engine, the input and the game's static fields.
+	public static void Reset()
+	{
+		ResetGameStatics();
+		Rewired.ReInput.Reset();
+		Engine.Reset();
+	}
+
+	static void ResetGameStatics()
+	{
+		foreach (var t in typeof(GameManager).Assembly.GetTypes())
+		{
+			if (t.ContainsGenericParameters) continue;
+			foreach (var f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				if (!f.IsLiteral && !f.IsInitOnly) f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
+			t.TypeInitializer?.Invoke(null, null);
+		}
+	}
 
 	// Runs frames until done() holds (checked before each frame), the game quits or maxFrames pass.
 	public static bool RunUntil(Func<bool> done, int maxFrames)
@@ -39,6 +59,8 @@ public static class GameHost
 			case "game_preVerify": BuildPreVerify(); break;
 			case "gameLoader": BuildGameLoader(); break;
 			case "NewMainMenu": BuildMainMenu(); break;
+			case "PlayerCreator": BuildPlayerCreator(); break;
+			case "newBadgetown_whitebox": BuildBadgetown(); break;
 		}
 	}
 
@@ -46,11 +68,11 @@ public static class GameHost
 	static void BuildPreVerify()
 	{
 		var audio = Inactive("AudioManager");
-		audio.AddComponent<AudioManager>().audioMixer = new AudioMixer { name = "MainMixer" };
+		AddSceneComponent<AudioManager>(audio).audioMixer = new AudioMixer { name = "MainMixer" };
 		audio.SetActive(true);
 
 		var gm = Inactive("GameManager");
-		gm.AddComponent<GameManager>();
+		AddSceneComponent<GameManager>(gm);
 		gm.SetActive(true);
 	}
 
@@ -64,7 +86,7 @@ public static class GameHost
 
 		var root = Inactive("GameLoader");
 		root.AddComponent<Canvas>();
-		var loader = root.AddComponent<GameLoader>();
+		var loader = AddSceneComponent<GameLoader>(root);
 		loader.meter = Child(root, "meter").AddComponent<Image>();
 		var text = loader.loadingText = Child(root, "loadingText").AddComponent<TextMeshProUGUI>();
 		TMPro_EventManager.TEXT_CHANGED_EVENT.Add(o => { if (o == text) Console.WriteLine("[host] loading: " + text.text); });
@@ -78,7 +100,7 @@ public static class GameHost
 	static void BuildMainMenu()
 	{
 		var rig = Inactive("CameraRig");
-		var lerp = rig.AddComponent<CameraLerp>();
+		var lerp = AddSceneComponent<CameraLerp>(rig);
 		var pitch = Child(rig, "pitch");
 		var cam = Child(pitch, "Main Camera");
 		cam.tag = "MainCamera";
@@ -90,11 +112,76 @@ public static class GameHost
 		rig.SetActive(true);
 
 		var mm = Inactive("NewMMController");
-		var controller = mm.AddComponent<NewMMController>();
+		var controller = AddSceneComponent<NewMMController>(mm);
 		controller.onAwake = true;
 		controller.mmVisuals = NewMMController.MMVisuals.none;
 		controller.cameraSettings = new CameraSetting[0];
 		mm.SetActive(true);
+	}
+
+	// The character creator (the scenario's default scene): its camera rig, scene data with the
+	// entrance the player is made at, the stand the creator pins the player to, and the spots the
+	// club starter ooblets dance on (found by Clubhouse name).
+	static void BuildPlayerCreator()
+	{
+		GameCameraRig();
+		SceneRoot("CameraSettings/PlayerCreator", new Vector3(0f, 0f, -3f));
+
+		var stand = Inactive("PlayerCreatorScene");
+		AddSceneComponent<PlayerCreatorScene>(stand);
+		stand.SetActive(true);
+
+		for (var club = Clubhouse.mossprouts; club <= Clubhouse.mimpins; club++)
+			new GameObject(club.ToString()).transform.position = new Vector3(-3f + 2f * (int)club, 0f, 3f);
+	}
+
+	// The first game scene: its camera rig and its scene data with the entrance the player walks in by.
+	static void BuildBadgetown()
+	{
+		GameCameraRig();
+		SceneRoot("CameraSettings/Badgetown", new Vector3(0f, 0f, -8f));
+	}
+
+	// A game scene's camera rig: CameraLerp turning a pitch pivot that holds the main camera.
+	static CameraLerp GameCameraRig()
+	{
+		var rig = Inactive("CameraRig");
+		var lerp = AddSceneComponent<CameraLerp>(rig);
+		var pitch = Child(rig, "pitch");
+		var cam = Child(pitch, "Main Camera");
+		cam.tag = "MainCamera";
+		cam.AddComponent<Camera>();
+		cam.AddComponent<AudioListener>();
+		lerp.pitchController = pitch.transform;
+		lerp.cameraTransform = cam.transform;
+		rig.SetActive(true);
+		return lerp;
+	}
+
+	// SceneData with its camera setting and one entrance ("player" child: where the player is made).
+	static SceneData SceneRoot(string cameraSetting, Vector3 entrance)
+	{
+		var root = Inactive("SceneData");
+		var data = AddSceneComponent<SceneData>(root);
+		data.cameraSetting = Resources.Load<CameraSetting>(cameraSetting);
+		var entrances = Child(root, "sceneEntrances");
+		var door = Child(entrances, "sceneEntrance_0");
+		door.transform.position = entrance;
+		AddSceneComponent<SceneEntrance>(door);
+		Child(door, "player");
+		Child(door, "npc");
+		data.sceneEntrances = entrances.transform;
+		root.SetActive(true);
+		return data;
+	}
+
+	// A scene object comes out of deserialization: Unity leaves none of its serialized arrays, lists,
+	// strings or [Serializable] class fields null (a component added by code keeps them as constructed).
+	static T AddSceneComponent<T>(GameObject go) where T : Component
+	{
+		var c = go.AddComponent<T>();
+		JsonUtility.FromJsonOverwrite(JsonUtility.ToJson(c), c);
+		return c;
 	}
 
 	static GameObject Inactive(string name)

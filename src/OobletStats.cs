@@ -431,7 +431,7 @@ public class OobletStats : ScriptableObject, SaveableClass
     public static OobletSpeciesData.SpeciesVariation.Rarity GetRarLikely(int commonVal, int unusualVal, int gleamyVal)
     {
         int rand = UnityEngine.Random.Range(0, commonVal + unusualVal + gleamyVal);
-        if (rand < commonVal) { return OobletSpeciesData.SpeciesVariation.Rarity.common; }
+        if (rand < commonVal || commonVal + unusualVal + gleamyVal == 0) { return OobletSpeciesData.SpeciesVariation.Rarity.common; }
 
         else
         {

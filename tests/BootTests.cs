@@ -1,34 +1,22 @@
-using System;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
 // The engine stand-in is one static world per process: tests that boot it must not run side by side.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-public class BootTests
+public class BootTests : GameTest
 {
 	[Fact]
 	public void BootReachesMainMenu()
 	{
-		string data = Path.Combine(Path.GetTempPath(), "boot-test-" + Guid.NewGuid().ToString("N"));
-		Environment.SetEnvironmentVariable("GAME_DATA_DIR", data);
-		try
-		{
-			GameHost.Boot();
-			bool reached = GameHost.RunUntil(() => UIManager.instance != null && UIManager.I().GetOpenPanel<UI_NewMainMenu>() != null, 1200);
-			Assert.True(reached, "main menu not open; last exception: " + Engine.LastException);
-			// The menu's launch tween (a ZestKit fade of its panel) starts from alpha 0 and runs to its end on the frames.
-			var menu = UIManager.I().GetOpenPanel<UI_NewMainMenu>();
-			Assert.True(menu.GetCanvasGroup().alpha < 1f);
-			Assert.True(GameHost.RunUntil(() => !menu.opening, 120));
-			Assert.Equal(1f, menu.GetCanvasGroup().alpha);
-			Assert.Equal(0, Engine.ExceptionCount);
-		}
-		finally
-		{
-			Environment.SetEnvironmentVariable("GAME_DATA_DIR", null);
-			try { Directory.Delete(data, true); } catch (IOException) { }
-		}
+		GameHost.Boot();
+		bool reached = GameHost.RunUntil(() => UIManager.instance != null && UIManager.I().GetOpenPanel<UI_NewMainMenu>() != null, 1200);
+		Assert.True(reached, "main menu not open; last exception: " + Engine.LastException);
+		// The menu's launch tween (a ZestKit fade of its panel) starts from alpha 0 and runs to its end on the frames.
+		var menu = UIManager.I().GetOpenPanel<UI_NewMainMenu>();
+		Assert.True(menu.GetCanvasGroup().alpha < 1f);
+		Assert.True(GameHost.RunUntil(() => !menu.opening, 120));
+		Assert.Equal(1f, menu.GetCanvasGroup().alpha);
+		Assert.Equal(0, Engine.ExceptionCount);
 	}
 }

@@ -100,7 +100,6 @@ namespace UnityEngine
                 foreach (var rtype in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
                     if (rtype != null && GetComponent(rtype) == null && !rtype.IsAbstract) AddComponent(rtype);
             var c = (Component)Activator.CreateInstance(type, true);
-            if (type.Assembly != typeof(GameObject).Assembly) SerialRules.FillEmpty(c);
             c.gameObject = this;
             components.Add(c);
             if (IsLive) Engine.ComponentAdded(c);

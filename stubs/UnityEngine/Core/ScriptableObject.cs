@@ -9,7 +9,6 @@ namespace UnityEngine
         public static ScriptableObject CreateInstance(Type type)
         {
             var so = (ScriptableObject)Activator.CreateInstance(type, true);
-            SerialRules.FillEmpty(so);
             Engine.AwakeAsset(so);
             return so;
         }

@@ -1,0 +1,71 @@
+using System;
+using System.IO;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// Job 1 (main menu) and job 4 (settings), each run from the boot on the shipped prefabs.
+public class MainMenuTests : GameTest
+{
+	// Boots in the current data folder and runs frames until the main menu is open.
+	internal static UI_NewMainMenu BootToMenu()
+	{
+		GameHost.Boot();
+		Assert.True(GameHost.RunUntil(() => UIManager.instance != null && UIManager.I().GetOpenPanel<UI_NewMainMenu>() != null, 1200),
+			"main menu not open; last exception: " + Engine.LastException);
+		return UIManager.I().GetOpenPanel<UI_NewMainMenu>();
+	}
+
+	static void Press(Component panel, string child) => panel.transform.Find(child).GetComponent<Button>().onClick.Invoke();
+
+	[Fact]
+	public void EulaAgreementIsWrittenAndReadBackOnTheNextBoot()
+	{
+		BootToMenu();
+		var eula = UIManager.I().GetOpenPanel<UI_Eula>();
+		Assert.NotNull(eula);
+
+		Press(eula, "panel/agree");
+		Assert.True(GameHost.RunUntil(() => Directory.GetFiles(data, "*_toc.sav").Length == 1 && UIManager.I().GetOpenPanel<UI_Eula>() == null, 120));
+		Assert.Contains("\"eulaAgreed\": true", File.ReadAllText(Directory.GetFiles(data, "*_toc.sav")[0]));
+
+		BootToMenu();
+		Assert.True(OobletsTOCHolder.instance.loaded && OobSave.OobletsTOC.Get().eulaAgreed);
+		Assert.Null(UIManager.I().GetOpenPanel<UI_Eula>());
+		Assert.Equal(0, Engine.ExceptionCount);
+	}
+
+	[Fact]
+	public void QuitButtonEndsTheRun()
+	{
+		var menu = BootToMenu();
+		Assert.True(menu.quitBtn.activeInHierarchy && !Engine.QuitRequested);
+		Press(menu, "panel/quit");
+		Assert.True(Engine.QuitRequested);
+		Assert.Equal(0, Engine.ExceptionCount);
+	}
+
+	[Fact]
+	public void SettingsChangedFromTheMenuAreStoredAndSurviveAReboot()
+	{
+		Press(BootToMenu(), "panel/settings");
+		var settings = UIManager.I().GetOpenPanel<UI_Settings>();
+		Assert.Equal("100%", settings.musicVolText.text);
+		Press(settings, "panel/music/down");
+		Press(settings, "panel/music/down");
+		Press(settings, "panel/farmMode/toggle");
+		Assert.Equal("92%", settings.musicVolText.text);
+		Assert.Equal("off", settings.farmModeText.text);
+		Press(settings, "panel/apply");
+		Assert.True(GameHost.RunUntil(() => UIManager.I().GetOpenPanel<UI_Settings>() == null, 120));
+
+		var stored = JsonUtility.FromJson<MetaManager.UserPreferences>(PlayerPrefs.GetString(MetaManager.playerPrefsName));
+		Assert.Equal((-4f, false), (stored.musicVolume, stored.farmToggle));
+
+		BootToMenu();
+		Assert.Equal((-4f, false), (MetaManager.I().UserPrefs().musicVolume, MetaManager.I().UserPrefs().farmToggle));
+		AudioManager.I().audioMixer.GetFloat(UI_Settings.musicChannel, out float music);
+		Assert.Equal(-4f, music);
+		Assert.Equal(0, Engine.ExceptionCount);
+	}
+}
