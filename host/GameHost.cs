@@ -1,5 +1,7 @@
 // The start's boot routine: plays the part of the scenes (their root objects) and drives the engine stand-in's frames.
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using TMPro;
 using UnityEngine;
@@ -29,15 +31,33 @@ public static class GameHost
 		Engine.Reset();
 	}
 
+	// .NET runs a type initializer once per process (invoking it again does nothing), so the values
+	// the initializers gave are kept from the first reset and put back on each one; a collection
+	// is copied so every boot starts from its first contents.
+	static Dictionary<FieldInfo, object> staticsAtStart;
+
 	static void ResetGameStatics()
 	{
-		foreach (var t in typeof(GameManager).Assembly.GetTypes())
+		if (staticsAtStart == null)
 		{
-			if (t.ContainsGenericParameters) continue;
-			foreach (var f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-				if (!f.IsLiteral && !f.IsInitOnly) f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
-			t.TypeInitializer?.Invoke(null, null);
+			staticsAtStart = new Dictionary<FieldInfo, object>();
+			foreach (var t in typeof(GameManager).Assembly.GetTypes())
+			{
+				if (t.ContainsGenericParameters) continue;
+				foreach (var f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+					if (!f.IsLiteral && !f.IsInitOnly) staticsAtStart[f] = Fresh(f.GetValue(null));
+			}
 		}
+		foreach (var kv in staticsAtStart) kv.Key.SetValue(null, Fresh(kv.Value));
+	}
+
+	static object Fresh(object v)
+	{
+		if (v is Array a) return a.Clone();
+		if (!(v is System.Collections.ICollection)) return v;
+		var copy = v.GetType().GetConstructors().FirstOrDefault(c => c.GetParameters().Length == 1
+			&& c.GetParameters()[0].ParameterType.IsInterface && c.GetParameters()[0].ParameterType.IsInstanceOfType(v));
+		return copy == null ? v : copy.Invoke(new[] { v });
 	}
 
 	// Runs frames until done() holds (checked before each frame), the game quits or maxFrames pass.
@@ -58,7 +78,7 @@ public static class GameHost
 		{
 			case "game_preVerify": BuildPreVerify(); break;
 			case "gameLoader": BuildGameLoader(); break;
-			case "NewMainMenu": BuildMainMenu(); break;
+			case "NewMainMenu": SceneManagers(); BuildMainMenu(); break;
 			case "PlayerCreator": BuildPlayerCreator(); break;
 			case "newBadgetown_whitebox": BuildBadgetown(); break;
 		}
@@ -119,6 +139,25 @@ public static class GameHost
 		mm.SetActive(true);
 	}
 
+	// The manager objects a scene carries (the audio manager with its mixer, the game manager). The
+	// ones kept from an earlier scene stay and a scene's copies remove themselves on Awake, so only
+	// missing ones are made: after the game goes back to the menu (DebugGUI.RestartApp destroys them).
+	static void SceneManagers()
+	{
+		if (UnityEngine.Object.FindObjectOfType<AudioManager>() == null)
+		{
+			var audio = Inactive("AudioManager");
+			AddSceneComponent<AudioManager>(audio).audioMixer = new AudioMixer { name = "MainMixer" };
+			audio.SetActive(true);
+		}
+		if (UnityEngine.Object.FindObjectOfType<GameManager>() == null)
+		{
+			var gm = Inactive("GameManager");
+			AddSceneComponent<GameManager>(gm);
+			gm.SetActive(true);
+		}
+	}
+
 	// The character creator (the scenario's default scene): its camera rig, scene data with the
 	// entrance the player is made at, the stand the creator pins the player to, and the spots the
 	// club starter ooblets dance on (found by Clubhouse name).
@@ -143,7 +182,7 @@ public static class GameHost
 	}
 
 	// A game scene's camera rig: CameraLerp turning a pitch pivot that holds the main camera.
-	static CameraLerp GameCameraRig()
+	static void GameCameraRig()
 	{
 		var rig = Inactive("CameraRig");
 		var lerp = AddSceneComponent<CameraLerp>(rig);
@@ -155,11 +194,10 @@ public static class GameHost
 		lerp.pitchController = pitch.transform;
 		lerp.cameraTransform = cam.transform;
 		rig.SetActive(true);
-		return lerp;
 	}
 
 	// SceneData with its camera setting and one entrance ("player" child: where the player is made).
-	static SceneData SceneRoot(string cameraSetting, Vector3 entrance)
+	static void SceneRoot(string cameraSetting, Vector3 entrance)
 	{
 		var root = Inactive("SceneData");
 		var data = AddSceneComponent<SceneData>(root);
@@ -169,10 +207,8 @@ public static class GameHost
 		door.transform.position = entrance;
 		AddSceneComponent<SceneEntrance>(door);
 		Child(door, "player");
-		Child(door, "npc");
 		data.sceneEntrances = entrances.transform;
 		root.SetActive(true);
-		return data;
 	}
 
 	// A scene object comes out of deserialization: Unity leaves none of its serialized arrays, lists,

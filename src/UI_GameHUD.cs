@@ -64,7 +64,7 @@ public class UI_GameHUD : UI_Panel, IRecordInstance {
 		hudQuests_tt.gameObject.SetActive(UI_QuestPanel.Applicable());
 		// The second tooltip is shown only while the quest list is actually on screen.
 		tt_2.gameObject.SetActive(UI_QuestPanel.Applicable() && CanShowQuests());
-		hudQuests_tt.GetComponentInChildren<TMP_Text>().text = CanShowQuests() ? "hide" : "show";
+		hudQuests_tt.GetComponentInChildren<TMP_Text>(true).text = CanShowQuests() ? "hide" : "show";
 	}
 
 	bool CanShowQuests() {

@@ -1,0 +1,95 @@
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+// Saving and loading the way the player does: the game autosaves, the pause menu's "main menu"
+// saves and goes back to the main menu, the main menu's load button lists the saves.
+public class SaveLoadTests
+{
+	// Runs the new game until its autosave has written the game file and the table of contents.
+	static string Autosaved(PlayerHands.DataFolder data, out string game)
+	{
+		game = MetaManager.I().gameName;
+		string dir = Path.Combine(data.Path, "SaveData", game);
+		string toc = Path.Combine(data.Path, OobSave.NewSaveManager.oobletsTocPath);
+		bool saved = GameHost.RunUntil(() => File.Exists(toc) && Directory.Exists(dir) && Directory.GetFiles(dir, "*.sav").Length > 0, 60 * 90);
+		Assert.True(saved, "no autosave under " + data.Path + "; " + PlayerHands.Why());
+		return dir;
+	}
+
+	// Escape opens the pause menu (InputController), its "main menu" button saves and restarts to the menu.
+	static UI_NewMainMenu QuitToMainMenu()
+	{
+		PlayerHands.PressKey(KeyCode.Escape);
+		var pause = PlayerHands.WaitForPanel<UI_PauseMenu>();
+		PlayerHands.Press(pause, "panel/mainMenuGrp/mainMenu");
+		var menu = PlayerHands.WaitForPanel<UI_NewMainMenu>(1800);
+		Assert.True(InventoryManager.instance == null && Player.instance == null, "the game's objects outlived the way back to the menu");
+		return menu;
+	}
+
+	static UI_MultisaveLoadGame OpenLoadGame(UI_NewMainMenu menu)
+	{
+		PlayerHands.Press(menu, "panel/loadGame");
+		return PlayerHands.WaitForPanel<UI_MultisaveLoadGame>();
+	}
+
+	[Fact]
+	public void SaveThenLoadRestoresState()
+	{
+		using var data = new PlayerHands.DataFolder();
+		GameHost.Boot();
+		PlayerHands.StartNewGame("Tess");
+
+		string dir = Autosaved(data, out string game);
+		Assert.True(File.Exists(Path.Combine(dir, MetaManager.I().saveIndex_capped + ".sav")));
+		Assert.Contains(game, File.ReadAllText(Path.Combine(data.Path, OobSave.NewSaveManager.oobletsTocPath)));
+
+		// Play on a little: earn some gummies.
+		InventoryManager.I().money += 250;
+		int money = InventoryManager.I().money;
+		int day = GameManager.I().day;
+		Vector3 where = Player.instance.transform.position;
+
+		var menu = QuitToMainMenu();
+		var load = OpenLoadGame(menu);
+		PlayerHands.PressListItem(load, "panel/saves", 0);
+
+		bool inGame = GameHost.RunUntil(() => GameManager.I().currentScene == SceneTag.newBadgetown_whitebox
+			&& GameManager.I().InNormalState() && Player.instance != null, 1800);
+		Assert.True(inGame, "the saved game did not start; " + PlayerHands.Why());
+		Assert.Equal(game, MetaManager.I().gameName);
+		Assert.Equal(MetaManager.MetaManagerState.game, MetaManager.I().state);
+		Assert.Equal("Tess", InventoryManager.I().playerName);
+		Assert.Equal(money, InventoryManager.I().money);
+		Assert.Equal(day, GameManager.I().day);
+		Assert.Equal(SceneTag.newBadgetown_whitebox, MetaManager.I().lastKnownScene);
+		Assert.True(Vector3.Distance(where, MetaManager.I().lastKnownPosition) < 0.01f, "saved at " + where + ", loaded " + MetaManager.I().lastKnownPosition);
+		PlayerHands.AssertNoErrors();
+	}
+
+	[Fact]
+	public void MissingSaveFileShowsError()
+	{
+		using var data = new PlayerHands.DataFolder();
+		GameHost.Boot();
+		PlayerHands.StartNewGame("Tess");
+		string dir = Autosaved(data, out string game);
+
+		var menu = QuitToMainMenu();
+		foreach (string file in Directory.GetFiles(dir, "*.sav")) File.Delete(file);
+
+		var load = OpenLoadGame(menu);
+		PlayerHands.PressListItem(load, "panel/saves", 0);
+
+		UI_ErrorTip tip = null;
+		bool shown = GameHost.RunUntil(() => (tip = UIManager.I().GetOpenPanel<UI_ErrorTip>()) != null, 300);
+		Assert.True(shown, "no error tip; " + PlayerHands.Why());
+		Assert.Equal("This file doesn't seem to exist", tip.textContainer.textComponent.text);
+		Assert.False(load.interactionsBlocked);
+		PlayerHands.Run(1f);
+		Assert.NotNull(UIManager.I().GetOpenPanel<UI_MultisaveLoadGame>());
+		Assert.True(Player.instance == null, "a game was started");
+		PlayerHands.AssertNoErrors();
+	}
+}
