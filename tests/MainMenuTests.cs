@@ -11,12 +11,8 @@ public class MainMenuTests : GameTest
 	internal static UI_NewMainMenu BootToMenu()
 	{
 		GameHost.Boot();
-		Assert.True(GameHost.RunUntil(() => UIManager.instance != null && UIManager.I().GetOpenPanel<UI_NewMainMenu>() != null, 1200),
-			"main menu not open; last exception: " + Engine.LastException);
-		return UIManager.I().GetOpenPanel<UI_NewMainMenu>();
+		return PlayerHands.WaitForPanel<UI_NewMainMenu>();
 	}
-
-	static void Press(Component panel, string child) => panel.transform.Find(child).GetComponent<Button>().onClick.Invoke();
 
 	[Fact]
 	public void EulaAgreementIsWrittenAndReadBackOnTheNextBoot()
@@ -25,7 +21,7 @@ public class MainMenuTests : GameTest
 		var eula = UIManager.I().GetOpenPanel<UI_Eula>();
 		Assert.NotNull(eula);
 
-		Press(eula, "panel/agree");
+		PlayerHands.Press(eula, "panel/agree");
 		Assert.True(GameHost.RunUntil(() => Directory.GetFiles(data, "*_toc.sav").Length == 1 && UIManager.I().GetOpenPanel<UI_Eula>() == null, 120));
 		Assert.Contains("\"eulaAgreed\": true", File.ReadAllText(Directory.GetFiles(data, "*_toc.sav")[0]));
 
@@ -40,7 +36,7 @@ public class MainMenuTests : GameTest
 	{
 		var menu = BootToMenu();
 		Assert.True(menu.quitBtn.activeInHierarchy && !Engine.QuitRequested);
-		Press(menu, "panel/quit");
+		PlayerHands.Press(menu, "panel/quit");
 		Assert.True(Engine.QuitRequested);
 		Assert.Equal(0, Engine.ExceptionCount);
 	}
@@ -48,15 +44,15 @@ public class MainMenuTests : GameTest
 	[Fact]
 	public void SettingsChangedFromTheMenuAreStoredAndSurviveAReboot()
 	{
-		Press(BootToMenu(), "panel/settings");
+		PlayerHands.Press(BootToMenu(), "panel/settings");
 		var settings = UIManager.I().GetOpenPanel<UI_Settings>();
 		Assert.Equal("100%", settings.musicVolText.text);
-		Press(settings, "panel/music/down");
-		Press(settings, "panel/music/down");
-		Press(settings, "panel/farmMode/toggle");
+		PlayerHands.Press(settings, "panel/music/down");
+		PlayerHands.Press(settings, "panel/music/down");
+		PlayerHands.Press(settings, "panel/farmMode/toggle");
 		Assert.Equal("92%", settings.musicVolText.text);
 		Assert.Equal("off", settings.farmModeText.text);
-		Press(settings, "panel/apply");
+		PlayerHands.Press(settings, "panel/apply");
 		Assert.True(GameHost.RunUntil(() => UIManager.I().GetOpenPanel<UI_Settings>() == null, 120));
 
 		var stored = JsonUtility.FromJson<MetaManager.UserPreferences>(PlayerPrefs.GetString(MetaManager.playerPrefsName));

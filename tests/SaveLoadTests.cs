@@ -4,16 +4,16 @@ using Xunit;
 
 // Saving and loading the way the player does: the game autosaves, the pause menu's "main menu"
 // saves and goes back to the main menu, the main menu's load button lists the saves.
-public class SaveLoadTests
+public class SaveLoadTests : GameTest
 {
 	// Runs the new game until its autosave has written the game file and the table of contents.
-	static string Autosaved(PlayerHands.DataFolder data, out string game)
+	string Autosaved(out string game)
 	{
 		game = MetaManager.I().gameName;
-		string dir = Path.Combine(data.Path, "SaveData", game);
-		string toc = Path.Combine(data.Path, OobSave.NewSaveManager.oobletsTocPath);
+		string dir = Path.Combine(data, "SaveData", game);
+		string toc = Path.Combine(data, OobSave.NewSaveManager.oobletsTocPath);
 		bool saved = GameHost.RunUntil(() => File.Exists(toc) && Directory.Exists(dir) && Directory.GetFiles(dir, "*.sav").Length > 0, 60 * 90);
-		Assert.True(saved, "no autosave under " + data.Path + "; " + PlayerHands.Why());
+		Assert.True(saved, "no autosave under " + data + "; " + PlayerHands.Why());
 		return dir;
 	}
 
@@ -37,13 +37,12 @@ public class SaveLoadTests
 	[Fact]
 	public void SaveThenLoadRestoresState()
 	{
-		using var data = new PlayerHands.DataFolder();
 		GameHost.Boot();
 		PlayerHands.StartNewGame("Tess");
 
-		string dir = Autosaved(data, out string game);
+		string dir = Autosaved(out string game);
 		Assert.True(File.Exists(Path.Combine(dir, MetaManager.I().saveIndex_capped + ".sav")));
-		Assert.Contains(game, File.ReadAllText(Path.Combine(data.Path, OobSave.NewSaveManager.oobletsTocPath)));
+		Assert.Contains(game, File.ReadAllText(Path.Combine(data, OobSave.NewSaveManager.oobletsTocPath)));
 
 		// Play on a little: earn some gummies.
 		InventoryManager.I().money += 250;
@@ -71,10 +70,9 @@ public class SaveLoadTests
 	[Fact]
 	public void MissingSaveFileShowsError()
 	{
-		using var data = new PlayerHands.DataFolder();
 		GameHost.Boot();
 		PlayerHands.StartNewGame("Tess");
-		string dir = Autosaved(data, out string game);
+		string dir = Autosaved(out string game);
 
 		var menu = QuitToMainMenu();
 		foreach (string file in Directory.GetFiles(dir, "*.sav")) File.Delete(file);
