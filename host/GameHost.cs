@@ -9,7 +9,7 @@ using UnityEngine.Audio;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
-public static class GameHost
+public static partial class GameHost
 {
 	public const string FirstScene = "game_preVerify";
 
@@ -81,6 +81,10 @@ public static class GameHost
 			case "NewMainMenu": SceneManagers(); BuildMainMenu(); break;
 			case "PlayerCreator": BuildPlayerCreator(); break;
 			case "newBadgetown_whitebox": BuildBadgetown(); break;
+			case "residential_north": BuildResidentialNorth(); break;
+			case "cafe": BuildCafe(); break;
+			case "playerFarm": BuildPlayerFarm(); break;
+			case "playerHouse": BuildPlayerHouse(); break;
 		}
 	}
 
@@ -94,6 +98,7 @@ public static class GameHost
 		var gm = Inactive("GameManager");
 		AddSceneComponent<GameManager>(gm);
 		gm.SetActive(true);
+		PreVerifyDebugGUI();
 	}
 
 	static void BuildGameLoader()
@@ -179,6 +184,33 @@ public static class GameHost
 	{
 		GameCameraRig();
 		SceneRoot("CameraSettings/Badgetown", new Vector3(0f, 0f, -8f));
+		BadgetownShops();
+		BadgetownFarmPath();
+		BadgetownMisc();
+		BadgetownDay();
+		BadgetownNorthStreet();
+		BadgetownNpcs();
+		BadgetownBattle();
+		BadgetownInventory();
+	}
+
+	// The spots the townsfolk stand at (their schedules name these hooks), and the scene's lighting
+	// rig the NPCs count themselves into, held at its inspector state (manual control, no presets).
+	static void BadgetownNpcs()
+	{
+		foreach (var sp in SceneInfo.Get(SceneTag.newBadgetown_whitebox).StandPoints())
+		{
+			var hook = Inactive(sp.name);
+			hook.transform.position = sp.position;
+			AddSceneComponent<InteractionHook>(hook).standType = InteractionHook.StandType.free;
+			hook.SetActive(true);
+		}
+		if (UnityEngine.Object.FindObjectOfType<LightingSystem>() != null) return;
+		var lights = Inactive("LightingSystem");
+		var ls = AddSceneComponent<LightingSystem>(lights);
+		ls.manualControl = true;
+		ls.primaryLight = Child(lights, "sun").AddComponent<Light>();
+		lights.SetActive(true);
 	}
 
 	// A game scene's camera rig: CameraLerp turning a pitch pivot that holds the main camera.
@@ -232,5 +264,13 @@ public static class GameHost
 		var go = new GameObject(name);
 		go.transform.SetParent(parent.transform, false);
 		return go;
+	}
+
+	// Where the scene's dance battles happen: SceneData's arena hook, an open spot east of the herd meadow.
+	static void BadgetownBattle()
+	{
+		var hook = new GameObject("arenaBattleHook");
+		hook.transform.position = new Vector3(14f, 0f, 6f);
+		UnityEngine.Object.FindObjectOfType<SceneData>().arenaBattleHook = hook.transform;
 	}
 }

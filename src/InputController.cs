@@ -287,14 +287,14 @@ public class InputController : MonoBehaviour
         if (MetaManager.I().ControlScheme() == DeveloperSettings.ControlScheme.keyboardAndMouse)
         {
             // ignore keyboardControllerConnection && mouse from active controller stuff
-            if ((activeController.type == Rewired.ControllerType.Keyboard) || (activeController.type == ControllerType.Mouse))
+            if ((activeController.type == Rewired.ControllerType.Joystick))
             {
                 inputControlSchemeIsMismatch = true;
             }
         }
         else
         {
-            if ((activeController.type == Rewired.ControllerType.Joystick))
+            if ((activeController.type == Rewired.ControllerType.Keyboard) || (activeController.type == ControllerType.Mouse))
             {
                 inputControlSchemeIsMismatch = true;
             }

@@ -226,7 +226,7 @@ public class UI_Wardrobe : UI_Panel, IRecordInstance {
     
     public void WearItem(WearableItem wi) {
         // If wearing is refused, nothing changes and no effect plays.
-        if (!InventoryManager.I().WearItem(wi)) {
+        if (!InventoryManager.I().WearItem(wi, false)) {
             return;
         }
         

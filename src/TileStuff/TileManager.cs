@@ -260,7 +260,7 @@ namespace TileStuff
                         for (int j = 0; j < (t.furnitureOnMe == null ? 0 : t.furnitureOnMe.Length); j++)
                         {
                             TileObject_Furniture f = t.furnitureOnMe[j];
-                            if (!uniqueFurnitureOnThisScene.Contains(f))
+                            if (f != null && !uniqueFurnitureOnThisScene.Contains(f))
                             {
                                 uniqueFurnitureOnThisScene.Add(f);
                             }

@@ -45,7 +45,7 @@ namespace UnityEngine
                 case LogType.Log: Console.Out.WriteLine(line); break;
                 case LogType.Warning: Console.Error.WriteLine("Warning: " + line); break;
                 case LogType.Exception: Console.Error.WriteLine("Exception: " + line + (stack.Length > 0 ? Environment.NewLine + stack : "")); break;
-                default: Console.Error.WriteLine("Error: " + line); break;
+                default: Console.Error.WriteLine("Error: " + line + (stack.Length > 0 ? Environment.NewLine + stack : "")); break;
             }
             if (inHandler) return;
             inHandler = true;

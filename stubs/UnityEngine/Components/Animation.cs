@@ -67,8 +67,52 @@ namespace UnityEngine
         public void SetBool(int id, bool value) => bools[id] = value;
         public bool GetBool(string name) => GetBool(StringToHash(name));
         public bool GetBool(int id) => bools.TryGetValue(id, out var v) && v;
-        public void SetTrigger(string name) => triggers.Add(StringToHash(name));
+        public void SetTrigger(string name) { if (!EnterTriggeredState(name)) triggers.Add(StringToHash(name)); }
         public void SetTrigger(int id) => triggers.Add(id);
+
+        // A trigger that the controller asset maps to a state consumes itself and plays that state's
+        // clip (the override controller's clip for the motion slot); the clip's events are sent to this
+        // GameObject as its time passes them.
+        AnimationClip eventClip;
+        float eventStart, eventDone;
+        static readonly List<Animator> playingEvents = new List<Animator>();
+        static readonly System.Action tickEvents = TickEvents;
+
+        bool EnterTriggeredState(string trigger)
+        {
+            var top = runtimeAnimatorController;
+            var root = top;
+            while (root is AnimatorOverrideController o && o.runtimeAnimatorController != null) root = o.runtimeAnimatorController;
+            if (root == null || root.m_TriggeredStates == null) return false;
+            foreach (var st in root.m_TriggeredStates)
+            {
+                if (st.trigger != trigger) continue;
+                AnimationClip clip = top is AnimatorOverrideController ov ? ov[st.motion] : null;
+                Play(st.motion, 0, 0f);
+                eventClip = clip;
+                eventStart = Time.time;
+                eventDone = -1f;
+                if (clip != null && !playingEvents.Contains(this)) { playingEvents.Add(this); ModuleTicker.Ensure(tickEvents); }
+                return true;
+            }
+            return false;
+        }
+
+        static void TickEvents()
+        {
+            foreach (var a in playingEvents.ToArray())
+            {
+                if (!a || a.eventClip == null) { playingEvents.Remove(a); continue; }
+                if (!a.gameObject.IsLive || !a.isActiveAndEnabled) continue;
+                var clip = a.eventClip;
+                float t = Mathf.Min((Time.time - a.eventStart) * a.speed, clip.length);
+                foreach (var e in clip.events)
+                    if (e.time > a.eventDone && e.time <= t && !string.IsNullOrEmpty(e.functionName))
+                        a.gameObject.SendMessage(e.functionName, null, SendMessageOptions.DontRequireReceiver);
+                a.eventDone = t;
+                if (t >= clip.length && a.eventClip == clip) { a.eventClip = null; playingEvents.Remove(a); }
+            }
+        }
         public void ResetTrigger(string name) => triggers.Remove(StringToHash(name));
         public void ResetTrigger(int id) => triggers.Remove(id);
         public bool IsTriggerSet(string name) => triggers.Contains(StringToHash(name));

@@ -122,7 +122,8 @@ namespace UnityEngine.AI
             return true;
         }
 
-        public void ResetPath() { hasPath = false; currentPath = new NavMeshPath(); }
+        // Clearing the path also lifts a stop, so the next path set is followed (the player stops its agent, then resets the path before pathing to a target).
+        public void ResetPath() { hasPath = false; currentPath = new NavMeshPath(); isStopped = false; }
 
         public bool Warp(Vector3 newPosition)
         {

@@ -237,6 +237,20 @@ namespace UnityEngine
         public WrapMode wrapMode { get; set; }
         public bool legacy { get; set; }
         public bool isLooping => wrapMode == WrapMode.Loop || wrapMode == WrapMode.PingPong;
+        // The clip's events as the asset serializes them (an Animator playing the clip sends them to its GameObject).
+        [SerializeField] internal AnimationEvent[] m_Events;
+        public AnimationEvent[] events { get => m_Events == null ? new AnimationEvent[0] : (AnimationEvent[])m_Events.Clone(); set => m_Events = value; }
+    }
+
+    [Serializable]
+    public class AnimationEvent
+    {
+        public float time;
+        public string functionName;
+        public string stringParameter;
+        public float floatParameter;
+        public int intParameter;
+        public Object objectReferenceParameter;
     }
 
     public class Font : Object { }
@@ -251,6 +265,12 @@ namespace UnityEngine
     public class RuntimeAnimatorController : Object
     {
         public virtual AnimationClip[] animationClips => new AnimationClip[0];
+
+        // The controller asset's states that a trigger enters (from any state), each playing the clip
+        // its motion slot names (an override controller may swap that clip), as the asset serializes them.
+        [Serializable]
+        public class TriggeredState { public string trigger; public string motion; }
+        [SerializeField] internal TriggeredState[] m_TriggeredStates;
     }
 
     public class AnimatorOverrideController : RuntimeAnimatorController

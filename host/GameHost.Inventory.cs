@@ -1,0 +1,46 @@
+// The root objects the wardrobe and hair salon jobs find in their scenes.
+using UnityEngine;
+
+public static partial class GameHost
+{
+	// Badgetown, south of where the player walks in: the salon chair (the player sits on its hook,
+	// the camera looks at its camera hook and the player stands up at its stand hook).
+	static void BadgetownInventory()
+	{
+		var chair = Inactive("salonChair");
+		chair.transform.position = new Vector3(0f, 0f, -11f);
+		var launcher = AddSceneComponent<HairLauncher>(chair);
+		launcher.sitHook = Child(chair, "sitHook").transform;
+		launcher.cameraHook = Child(chair, "cameraHook").transform;
+		launcher.cameraHook.localPosition = new Vector3(0f, 1.5f, 2f);
+		launcher.standHook = Child(chair, "standHook").transform;
+		launcher.standHook.localPosition = new Vector3(0f, 0f, 1.2f);
+		AddSceneComponent<Interactable>(chair).interactor = launcher;
+		chair.SetActive(true);
+	}
+
+	// The farm: the player's house door (rendered at the farm's house hook): walking into it loads
+	// the house.
+	static void PlayerFarmHouseDoor()
+	{
+		var door = Inactive("houseDoor");
+		door.transform.position = new Vector3(-5f, 0f, 1f);
+		var trigger = AddSceneComponent<AreaTriggerToScene2>(door);
+		var radius = Child(door, "radius");
+		radius.transform.localScale = new Vector3(1.5f, 1.5f, 1.5f);
+		trigger.radii = new[] { radius.transform };
+		trigger.leadsToScene = SceneTag.playerHouse;
+		trigger.playerArrivesInsideTrigger = false;
+		trigger.distanceToTrigger = 1f;
+		door.SetActive(true);
+	}
+
+	// The player's house: camera rig, scene data with the entrance by the door (south wall) and the
+	// hook the interior is rendered at (WorldItemManager.RenderPlayerHouseInterior).
+	static void BuildPlayerHouse()
+	{
+		GameCameraRig();
+		SceneRoot("CameraSettings/House", new Vector3(0f, 0f, -2f));
+		new GameObject("buildingHook");
+	}
+}

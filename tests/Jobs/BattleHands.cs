@@ -1,0 +1,119 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Xunit;
+
+// The player's part in the ooblet jobs: walking up to a wild herd, challenging it, dancing the
+// battle out from the hand of cards and taking what the win brings.
+public static class BattleHands
+{
+	// Stands the player a step from the target, facing it (as after walking up to it).
+	public static void WalkUpTo(Transform target, float distance = 1.5f)
+	{
+		Vector3 from = target.position + Vector3.back * distance;
+		Player.instance.Teleport(from, Quaternion.LookRotation(target.position - from));
+	}
+
+	// Turns the player on the spot to face the target.
+	public static void Face(Transform target)
+	{
+		Vector3 at = Player.instance.transform.position, to = target.position - at;
+		to.y = 0;
+		Player.instance.Teleport(at, Quaternion.LookRotation(to));
+		GameHost.RunFrames(2);
+	}
+
+	// A Rewired action pressed for one frame, as InputController reads it.
+	public static void Tap(string action)
+	{
+		Rewired.ReInput.players.GetPlayer(0).TapButton(action);
+		GameHost.RunFrames(2);
+	}
+
+	// The wild herd of the first game scene (its challenger leads it).
+	public static HerdLog Herd() => RegionLog.Get(SceneTag.newBadgetown_whitebox).herdLogs[0];
+
+	// Walks up to the herd's challenger, waits for it to come over happy, faces it and presses
+	// interact; the challenge popup asks for its favourite food and confirm accepts: the planner opens.
+	public static UI_BattlePlanner ChallengeWildHerd()
+	{
+		var herder = Herd().GetChallenger();
+		Assert.NotNull(herder);
+		WalkUpTo(herder.transform);
+		Assert.True(GameHost.RunUntil(() => herder.currentState == SimpleHerder.State.happyToSeePlayer, 300), "the herd did not notice the player");
+		PlayerHands.Run(1f);
+		Face(herder.transform);
+		Tap("confirm");
+		PlayerHands.WaitForPanel<UI_OobletChallengePopup2>();
+		Tap("confirm");
+		return PlayerHands.WaitForPanel<UI_BattlePlanner>();
+	}
+
+	// Puts the first follow baby in the team and presses dance: the battle begins with the hand dealt.
+	public static BattleHandler BeginBattle(UI_BattlePlanner planner)
+	{
+		PlayerHands.PressListItem(planner, "panel/ooblets", 0);
+		PlayerHands.Run(0.2f);
+		PlayerHands.Press(planner, "panel/begin");
+		PlayerHands.WaitForPanel<UI_BattleShowHand>(3000);
+		return BattleHandler.instance;
+	}
+
+	// Dances the battle out from the hand: on each of the player's turns clicks a card that can be
+	// performed and presses perform, or presses skip when none can; returns once the battle is won or lost.
+	public static void PlayBattle(int maxFrames = 20000)
+	{
+		var bh = BattleHandler.instance;
+		for (int guard = 0; guard < 200; guard++)
+		{
+			bool myTurn = GameHost.RunUntil(() => bh.battleHasEnded || (bh.battleState_new == BattleHandler.BattleState.playerChooseMove
+				&& UI_BattleShowHand.instance != null && !UI_BattleShowHand.instance.opening && UIManager.I().highestModal == null), maxFrames);
+			Assert.True(myTurn, "the player's turn did not come; state " + bh.battleState_new + "; " + PlayerHands.Why());
+			if (bh.battleHasEnded) return;
+			GameHost.RunFrames(5);
+
+			var card = UI_BattleShowHand.instance.GetComponentsInChildren<BattleCardInHand>()
+				.FirstOrDefault(c => c.state != BattleCardInHand.CardState.hidden && bh.playerTeam.hand.Contains(c.move) && c.move.CanBePerformed());
+			if (card == null)
+			{
+				PlayerHands.Press(UI_BattleOobletSelector.instance, "panel/skip/btn");
+				GameHost.RunUntil(() => bh.battleHasEnded || bh.battleState_new != BattleHandler.BattleState.playerChooseMove, 600);
+				continue;
+			}
+			// A click on the card (the pointer's click the card listens for), then perform.
+			var trigger = card.moveRenderer.transform.Find("cardButton").GetComponent<EventTrigger>();
+			Assert.True(trigger != null, "the card takes no clicks");
+			trigger.OnPointerClick(new PointerEventData(EventSystem.current));
+			GameHost.RunFrames(2);
+			Assert.Equal(BattleHandler.BattleState.playerConfirmTarget, bh.battleState_new);
+			PlayerHands.Press(UI_BattleShowHand.instance, "panel/perform");
+			GameHost.RunUntil(() => bh.battleHasEnded || bh.battleState_new != BattleHandler.BattleState.playerPerformMove, 600);
+		}
+	}
+
+	// After a win: the XP panel fills the dancer's meter; on a level up the level-up card waits for "nice!".
+	public static UI_OobletLevelUp TakeXP()
+	{
+		PlayerHands.WaitForPanel<UI_OobletEarnXP>();
+		var lvlUp = PlayerHands.WaitForPanel<UI_OobletLevelUp>(3000);
+		Assert.True(GameHost.RunUntil(() => lvlUp.defaultButton.activeInHierarchy, 600), "the level-up card has no button");
+		PlayerHands.Press(lvlUp, "panel/done");
+		return lvlUp;
+	}
+
+	// After a wild win: "get seed?" yes, the player's thought is read on, the seed is taken; the
+	// battle then ends and the game is back in the scene.
+	public static void TakeSeed()
+	{
+		PlayerHands.Press(PlayerHands.WaitForPanel<UI_ConfirmationDialog>(3000), "panel/box/yep");
+		PlayerHands.WaitForPanel<UI_DialogueBubble_Player>(3000);
+		for (int i = 0; i < 8 && GameManager.I().currentState == GameManager.GameState.dialogue; i++)
+		{
+			PlayerHands.Run(1f);
+			Tap("confirm");
+		}
+		PlayerHands.Press(PlayerHands.WaitForPanel<UI_JunkGet_Simple>(3000), "panel/get");
+		Assert.True(GameHost.RunUntil(() => BattleHandler.instance == null && !BattleHandler.currentlyInBattle && GameManager.I().InNormalState(), 3000),
+			"the battle did not end; " + PlayerHands.Why());
+	}
+}

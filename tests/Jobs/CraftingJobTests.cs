@@ -1,0 +1,38 @@
+using UnityEngine;
+using Xunit;
+
+public class CraftingJobTests : GameTest
+{
+	// Job 14: in the cafe the player steps up to the fabricuter and interacts: its panel lists the
+	// sunbell syrup recipe (known from day one); choosing it takes the sunbell and, once the machine
+	// has run, the syrup is in the pockets; cancel closes the station and play goes on.
+	[Fact]
+	public void CraftAtFabricuter()
+	{
+		GameHost.Boot();
+		PlayerHands.StartNewGame("Tess");
+		PlayerHands.PressKey(KeyCode.Return);
+		Assert.True(GameHost.RunUntil(() => GameManager.I().currentScene == SceneTag.cafe && GameManager.I().InNormalState(), 1200), "did not get into the cafe; " + PlayerHands.Why());
+
+		var sunbell = FullItemLibrary.Get().GetItem("Sunbell");
+		var syrup = FullItemLibrary.Get().GetItem("SunbellSyrup");
+		Assert.Equal(1, InventoryManager.PlayerInv().NumberOfThisItem(sunbell));
+
+		var station = Object.FindObjectOfType<StaticCraftingMachine>().transform.position;
+		Player.instance.Teleport(station + Vector3.right * 1.5f, Quaternion.LookRotation(Vector3.left));
+		PlayerHands.Run(0.2f);
+		PlayerHands.PressKey(KeyCode.Return);
+		var oven = PlayerHands.WaitForPanel<UI_Oven>();
+		Assert.Equal(GameManager.GameState.cutscene, GameManager.I().currentState);
+		Assert.Equal("Fabricuter", oven.ovenName.textComponent.text);
+
+		PlayerHands.PressListItem(oven, "panel/list", 0);
+		Assert.Equal(0, InventoryManager.PlayerInv().NumberOfThisItem(sunbell));
+		Assert.True(GameHost.RunUntil(() => InventoryManager.PlayerInv().NumberOfThisItem(syrup) == 1, 600), "nothing was crafted; " + PlayerHands.Why());
+
+		PlayerHands.Run(0.5f);
+		Rewired.ReInput.players.GetPlayer(0).TapButton("cancel");
+		Assert.True(GameHost.RunUntil(() => UI_Oven.instance == null && GameManager.I().InNormalState(), 300), "the station did not close; " + PlayerHands.Why());
+		PlayerHands.AssertNoErrors();
+	}
+}

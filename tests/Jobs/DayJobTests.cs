@@ -1,0 +1,260 @@
+using UnityEngine;
+using Xunit;
+
+// The day's round: the clock runs on the frames, the player sleeps in the bed, the day summary and
+// the herds' summary come up, the next day starts; letters sent on a day arrive in the mailbox.
+public class DayJobTests : GameTest
+{
+	static Rewired.Player Pad() => Rewired.ReInput.players.GetPlayer(0);
+
+	// The player steps up to a scene object, facing it, so the interact key picks it.
+	static void StandBefore(string objectName)
+	{
+		var target = GameObject.Find(objectName);
+		Assert.True(target != null, "no " + objectName + " in the scene");
+		Player.instance.transform.position = target.transform.position + new Vector3(0f, 0f, -1.2f);
+		Player.instance.transform.rotation = Quaternion.identity;
+		GameHost.RunFrames(2);
+	}
+
+	// Walks toward a point the way a player steers with the stick (stick up = away from the camera,
+	// right = the camera's right) until within stop of it, or until a scene change takes control.
+	static void WalkTo(Vector3 point, float stop)
+	{
+		bool there = GameHost.RunUntil(() =>
+		{
+			Vector3 to = point - Player.instance.transform.position;
+			to.y = 0f;
+			if (to.magnitude <= stop || !GameManager.I().InNormalState()) return true;
+			Transform cam = Camera.main.transform;
+			Vector3 right = cam.right; right.y = 0f; right.Normalize();
+			Vector3 fwd = cam.forward; fwd.y = 0f; fwd.Normalize();
+			to.Normalize();
+			Pad().SetAxis("movement_horiz", Vector3.Dot(to, right));
+			Pad().SetAxis("movement_vert", Vector3.Dot(to, fwd));
+			return false;
+		}, 60 * 30);
+		Pad().SetAxis("movement_horiz", 0f);
+		Pad().SetAxis("movement_vert", 0f);
+		Assert.True(there, "did not walk to " + point + "; the player is at " + Player.instance.transform.position + "; " + PlayerHands.Why());
+	}
+
+	static void ArriveIn(SceneTag scene)
+	{
+		bool arrived = GameHost.RunUntil(() => GameManager.I().currentScene == scene && GameManager.I().InNormalState() && Player.instance != null, 60 * 20);
+		Assert.True(arrived, "did not arrive in " + scene + "; " + PlayerHands.Why());
+		PlayerHands.Run(0.5f);
+	}
+
+	// Plays on until the clock reads at least the given time (in-game minutes since midnight).
+	static void PlayUntilClock(int ticks)
+	{
+		bool ok = GameHost.RunUntil(() => GameManager.I().timeOfDayInTicks >= ticks, 60 * 60 * 30);
+		Assert.True(ok, "the clock stopped at " + GameManager.I().timeOfDayInTicks + "; " + PlayerHands.Why());
+	}
+
+	// In the evening the player goes to the bed and agrees to sleep until morning.
+	static void GoToBed()
+	{
+		PlayUntilClock(20 * 60 + 1);
+		StandBefore("bed");
+		PlayerHands.PressKey(KeyCode.Return);
+		var confirm = PlayerHands.WaitForPanel<UI_ConfirmationDialog>();
+		Assert.Equal("Sleep until morning?", confirm.text.text);
+		PlayerHands.Press(confirm, "panel/box/yep");
+	}
+
+	// The night's summaries: the day summary counts up its rows, then the herds; done on both wakes
+	// the player.
+	static void ThroughSummaries()
+	{
+		var summary = PlayerHands.WaitForPanel<UI_DaySummary>(60 * 20);
+		PlayerHands.Run(8f);
+		PlayerHands.Press(summary, "panel/done");
+		var herds = PlayerHands.WaitForPanel<UI_OobletSummary>();
+		PlayerHands.Press(herds, "panel/done");
+		bool awake = GameHost.RunUntil(() => GameManager.I().InNormalState() && UIManager.I().GetOpenPanel<UI_OobletSummary>() == null, 60 * 20);
+		Assert.True(awake, "the player did not wake up; " + PlayerHands.Why());
+	}
+
+	// The first morning with daily challenges the game explains them in three notes; the player
+	// reads each to its end and presses on.
+	static void ReadDailyChallengeNotes()
+	{
+		for (int i = 0; i < 3; i++)
+		{
+			var note = PlayerHands.WaitForPanel<UI_TutorializedText>();
+			Assert.True(GameHost.RunUntil(() => note.scrollingText.IsComplete(), 600), "note " + i + " did not finish");
+			PlayerHands.PressKey(KeyCode.Return);
+		}
+		bool done = GameHost.RunUntil(() => GameManager.I().InNormalState() && UIManager.I().GetOpenPanel<UI_TutorializedText>() == null, 600);
+		Assert.True(done, "the notes stayed; " + PlayerHands.Why());
+		Assert.True(GameManager.I().eventOccured_wishiesSplained);
+	}
+
+	// Job 8: the player looks into the cafe in the morning (the first visit to a town building) and
+	// goes to bed in the evening, sleeping until morning. On the new day at six the day summary
+	// counts the visit and its xp takes the player to level 2; after the level-up and the herds'
+	// summary the player is up with full energy.
+	[Fact]
+	public void SleepUntilMorningAndLevelUp()
+	{
+		GameHost.Boot();
+		PlayerHands.StartNewGame("Tess");
+		var gm = GameManager.I();
+		int day = gm.day;
+
+		PlayerHands.PressKey(KeyCode.Return);
+		ArriveIn(SceneTag.cafe);
+		StandBefore("door_badgetown");
+		PlayerHands.PressKey(KeyCode.Return);
+		ArriveIn(SceneTag.newBadgetown_whitebox);
+		Assert.Equal(1, Stats.Statistics.I().GetCountOfAction_SinceSleep(Stats.ActionType.badgetownBuildingEntered, -1));
+
+		GoToBed();
+		var summary = PlayerHands.WaitForPanel<UI_DaySummary>(60 * 20);
+		Assert.Equal(day + 1, gm.day);
+		Assert.Equal(6 * 60, gm.timeOfDayInTicks);
+		Assert.Equal(GameManager.GameState.cutscene, gm.currentState);
+		Assert.Equal(summary.actionsToCheck.Length, summary.list.uiList.currentSize);
+		PlayerHands.Run(8f);
+		int row = System.Array.IndexOf(summary.actionsToCheck, Stats.ActionType.badgetownBuildingEntered);
+		Transform visits = summary.list.uiList.items[row].transform;
+		Assert.Contains(">1<", visits.GetComponentInChildren<ContainedText>().textComponent.text);
+		Assert.Equal("+ 50 xp", visits.Find("stat/xp").GetComponent<TMPro.TMP_Text>().text);
+		Assert.Equal("2", summary.levelText.text);
+		PlayerHands.Press(summary, "panel/done");
+
+		var levelUp = PlayerHands.WaitForPanel<UI_PlayerLevelUp>();
+		Assert.Equal("you leveled up!", levelUp.fanfareText[0].text);
+		Assert.Equal(3, QuestManager.I().dailyChallenges.Length);
+		PlayerHands.Press(levelUp, "panel/done");
+
+		var herds = PlayerHands.WaitForPanel<UI_OobletSummary>();
+		PlayerHands.Press(herds, "panel/done");
+		bool awake = GameHost.RunUntil(() => gm.InNormalState() && UIManager.I().GetOpenPanel<UI_OobletSummary>() == null, 60 * 20);
+		Assert.True(awake, "the player did not wake up; " + PlayerHands.Why());
+		Assert.Equal(NumberLibrary.PlayerCharacterProperties.EnergyCap(), InventoryManager.I().currentPlayerEnergy);
+		Assert.Equal(0, InventoryManager.I().timeSinceSlept);
+		Assert.Equal(2, InventoryManager.I().PlayerLevel);
+		Assert.Equal(0, InventoryManager.I().playerXP);
+		Assert.Empty(Stats.Statistics.I().loggedActionsSinceSleep);
+		PlayerHands.AssertNoErrors();
+	}
+
+	// Job 7: the clock moves a minute each second of play and stands still while the pause menu is
+	// open; sleeping through midnight starts the next day with yesterday's forecast as its weather.
+	[Fact]
+	public void ClockAndNewDay()
+	{
+		GameHost.Boot();
+		PlayerHands.StartNewGame("Tess");
+		var gm = GameManager.I();
+		int day = gm.day;
+		int start = gm.timeOfDayInTicks;
+
+		PlayerHands.Run(60f);
+		Assert.InRange(gm.timeOfDayInTicks, start + 59, start + 61);
+
+		PlayerHands.PressKey(KeyCode.Escape);
+		PlayerHands.WaitForPanel<UI_PauseMenu>();
+		int paused = gm.timeOfDayInTicks;
+		PlayerHands.Run(20f);
+		Assert.Equal(paused, gm.timeOfDayInTicks);
+		Pad().TapButton("cancel");
+		Assert.True(GameHost.RunUntil(() => UIManager.I().GetOpenPanel<UI_PauseMenu>() == null, 300), "the pause menu stayed open");
+		PlayerHands.Run(10f);
+		Assert.InRange(gm.timeOfDayInTicks, paused + 8, paused + 12);
+
+		Assert.Equal(GameManager.DayTag.sunny, gm.todayTag);
+		var forecast = gm.tomorrowTag;
+		int history = gm.historicalDays.Count;
+		GoToBed();
+		ThroughSummaries();
+		Assert.Equal(day + 1, gm.day);
+		Assert.InRange(gm.timeOfDayInTicks, 6 * 60, 6 * 60 + 2);
+		Assert.Equal(GameManager.DayTag.sunny, gm.yesterdayTag);
+		Assert.True(gm.todayTag == forecast || gm.todayTag == GameManager.DayTag.gleamy, "today is " + gm.todayTag + ", the forecast said " + forecast);
+		Assert.NotEqual(GameManager.DayTag.unknown, gm.tomorrowTag);
+		Assert.Equal(history + 1, gm.historicalDays.Count);
+		Assert.Equal(7, WorldManager.I().tournamentPlayStyles.Length);
+		PlayerHands.AssertNoErrors();
+	}
+
+	// Job 22: the town's letter goes out on the second day and arrives the morning after; at the
+	// glowing mailbox the player reads it and the mailbox is empty again (the letters sent on the
+	// third day come the day after).
+	[Fact]
+	public void ReadMail()
+	{
+		GameHost.Boot();
+		PlayerHands.StartNewGame("Tess");
+		var gm = GameManager.I();
+
+		GoToBed();
+		ThroughSummaries();
+		Assert.Equal(2, gm.day);
+		Assert.Single(InventoryManager.I().mail2);
+		var letter = InventoryManager.I().mail2[0];
+		Assert.Equal(3, letter.deliverOnDay);
+		Assert.False(Object.FindObjectOfType<MailBox>().CanBeInteractedWith());
+		ReadDailyChallengeNotes();
+
+		GoToBed();
+		ThroughSummaries();
+		Assert.Equal(3, gm.day);
+		Assert.True(Object.FindObjectOfType<MailBox>().CanBeInteractedWith(), "no letter in the mailbox");
+
+		StandBefore("mailbox");
+		PlayerHands.PressKey(KeyCode.Return);
+		var mail = PlayerHands.WaitForPanel<UI_MailMessage>();
+		Transform page = mail.defaultMail;
+		Assert.True(page.gameObject.activeSelf);
+		Assert.Equal("To: Tess", page.Find("addressPlayer").GetComponent<TMPro.TMP_Text>().text);
+		Assert.Equal("From: " + StaticNPCData.Get(letter.fromWhom).visualName, page.Find("fromwhom").GetComponent<TMPro.TMP_Text>().text);
+		Assert.Equal(letter.mailTemplate.Message.Replace("[PLAYERNAME]", "Tess"), page.Find("msg").GetComponent<TMPro.TMP_Text>().text);
+		Assert.DoesNotContain(letter, InventoryManager.I().mail2);
+
+		PlayerHands.Press(mail, "panel/done");
+		PlayerHands.Run(0.5f);
+		Assert.True(mail.canClose, "the letter did not finish");
+		PlayerHands.Press(mail, "panel/done");
+		Assert.True(GameHost.RunUntil(() => UIManager.I().GetOpenPanel<UI_MailMessage>() == null, 300), "the letter stayed open");
+		Assert.False(Object.FindObjectOfType<MailBox>().CanBeInteractedWith());
+		PlayerHands.AssertNoErrors();
+	}
+
+	// Job 6: the player walks out of town up the street to the north houses: near it the camera turns
+	// down the street, at its end North Street loads and the player walks in at its entrance; the way
+	// back leads to town.
+	[Fact]
+	public void WalkToNorthStreetAndBack()
+	{
+		GameHost.Boot();
+		PlayerHands.StartNewGame("Tess");
+		var gm = GameManager.I();
+
+		Transform street = GameObject.Find("street_residentialNorth").transform;
+		WalkTo(street.position + new Vector3(0f, 0f, 2f), 0.3f);
+		PlayerHands.Run(0.2f);
+		Assert.Same(street.Find("camTarget"), CameraLerp.instance.cameraTarget);
+		Assert.Equal(GameManager.GameState.normal, gm.currentState);
+
+		WalkTo(street.position, 0.5f);
+		ArriveIn(SceneTag.residential_north);
+		Assert.Equal(SceneTag.newBadgetown_whitebox, gm.sceneTransition._sceneFrom);
+		Assert.Equal("North Street", SceneInfo.Current().sceneVisualName);
+		Assert.Null(GameObject.Find("street_residentialNorth"));
+		Vector3 entrance = SceneData.instance.GetSceneConnection(SceneTag.newBadgetown_whitebox).transform.position;
+		Assert.True(Vector3.Distance(entrance, Player.instance.transform.position) < 3f, "the player is at " + Player.instance.transform.position);
+		Assert.True(WorldManager.I().scenesWeveBeenIn[(int)SceneTag.residential_north]);
+
+		WalkTo(GameObject.Find("street_badgetown").transform.position, 0.5f);
+		ArriveIn(SceneTag.newBadgetown_whitebox);
+		Assert.Equal(SceneTag.residential_north, gm.sceneTransition._sceneFrom);
+		Assert.NotNull(GameObject.Find("street_residentialNorth"));
+		Assert.True(Vector3.Distance(SceneData.instance.GetSceneConnection(SceneTag.residential_north).transform.position, Player.instance.transform.position) < 3f,
+			"the player is at " + Player.instance.transform.position);
+		PlayerHands.AssertNoErrors();
+	}
+}

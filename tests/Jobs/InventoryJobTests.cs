@@ -1,0 +1,140 @@
+using System.Linq;
+using Rewired;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+public class InventoryJobTests : GameTest
+{
+	static Rewired.Player Pad() => ReInput.players.GetPlayer(0);
+
+	static int SlotOf(string itemName) => InventoryManager.PlayerInv().itms.FindIndex(c => !c.IsEmpty() && c.template.name == itemName);
+
+	// The mouse moves over a control: its EventTrigger gets the pointer-enter (the hover selects it).
+	internal static void Hover(GameObject control)
+	{
+		control.GetComponent<EventTrigger>().OnPointerEnter(new PointerEventData(EventSystem.current) { pointerEnter = control });
+		GameHost.RunFrames(2);
+	}
+
+	// A right click where the mouse is.
+	internal static void RightClick() => PlayerHands.PressKey(KeyCode.Mouse1);
+
+	// The button of a list row (a UI_List clone) with the given index.
+	internal static GameObject Row(Component panel, string listPath, int index)
+	{
+		var list = panel.transform.Find(listPath).GetComponent<UI_List>();
+		Assert.True(list.items != null && list.items.Length > index, "list " + listPath + " has no row " + index);
+		return list.items[index].GetComponentInChildren<Button>().gameObject;
+	}
+
+	// Opens the journal on its inventory page (Tab), then opens a cell's context menu by pointing
+	// at it and right-clicking; returns the menu.
+	internal static UI_ContextMenu OpenCellMenu(int slot)
+	{
+		var page = UI_Inventory.instance != null && !UI_Inventory.instance.closing ? UI_Inventory.instance : null;
+		if (page == null)
+		{
+			PlayerHands.PressKey(KeyCode.Tab);
+			page = PlayerHands.WaitForPanel<UI_Inventory>();
+			PlayerHands.Run(0.3f);
+		}
+		Hover(Row(page, "panel/invHolder/inv/grid", slot));
+		RightClick();
+		var menu = PlayerHands.WaitForPanel<UI_ContextMenu>();
+		PlayerHands.Run(0.2f);
+		return menu;
+	}
+
+	internal static string[] MenuLabels(UI_ContextMenu menu) => menu.lbh.uiList.items.Where(i => i.activeSelf)
+		.Select(i => i.transform.Find("label").GetComponent<TMP_Text>().text).ToArray();
+
+	internal static void Choose(UI_ContextMenu menu, string label)
+	{
+		var labels = MenuLabels(menu);
+		int i = System.Array.IndexOf(labels, label);
+		Assert.True(i >= 0, "no '" + label + "' in the menu: " + string.Join(",", labels));
+		PlayerHands.Press(Row(menu, "panel/list", i).GetComponent<Button>());
+		PlayerHands.Run(0.3f);
+	}
+
+	// Job 9: a click on a hotbar cell and the hotbar-up action select slots; in the journal's
+	// inventory page a right click on a cell opens its menu, "drop" puts the stack on the ground and
+	// "delete" (after the yes) removes it.
+	[Fact]
+	public void HotbarInventoryContextMenu()
+	{
+		GameHost.Boot();
+		PlayerHands.StartNewGame("Tess");
+		var inv = InventoryManager.PlayerInv();
+		int sunbell = SlotOf("Sunbell"), cookie = SlotOf("cookie");
+		Assert.True(sunbell >= 0 && cookie >= 0, "starter items: " + string.Join(",", inv.itms.Select(c => c.IsEmpty() ? "-" : c.template.name + "x" + c.amt)));
+		Assert.Equal(2, inv.itms[cookie].amt);
+
+		// The hotbar: click the cookie's cell, then step one slot on with the hotbar-up action.
+		Assert.NotNull(UI_HotBar.instance);
+		PlayerHands.Press(Row(UI_HotBar.instance, "panel/cells", cookie).GetComponent<Button>());
+		GameHost.RunFrames(2);
+		Assert.Equal(cookie, InventoryManager.I().selectedItem);
+		Assert.Same(inv.itms[cookie], InventoryManager.I().SelectedHotbarItem());
+		Assert.True(UI_HotBar.instance.cellsList.items[cookie].GetComponent<UI_HotbarCell>().isSelected);
+		Pad().TapButton("hotbarUp");
+		GameHost.RunFrames(2);
+		Assert.Equal(cookie + 1, InventoryManager.I().selectedItem);
+
+		// The journal opens on the inventory page: name, money, one cell a pocket with its count.
+		PlayerHands.PressKey(KeyCode.Tab);
+		var page = PlayerHands.WaitForPanel<UI_Inventory>();
+		PlayerHands.Run(0.3f);
+		Assert.NotNull(UIManager.I().GetOpenPanel<UI_GrumboireModal>());
+		Assert.Equal("Tess", page.playerName[0].text);
+		Assert.Equal("100 Gummies", page.moneyText.text);
+		var cell = page.invRend.lbh.uiList.items[cookie].transform;
+		Assert.Equal("2", cell.Find("btn/amt_bg/amt").GetComponent<TMP_Text>().text);
+
+		// Right click on the sunbell: delete, drop, cancel; drop it (it lands in front of the player).
+		var menu = OpenCellMenu(sunbell);
+		Assert.Equal("Sunbell", menu.titleText.textComponent.text);
+		Assert.Equal(new[] { "delete", "drop", "cancel" }, MenuLabels(menu));
+		Choose(menu, "drop");
+		Assert.True(inv.itms[sunbell].IsEmpty());
+		Assert.Contains(Object.FindObjectsOfType<NewPhysicsPickup>(), p => p.item != null && p.item.name == "Sunbell");
+		Assert.Null(UIManager.I().GetOpenPanel<UI_ContextMenu>());
+
+		// Right click on the cookies: consume is offered too; delete asks first.
+		menu = OpenCellMenu(cookie);
+		Assert.Equal(new[] { "consume", "delete", "drop", "cancel" }, MenuLabels(menu));
+		Choose(menu, "delete");
+		var confirm = PlayerHands.WaitForPanel<UI_ConfirmationDialog>();
+		Assert.Contains("Cookie", confirm.text.text);
+		PlayerHands.Press(confirm, "panel/box/yep");
+		PlayerHands.Run(0.3f);
+		Assert.True(inv.itms[cookie].IsEmpty());
+		Assert.False(page.invRend.lbh.uiList.items[cookie].transform.Find("btn/amt_bg").gameObject.activeSelf);
+
+		PlayerHands.AssertNoErrors();
+	}
+
+	// Job 8 (food): in the inventory page a right click on the cookies offers "consume"; eating one
+	// takes it from the stack, gives its energy (up to the day's cap) and slots its run-speed effect.
+	[Fact]
+	public void EatFromInventory()
+	{
+		GameHost.Boot();
+		PlayerHands.StartNewGame("Tess");
+		var inv = InventoryManager.PlayerInv();
+		int cookie = SlotOf("cookie");
+		float before = InventoryManager.I().currentPlayerEnergy;
+
+		var menu = OpenCellMenu(cookie);
+		Choose(menu, "consume");
+		Assert.Equal(1, inv.itms[cookie].amt);
+		var effect = InventoryManager.I().playerEffectSlots[(int)HarvestedItem.ItemConsumeEffect.incRunSpeed];
+		Assert.True(effect != null && effect.isNotNull);
+		Assert.Equal(20f, effect.value);
+		Assert.Equal(System.Math.Min(before + 10, NumberLibrary.PlayerEnergySize(true)), InventoryManager.I().currentPlayerEnergy);
+		PlayerHands.AssertNoErrors();
+	}
+}

@@ -1,0 +1,219 @@
+using System.Reflection;
+using Rewired;
+using TMPro;
+using UnityEngine;
+using Xunit;
+
+public class MiscJobTests : GameTest
+{
+	static Rewired.Player Pad() => ReInput.players.GetPlayer(0);
+
+	// Walks up to a point the way a player steers with the stick: each frame the stick points at
+	// it through the camera's view (stick right = camera right, up = camera forward), until the
+	// player is within stop of it; the player ends facing it.
+	internal static void WalkTo(Vector3 point, float stop = 1.5f)
+	{
+		bool there = GameHost.RunUntil(() =>
+		{
+			Vector3 to = point - Player.instance.transform.position;
+			to.y = 0f;
+			if (to.magnitude <= stop) return true;
+			Transform cam = Camera.main.transform;
+			Vector3 right = cam.right; right.y = 0f; right.Normalize();
+			Vector3 fwd = cam.forward; fwd.y = 0f; fwd.Normalize();
+			to.Normalize();
+			Pad().SetAxis("movement_horiz", Vector3.Dot(to, right));
+			Pad().SetAxis("movement_vert", Vector3.Dot(to, fwd));
+			return false;
+		}, 900);
+		Pad().SetAxis("movement_horiz", 0f);
+		Pad().SetAxis("movement_vert", 0f);
+		PlayerHands.Run(0.5f);
+		Assert.True(there, "did not walk to " + point + "; player at " + Player.instance.transform.position + "; " + PlayerHands.Why());
+	}
+
+	static bool DebugMenuShown() => (bool)typeof(DebugGUI).GetField("debugMenuEnabled", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(DebugGUI.instance);
+
+	// Job 40: the back-quote key toggles the developer overlay (the build counts as authorised; its
+	// developer pages stay shut without the developer token file), and the debug box in town opens
+	// its command list.
+	[Fact]
+	public void DeveloperToolsToggleAndDebugBox()
+	{
+		GameHost.Boot();
+		PlayerHands.StartNewGame("Tess");
+
+		Assert.NotNull(DebugGUI.instance);
+		Assert.False(DebugMenuShown());
+		PlayerHands.PressKey(KeyCode.BackQuote);
+		Assert.True(DebugMenuShown());
+		Assert.False(DebugGUI.iAmADev);
+		PlayerHands.PressKey(KeyCode.BackQuote);
+		Assert.False(DebugMenuShown());
+
+		WalkTo(Object.FindObjectOfType<Debugbox>().transform.position);
+		PlayerHands.PressKey(KeyCode.Return);
+		var box = PlayerHands.WaitForPanel<UI_DebugBox>();
+		Assert.Equal(1, box.lbh.uiList.items.Length);
+		Assert.Equal("randomOoblet", box.lbh.uiList.items[0].transform.Find("btn/text").GetComponent<TMP_Text>().text);
+		Assert.NotNull(UIManager.I().GetOpenPanel<UI_GenericModal>());
+
+		BattleHands.Tap("cancel");
+		PlayerHands.Run(1f);
+		Assert.Null(UIManager.I().GetOpenPanel<UI_DebugBox>());
+		PlayerHands.AssertNoErrors();
+	}
+	// Walks to the pond's fishing spot, interacts, picks the first bait and casts; returns the panel
+	// once the catch shows.
+	static UI_Fishing CatchAFish()
+	{
+		WalkTo(Object.FindObjectOfType<FishingSpot>().transform.position);
+		PlayerHands.PressKey(KeyCode.Return);
+		var fishing = PlayerHands.WaitForPanel<UI_Fishing>();
+		Assert.Equal(UI_Fishing.State.chooseBait, fishing.state);
+
+		PlayerHands.PressListItem(fishing, "panel/baits/list", 0);
+		Assert.Equal(UI_Fishing.State.readyToFish, fishing.state);
+		PlayerHands.Run(1f);
+		PlayerHands.Press(fishing, "panel/fishBtnGrp/fish");
+		bool caught = GameHost.RunUntil(() => fishing.state == UI_Fishing.State.showingCatch, 1200);
+		Assert.True(caught, "no catch; state " + fishing.state + "; " + PlayerHands.Why());
+		return fishing;
+	}
+
+	// Job 12: walk to the pond's fishing spot, interact, choose the bait the player starts with, cast:
+	// a minnow lands in the pockets, the bait is used up and the catch is logged.
+	[Fact]
+	public void FishingWithBait()
+	{
+		GameHost.Boot();
+		PlayerHands.StartNewGame("Tess");
+		var bait = ItemLibrary.Get().baits[0];
+		Assert.Equal(1, InventoryManager.PlayerInv().NumberOfThisItem(bait));
+
+		var fishing = CatchAFish();
+		var minnow = RandomizationHelperLibrary.Get().lowQualityBait.items[0] as CollectableItem;
+		Assert.Equal(1, InventoryManager.PlayerInv().NumberOfThisItem(minnow));
+		Assert.Equal(0, InventoryManager.PlayerInv().NumberOfThisItem(bait));
+		Assert.Equal("Minnow", fishing.itemName[0].text);
+		Assert.Equal(1, Stats.Statistics.I().GetCountOfAction(Stats.ActionType.fish));
+
+		// Out of bait: cancel leaves the spot.
+		PlayerHands.Run(1f);
+		BattleHands.Tap("cancel");
+		PlayerHands.Run(1f);
+		Assert.Null(UIManager.I().GetOpenPanel<UI_Fishing>());
+		PlayerHands.AssertNoErrors();
+	}
+	// The journal opens on the pockets; the player pages (right/left arrow) the short way round to
+	// the badges. Returns the angler's row there.
+	static Transform BadgeRowInJournal()
+	{
+		PlayerHands.PressKey(KeyCode.Tab);
+		PlayerHands.WaitForPanel<UI_Inventory>();
+		var pages = System.Array.ConvertAll(UILibrary.Get().grumboirePages, p => p);
+		int n = pages.Length;
+		int steps = ((System.Array.IndexOf(pages, UILibrary.GrumboirePage.badges) - System.Array.IndexOf(pages, UILibrary.GrumboirePage.inventory)) % n + n) % n;
+		bool right = steps <= n - steps;
+		for (int i = 0; i < (right ? steps : n - steps); i++)
+		{
+			PlayerHands.PressKey(right ? KeyCode.RightArrow : KeyCode.LeftArrow);
+			PlayerHands.Run(0.3f);
+		}
+		var page = PlayerHands.WaitForPanel<UI_GrumboireBadges>();
+		var rows = page.badgesLbh.uiList.items;
+		Assert.Single(rows);
+		return rows[0].transform;
+	}
+
+	// Jobs 34/35: catching a fish logs the statistic, which earns the angler badge: the alert comes
+	// and the journal's badge page shows it achieved (meter gone, awaiting delivery); then the
+	// courier ooblet walks up with a letter and the badge, and the page shows the badge got.
+	[Fact]
+	public void CatchingAFishEarnsABadge()
+	{
+		GameHost.Boot();
+		PlayerHands.StartNewGame("Tess");
+		var angler = Badges.BadgeTag.collectingII;
+		Assert.False(Badges.BadgeManager.I().BadgeIsAchieved(angler));
+
+		CatchAFish();
+		Assert.Equal(1, Stats.Statistics.I().GetCountOfAction(Stats.ActionType.fish));
+		Assert.Equal(1, Stats.Statistics.I().GetCountOfAction_SinceSleep(Stats.ActionType.fish));
+		Assert.True(Badges.BadgeManager.I().BadgeIsAchieved(angler));
+		Assert.False(Badges.BadgeManager.I().BadgeIsGot(angler));
+		Assert.Contains(UIManager.I().alertQueue, a => a.msg.Contains("new badge"));
+		PlayerHands.Run(1f);
+		BattleHands.Tap("cancel");
+		PlayerHands.Run(0.5f);
+
+		var row = BadgeRowInJournal();
+		Assert.False(row.Find("meter").gameObject.activeSelf);
+		Assert.True(row.Find("slot").gameObject.activeSelf);
+		Assert.False(row.Find("badge").gameObject.activeSelf);
+		PlayerHands.PressKey(KeyCode.Tab);
+		Assert.True(GameHost.RunUntil(() => UIManager.I().GetOpenPanel<UI_GrumboireModal>() == null, 300), "the journal stayed open");
+
+		// The courier comes once the player is free: a letter first (done skips the typing, then
+		// closes it), then the badge itself.
+		var letter = PlayerHands.WaitForPanel<UI_MailMessage>(2400);
+		Assert.NotNull(DeliveryOoblet.instance);
+		GameHost.RunUntil(() => { if (UI_MailMessage.instance != null && !letter.closing) PlayerHands.Press(letter, "panel/done"); return UI_MailMessage.instance == null; }, 600);
+		Assert.Null(UI_MailMessage.instance);
+		var get = PlayerHands.WaitForPanel<UI_JunkGet_Simple>();
+		Assert.True(Badges.BadgeManager.I().BadgeIsGot(angler));
+		PlayerHands.Press(get, "panel/get");
+		bool back = GameHost.RunUntil(() => UI_JunkGet_Simple.ClosedOrClosing() && GameManager.I().InNormalState(), 600);
+		Assert.True(back, "the badge hand-over did not finish; " + PlayerHands.Why());
+		PlayerHands.Run(1f);
+		Assert.Equal(1, Stats.Statistics.I().GetCountOfAction(Stats.ActionType.earnedAnyBadge));
+
+		row = BadgeRowInJournal();
+		Assert.True(row.Find("badge").gameObject.activeSelf);
+		Assert.False(row.Find("slot").gameObject.activeSelf);
+		PlayerHands.AssertNoErrors();
+	}
+
+	// Job 13: walk to the rock face, interact to take up the pickaxe, swing (click) until pieces
+	// drop, and walk over them: nurnies in the pockets, energy spent, the swing logged; cancel
+	// leaves mining.
+	[Fact]
+	public void MiningGivesResources()
+	{
+		GameHost.Boot();
+		PlayerHands.StartNewGame("Tess");
+		var nurny = RandomizationHelperLibrary.Get().resources_nurnyMine.items[0] as CollectableItem;
+		int had = InventoryManager.PlayerInv().NumberOfThisItem(nurny);
+		float energy = InventoryManager.I().currentPlayerEnergy;
+
+		var rock = Object.FindObjectOfType<Pickaxe_Interactor>();
+		WalkTo(rock.transform.position);
+		PlayerHands.PressKey(KeyCode.Return);
+		PlayerHands.WaitForPanel<UI_MiningUI>();
+		Assert.Equal(GameManager.GameState.cutscene_noFrame, GameManager.I().currentState);
+		Assert.NotNull(UI_EnergyHUD.instance);
+		PlayerHands.Run(1.2f);
+
+		PlayerHands.PressKey(KeyCode.Mouse0);
+		bool swung = GameHost.RunUntil(() => Stats.Statistics.I().GetCountOfAction(Stats.ActionType.mine) == 1, 300);
+		Assert.True(swung, "no swing landed; " + PlayerHands.Why());
+		Assert.Equal(energy - Pickaxe.energyCost, InventoryManager.I().currentPlayerEnergy);
+
+		BattleHands.Tap("cancel");
+		PlayerHands.Run(1f);
+		Assert.Null(UIManager.I().GetOpenPanel<UI_MiningUI>());
+		Assert.True(GameManager.I().InNormalState());
+
+		// The pieces lie where they dropped; walking onto one picks it up. The first nurny ever
+		// found is shown on the item-get panel and goes into the pockets when taken.
+		var piece = Object.FindObjectOfType<NewPhysicsPickup>();
+		Assert.Same(nurny, piece.item);
+		WalkTo(piece.transform.position, 0.3f);
+		var get = PlayerHands.WaitForPanel<UI_JunkGet_Simple>();
+		PlayerHands.Press(get, "panel/get");
+		bool got = GameHost.RunUntil(() => InventoryManager.PlayerInv().NumberOfThisItem(nurny) > had, 600);
+		Assert.True(got, "no nurny picked up; " + PlayerHands.Why());
+		Assert.Equal(1, Stats.Statistics.I().GetCountOfAction(Stats.ActionType.forageableCollected));
+		PlayerHands.AssertNoErrors();
+	}
+}

@@ -1,0 +1,51 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using Xunit.Abstractions;
+
+// Job 23: the club starter the new game gives is the party; in the journal's ooblets page the
+// player chooses it, pets it, and sends it home.
+public class OobletPartyJobTests : GameTest
+{
+	readonly ITestOutputHelper log;
+	public OobletPartyJobTests(ITestOutputHelper log) { this.log = log; }
+
+	[Fact]
+	public void StarterIsPettedAndSentHomeFromJournal()
+	{
+		GameHost.Boot();
+		PlayerHands.StartNewGame("Tess");
+		var starter = OobletManager.I().playerOoblets[0].stats;
+		Assert.Equal(OobletStats.Status.following, starter.status);
+		Assert.Single(OobletManager.I().GetCurrentFollowBabies());
+
+		// The journal opens on the inventory; the page before it (wrapping round) is the ooblets page.
+		PlayerHands.PressKey(KeyCode.Tab);
+		PlayerHands.WaitForPanel<UI_GrumboireModal>();
+		PlayerHands.WaitForPanel<UI_Inventory>();
+		BattleHands.Tap("hotbarDown");
+		var page = PlayerHands.WaitForPanel<UI_GrumboireNewOoblets>();
+		PlayerHands.PressListItem(page, "panel/lists/content/follow/list", 0);
+		PlayerHands.Run(0.5f);
+		Assert.True(page.oobletInfo.IsFocussed());
+		Assert.Equal("lvl 1", page.oobletInfo.oobletLevel.text);
+
+		// Pet: the journal closes for the petting cutscene, then opens again on the chosen ooblet.
+		PlayerHands.Press(page, "panel/info/menu/pet");
+		Assert.True(GameHost.RunUntil(() => GameManager.I().currentState == GameManager.GameState.cutscene, 300), "no petting cutscene");
+		Assert.True(GameHost.RunUntil(() => GameManager.I().InNormalState(), 1200), "the petting did not end");
+		page = PlayerHands.WaitForPanel<UI_GrumboireNewOoblets>(1200);
+		PlayerHands.Run(0.5f);
+		Assert.True(page.oobletInfo.IsFocussed());
+
+		// Send home: the starter stops following and is listed at home.
+		PlayerHands.Press(page, "panel/info/menu/sendHome");
+		PlayerHands.Run(0.5f);
+		Assert.Equal(OobletStats.Status.atHome, starter.status);
+		Assert.Empty(OobletManager.I().GetCurrentFollowBabies());
+		Assert.Contains(starter, OobletManager.I().GetHomeBuddies_Stats());
+		var homeList = page.transform.Find("panel/lists/content/home/list").GetComponent<UI_List>();
+		Assert.Equal("at home", homeList.items[0].transform.Find("btn/status/n").GetComponent<TMPro.TMP_Text>().text);
+		PlayerHands.AssertNoErrors();
+	}
+}

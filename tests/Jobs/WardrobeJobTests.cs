@@ -1,0 +1,92 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class WardrobeJobTests : GameTest
+{
+	// Job 20 (wardrobe): the inventory page's clothing button opens the wardrobe; clicking the
+	// scarf wears it (listed as worn, checked), clicking it in the worn list takes it off.
+	[Fact]
+	public void WearAndTakeOffFromWardrobe()
+	{
+		GameHost.Boot();
+		PlayerHands.StartNewGame("Tess");
+		var scarf = InventoryManager.I().clothingInventory.Single(w => w.name == "scarf");
+		Assert.Empty(InventoryManager.I().wornItems ?? new System.Collections.Generic.List<WearableItem>());
+
+		PlayerHands.PressKey(KeyCode.Tab);
+		var page = PlayerHands.WaitForPanel<UI_Inventory>();
+		PlayerHands.Run(0.3f);
+		PlayerHands.Press(page, "panel/clothingBtnGrp/clothing");
+		var wardrobe = PlayerHands.WaitForPanel<UI_Wardrobe>();
+		PlayerHands.Run(0.3f);
+		Assert.Null(UIManager.I().GetOpenPanel<UI_Inventory>());
+		Assert.Same(scarf, wardrobe.wardrobe.Single());
+
+		PlayerHands.Press(InventoryJobTests.Row(wardrobe, "panel/wardrobe", 0).GetComponent<Button>());
+		PlayerHands.Run(0.3f);
+		Assert.Contains(scarf, InventoryManager.I().wornItems);
+		Assert.True(wardrobe.wardrobeLbh.uiList.items[0].transform.Find("check").gameObject.activeSelf);
+		Assert.Equal(1, wardrobe.wornItemsLbh.uiList.items.Count(i => i.activeSelf));
+
+		PlayerHands.Press(InventoryJobTests.Row(wardrobe, "panel/worn/list", 0).GetComponent<Button>());
+		PlayerHands.Run(0.3f);
+		Assert.DoesNotContain(scarf, InventoryManager.I().wornItems);
+		Assert.False(wardrobe.wardrobeLbh.uiList.items[0].transform.Find("check").gameObject.activeSelf);
+		Assert.Contains(scarf, InventoryManager.I().clothingInventory);
+		PlayerHands.AssertNoErrors();
+	}
+}
+
+public class SalonJobTests : GameTest
+{
+	static Rewired.Player Pad() => Rewired.ReInput.players.GetPlayer(0);
+
+	// Job 20 (hair salon): the player walks to the salon chair south of the entrance and uses it;
+	// the hair chooser lists the current hairdo and the salon's; pointing at the new one tries it
+	// on, clicking it asks to buy it, yes pays; after the spray the player stands up with it.
+	[Fact]
+	public void BuyNewHairAtSalon()
+	{
+		GameHost.Boot();
+		PlayerHands.StartNewGame("Tess");
+		var oldHair = InventoryManager.I().hair;
+		int money = InventoryManager.I().money;
+
+		Pad().SetAxis("movement_horiz", 0.71f);
+		Pad().SetAxis("movement_vert", -0.71f);
+		bool there = GameHost.RunUntil(() => Player.instance.transform.position.z <= -9.6f, 600);
+		Pad().SetAxis("movement_horiz", 0f);
+		Pad().SetAxis("movement_vert", 0f);
+		PlayerHands.Run(0.3f);
+		Assert.True(there, "did not walk to the chair; player at " + Player.instance.transform.position);
+		PlayerHands.PressKey(KeyCode.Return);
+
+		var chooser = PlayerHands.WaitForPanel<UI_HairChooser_New>();
+		PlayerHands.Run(0.3f);
+		Assert.Equal(GameManager.GameState.cutscene, GameManager.I().currentState);
+		var rows = chooser.hairList.uiList.items.Where(i => i.activeSelf).ToArray();
+		Assert.Equal(2, rows.Length);
+		Assert.False(rows[1].transform.Find("btn/owned").gameObject.activeSelf);
+		string price = rows[1].transform.Find("btn/price/priceText").GetComponent<TMPro.TMP_Text>().text;
+
+		InventoryJobTests.Hover(rows[1].transform.Find("btn").gameObject);
+		Assert.Equal("Curls", InventoryManager.I().hair.name);
+		PlayerHands.Press(rows[1].transform.Find("btn").GetComponent<Button>());
+		var confirm = PlayerHands.WaitForPanel<UI_ConfirmationDialog>();
+		Assert.Contains(price + " gummies", confirm.text.text);
+		PlayerHands.Press(confirm, "panel/box/yep");
+
+		bool done = GameHost.RunUntil(() => UI_HairChooser_New.instance == null && GameManager.I().InNormalState(), 1200);
+		Assert.True(done, "still in the salon; " + PlayerHands.Why());
+		Assert.Equal(money - int.Parse(price), InventoryManager.I().money);
+		Assert.Equal("Curls", InventoryManager.I().hair.name);
+		Assert.NotSame(oldHair, InventoryManager.I().hair);
+		Assert.True(Stats.Statistics.I().PlayerHasOwnedThis(InventoryManager.I().hair));
+		// The player gets up at the chair's stand hook.
+		var stand = GameObject.Find("salonChair").GetComponent<HairLauncher>().standHook.position;
+		Assert.True(GameHost.RunUntil(() => Vector3.Distance(stand, Player.instance.transform.position) < 0.3f, 120), "player at " + Player.instance.transform.position);
+		PlayerHands.AssertNoErrors();
+	}
+}

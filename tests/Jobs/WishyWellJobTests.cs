@@ -1,0 +1,39 @@
+using TMPro;
+using UnityEngine;
+using Xunit;
+
+public class WishyWellJobTests : GameTest
+{
+	// Job 19: at the wishy well the player sees the wishes zowies can buy and their own zowies; a
+	// new player has none, so choosing the wish is refused and nothing is granted; cancel leaves.
+	[Fact]
+	public void WishesNeedZowies()
+	{
+		GameHost.Boot();
+		PlayerHands.StartNewGame("Tess");
+
+		var well = Object.FindObjectOfType<WishyWellInteractor>().transform.position;
+		Player.instance.Teleport(well - Vector3.forward * 1.5f, Quaternion.LookRotation(Vector3.forward));
+		PlayerHands.Run(0.2f);
+		PlayerHands.PressKey(KeyCode.Return);
+		var wishes = PlayerHands.WaitForPanel<UI_SparkleSpend>();
+
+		Assert.Equal("0 " + ItemLibrary.Get().zowie.DisplayName(), wishes.zowiesText.text);
+		var rows = wishes.rewardlbh.uiList.items;
+		Assert.Single(rows);
+		Assert.Equal("Cupcake", rows[0].transform.Find("btn/itemName1").GetComponent<TMP_Text>().text);
+		Assert.Equal("5 " + ItemLibrary.Get().zowie.DisplayName(), rows[0].transform.Find("btn/cost").GetComponentInChildren<TMP_Text>().text);
+
+		var cupcake = FullItemLibrary.Get().GetItem("Cupcake");
+		PlayerHands.PressListItem(wishes, "panel/scroll/list", 0);
+		var tip = PlayerHands.WaitForPanel<UI_ErrorTip>();
+		Assert.Equal("You don't have enough " + ItemLibrary.Get().zowie.DisplayName() + "!", tip.textContainer.textComponent.text);
+		Assert.Equal(0, InventoryManager.PlayerInv().NumberOfThisItem(cupcake));
+		Assert.Null(UIManager.I().GetOpenPanel<UI_ConfirmationDialog>());
+
+		PlayerHands.Run(0.5f);
+		Rewired.ReInput.players.GetPlayer(0).TapButton("cancel");
+		Assert.True(GameHost.RunUntil(() => UI_SparkleSpend.instance == null, 300), "the well did not close; " + PlayerHands.Why());
+		PlayerHands.AssertNoErrors();
+	}
+}
