@@ -1,4 +1,4 @@
-// The root objects the developer tools, fishing, mining, badge, coop and wildlands jobs find in their scenes.
+// The root objects the developer tools, fishing, mining and badge jobs find in their scenes.
 using UnityEngine;
 
 public static partial class GameHost
@@ -12,7 +12,7 @@ public static partial class GameHost
 		dbg.SetActive(true);
 	}
 
-	// Badgetown, east of where the player walks in: the debug box.
+	// Badgetown, east of where the player walks in: the debug box, then the fishing and mining spots.
 	static void BadgetownMisc()
 	{
 		var box = Inactive("debugbox");

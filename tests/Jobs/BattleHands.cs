@@ -39,8 +39,14 @@ public static class BattleHands
 	{
 		var herder = Herd().GetChallenger();
 		Assert.NotNull(herder);
-		WalkUpTo(herder.transform);
-		Assert.True(GameHost.RunUntil(() => herder.currentState == SimpleHerder.State.happyToSeePlayer, 300), "the herd did not notice the player");
+		// (Walks up again if the player was still being moved when it first got there.)
+		bool noticed = false;
+		for (int i = 0; i < 6 && !noticed; i++)
+		{
+			WalkUpTo(herder.transform);
+			noticed = GameHost.RunUntil(() => herder.currentState == SimpleHerder.State.happyToSeePlayer, 120);
+		}
+		Assert.True(noticed, "the herd did not notice the player; state " + GameManager.I().currentState + " herder " + herder.currentState + " at " + herder.transform.position + " player " + Player.instance.transform.position + " modal " + UIManager.I().modalOpen);
 		PlayerHands.Run(1f);
 		Face(herder.transform);
 		Tap("confirm");

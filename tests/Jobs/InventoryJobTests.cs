@@ -137,4 +137,36 @@ public class InventoryJobTests : GameTest
 		Assert.Equal(System.Math.Min(before + 10, NumberLibrary.PlayerEnergySize(true)), InventoryManager.I().currentPlayerEnergy);
 		PlayerHands.AssertNoErrors();
 	}
+
+	// Job 8 (potions): a right click on the grow potion offers "use"; the ooblet picker lists the
+	// ooblet following the player; choosing it and saying yes uses the potion on it (one size
+	// bigger), and after the little scene the journal comes back.
+	[Fact]
+	public void UsePotionOnFollowingOoblet()
+	{
+		GameHost.Boot();
+		PlayerHands.StartNewGame("Tess");
+		var inv = InventoryManager.PlayerInv();
+		int potion = SlotOf("growPotion");
+		var ooblet = OobletManager.I().GetCurrentFollowBabies_Stats().Single();
+		int size = ooblet.embiggened_state;
+
+		var menu = OpenCellMenu(potion);
+		Assert.Equal(new[] { "use", "delete", "drop", "cancel" }, MenuLabels(menu));
+		Choose(menu, "use");
+		var picker = PlayerHands.WaitForPanel<UI_GenericOobletList>();
+		PlayerHands.Run(0.3f);
+		var row = Row(picker, "panel/lists/content/follow/list", 0);
+		Assert.Equal(ooblet.nickName, row.transform.Find("oobletName/GameObject/name").GetComponent<TMP_Text>().text);
+		PlayerHands.Press(row.GetComponent<Button>());
+		var confirm = PlayerHands.WaitForPanel<UI_ConfirmationDialog>();
+		Assert.Contains(ooblet.nickName, confirm.text.text);
+		PlayerHands.Press(confirm, "panel/box/yep");
+
+		Assert.Equal(size + 1, ooblet.embiggened_state);
+		Assert.True(inv.itms[potion].IsEmpty());
+		bool back = GameHost.RunUntil(() => GameManager.I().InNormalState() && UI_Inventory.instance != null && !UI_Inventory.instance.closing && !UI_Inventory.instance.opening, 900);
+		Assert.True(back, "the journal did not come back; " + PlayerHands.Why());
+		PlayerHands.AssertNoErrors();
+	}
 }

@@ -105,13 +105,26 @@ public class MiscJobTests : GameTest
 		Assert.Null(UIManager.I().GetOpenPanel<UI_Fishing>());
 		PlayerHands.AssertNoErrors();
 	}
-	// The journal opens on the pockets; the player pages (right/left arrow) the short way round to
-	// the badges. Returns the angler's row there.
+
+	// The journal opens on the page last read (the pockets at first); from the pockets the player
+	// pages (right/left arrow) the short way round to the badges. Returns the angler's row there.
 	static Transform BadgeRowInJournal()
 	{
 		PlayerHands.PressKey(KeyCode.Tab);
+		PlayerHands.WaitForPanel<UI_GrumboireModal>();
+		PlayerHands.Run(0.3f);
+		if (UIManager.I().GetOpenPanel<UI_GrumboireBadges>() == null)
+			TurnToBadges();
+		var page = PlayerHands.WaitForPanel<UI_GrumboireBadges>();
+		var rows = page.badgesLbh.uiList.items;
+		Assert.Single(rows);
+		return rows[0].transform;
+	}
+
+	static void TurnToBadges()
+	{
 		PlayerHands.WaitForPanel<UI_Inventory>();
-		var pages = System.Array.ConvertAll(UILibrary.Get().grumboirePages, p => p);
+		var pages = UILibrary.Get().grumboirePages;
 		int n = pages.Length;
 		int steps = ((System.Array.IndexOf(pages, UILibrary.GrumboirePage.badges) - System.Array.IndexOf(pages, UILibrary.GrumboirePage.inventory)) % n + n) % n;
 		bool right = steps <= n - steps;
@@ -120,10 +133,6 @@ public class MiscJobTests : GameTest
 			PlayerHands.PressKey(right ? KeyCode.RightArrow : KeyCode.LeftArrow);
 			PlayerHands.Run(0.3f);
 		}
-		var page = PlayerHands.WaitForPanel<UI_GrumboireBadges>();
-		var rows = page.badgesLbh.uiList.items;
-		Assert.Single(rows);
-		return rows[0].transform;
 	}
 
 	// Jobs 34/35: catching a fish logs the statistic, which earns the angler badge: the alert comes
@@ -159,7 +168,7 @@ public class MiscJobTests : GameTest
 		var letter = PlayerHands.WaitForPanel<UI_MailMessage>(2400);
 		Assert.NotNull(DeliveryOoblet.instance);
 		GameHost.RunUntil(() => { if (UI_MailMessage.instance != null && !letter.closing) PlayerHands.Press(letter, "panel/done"); return UI_MailMessage.instance == null; }, 600);
-		Assert.Null(UI_MailMessage.instance);
+		Assert.True(UI_MailMessage.instance == null, "letter still open: closing " + letter.closing + " canClose " + letter.canClose + " state " + GameManager.I().currentState + "; " + PlayerHands.Why());
 		var get = PlayerHands.WaitForPanel<UI_JunkGet_Simple>();
 		Assert.True(Badges.BadgeManager.I().BadgeIsGot(angler));
 		PlayerHands.Press(get, "panel/get");
