@@ -1,15 +1,11 @@
 using System.Linq;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 
 // Job 23: the club starter the new game gives is the party; in the journal's ooblets page the
 // player chooses it, pets it, and sends it home.
 public class OobletPartyJobTests : GameTest
 {
-	readonly ITestOutputHelper log;
-	public OobletPartyJobTests(ITestOutputHelper log) { this.log = log; }
-
 	[Fact]
 	public void StarterIsPettedAndSentHomeFromJournal()
 	{

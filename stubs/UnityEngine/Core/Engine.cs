@@ -48,6 +48,7 @@ namespace UnityEngine
             ExceptionCount = 0; LastException = null;
             Input.Reset();
             AssetLoader.Clear();
+            Random.InitState(0);
         }
 
         public static void RequestQuit() => QuitRequested = true;
