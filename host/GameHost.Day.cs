@@ -7,8 +7,7 @@ public static partial class GameHost
 	// lies down on, wakes up at and stands at afterwards, and the mailbox.
 	static void BadgetownDay()
 	{
-		var bed = Inactive("bed");
-		bed.transform.position = new Vector3(-5f, 0f, -12f);
+		var bed = Inactive("bed", new Vector3(-5f, 0f, -12f));
 		var sleeper = AddSceneComponent<SleeperBed>(bed);
 		var hook = new SleeperBed.SleepHook();
 		hook.sleepHook = Child(bed, "sleepHook").transform;
@@ -17,16 +16,13 @@ public static partial class GameHost
 		hook.finalPositionHook = Child(bed, "finalPositionHook").transform;
 		hook.finalPositionHook.localPosition = new Vector3(0f, 0f, -1.2f);
 		sleeper.hooks = new[] { hook };
-		AddSceneComponent<Interactable>(bed).interactor = sleeper;
-		bed.SetActive(true);
+		Interactive(bed, sleeper);
 
 		// The player's mailbox, beside the bed: it glows (animation and sparkles) while a letter waits.
-		var box = Inactive("mailbox");
-		box.transform.position = new Vector3(1f, 0f, -14f);
+		var box = Inactive("mailbox", new Vector3(1f, 0f, -14f));
 		var mailBox = AddSceneComponent<MailBox>(box);
 		mailBox.animationComponent = box.AddComponent<Animation>();
-		AddSceneComponent<Interactable>(box).interactor = mailBox;
-		box.SetActive(true);
+		Interactive(box, mailBox);
 	}
 
 	// Badgetown, south-east: the street up to the north houses (walking near it turns the camera
@@ -50,8 +46,7 @@ public static partial class GameHost
 	// at its end switches the scene.
 	static void AreaTrail(string name, Vector3 at, SceneTag to)
 	{
-		var trail = Inactive(name);
-		trail.transform.position = at;
+		var trail = Inactive(name, at);
 		var trigger = AddSceneComponent<AreaTriggerToScene3>(trail);
 		var near = Child(trail, "indicationRadius");
 		near.transform.localScale = Vector3.one * 6f;
@@ -68,15 +63,6 @@ public static partial class GameHost
 	// The cafe: the door back out to town, behind where the player walks in.
 	static void CafeDay()
 	{
-		var door = Inactive("door_badgetown");
-		door.transform.position = new Vector3(0f, 0f, -5.5f);
-		var toScene = AddSceneComponent<DoorToScene>(door);
-		toScene.leadsToScene = SceneTag.newBadgetown_whitebox;
-		toScene.doors = new Door[0];
-		toScene.enterFromHere = Child(door, "enterFromHere").transform;
-		toScene.goIntoHere = Child(door, "goIntoHere").transform;
-		toScene.goIntoHere.localPosition = new Vector3(0f, 0f, -1f);
-		AddSceneComponent<Interactable>(door).interactor = toScene;
-		door.SetActive(true);
+		SceneDoor("door_badgetown", new Vector3(0f, 0f, -5.5f), SceneTag.newBadgetown_whitebox, new Vector3(0f, 0f, -1f));
 	}
 }

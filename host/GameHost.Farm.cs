@@ -7,13 +7,18 @@ public static partial class GameHost
 	// and on through it loads the farm.
 	static void BadgetownFarmPath()
 	{
-		var path = Inactive("farmPath");
-		path.transform.position = new Vector3(-8f, 0f, -5f);
+		PathToScene("farmPath", new Vector3(-8f, 0f, -5f), 3f, SceneTag.playerFarm);
+	}
+
+	// A way into another scene: walking into its radius (of the given size) and on through it loads the scene.
+	static void PathToScene(string name, Vector3 at, float radiusSize, SceneTag to)
+	{
+		var path = Inactive(name, at);
 		var trigger = AddSceneComponent<AreaTriggerToScene2>(path);
 		var radius = Child(path, "radius");
-		radius.transform.localScale = new Vector3(3f, 3f, 3f);
+		radius.transform.localScale = Vector3.one * radiusSize;
 		trigger.radii = new[] { radius.transform };
-		trigger.leadsToScene = SceneTag.playerFarm;
+		trigger.leadsToScene = to;
 		trigger.playerArrivesInsideTrigger = false;
 		trigger.distanceToTrigger = 1f;
 		path.SetActive(true);
@@ -34,24 +39,19 @@ public static partial class GameHost
 	{
 		foreach (var p in SceneDataLibrary.Get().farmTiles_0)
 		{
-			var tile = Inactive("tile_" + p.x + "_" + p.z);
-			tile.transform.position = p;
-			var interactor = AddSceneComponent<TileInteractor>(tile);
-			AddSceneComponent<Interactable>(tile).interactor = interactor;
-			tile.SetActive(true);
+			var tile = Inactive("tile_" + p.x + "_" + p.z, p);
+			Interactive(tile, AddSceneComponent<TileInteractor>(tile));
 		}
 
 		// Where WorldItemManager renders the player's house on the farm.
 		new GameObject("playerHouseHook").transform.position = new Vector3(-5f, 0f, 3f);
 
-		var hose = Inactive("waterHose");
-		hose.transform.position = new Vector3(1f, 0f, -2f);
+		var hose = Inactive("waterHose", new Vector3(1f, 0f, -2f));
 		var waterHose = AddSceneComponent<WaterHose>(hose);
 		waterHose.sys = Child(hose, "particles").AddComponent<ParticleSystem>();
 		var hook = Child(hose, "playerHook");
 		hook.transform.position = new Vector3(1f, 0f, -2.8f);
 		waterHose.playerHook = hook.transform;
-		AddSceneComponent<Interactable>(hose).interactor = waterHose;
-		hose.SetActive(true);
+		Interactive(hose, waterHose);
 	}
 }

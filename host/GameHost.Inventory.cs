@@ -7,32 +7,21 @@ public static partial class GameHost
 	// the camera looks at its camera hook and the player stands up at its stand hook).
 	static void BadgetownInventory()
 	{
-		var chair = Inactive("salonChair");
-		chair.transform.position = new Vector3(0f, 0f, -11f);
+		var chair = Inactive("salonChair", new Vector3(0f, 0f, -11f));
 		var launcher = AddSceneComponent<HairLauncher>(chair);
 		launcher.sitHook = Child(chair, "sitHook").transform;
 		launcher.cameraHook = Child(chair, "cameraHook").transform;
 		launcher.cameraHook.localPosition = new Vector3(0f, 1.5f, 2f);
 		launcher.standHook = Child(chair, "standHook").transform;
 		launcher.standHook.localPosition = new Vector3(0f, 0f, 1.2f);
-		AddSceneComponent<Interactable>(chair).interactor = launcher;
-		chair.SetActive(true);
+		Interactive(chair, launcher);
 	}
 
 	// The farm: the player's house door (rendered at the farm's house hook): walking into it loads
 	// the house.
 	static void PlayerFarmHouseDoor()
 	{
-		var door = Inactive("houseDoor");
-		door.transform.position = new Vector3(-5f, 0f, 1f);
-		var trigger = AddSceneComponent<AreaTriggerToScene2>(door);
-		var radius = Child(door, "radius");
-		radius.transform.localScale = new Vector3(1.5f, 1.5f, 1.5f);
-		trigger.radii = new[] { radius.transform };
-		trigger.leadsToScene = SceneTag.playerHouse;
-		trigger.playerArrivesInsideTrigger = false;
-		trigger.distanceToTrigger = 1f;
-		door.SetActive(true);
+		PathToScene("houseDoor", new Vector3(-5f, 0f, 1f), 1.5f, SceneTag.playerHouse);
 	}
 
 	// The player's house: camera rig, scene data with the entrance by the door (south wall) and the

@@ -15,11 +15,8 @@ public static partial class GameHost
 	// Badgetown, east of where the player walks in: the debug box, then the fishing and mining spots.
 	static void BadgetownMisc()
 	{
-		var box = Inactive("debugbox");
-		box.transform.position = new Vector3(5f, 0f, -8f);
-		var debugbox = AddSceneComponent<Debugbox>(box);
-		AddSceneComponent<Interactable>(box).interactor = debugbox;
-		box.SetActive(true);
+		var box = Inactive("debugbox", new Vector3(5f, 0f, -8f));
+		Interactive(box, AddSceneComponent<Debugbox>(box));
 
 		BadgetownFishing();
 		BadgetownMiningSpot();
@@ -29,8 +26,7 @@ public static partial class GameHost
 	// in it, the hook the miner stands on, where the loose pieces drop and where the dust rises.
 	static void BadgetownMiningSpot()
 	{
-		var rock = Inactive("miningSpot");
-		rock.transform.position = new Vector3(-5f, 0f, -10f);
+		var rock = Inactive("miningSpot", new Vector3(-5f, 0f, -10f));
 		var mine = AddSceneComponent<Pickaxe_Interactor>(rock);
 		mine.pickaxePrefab = Resources.Load<GameObject>("World/Mining/Pickaxe");
 		var hook = Child(rock, "playerHook");
@@ -41,27 +37,23 @@ public static partial class GameHost
 		mine.dropPosition = Child(rock, "dropPosition").transform;
 		mine.dropPosition.position = new Vector3(-5f, 0f, -9.5f);
 		mine.particlePosition = Child(rock, "particlePosition").transform;
-		AddSceneComponent<Interactable>(rock).interactor = mine;
-		rock.SetActive(true);
+		Interactive(rock, mine);
 	}
 
 	// The pond's fishing spot further east (the player stands on its hook), the bobber's animated
 	// rig the rod finds by name ("fishAnim": hook -> big bobber, bobb/end) and the camera's target.
 	static void BadgetownFishing()
 	{
-		var spot = Inactive("fishingSpot");
-		spot.transform.position = new Vector3(9f, 0f, -8f);
+		var spot = Inactive("fishingSpot", new Vector3(9f, 0f, -8f));
 		var fishing = AddSceneComponent<FishingSpot>(spot);
 		var hook = Child(spot, "playerHook");
 		hook.transform.position = new Vector3(8.2f, 0f, -8f);
 		hook.transform.rotation = Quaternion.LookRotation(Vector3.right);
 		fishing.playerHook = hook.transform;
 		fishing.rodPrefab = Resources.Load<GameObject>("World/Fishing/FishingRod");
-		AddSceneComponent<Interactable>(spot).interactor = fishing;
-		spot.SetActive(true);
+		Interactive(spot, fishing);
 
-		var anim = Inactive("fishAnim");
-		anim.transform.position = new Vector3(11f, 0f, -8f);
+		var anim = Inactive("fishAnim", new Vector3(11f, 0f, -8f));
 		anim.AddComponent<Animation>();
 		var bobberHook = Child(anim, "hook");
 		Child(bobberHook, "bigBobber").AddComponent<MeshRenderer>();

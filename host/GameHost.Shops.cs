@@ -7,23 +7,11 @@ public static partial class GameHost
 	// Badgetown: the cafe's door, a few steps ahead of where the player walks in, and the wishy well.
 	static void BadgetownShops()
 	{
-		var door = Inactive("door_cafe");
-		door.transform.position = new Vector3(0f, 0f, -3.5f);
-		var toScene = AddSceneComponent<DoorToScene>(door);
-		toScene.leadsToScene = SceneTag.cafe;
-		toScene.doors = new Door[0];
-		toScene.enterFromHere = Child(door, "enterFromHere").transform;
-		toScene.goIntoHere = Child(door, "goIntoHere").transform;
-		toScene.goIntoHere.localPosition = new Vector3(0f, 0f, 1f);
-		AddSceneComponent<Interactable>(door).interactor = toScene;
-		door.SetActive(true);
+		SceneDoor("door_cafe", new Vector3(0f, 0f, -3.5f), SceneTag.cafe, new Vector3(0f, 0f, 1f));
 
 		// The wishy well, south-west of the entrance, where zowies buy wishes.
-		var well = Inactive("wishyWell");
-		well.transform.position = new Vector3(-6f, 0f, -13f);
-		var wishes = AddSceneComponent<WishyWellInteractor>(well);
-		AddSceneComponent<Interactable>(well).interactor = wishes;
-		well.SetActive(true);
+		var well = Inactive("wishyWell", new Vector3(-6f, 0f, -13f));
+		Interactive(well, AddSceneComponent<WishyWellInteractor>(well));
 	}
 
 	// The cafe: camera rig, scene data with the entrance from Badgetown, and the shelf's purchase
@@ -37,23 +25,19 @@ public static partial class GameHost
 
 		for (int i = 0; i < 2; i++)
 		{
-			var hook = Inactive("shelf_hk" + i);
-			hook.transform.position = new Vector3(-1.5f * i, 0f, 0.2f);
+			var hook = Inactive("shelf_hk" + i, new Vector3(-1.5f * i, 0f, 0.2f));
 			AddSceneComponent<PurchaseHook>(hook).hookData.displayType = PurchaseDisplayType.simple;
 			hook.SetActive(true);
 		}
 
 		// The counter where Dubble buys the player's goods.
-		var counter = Inactive("merchantCounter");
-		counter.transform.position = new Vector3(3f, 0f, -1.2f);
+		var counter = Inactive("merchantCounter", new Vector3(3f, 0f, -1.2f));
 		var merchant = AddSceneComponent<MerchantInteractor>(counter);
 		merchant.merchant = NPCName.dubble;
-		AddSceneComponent<Interactable>(counter).interactor = merchant;
-		counter.SetActive(true);
+		Interactive(counter, merchant);
 
 		// The fabricuter by the wall, a crafting station with its player spot and output spot.
-		var station = Inactive("fabricuter");
-		station.transform.position = new Vector3(-3f, 0f, -1.2f);
+		var station = Inactive("fabricuter", new Vector3(-3f, 0f, -1.2f));
 		var crafting = AddSceneComponent<StaticCraftingMachine>(station);
 		crafting.visualName = "Fabricuter";
 		crafting.recipeGroup = Items.RecipeGroup.fabricuter;
@@ -66,32 +50,19 @@ public static partial class GameHost
 		oven.itemAppear.localPosition = new Vector3(0f, 1f, 0f);
 		oven.puff = Resources.Load<GameObject>("FX/DialogueFX");
 		oven.cameraSetting = Resources.Load<CameraSetting>("CameraSettings/Badgetown");
-		AddSceneComponent<Interactable>(station).interactor = crafting;
-		station.SetActive(true);
+		Interactive(station, crafting);
 
 		// The gotsapon in the corner: a token buys one of its prizes.
-		var gotsapon = Inactive("gotsapon");
-		gotsapon.transform.position = new Vector3(-3f, 0f, 2.5f);
+		var gotsapon = Inactive("gotsapon", new Vector3(-3f, 0f, 2.5f));
 		var machine = AddSceneComponent<Gotsapon>(gotsapon);
 		machine.possibleItems = new[] { "Items/Crafted/SunbellSyrup", "Items/Shop/Cupcake" }
 			.Select(p => Resources.Load<CollectableItem>(p)).ToArray();
 		Child(gotsapon, "capsules").AddComponent<Animation>();
-		AddSceneComponent<Interactable>(gotsapon).interactor = machine;
-		gotsapon.SetActive(true);
+		Interactive(gotsapon, machine);
 
 		// The spots named by the cafe's stand points (Dubble's schedule stands her at one) and
 		// the lighting rig the NPCs count themselves into.
-		foreach (var sp in SceneInfo.Get(SceneTag.cafe).StandPoints())
-		{
-			var spot = Inactive(sp.name);
-			spot.transform.position = sp.position;
-			AddSceneComponent<InteractionHook>(spot).standType = InteractionHook.StandType.free;
-			spot.SetActive(true);
-		}
-		var lights = Inactive("LightingSystem");
-		var ls = AddSceneComponent<LightingSystem>(lights);
-		ls.manualControl = true;
-		ls.primaryLight = Child(lights, "sun").AddComponent<Light>();
-		lights.SetActive(true);
+		StandPointHooks(SceneTag.cafe);
+		LightingRig();
 	}
 }

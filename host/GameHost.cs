@@ -91,13 +91,7 @@ public static partial class GameHost
 	// The first scene wakes the GameManager, which opens the tester check; the AudioManager carries its mixer.
 	static void BuildPreVerify()
 	{
-		var audio = Inactive("AudioManager");
-		AddSceneComponent<AudioManager>(audio).audioMixer = new AudioMixer { name = "MainMixer" };
-		audio.SetActive(true);
-
-		var gm = Inactive("GameManager");
-		AddSceneComponent<GameManager>(gm);
-		gm.SetActive(true);
+		SceneManagers();
 		PreVerifyDebugGUI();
 	}
 
@@ -124,17 +118,7 @@ public static partial class GameHost
 	// The menu's camera rig (CameraLerp looks up Camera.main on Awake) and the menu controller.
 	static void BuildMainMenu()
 	{
-		var rig = Inactive("CameraRig");
-		var lerp = AddSceneComponent<CameraLerp>(rig);
-		var pitch = Child(rig, "pitch");
-		var cam = Child(pitch, "Main Camera");
-		cam.tag = "MainCamera";
-		cam.AddComponent<Camera>();
-		cam.AddComponent<AudioListener>();
-		lerp.pitchController = pitch.transform;
-		lerp.cameraTransform = cam.transform;
-		lerp.cameraSetting = Resources.Load<CameraSetting>("CameraSettings/MainMenu");
-		rig.SetActive(true);
+		GameCameraRig("CameraSettings/MainMenu");
 
 		var mm = Inactive("NewMMController");
 		var controller = AddSceneComponent<NewMMController>(mm);
@@ -198,14 +182,24 @@ public static partial class GameHost
 	// rig the NPCs count themselves into, held at its inspector state (manual control, no presets).
 	static void BadgetownNpcs()
 	{
-		foreach (var sp in SceneInfo.Get(SceneTag.newBadgetown_whitebox).StandPoints())
+		StandPointHooks(SceneTag.newBadgetown_whitebox);
+		if (UnityEngine.Object.FindObjectOfType<LightingSystem>() == null) LightingRig();
+	}
+
+	// The spots a scene's stand points name (the NPCs' schedules stand them at these hooks).
+	static void StandPointHooks(SceneTag scene)
+	{
+		foreach (var sp in SceneInfo.Get(scene).StandPoints())
 		{
-			var hook = Inactive(sp.name);
-			hook.transform.position = sp.position;
+			var hook = Inactive(sp.name, sp.position);
 			AddSceneComponent<InteractionHook>(hook).standType = InteractionHook.StandType.free;
 			hook.SetActive(true);
 		}
-		if (UnityEngine.Object.FindObjectOfType<LightingSystem>() != null) return;
+	}
+
+	// The scene's lighting rig the NPCs count themselves into, at its inspector state (manual control, no presets).
+	static void LightingRig()
+	{
 		var lights = Inactive("LightingSystem");
 		var ls = AddSceneComponent<LightingSystem>(lights);
 		ls.manualControl = true;
@@ -213,8 +207,9 @@ public static partial class GameHost
 		lights.SetActive(true);
 	}
 
-	// A game scene's camera rig: CameraLerp turning a pitch pivot that holds the main camera.
-	static void GameCameraRig()
+	// A scene's camera rig: CameraLerp turning a pitch pivot that holds the main camera, with the
+	// camera setting it starts from if one is given.
+	static void GameCameraRig(string cameraSetting = null)
 	{
 		var rig = Inactive("CameraRig");
 		var lerp = AddSceneComponent<CameraLerp>(rig);
@@ -225,6 +220,7 @@ public static partial class GameHost
 		cam.AddComponent<AudioListener>();
 		lerp.pitchController = pitch.transform;
 		lerp.cameraTransform = cam.transform;
+		if (cameraSetting != null) lerp.cameraSetting = Resources.Load<CameraSetting>(cameraSetting);
 		rig.SetActive(true);
 	}
 
@@ -257,6 +253,33 @@ public static partial class GameHost
 		var go = new GameObject(name);
 		go.SetActive(false);
 		return go;
+	}
+
+	static GameObject Inactive(string name, Vector3 at)
+	{
+		var go = Inactive(name);
+		go.transform.position = at;
+		return go;
+	}
+
+	// The object takes the interact key through its interactor, then wakes.
+	static void Interactive(GameObject go, MonoBehaviour interactor)
+	{
+		AddSceneComponent<Interactable>(go).interactor = interactor;
+		go.SetActive(true);
+	}
+
+	// A door into another scene: interacting walks the player in from enterFromHere to goIntoHere.
+	static void SceneDoor(string name, Vector3 at, SceneTag to, Vector3 goInto)
+	{
+		var door = Inactive(name, at);
+		var toScene = AddSceneComponent<DoorToScene>(door);
+		toScene.leadsToScene = to;
+		toScene.doors = new Door[0];
+		toScene.enterFromHere = Child(door, "enterFromHere").transform;
+		toScene.goIntoHere = Child(door, "goIntoHere").transform;
+		toScene.goIntoHere.localPosition = goInto;
+		Interactive(door, toScene);
 	}
 
 	static GameObject Child(GameObject parent, string name)

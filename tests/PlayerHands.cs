@@ -42,6 +42,64 @@ public static class PlayerHands
 
 	public static void Run(float seconds) => GameHost.RunFrames((int)(seconds * 60));
 
+	public static Rewired.Player Pad() => Rewired.ReInput.players.GetPlayer(0);
+
+	// A Rewired action pressed for one frame, as InputController reads it.
+	public static void Tap(string action)
+	{
+		Pad().TapButton(action);
+		GameHost.RunFrames(2);
+	}
+
+	// Stands the player a step south of the target, facing it (as after walking up to it).
+	public static void StepUpTo(Transform target, float distance = 1.5f)
+	{
+		Vector3 from = target.position + Vector3.back * distance;
+		Player.instance.Teleport(from, Quaternion.LookRotation(target.position - from));
+	}
+
+	// The movement stick held at (right, up); (0, 0) lets it go.
+	public static void Stick(float horiz, float vert)
+	{
+		Pad().SetAxis("movement_horiz", horiz);
+		Pad().SetAxis("movement_vert", vert);
+	}
+
+	// Walks toward a point the way a player steers with the stick: each frame the stick points at it
+	// through the camera's view (stick right = camera right, up = camera forward) until the player is
+	// within stop of it on the ground, or until() holds (checked first; e.g. a scene change took over).
+	// Then the stick is let go, the player settles for half a second and the walk must have ended.
+	public static void WalkTo(Vector3 point, float stop = 1.5f, Func<bool> until = null, int maxFrames = 900)
+	{
+		bool there = GameHost.RunUntil(() =>
+		{
+			if (until != null && until()) return true;
+			if (Player.instance == null || Camera.main == null) return false;
+			Vector3 to = point - Player.instance.transform.position;
+			to.y = 0f;
+			if (to.magnitude <= stop) return true;
+			Transform cam = Camera.main.transform;
+			Vector3 right = cam.right; right.y = 0f; right.Normalize();
+			Vector3 fwd = cam.forward; fwd.y = 0f; fwd.Normalize();
+			to.Normalize();
+			Stick(Vector3.Dot(to, right), Vector3.Dot(to, fwd));
+			return false;
+		}, maxFrames);
+		Stick(0f, 0f);
+		Run(0.5f);
+		Assert.True(there, "did not walk to " + point + "; player at " + (Player.instance == null ? "-" : Player.instance.transform.position.ToString())
+			+ " in " + GameManager.I().currentScene + "; " + Why());
+	}
+
+	// The journal key: the journal opens on the inventory page.
+	public static UI_Inventory OpenJournal()
+	{
+		PressKey(KeyCode.Tab);
+		var page = WaitForPanel<UI_Inventory>();
+		Run(0.3f);
+		return page;
+	}
+
 	// A key held for one frame, as InputController reads it.
 	public static void PressKey(KeyCode key)
 	{

@@ -7,26 +7,12 @@ using Xunit;
 // battle out from the hand of cards and taking what the win brings.
 public static class BattleHands
 {
-	// Stands the player a step from the target, facing it (as after walking up to it).
-	public static void WalkUpTo(Transform target, float distance = 1.5f)
-	{
-		Vector3 from = target.position + Vector3.back * distance;
-		Player.instance.Teleport(from, Quaternion.LookRotation(target.position - from));
-	}
-
 	// Turns the player on the spot to face the target.
 	public static void Face(Transform target)
 	{
 		Vector3 at = Player.instance.transform.position, to = target.position - at;
 		to.y = 0;
 		Player.instance.Teleport(at, Quaternion.LookRotation(to));
-		GameHost.RunFrames(2);
-	}
-
-	// A Rewired action pressed for one frame, as InputController reads it.
-	public static void Tap(string action)
-	{
-		Rewired.ReInput.players.GetPlayer(0).TapButton(action);
 		GameHost.RunFrames(2);
 	}
 
@@ -43,15 +29,15 @@ public static class BattleHands
 		bool noticed = false;
 		for (int i = 0; i < 6 && !noticed; i++)
 		{
-			WalkUpTo(herder.transform);
+			PlayerHands.StepUpTo(herder.transform);
 			noticed = GameHost.RunUntil(() => herder.currentState == SimpleHerder.State.happyToSeePlayer, 120);
 		}
 		Assert.True(noticed, "the herd did not notice the player; state " + GameManager.I().currentState + " herder " + herder.currentState + " at " + herder.transform.position + " player " + Player.instance.transform.position + " modal " + UIManager.I().modalOpen);
 		PlayerHands.Run(1f);
 		Face(herder.transform);
-		Tap("confirm");
+		PlayerHands.Tap("confirm");
 		PlayerHands.WaitForPanel<UI_OobletChallengePopup2>();
-		Tap("confirm");
+		PlayerHands.Tap("confirm");
 		return PlayerHands.WaitForPanel<UI_BattlePlanner>();
 	}
 
@@ -116,7 +102,7 @@ public static class BattleHands
 		for (int i = 0; i < 8 && GameManager.I().currentState == GameManager.GameState.dialogue; i++)
 		{
 			PlayerHands.Run(1f);
-			Tap("confirm");
+			PlayerHands.Tap("confirm");
 		}
 		PlayerHands.Press(PlayerHands.WaitForPanel<UI_JunkGet_Simple>(3000), "panel/get");
 		Assert.True(GameHost.RunUntil(() => BattleHandler.instance == null && !BattleHandler.currentlyInBattle && GameManager.I().InNormalState(), 3000),

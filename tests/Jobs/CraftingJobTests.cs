@@ -31,7 +31,7 @@ public class CraftingJobTests : GameTest
 		Assert.True(GameHost.RunUntil(() => InventoryManager.PlayerInv().NumberOfThisItem(syrup) == 1, 600), "nothing was crafted; " + PlayerHands.Why());
 
 		PlayerHands.Run(0.5f);
-		Rewired.ReInput.players.GetPlayer(0).TapButton("cancel");
+		PlayerHands.Pad().TapButton("cancel");
 		Assert.True(GameHost.RunUntil(() => UI_Oven.instance == null && GameManager.I().InNormalState(), 300), "the station did not close; " + PlayerHands.Why());
 		PlayerHands.AssertNoErrors();
 	}

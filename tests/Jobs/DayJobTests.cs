@@ -5,8 +5,6 @@ using Xunit;
 // the herds' summary come up, the next day starts; letters sent on a day arrive in the mailbox.
 public class DayJobTests : GameTest
 {
-	static Rewired.Player Pad() => Rewired.ReInput.players.GetPlayer(0);
-
 	// The player steps up to a scene object, facing it, so the interact key picks it.
 	static void StandBefore(string objectName)
 	{
@@ -17,27 +15,8 @@ public class DayJobTests : GameTest
 		GameHost.RunFrames(2);
 	}
 
-	// Walks toward a point the way a player steers with the stick (stick up = away from the camera,
-	// right = the camera's right) until within stop of it, or until a scene change takes control.
-	static void WalkTo(Vector3 point, float stop)
-	{
-		bool there = GameHost.RunUntil(() =>
-		{
-			Vector3 to = point - Player.instance.transform.position;
-			to.y = 0f;
-			if (to.magnitude <= stop || !GameManager.I().InNormalState()) return true;
-			Transform cam = Camera.main.transform;
-			Vector3 right = cam.right; right.y = 0f; right.Normalize();
-			Vector3 fwd = cam.forward; fwd.y = 0f; fwd.Normalize();
-			to.Normalize();
-			Pad().SetAxis("movement_horiz", Vector3.Dot(to, right));
-			Pad().SetAxis("movement_vert", Vector3.Dot(to, fwd));
-			return false;
-		}, 60 * 30);
-		Pad().SetAxis("movement_horiz", 0f);
-		Pad().SetAxis("movement_vert", 0f);
-		Assert.True(there, "did not walk to " + point + "; the player is at " + Player.instance.transform.position + "; " + PlayerHands.Why());
-	}
+	// Walks toward a point until within stop of it, or until a scene change takes control.
+	static void WalkTo(Vector3 point, float stop) => PlayerHands.WalkTo(point, stop, () => !GameManager.I().InNormalState(), 60 * 30);
 
 	static void ArriveIn(SceneTag scene)
 	{
@@ -161,7 +140,7 @@ public class DayJobTests : GameTest
 		int paused = gm.timeOfDayInTicks;
 		PlayerHands.Run(20f);
 		Assert.Equal(paused, gm.timeOfDayInTicks);
-		Pad().TapButton("cancel");
+		PlayerHands.Pad().TapButton("cancel");
 		Assert.True(GameHost.RunUntil(() => UIManager.I().GetOpenPanel<UI_PauseMenu>() == null, 300), "the pause menu stayed open");
 		PlayerHands.Run(10f);
 		Assert.InRange(gm.timeOfDayInTicks, paused + 8, paused + 12);

@@ -1,4 +1,3 @@
-using Rewired;
 using TileStuff;
 using UnityEngine;
 using Xunit;
@@ -61,17 +60,10 @@ public class FarmingJobTests : GameTest
 		PlayerHands.AssertNoErrors();
 	}
 
-	static Rewired.Player Pad() => ReInput.players.GetPlayer(0);
-
 	// New game -> hold the stick towards the path west out of town until the farm has loaded.
 	public static void WalkToFarm()
 	{
-		Pad().SetAxis("movement_horiz", -0.71f);
-		Pad().SetAxis("movement_vert", -0.71f);
-		bool left = GameHost.RunUntil(() => GameManager.I().currentScene != SceneTag.newBadgetown_whitebox, 600);
-		Pad().SetAxis("movement_horiz", 0f);
-		Pad().SetAxis("movement_vert", 0f);
-		Assert.True(left, "never left town; player at " + Player.instance.transform.position + "; " + PlayerHands.Why());
+		PlayerHands.WalkTo(Player.instance.transform.position + Vector3.left * 100f, until: () => GameManager.I().currentScene != SceneTag.newBadgetown_whitebox, maxFrames: 600);
 		bool there = GameHost.RunUntil(() => GameManager.I().currentScene == SceneTag.playerFarm && GameManager.I().InNormalState() && Player.instance != null, 1200);
 		Assert.True(there, "did not reach the farm; " + PlayerHands.Why());
 		PlayerHands.Run(0.5f);

@@ -1,4 +1,3 @@
-using Rewired;
 using UnityEngine;
 using Xunit;
 
@@ -21,7 +20,7 @@ public class ForagingJobTests : GameTest
 		int before = FarmingJobTests.Count(item.name);
 
 		// Push the stick towards the item until the player stands by it.
-		WalkTowards(pickup.transform.position, 1.2f);
+		PlayerHands.WalkTo(pickup.transform.position, 1.2f, maxFrames: 600);
 		Assert.Same(pickup.GetComponent<Interactable>(), InputController.I().lookingAt);
 
 		FarmingJobTests.Interact();
@@ -30,24 +29,4 @@ public class ForagingJobTests : GameTest
 		Assert.True(pickup == null, "the picked item is still in the world");
 		PlayerHands.AssertNoErrors();
 	}
-
-	static void WalkTowards(Vector3 target, float stopAt)
-	{
-		var pad = ReInput.players.GetPlayer(0);
-		Transform cam = Camera.main.transform;
-		Vector3 f = cam.forward, r = cam.right;
-		f.y = 0f; r.y = 0f;
-		Vector3 to = target - Player.instance.transform.position;
-		to.y = 0f;
-		to.Normalize();
-		pad.SetAxis("movement_horiz", Vector3.Dot(to, r.normalized));
-		pad.SetAxis("movement_vert", Vector3.Dot(to, f.normalized));
-		bool near = GameHost.RunUntil(() => Vector3.Distance(Flat(Player.instance.transform.position), Flat(target)) < stopAt, 600);
-		pad.SetAxis("movement_horiz", 0f);
-		pad.SetAxis("movement_vert", 0f);
-		PlayerHands.Run(0.3f);
-		Assert.True(near, "could not walk to " + target + "; player at " + Player.instance.transform.position);
-	}
-
-	static Vector3 Flat(Vector3 v) => new Vector3(v.x, 0f, v.z);
 }

@@ -16,9 +16,7 @@ public class FurnitureJobTests : GameTest
 		StorageJobTests.WalkHome();
 		int placedBefore = TileStuff.TileManager.I().furniture.Count(f => f.scene == SceneTag.playerHouse);
 
-		PlayerHands.PressKey(KeyCode.Tab);
-		var page = PlayerHands.WaitForPanel<UI_Inventory>();
-		PlayerHands.Run(0.3f);
+		var page = PlayerHands.OpenJournal();
 		PlayerHands.Press(page, "panel/clothingBtnGrp/furniture");
 		var editor = PlayerHands.WaitForPanel<UI_NewFurnitureEditor>();
 		PlayerHands.Run(0.3f);

@@ -1,5 +1,4 @@
 using System.Linq;
-using Rewired;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -8,8 +7,6 @@ using Xunit;
 
 public class InventoryJobTests : GameTest
 {
-	static Rewired.Player Pad() => ReInput.players.GetPlayer(0);
-
 	static int SlotOf(string itemName) => InventoryManager.PlayerInv().itms.FindIndex(c => !c.IsEmpty() && c.template.name == itemName);
 
 	// The mouse moves over a control: its EventTrigger gets the pointer-enter (the hover selects it).
@@ -35,12 +32,7 @@ public class InventoryJobTests : GameTest
 	internal static UI_ContextMenu OpenCellMenu(int slot)
 	{
 		var page = UI_Inventory.instance != null && !UI_Inventory.instance.closing ? UI_Inventory.instance : null;
-		if (page == null)
-		{
-			PlayerHands.PressKey(KeyCode.Tab);
-			page = PlayerHands.WaitForPanel<UI_Inventory>();
-			PlayerHands.Run(0.3f);
-		}
+		if (page == null) page = PlayerHands.OpenJournal();
 		Hover(Row(page, "panel/invHolder/inv/grid", slot));
 		RightClick();
 		var menu = PlayerHands.WaitForPanel<UI_ContextMenu>();
@@ -80,14 +72,12 @@ public class InventoryJobTests : GameTest
 		Assert.Equal(cookie, InventoryManager.I().selectedItem);
 		Assert.Same(inv.itms[cookie], InventoryManager.I().SelectedHotbarItem());
 		Assert.True(UI_HotBar.instance.cellsList.items[cookie].GetComponent<UI_HotbarCell>().isSelected);
-		Pad().TapButton("hotbarUp");
+		PlayerHands.Pad().TapButton("hotbarUp");
 		GameHost.RunFrames(2);
 		Assert.Equal(cookie + 1, InventoryManager.I().selectedItem);
 
 		// The journal opens on the inventory page: name, money, one cell a pocket with its count.
-		PlayerHands.PressKey(KeyCode.Tab);
-		var page = PlayerHands.WaitForPanel<UI_Inventory>();
-		PlayerHands.Run(0.3f);
+		var page = PlayerHands.OpenJournal();
 		Assert.NotNull(UIManager.I().GetOpenPanel<UI_GrumboireModal>());
 		Assert.Equal("Tess", page.playerName[0].text);
 		Assert.Equal("100 Gummies", page.moneyText.text);

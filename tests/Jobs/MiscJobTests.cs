@@ -1,37 +1,10 @@
 using System.Reflection;
-using Rewired;
 using TMPro;
 using UnityEngine;
 using Xunit;
 
 public class MiscJobTests : GameTest
 {
-	static Rewired.Player Pad() => ReInput.players.GetPlayer(0);
-
-	// Walks up to a point the way a player steers with the stick: each frame the stick points at
-	// it through the camera's view (stick right = camera right, up = camera forward), until the
-	// player is within stop of it; the player ends facing it.
-	internal static void WalkTo(Vector3 point, float stop = 1.5f)
-	{
-		bool there = GameHost.RunUntil(() =>
-		{
-			Vector3 to = point - Player.instance.transform.position;
-			to.y = 0f;
-			if (to.magnitude <= stop) return true;
-			Transform cam = Camera.main.transform;
-			Vector3 right = cam.right; right.y = 0f; right.Normalize();
-			Vector3 fwd = cam.forward; fwd.y = 0f; fwd.Normalize();
-			to.Normalize();
-			Pad().SetAxis("movement_horiz", Vector3.Dot(to, right));
-			Pad().SetAxis("movement_vert", Vector3.Dot(to, fwd));
-			return false;
-		}, 900);
-		Pad().SetAxis("movement_horiz", 0f);
-		Pad().SetAxis("movement_vert", 0f);
-		PlayerHands.Run(0.5f);
-		Assert.True(there, "did not walk to " + point + "; player at " + Player.instance.transform.position + "; " + PlayerHands.Why());
-	}
-
 	static bool DebugMenuShown() => (bool)typeof(DebugGUI).GetField("debugMenuEnabled", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(DebugGUI.instance);
 
 	// Job 40: the back-quote key toggles the developer overlay (the build counts as authorised; its
@@ -51,14 +24,14 @@ public class MiscJobTests : GameTest
 		PlayerHands.PressKey(KeyCode.BackQuote);
 		Assert.False(DebugMenuShown());
 
-		WalkTo(Object.FindObjectOfType<Debugbox>().transform.position);
+		PlayerHands.WalkTo(Object.FindObjectOfType<Debugbox>().transform.position);
 		PlayerHands.PressKey(KeyCode.Return);
 		var box = PlayerHands.WaitForPanel<UI_DebugBox>();
 		Assert.Equal(1, box.lbh.uiList.items.Length);
 		Assert.Equal("randomOoblet", box.lbh.uiList.items[0].transform.Find("btn/text").GetComponent<TMP_Text>().text);
 		Assert.NotNull(UIManager.I().GetOpenPanel<UI_GenericModal>());
 
-		BattleHands.Tap("cancel");
+		PlayerHands.Tap("cancel");
 		PlayerHands.Run(1f);
 		Assert.Null(UIManager.I().GetOpenPanel<UI_DebugBox>());
 		PlayerHands.AssertNoErrors();
@@ -67,7 +40,7 @@ public class MiscJobTests : GameTest
 	// once the catch shows.
 	static UI_Fishing CatchAFish()
 	{
-		WalkTo(Object.FindObjectOfType<FishingSpot>().transform.position);
+		PlayerHands.WalkTo(Object.FindObjectOfType<FishingSpot>().transform.position);
 		PlayerHands.PressKey(KeyCode.Return);
 		var fishing = PlayerHands.WaitForPanel<UI_Fishing>();
 		Assert.Equal(UI_Fishing.State.chooseBait, fishing.state);
@@ -100,7 +73,7 @@ public class MiscJobTests : GameTest
 
 		// Out of bait: cancel leaves the spot.
 		PlayerHands.Run(1f);
-		BattleHands.Tap("cancel");
+		PlayerHands.Tap("cancel");
 		PlayerHands.Run(1f);
 		Assert.Null(UIManager.I().GetOpenPanel<UI_Fishing>());
 		PlayerHands.AssertNoErrors();
@@ -153,7 +126,7 @@ public class MiscJobTests : GameTest
 		Assert.False(Badges.BadgeManager.I().BadgeIsGot(angler));
 		Assert.Contains(UIManager.I().alertQueue, a => a.msg.Contains("new badge"));
 		PlayerHands.Run(1f);
-		BattleHands.Tap("cancel");
+		PlayerHands.Tap("cancel");
 		PlayerHands.Run(0.5f);
 
 		var row = BadgeRowInJournal();
@@ -196,7 +169,7 @@ public class MiscJobTests : GameTest
 		float energy = InventoryManager.I().currentPlayerEnergy;
 
 		var rock = Object.FindObjectOfType<Pickaxe_Interactor>();
-		WalkTo(rock.transform.position);
+		PlayerHands.WalkTo(rock.transform.position);
 		PlayerHands.PressKey(KeyCode.Return);
 		PlayerHands.WaitForPanel<UI_MiningUI>();
 		Assert.Equal(GameManager.GameState.cutscene_noFrame, GameManager.I().currentState);
@@ -208,7 +181,7 @@ public class MiscJobTests : GameTest
 		Assert.True(swung, "no swing landed; " + PlayerHands.Why());
 		Assert.Equal(energy - Pickaxe.energyCost, InventoryManager.I().currentPlayerEnergy);
 
-		BattleHands.Tap("cancel");
+		PlayerHands.Tap("cancel");
 		PlayerHands.Run(1f);
 		Assert.Null(UIManager.I().GetOpenPanel<UI_MiningUI>());
 		Assert.True(GameManager.I().InNormalState());
@@ -217,7 +190,7 @@ public class MiscJobTests : GameTest
 		// found is shown on the item-get panel and goes into the pockets when taken.
 		var piece = Object.FindObjectOfType<NewPhysicsPickup>();
 		Assert.Same(nurny, piece.item);
-		WalkTo(piece.transform.position, 0.3f);
+		PlayerHands.WalkTo(piece.transform.position, 0.3f);
 		var get = PlayerHands.WaitForPanel<UI_JunkGet_Simple>();
 		PlayerHands.Press(get, "panel/get");
 		bool got = GameHost.RunUntil(() => InventoryManager.PlayerInv().NumberOfThisItem(nurny) > had, 600);

@@ -5,12 +5,6 @@ using Xunit;
 
 public class NpcJobTests : GameTest
 {
-	static void Tap(string action)
-	{
-		Rewired.ReInput.players.GetPlayer(0).TapButton(action);
-		GameHost.RunFrames(2);
-	}
-
 	// The response rows the bubble shows once its line has finished scrolling.
 	static GameObject[] WaitForResponses(UI_NewDialogueBubble bubble)
 	{
@@ -38,7 +32,7 @@ public class NpcJobTests : GameTest
 		Vector3 from = meed.transform.position + meed.transform.forward * 1.5f;
 		Player.instance.Teleport(from, Quaternion.LookRotation(meed.transform.position - from));
 		PlayerHands.Run(0.2f);
-		Tap("confirm");
+		PlayerHands.Tap("confirm");
 
 		var bubble = PlayerHands.WaitForPanel<UI_DialogueBubble_NPC>();
 		Assert.Equal(GameManager.GameState.dialogue, GameManager.I().currentState);
@@ -50,7 +44,7 @@ public class NpcJobTests : GameTest
 		Assert.True(GameHost.RunUntil(() => UI_DialogueBubble_NPC.instance != null && BubbleText(UI_DialogueBubble_NPC.instance) == "Come and chat any time.", 120), "no answer; " + PlayerHands.Why());
 		bubble = UI_DialogueBubble_NPC.instance;
 		Assert.True(GameHost.RunUntil(() => bubble.scrollingText.IsComplete(), 600));
-		Tap("confirm");
+		PlayerHands.Tap("confirm");
 		Assert.True(GameHost.RunUntil(() => GameManager.I().InNormalState(), 300), "the talk did not end; " + PlayerHands.Why());
 		PlayerHands.Run(1f);
 
@@ -96,7 +90,7 @@ public class NpcJobTests : GameTest
 		Vector3 from = npc.transform.position + npc.transform.forward * 1.5f;
 		Player.instance.Teleport(from, Quaternion.LookRotation(npc.transform.position - from));
 		PlayerHands.Run(0.2f);
-		Tap("confirm");
+		PlayerHands.Tap("confirm");
 		return PlayerHands.WaitForPanel<UI_DialogueBubble_NPC>();
 	}
 
@@ -105,7 +99,7 @@ public class NpcJobTests : GameTest
 		Assert.True(GameHost.RunUntil(() => UI_DialogueBubble_NPC.instance != null && BubbleText(UI_DialogueBubble_NPC.instance) == text, 300), "no line \"" + text + "\"; " + PlayerHands.Why());
 		bubble = UI_DialogueBubble_NPC.instance;
 		Assert.True(GameHost.RunUntil(() => bubble.scrollingText.IsComplete(), 600));
-		Tap("confirm");
+		PlayerHands.Tap("confirm");
 	}
 
 	// Job 32: Meed asks for a Sunbell in her greeting (BeginQuest from dialogue); the player carries
@@ -159,7 +153,7 @@ public class NpcJobTests : GameTest
 		PlayerHands.PressKey(KeyCode.Tab);
 		var journal = PlayerHands.WaitForPanel<UI_GrumboireModal>();
 		PlayerHands.WaitForPanel<UI_Inventory>();
-		Tap("hotbarUp"); // the next page
+		PlayerHands.Tap("hotbarUp"); // the next page
 		var friends = PlayerHands.WaitForPanel<UI_AlmanacFriends>();
 		PlayerHands.Run(0.5f);
 

@@ -19,7 +19,7 @@ public class OobletPartyJobTests : GameTest
 		PlayerHands.PressKey(KeyCode.Tab);
 		PlayerHands.WaitForPanel<UI_GrumboireModal>();
 		PlayerHands.WaitForPanel<UI_Inventory>();
-		BattleHands.Tap("hotbarDown");
+		PlayerHands.Tap("hotbarDown");
 		var page = PlayerHands.WaitForPanel<UI_GrumboireNewOoblets>();
 		PlayerHands.PressListItem(page, "panel/lists/content/follow/list", 0);
 		PlayerHands.Run(0.5f);

@@ -24,8 +24,7 @@ public static class ShopHands
 	// Face the shelf item from in front of it, interact, raise the quantity to n and buy.
 	public static UI_Purchase_New2 OpenPurchase(string itemName)
 	{
-		var item = OnShelf(itemName).transform.position;
-		Player.instance.Teleport(item - Vector3.forward * 1.4f, Quaternion.LookRotation(Vector3.forward));
+		PlayerHands.StepUpTo(OnShelf(itemName).transform, 1.4f);
 		PlayerHands.Run(0.2f);
 		PlayerHands.PressKey(KeyCode.Return);
 		return PlayerHands.WaitForPanel<UI_Purchase_New2>();

@@ -68,7 +68,7 @@ public class ShopJobTests : GameTest
 		Assert.Equal(money + cupcake.MerchantPrice(), InventoryManager.I().money);
 
 		// Cancel closes the panel and play goes on.
-		Rewired.ReInput.players.GetPlayer(0).TapButton("cancel");
+		PlayerHands.Pad().TapButton("cancel");
 		Assert.True(GameHost.RunUntil(() => UI_Seller.instance == null && GameManager.I().InNormalState(), 300), "the seller did not close; " + PlayerHands.Why());
 		PlayerHands.AssertNoErrors();
 	}

@@ -1,41 +1,16 @@
 using System.Linq;
-using Rewired;
 using UnityEngine;
 using Xunit;
 
 public class StorageJobTests : GameTest
 {
-	static Rewired.Player Pad() => ReInput.players.GetPlayer(0);
-
-	// Steers the stick toward a point (the camera looks 45 degrees round: stick up is north-east,
-	// stick right is south-east) until done() holds.
-	internal static bool WalkTowards(Vector3 target, System.Func<bool> done, int maxFrames = 900)
-	{
-		bool ok = GameHost.RunUntil(() =>
-		{
-			if (done()) return true;
-			if (Player.instance == null) return false;
-			var d = target - Player.instance.transform.position;
-			d.y = 0;
-			d = d.normalized;
-			Pad().SetAxis("movement_horiz", (d.x - d.z) / 1.4142f);
-			Pad().SetAxis("movement_vert", (d.x + d.z) / 1.4142f);
-			return false;
-		}, maxFrames);
-		Pad().SetAxis("movement_horiz", 0f);
-		Pad().SetAxis("movement_vert", 0f);
-		PlayerHands.Run(0.5f);
-		return ok;
-	}
-
 	static bool InScene(SceneTag s) => GameManager.I().currentScene == s && GameManager.I().InNormalState() && Player.instance != null;
 
 	// From the first scene: the path west to the farm, then in through the house door.
 	internal static void WalkHome()
 	{
-		Assert.True(WalkTowards(new Vector3(-8f, 0f, -5f), () => InScene(SceneTag.playerFarm)), "did not reach the farm; " + PlayerHands.Why());
-		Assert.True(WalkTowards(new Vector3(-5f, 0f, 1f), () => InScene(SceneTag.playerHouse)), "did not get into the house; player at "
-			+ Player.instance.transform.position + " in " + GameManager.I().currentScene + "; " + PlayerHands.Why());
+		PlayerHands.WalkTo(new Vector3(-8f, 0f, -5f), 0f, () => InScene(SceneTag.playerFarm));
+		PlayerHands.WalkTo(new Vector3(-5f, 0f, 1f), 0f, () => InScene(SceneTag.playerHouse));
 	}
 
 	// Job 9 (storage): in the house the chest the game placed on day one is used; its panel lists
@@ -52,8 +27,8 @@ public class StorageJobTests : GameTest
 		Assert.NotNull(chest.interactor);
 		// Round to the chest's front (south) and step up to it, facing it.
 		var front = chest.position + new Vector3(0f, 0f, -1.5f);
-		Assert.True(WalkTowards(front, () => Vector3.Distance(Player.instance.transform.position, front) < 0.2f), "did not reach the chest's front");
-		Assert.True(WalkTowards(chest.position, () => InputController.I().lookingAt == chest.interactor.GetComponent<Interactable>(), 120), "not facing the chest");
+		PlayerHands.WalkTo(front, 0f, () => Vector3.Distance(Player.instance.transform.position, front) < 0.2f);
+		PlayerHands.WalkTo(chest.position, 0f, () => InputController.I().lookingAt == chest.interactor.GetComponent<Interactable>(), 120);
 		PlayerHands.PressKey(KeyCode.Return);
 		var panel = PlayerHands.WaitForPanel<UI_NewContainer>();
 		PlayerHands.Run(0.3f);

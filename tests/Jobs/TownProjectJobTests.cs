@@ -5,12 +5,6 @@ using Xunit;
 
 public class TownProjectJobTests : GameTest
 {
-	static void Tap(string action)
-	{
-		Rewired.ReInput.players.GetPlayer(0).TapButton(action);
-		GameHost.RunFrames(2);
-	}
-
 	// Job 33: on the first day Tinstle's cardboard desk stands in town while the town hall project is
 	// available; the player walks up and presses confirm: the task prompt shows the project; "yes"
 	// begins it (TownProjectState.Begin), which plays its opening cutscene (the player's thought),
@@ -29,7 +23,7 @@ public class TownProjectJobTests : GameTest
 		Vector3 from = desk.transform.position + Vector3.back * 1.2f;
 		Player.instance.Teleport(from, Quaternion.LookRotation(desk.transform.position - from));
 		PlayerHands.Run(0.2f);
-		Tap("confirm");
+		PlayerHands.Tap("confirm");
 		var prompt = PlayerHands.WaitForPanel<UI_TinstleTaskInitiate>();
 		Assert.Equal("Open the town hall", prompt.tpheader.textComponent.text);
 		Assert.Equal("Help Tinstle get Badgetown's town hall open.", prompt.toDoContainer.textComponent.text);
@@ -39,7 +33,7 @@ public class TownProjectJobTests : GameTest
 		Assert.Equal(GameManager.GameState.dialogue, GameManager.I().currentState);
 		Assert.Equal("Tinstle's town hall needs opening. Let's get to it!", thought.scrollingText.GetComponent<TMP_Text>().text);
 		Assert.True(GameHost.RunUntil(() => thought.scrollingText.IsComplete(), 600));
-		Tap("confirm");
+		PlayerHands.Tap("confirm");
 		Assert.True(GameHost.RunUntil(() => GameManager.I().InNormalState() && NewCutsceneSystem.instance == null, 600), "the cutscene did not end; " + PlayerHands.Why());
 
 		Assert.Equal(TownProjectStatus.activeSeen, state.Status);

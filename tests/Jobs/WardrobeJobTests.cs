@@ -15,9 +15,7 @@ public class WardrobeJobTests : GameTest
 		var scarf = InventoryManager.I().clothingInventory.Single(w => w.name == "scarf");
 		Assert.Empty(InventoryManager.I().wornItems ?? new System.Collections.Generic.List<WearableItem>());
 
-		PlayerHands.PressKey(KeyCode.Tab);
-		var page = PlayerHands.WaitForPanel<UI_Inventory>();
-		PlayerHands.Run(0.3f);
+		var page = PlayerHands.OpenJournal();
 		PlayerHands.Press(page, "panel/clothingBtnGrp/clothing");
 		var wardrobe = PlayerHands.WaitForPanel<UI_Wardrobe>();
 		PlayerHands.Run(0.3f);
@@ -41,8 +39,6 @@ public class WardrobeJobTests : GameTest
 
 public class SalonJobTests : GameTest
 {
-	static Rewired.Player Pad() => Rewired.ReInput.players.GetPlayer(0);
-
 	// Job 20 (hair salon): the player walks to the salon chair south of the entrance and uses it;
 	// the hair chooser lists the current hairdo and the salon's; pointing at the new one tries it
 	// on, clicking it asks to buy it, yes pays; after the spray the player stands up with it.
@@ -54,13 +50,7 @@ public class SalonJobTests : GameTest
 		var oldHair = InventoryManager.I().hair;
 		int money = InventoryManager.I().money;
 
-		Pad().SetAxis("movement_horiz", 0.71f);
-		Pad().SetAxis("movement_vert", -0.71f);
-		bool there = GameHost.RunUntil(() => Player.instance.transform.position.z <= -9.6f, 600);
-		Pad().SetAxis("movement_horiz", 0f);
-		Pad().SetAxis("movement_vert", 0f);
-		PlayerHands.Run(0.3f);
-		Assert.True(there, "did not walk to the chair; player at " + Player.instance.transform.position);
+		PlayerHands.WalkTo(Player.instance.transform.position + Vector3.back * 100f, until: () => Player.instance.transform.position.z <= -9.6f, maxFrames: 600);
 		PlayerHands.PressKey(KeyCode.Return);
 
 		var chooser = PlayerHands.WaitForPanel<UI_HairChooser_New>();

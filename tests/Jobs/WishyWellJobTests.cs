@@ -32,7 +32,7 @@ public class WishyWellJobTests : GameTest
 		Assert.Null(UIManager.I().GetOpenPanel<UI_ConfirmationDialog>());
 
 		PlayerHands.Run(0.5f);
-		Rewired.ReInput.players.GetPlayer(0).TapButton("cancel");
+		PlayerHands.Pad().TapButton("cancel");
 		Assert.True(GameHost.RunUntil(() => UI_SparkleSpend.instance == null, 300), "the well did not close; " + PlayerHands.Why());
 		PlayerHands.AssertNoErrors();
 	}
