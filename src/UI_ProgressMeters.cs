@@ -80,7 +80,7 @@ public class UI_ProgressMeters : UI_Panel , IRecordInstance {
 
 		meterRoot.transform.Find("meter/processorStuff/amt").gameObject.SetActive(!pii.pwi2.OutputEmpty());
 
-		meterRoot.transform.Find("meter/processorStuff/amt").GetComponentInChildren<TMPro.TMP_Text>().text =
+		meterRoot.transform.Find("meter/processorStuff/amt").GetComponentInChildren<TMPro.TMP_Text>(true).text =
 			pii.pwi2.OutputEmpty() ? "0" : pii.pwi2.processor_outputItems.amount.ToString();
 
 		meterRoot.transform.Find("meter/processorStuff/sprite").GetComponent<UnityEngine.UI.Image>().sprite = UI_Processor.OutputOf(pii.pwi2)

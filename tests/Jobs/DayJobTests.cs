@@ -6,7 +6,7 @@ using Xunit;
 public class DayJobTests : GameTest
 {
 	// The player steps up to a scene object, facing it, so the interact key picks it.
-	static void StandBefore(string objectName)
+	internal static void StandBefore(string objectName)
 	{
 		var target = GameObject.Find(objectName);
 		Assert.True(target != null, "no " + objectName + " in the scene");
@@ -18,7 +18,7 @@ public class DayJobTests : GameTest
 	// Walks toward a point until within stop of it, or until a scene change takes control.
 	static void WalkTo(Vector3 point, float stop) => PlayerHands.WalkTo(point, stop, () => !GameManager.I().InNormalState(), 60 * 30);
 
-	static void ArriveIn(SceneTag scene)
+	internal static void ArriveIn(SceneTag scene)
 	{
 		bool arrived = GameHost.RunUntil(() => GameManager.I().currentScene == scene && GameManager.I().InNormalState() && Player.instance != null, 60 * 20);
 		Assert.True(arrived, "did not arrive in " + scene + "; " + PlayerHands.Why());
@@ -26,14 +26,14 @@ public class DayJobTests : GameTest
 	}
 
 	// Plays on until the clock reads at least the given time (in-game minutes since midnight).
-	static void PlayUntilClock(int ticks)
+	internal static void PlayUntilClock(int ticks)
 	{
 		bool ok = GameHost.RunUntil(() => GameManager.I().timeOfDayInTicks >= ticks, 60 * 60 * 30);
 		Assert.True(ok, "the clock stopped at " + GameManager.I().timeOfDayInTicks + "; " + PlayerHands.Why());
 	}
 
 	// In the evening the player goes to the bed and agrees to sleep until morning.
-	static void GoToBed()
+	internal static void GoToBed()
 	{
 		PlayUntilClock(20 * 60 + 1);
 		StandBefore("bed");
@@ -45,7 +45,7 @@ public class DayJobTests : GameTest
 
 	// The night's summaries: the day summary counts up its rows, then the herds; done on both wakes
 	// the player.
-	static void ThroughSummaries()
+	internal static void ThroughSummaries()
 	{
 		var summary = PlayerHands.WaitForPanel<UI_DaySummary>(60 * 20);
 		PlayerHands.Run(8f);
@@ -58,7 +58,7 @@ public class DayJobTests : GameTest
 
 	// The first morning with daily challenges the game explains them in three notes; the player
 	// reads each to its end and presses on.
-	static void ReadDailyChallengeNotes()
+	internal static void ReadDailyChallengeNotes()
 	{
 		for (int i = 0; i < 3; i++)
 		{
