@@ -176,6 +176,7 @@ public static partial class GameHost
 		BadgetownNpcs();
 		BadgetownBattle();
 		BadgetownInventory();
+		BadgetownWildlands();
 	}
 
 	// The spots the townsfolk stand at (their schedules name these hooks), and the scene's lighting

@@ -13,12 +13,24 @@ public class CatchingJobTests : GameTest
 	{
 		GameHost.Boot();
 		PlayerHands.StartNewGame("Tess");
+		int owned = OobletManager.I().playerOoblets.Count;
+		var farm = PlantWildSeed();
+		HarvestBulb(farm);
+
+		Assert.False(farm.cropPlanted);
+		Assert.Equal(owned + 1, OobletManager.I().playerOoblets.Count);
+		Assert.Equal(OobletSpecies.shrumbo, OobletManager.I().playerOoblets.Last().stats.oobletType.species);
+		PlayerHands.AssertNoErrors();
+	}
+
+	// Beats the wild herd, takes its seed to the farm and plants it in a watered, hoed tile.
+	internal static TileObject_Farm PlantWildSeed()
+	{
 		BattleHands.BeginBattle(BattleHands.ChallengeWildHerd());
 		BattleHands.PlayBattle();
 		BattleHands.TakeXP();
 		BattleHands.TakeSeed();
 		Assert.Equal(1, FarmingJobTests.Count("shrumboSeed"));
-		int owned = OobletManager.I().playerOoblets.Count;
 
 		// From the herd's meadow straight onto the path out of town, which takes the player to the farm.
 		PlayerHands.WalkTo(GameObject.Find("farmPath").transform.position, 0.2f, until: () => GameManager.I().currentScene != SceneTag.newBadgetown_whitebox);
@@ -36,6 +48,12 @@ public class CatchingJobTests : GameTest
 		Assert.Equal(WorldItemManager.CropTag.oobletBulb, farm.crop.cropTag);
 		Assert.Equal(OobletSpecies.shrumbo, farm.crop.associatedOoblet);
 		Assert.Equal(0, FarmingJobTests.Count("shrumboSeed"));
+		return farm;
+	}
+
+	// Waters the planted bulb, waits for it to grow and harvests it: the reveal card's "gimme!".
+	internal static void HarvestBulb(TileObject_Farm farm)
+	{
 		FarmingJobTests.Select("WateringCan");
 		FarmingJobTests.Interact();
 		Assert.True(GameHost.RunUntil(() => farm.CropIsGrown(), 60 * 120), "the bulb did not grow: " + farm.cropGrowthProgress);
@@ -47,10 +65,5 @@ public class CatchingJobTests : GameTest
 		Assert.Equal("it's Shrumbo!", card.itemName.textComponent.text);
 		PlayerHands.Press(card.gimmeButton);
 		Assert.True(GameHost.RunUntil(() => UI_OobletGet.instance == null && GameManager.I().InNormalState(), 600), "the card did not close; " + PlayerHands.Why());
-
-		Assert.False(farm.cropPlanted);
-		Assert.Equal(owned + 1, OobletManager.I().playerOoblets.Count);
-		Assert.Equal(OobletSpecies.shrumbo, OobletManager.I().playerOoblets.Last().stats.oobletType.species);
-		PlayerHands.AssertNoErrors();
 	}
 }

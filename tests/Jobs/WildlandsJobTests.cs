@@ -1,0 +1,77 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// Job 29: with two ooblets the player sends one to the wildlands at the deposit point by the gate
+// (OobletDepositInteractor -> UI_Wildlands -> add an ooblet -> choose, confirm); the ooblet walks off,
+// is recorded in the wildlands and the panel comes back listing it.
+public class WildlandsJobTests : GameTest
+{
+	[Fact]
+	public void AnOobletIsSentToTheWildlands()
+	{
+		GameHost.Boot();
+		PlayerHands.StartNewGame("Tess");
+		CatchingJobTests.HarvestBulb(CatchingJobTests.PlantWildSeed());
+		Assert.Equal(2, OobletManager.I().playerOoblets.Count);
+		var shrumbo = OobletManager.I().playerOoblets.Last().stats;
+
+		// Out of farming mode (Q) and back to town by the farm's south path, up to the deposit point.
+		if (InputController.I().inPrecisionMode) PlayerHands.PressKey(KeyCode.Q);
+		Assert.False(InputController.I().inPrecisionMode);
+		PlayerHands.WalkTo(GameObject.Find("townPath").transform.position, 0.2f, until: () => GameManager.I().currentScene != SceneTag.playerFarm);
+		Assert.True(GameHost.RunUntil(() => GameManager.I().currentScene == SceneTag.newBadgetown_whitebox && GameManager.I().InNormalState() && Player.instance != null, 1200), "not back in town; " + PlayerHands.Why());
+		var deposit = Object.FindObjectOfType<OobletDepositInteractor>();
+		PlayerHands.StepUpTo(deposit.transform);
+		Assert.True(GameHost.RunUntil(() => InputController.I().lookingAt == deposit.GetComponent<Interactable>(), 60), "not looking at the deposit point");
+		// The first visit offers Tinstle's task to open the wildlands to level 2; taking it on, the
+		// deposit point then opens the wildlands panel.
+		PlayerHands.Run(1f);
+		PlayerHands.PressKey(KeyCode.Return);
+		var offer = PlayerHands.WaitForPanel<UI_TinstleTaskInitiate>();
+		PlayerHands.Press(offer, "panel/buttons/yes");
+		var thought = PlayerHands.WaitForPanel<UI_DialogueBubble_Player_Zoom>();
+		Assert.True(GameHost.RunUntil(() => thought.scrollingText.IsComplete(), 600));
+		PlayerHands.Tap("confirm");
+		Assert.True(GameHost.RunUntil(() => GameManager.I().InNormalState() && NewCutsceneSystem.instance == null, 600), "the cutscene did not end; " + PlayerHands.Why());
+		Assert.NotEqual(TownProjects.TownProjectStatus.available, TownProjectState.Get(TownProjects.TownProjectTag.level2Wildlands).Status);
+		PlayerHands.StepUpTo(deposit.transform);
+		Assert.True(GameHost.RunUntil(() => InputController.I().lookingAt == deposit.GetComponent<Interactable>(), 60), "not looking at the deposit point");
+		PlayerHands.PressKey(KeyCode.Return);
+		var panel = PlayerHands.WaitForPanel<UI_Wildlands>();
+
+		PlayerHands.Press(panel, "panel/addOoblet");
+		var picker = PlayerHands.WaitForPanel<UI_GenericOobletList>();
+		PlayerHands.Run(0.3f);
+		var rows = picker.transform.Find("panel/lists/content/follow/list").GetComponentsInChildren<Button>();
+		Assert.Equal(2, rows.Length);
+		var row = rows.Last();
+		Assert.Equal(shrumbo.nickName, row.transform.Find("oobletName/GameObject/name").GetComponent<TMPro.TMP_Text>().text);
+		PlayerHands.Press(row);
+		var confirm = PlayerHands.WaitForPanel<UI_ConfirmationDialog>();
+		Assert.Contains(shrumbo.nickName, confirm.text.text);
+		PlayerHands.Press(confirm, "panel/box/yep");
+
+		// The ooblet walks through the gate and is recorded in the wildlands; then the panel opens again.
+		Assert.True(GameHost.RunUntil(() => shrumbo.status == OobletStats.Status.inWildlands, 60 * 20), "not deposited; " + PlayerHands.Why());
+		panel = PlayerHands.WaitForPanel<UI_Wildlands>(600);
+		PlayerHands.Run(0.3f);
+		Assert.Single(OobletManager.I().playerOoblets);
+		Assert.Equal(new[] { shrumbo }, OobletManager.I().depositedOobletsInWildlands);
+		Assert.Contains(OobletSpecies.shrumbo, OobletManager.I().wildlandsHistory);
+
+		// The challenge the unlock offer began: "done" is clicked; it pays its 25 points only once
+		// the challenge's deposits are in.
+		var challenge = QuestManager.I().wildlandsChallenge;
+		Assert.NotNull(challenge);
+		Assert.True(panel.doneChallengeBtn.gameObject.activeInHierarchy);
+		bool ready = challenge.ReadyToBeDone();
+		Assert.Equal(ready, !panel.doneChallengeBtn.IsDisabled());
+		panel.doneChallengeBtn.GetComponent<Button>().onClick.Invoke();
+		PlayerHands.Run(1f);
+		Assert.True(ready == challenge.done, "type " + challenge.wildlandsChallengeType + " amount " + challenge.AmountDone() + "/" + challenge.targetAmount + " ready " + ready);
+		Assert.Equal(ready ? 25 : 0, WorldManager.I().wildlandsPoints + 25 * WorldManager.I().wildlandsLevel);
+		PlayerHands.AssertNoErrors();
+	}
+}
