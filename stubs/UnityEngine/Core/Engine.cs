@@ -24,7 +24,7 @@ namespace UnityEngine
         static readonly List<Coroutine> coroutines = new List<Coroutine>();
         static readonly List<(MonoBehaviour owner, string method, float time, float repeat)> invokes = new List<(MonoBehaviour, string, float, float)>();
         static readonly List<(Object obj, float time)> destroyQueue = new List<(Object, float)>();
-        static readonly List<(string name, LoadSceneMode mode, AsyncOperation op, SceneData unload)> sceneOps = new List<(string, LoadSceneMode, AsyncOperation, SceneData)>();
+        static readonly List<(string name, LoadSceneMode mode, AsyncOperation op)> sceneOps = new List<(string, LoadSceneMode, AsyncOperation)>();
         static bool quitNotified, needsCompact;
 
         static void Compact()
@@ -436,20 +436,12 @@ namespace UnityEngine
         // ---------- scenes ----------
         internal static string SceneNameOf(int index) => index >= 0 && index < BuildScenes.Count ? BuildScenes[index] : "Scene" + index;
 
-        internal static void QueueSceneLoad(string name, LoadSceneMode mode, AsyncOperation op) => sceneOps.Add((name, mode, op, null));
-        internal static void QueueSceneUnload(SceneData scene, AsyncOperation op) => sceneOps.Add((null, LoadSceneMode.Additive, op, scene));
+        internal static void QueueSceneLoad(string name, LoadSceneMode mode, AsyncOperation op) => sceneOps.Add((name, mode, op));
 
         static void ProcessSceneOps()
         {
             foreach (var op in sceneOps.ToArray())
             {
-                if (op.unload != null)
-                {
-                    sceneOps.Remove(op);
-                    if (op.unload.loaded) SceneManager.Unload(op.unload);
-                    op.op.Complete();
-                    continue;
-                }
                 op.op.progressValue = 0.9f;
                 if (!op.op.allowSceneActivation) continue;
                 sceneOps.Remove(op);

@@ -94,15 +94,6 @@ namespace UnityEngine.SceneManagement
         public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) => LoadSceneAsync(Engine.SceneNameOf(sceneBuildIndex), LoadSceneMode.Single);
         public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode) => LoadSceneAsync(Engine.SceneNameOf(sceneBuildIndex), mode);
 
-        public static AsyncOperation UnloadSceneAsync(string sceneName) => UnloadSceneAsync(GetSceneByName(sceneName));
-        public static AsyncOperation UnloadSceneAsync(Scene scene)
-        {
-            var op = new AsyncOperation();
-            if (scene.data == null || !scene.data.loaded) return null;
-            Engine.QueueSceneUnload(scene.data, op);
-            return op;
-        }
-
         internal static SceneData BeginLoad(string name, LoadSceneMode mode)
         {
             var old = loaded.ToArray();
