@@ -51,7 +51,7 @@ public class ListBehaviourHandler : MonoBehaviour
     }
     /// <summary>
     /// The render delegate runs before Init on each element, so elements are initialised after
-    /// their content is drawn. With selectFirstItem set, a length of zero still indexes items[0].
+    /// their content is drawn. With selectFirstItem set, the first row is selected if there is one.
     /// </summary>
     public void FillList(int length)
     {
@@ -74,7 +74,7 @@ public class ListBehaviourHandler : MonoBehaviour
 
             
         }
-        if (selectFirstItem)
+        if (selectFirstItem && length > 0)
             InputController.I().SelectThis(uiList.items[0].GetComponentInChildren<Button>().gameObject);
     }
 

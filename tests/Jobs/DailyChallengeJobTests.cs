@@ -43,7 +43,7 @@ public class DailyChallengeJobTests : GameTest
 		Assert.Equal("x5", get.quantity_text.text);
 		PlayerHands.Press(get, "panel/get");
 		Assert.True(GameHost.RunUntil(() => UI_JunkGet_Simple.ClosedOrClosing() && GameManager.I().InNormalState(), 600), "the zowies were not handed over; " + PlayerHands.Why());
-		Assert.Equal(zowies + 5, InventoryManager.PlayerInv().HowManyOfThis(zowie));
+		Assert.Equal(zowies + 5, InventoryManager.I().sparklePoints.amt);
 
 		PlayerHands.AssertNoErrors();
 	}

@@ -36,7 +36,7 @@ public class ShopJobTests : GameTest
 	}
 
 	// Job 17: Dubble buys the player's goods at her counter: a cupcake bought is sold back, one
-	// cupcake leaves the pockets and its merchant price is paid.
+	// cupcake leaves the pockets and its merchant price is paid; then the last one.
 	[Fact]
 	public void SellToMerchant()
 	{
@@ -66,6 +66,15 @@ public class ShopJobTests : GameTest
 
 		Assert.Equal(1, InventoryManager.PlayerInv().NumberOfThisItem(cupcake));
 		Assert.Equal(money + cupcake.MerchantPrice(), InventoryManager.I().money);
+
+		// The last cupcake too: nothing sellable is left, the list empties and the sale is counted.
+		PlayerHands.PressListItem(seller, "panel/select/list", 0);
+		PlayerHands.Run(0.5f);
+		PlayerHands.Press(seller, "panel/buySection/sell");
+		PlayerHands.Run(0.5f);
+		Assert.Equal(0, InventoryManager.PlayerInv().NumberOfThisItem(cupcake));
+		Assert.True(seller.noItems.activeSelf);
+		Assert.Equal(2, Stats.Statistics.I().GetCountOfAction(Stats.ActionType.sellItem_dubble));
 
 		// Cancel closes the panel and play goes on.
 		PlayerHands.Pad().TapButton("cancel");

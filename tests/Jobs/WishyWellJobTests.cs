@@ -36,4 +36,41 @@ public class WishyWellJobTests : GameTest
 		Assert.True(GameHost.RunUntil(() => UI_SparkleSpend.instance == null, 300), "the well did not close; " + PlayerHands.Why());
 		PlayerHands.AssertNoErrors();
 	}
+
+	// Job 19: the day's easy challenge (visit a building) earns 5 zowies, which go to the well's
+	// balance, not the pockets; at the well the cupcake wish is bought with them. It was the last
+	// wish on offer, so the list is left empty and play goes on.
+	[Fact]
+	public void ZowiesBuyAWish()
+	{
+		GameHost.Boot();
+		PlayerHands.StartNewGame("Tess");
+		DayJobTests.GoToBed();
+		DayJobTests.ThroughSummaries();
+		DayJobTests.ReadDailyChallengeNotes();
+		PlayerHands.WalkTo(GameObject.Find("door_cafe").transform.position);
+		PlayerHands.PressKey(KeyCode.Return);
+		DayJobTests.ArriveIn(SceneTag.cafe);
+		PlayerHands.Press(PlayerHands.WaitForPanel<UI_JunkGet_Simple>(60 * 40), "panel/get");
+		Assert.True(GameHost.RunUntil(() => UI_JunkGet_Simple.ClosedOrClosing() && GameManager.I().InNormalState(), 600), PlayerHands.Why());
+		Assert.Equal(5, InventoryManager.I().sparklePoints.amt);
+		Assert.Equal(0, InventoryManager.PlayerInv().HowManyOfThis(ItemLibrary.Get().zowie as CollectableItem));
+
+		DayJobTests.StandBefore("door_badgetown");
+		PlayerHands.PressKey(KeyCode.Return);
+		DayJobTests.ArriveIn(SceneTag.newBadgetown_whitebox);
+		DayJobTests.StandBefore("wishyWell");
+		PlayerHands.PressKey(KeyCode.Return);
+		var wishes = PlayerHands.WaitForPanel<UI_SparkleSpend>();
+		Assert.Equal("5 " + ItemLibrary.Get().zowie.DisplayName(), wishes.zowiesText.text);
+		PlayerHands.PressListItem(wishes, "panel/scroll/list", 0);
+		PlayerHands.Press(PlayerHands.WaitForPanel<UI_ConfirmationDialog>(), "panel/box/yep");
+		PlayerHands.Press(PlayerHands.WaitForPanel<UI_JunkGet_Simple>(), "panel/get");
+		PlayerHands.Run(1f);
+		Assert.Equal(3, InventoryManager.PlayerInv().NumberOfThisItem(FullItemLibrary.Get().GetItem("Cupcake")));
+		Assert.Equal(0, InventoryManager.I().sparklePoints.amt);
+		Assert.Equal("0 " + ItemLibrary.Get().zowie.DisplayName(), wishes.zowiesText.text);
+		Assert.Empty(wishes.rewardlbh.uiList.items);
+		PlayerHands.AssertNoErrors();
+	}
 }
