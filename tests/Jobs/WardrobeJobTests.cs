@@ -35,6 +35,32 @@ public class WardrobeJobTests : GameTest
 		Assert.Contains(scarf, InventoryManager.I().clothingInventory);
 		PlayerHands.AssertNoErrors();
 	}
+
+	// Job 20 (mirror): the mirror in the house opens the wardrobe with the player's clothes.
+	[Fact]
+	public void MirrorOpensWardrobe()
+	{
+		GameHost.Boot();
+		PlayerHands.StartNewGame("Tess");
+		StorageJobTests.WalkHome();
+		var mirror = TileStuff.TileManager.I().furniture.Single(f => f.item.IsTaggedAs(ItemTag.mirror) && f.scene == SceneTag.playerHouse);
+		StepUpTo(mirror);
+		PlayerHands.PressKey(KeyCode.Return);
+		var wardrobe = PlayerHands.WaitForPanel<UI_Wardrobe>();
+		Assert.Equal("scarf", wardrobe.wardrobe.Single().name);
+		PlayerHands.Run(0.5f);
+		PlayerHands.Pad().TapButton("cancel");
+		Assert.True(GameHost.RunUntil(() => UIManager.I().GetOpenPanel<UI_Wardrobe>() == null && GameManager.I().InNormalState(), 300), "the wardrobe did not close; " + PlayerHands.Why());
+		PlayerHands.AssertNoErrors();
+	}
+
+	// Round to a placed item's front (south) and step up to it, facing it.
+	internal static void StepUpTo(TileStuff.TileObject_Furniture item)
+	{
+		var front = item.position + new Vector3(0f, 0f, -1.5f);
+		PlayerHands.WalkTo(front, 0f, () => Vector3.Distance(Player.instance.transform.position, front) < 0.2f);
+		PlayerHands.WalkTo(item.position, 0f, () => InputController.I().lookingAt == item.interactor.GetComponent<Interactable>(), 120);
+	}
 }
 
 public class SalonJobTests : GameTest
@@ -77,6 +103,39 @@ public class SalonJobTests : GameTest
 		// The player gets up at the chair's stand hook.
 		var stand = GameObject.Find("salonChair").GetComponent<HairLauncher>().standHook.position;
 		Assert.True(GameHost.RunUntil(() => Vector3.Distance(stand, Player.instance.transform.position) < 0.3f, 120), "player at " + Player.instance.transform.position);
+		PlayerHands.AssertNoErrors();
+	}
+}
+
+public class HairColourJobTests : GameTest
+{
+	// Job 20 (salon colour): at the salon's colour chair the chooser lists the salon's dye; pointing
+	// at it tries it on, clicking asks to buy it, yes pays; after the spray the new colour stays.
+	[Fact]
+	public void BuyHairColourAtSalon()
+	{
+		GameHost.Boot();
+		PlayerHands.StartNewGame("Tess");
+		int money = InventoryManager.I().money;
+		Assert.Equal(1, InventoryManager.I().hairColor);
+
+		DayJobTests.StandBefore("salonColourChair");
+		PlayerHands.PressKey(KeyCode.Return);
+		var chooser = PlayerHands.WaitForPanel<UI_HairColourChooser>();
+		PlayerHands.Run(0.3f);
+		var row = chooser.hairList.uiList.items.Single(i => i.activeSelf).transform.Find("btn");
+		Assert.Equal("30", row.Find("price/priceText").GetComponent<TMPro.TMP_Text>().text);
+		InventoryJobTests.Hover(row.gameObject);
+		Assert.Equal(2, InventoryManager.I().hairColor);
+		PlayerHands.Press(row.GetComponent<Button>());
+		var confirm = PlayerHands.WaitForPanel<UI_ConfirmationDialog>();
+		Assert.Contains("30 gummies", confirm.text.text);
+		PlayerHands.Press(confirm, "panel/box/yep");
+
+		Assert.True(GameHost.RunUntil(() => UI_HairColourChooser.instance == null && GameManager.I().InNormalState(), 1200), "still in the salon; " + PlayerHands.Why());
+		Assert.Equal(money - 30, InventoryManager.I().money);
+		Assert.Equal(2, InventoryManager.I().hairColor);
+		Assert.True(Stats.Statistics.I().PlayerHasOwnedThis(FullItemLibrary.Get().GetItem("Colour2")));
 		PlayerHands.AssertNoErrors();
 	}
 }
