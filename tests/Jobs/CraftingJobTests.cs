@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -33,6 +34,30 @@ public class CraftingJobTests : GameTest
 		PlayerHands.Run(0.5f);
 		PlayerHands.Pad().TapButton("cancel");
 		Assert.True(GameHost.RunUntil(() => UI_Oven.instance == null && GameManager.I().InNormalState(), 300), "the station did not close; " + PlayerHands.Why());
+		PlayerHands.AssertNoErrors();
+	}
+
+	// Job 14 (oven): at home the camper stove opens its cooking list; the cookie recipe takes the
+	// sunbell and the cookie comes out of the pot; cancel leaves the stove.
+	[Fact]
+	public void CookAtTheStove()
+	{
+		GameHost.Boot();
+		PlayerHands.StartNewGame("Tess");
+		StorageJobTests.WalkHome();
+		var stove = TileStuff.TileManager.I().furniture.Single(f => f.item.IsTaggedAs(ItemTag.oven) && f.scene == SceneTag.playerHouse);
+		WardrobeJobTests.StepUpTo(stove);
+		PlayerHands.PressKey(KeyCode.Return);
+		var oven = PlayerHands.WaitForPanel<UI_Oven>();
+		Assert.Equal("Camper Stove", oven.ovenName.textComponent.text);
+
+		int cookies = FarmingJobTests.Count("cookie");
+		PlayerHands.PressListItem(oven, "panel/list", 0);
+		Assert.Equal(0, FarmingJobTests.Count("Sunbell"));
+		Assert.True(GameHost.RunUntil(() => FarmingJobTests.Count("cookie") == cookies + 1, 600), "nothing was cooked; " + PlayerHands.Why());
+		PlayerHands.Run(0.5f);
+		PlayerHands.Pad().TapButton("cancel");
+		Assert.True(GameHost.RunUntil(() => UI_Oven.instance == null && GameManager.I().InNormalState(), 300), "the stove did not close; " + PlayerHands.Why());
 		PlayerHands.AssertNoErrors();
 	}
 }
