@@ -1,0 +1,38 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// Panels that the item jobs open from code paths no player trigger reaches here (the placer
+// doodad's item picker, the developer menu's junk screen): each opens through UIManager, shows
+// its views, takes its button and closes with no error.
+public class ItemPanelRulesTests : GameTest
+{
+	[Fact]
+	public void ItemPickerAndJunkScreenOpenWorkAndClose()
+	{
+		GameHost.Boot();
+		PlayerHands.StartNewGame("Tess");
+
+		var picker = UIManager.I().GetPanel<UI_LilItemList>();
+		picker.Init();
+		PlayerHands.WaitForPanel<UI_LilItemList>();
+		var rows = picker.inventorylbh.uiList.items;
+		Assert.Equal(InventoryManager.PlayerInv().itms.Count, rows.Count(r => r.activeSelf));
+		int slot = InventoryManager.PlayerInv().itms.FindIndex(c => !c.IsEmpty());
+		PlayerHands.Press(rows[slot].GetComponentInChildren<UnityEngine.UI.Button>());
+		Assert.Same(InventoryManager.PlayerInv().itms[slot].template, UI_LilItemList.chosenItem);
+		Assert.True(GameHost.RunUntil(() => UI_LilItemList.instance == null, 300), "the picker stayed open");
+
+		var sunbell = FullItemLibrary.Get().GetItem("Sunbell");
+		int before = InventoryManager.PlayerInv().NumberOfThisItem(sunbell);
+		var junk = UIManager.I().GetPanel<UI_JunkGetScreen>();
+		junk.Go("Sunbell");
+		Assert.True(GameHost.RunUntil(() => junk.gimmeButton.gameObject.activeInHierarchy, 300), "nothing was shown");
+		Assert.Equal(sunbell.DisplayName(), junk.itemName.text);
+		PlayerHands.Press(junk.gimmeButton);
+		Assert.True(GameHost.RunUntil(() => UI_JunkGetScreen.ClosedOrClosing(), 300), "the junk screen stayed open");
+		Assert.Equal(before + 1, InventoryManager.PlayerInv().NumberOfThisItem(sunbell));
+		PlayerHands.Run(1f);
+		PlayerHands.AssertNoErrors();
+	}
+}
