@@ -16,6 +16,7 @@ public static class Program
 		Console.WriteLine("[host] frames run: " + ran + (Engine.QuitRequested ? " (quit requested)" : ""));
 		Console.WriteLine("[host] open panels: " + string.Join(", ", panels));
 		Console.WriteLine("[host] exceptions: " + Engine.ExceptionCount);
-		return Engine.ExceptionCount == 0 ? 0 : 1;
+		Console.WriteLine("[host] logged errors: " + Engine.ErrorCount);
+		return Engine.ExceptionCount == 0 && Engine.ErrorCount == 0 ? 0 : 1;
 	}
 }

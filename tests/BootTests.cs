@@ -11,12 +11,12 @@ public class BootTests : GameTest
 	{
 		GameHost.Boot();
 		bool reached = GameHost.RunUntil(() => UIManager.instance != null && UIManager.I().GetOpenPanel<UI_NewMainMenu>() != null, 1200);
-		Assert.True(reached, "main menu not open; last exception: " + Engine.LastException);
+		Assert.True(reached, "main menu not open; " + PlayerHands.Why());
 		// The menu's launch tween (a ZestKit fade of its panel) starts from alpha 0 and runs to its end on the frames.
 		var menu = UIManager.I().GetOpenPanel<UI_NewMainMenu>();
 		Assert.True(menu.GetCanvasGroup().alpha < 1f);
 		Assert.True(GameHost.RunUntil(() => !menu.opening, 120));
 		Assert.Equal(1f, menu.GetCanvasGroup().alpha);
-		Assert.Equal(0, Engine.ExceptionCount);
+		PlayerHands.AssertNoErrors();
 	}
 }

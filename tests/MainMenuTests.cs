@@ -28,7 +28,7 @@ public class MainMenuTests : GameTest
 		BootToMenu();
 		Assert.True(OobletsTOCHolder.instance.loaded && OobSave.OobletsTOC.Get().eulaAgreed);
 		Assert.Null(UIManager.I().GetOpenPanel<UI_Eula>());
-		Assert.Equal(0, Engine.ExceptionCount);
+		PlayerHands.AssertNoErrors();
 	}
 
 	[Fact]
@@ -38,7 +38,7 @@ public class MainMenuTests : GameTest
 		Assert.True(menu.quitBtn.activeInHierarchy && !Engine.QuitRequested);
 		PlayerHands.Press(menu, "panel/quit");
 		Assert.True(Engine.QuitRequested);
-		Assert.Equal(0, Engine.ExceptionCount);
+		PlayerHands.AssertNoErrors();
 	}
 
 	[Fact]
@@ -62,6 +62,6 @@ public class MainMenuTests : GameTest
 		Assert.Equal((-4f, false), (MetaManager.I().UserPrefs().musicVolume, MetaManager.I().UserPrefs().farmToggle));
 		AudioManager.I().audioMixer.GetFloat(UI_Settings.musicChannel, out float music);
 		Assert.Equal(-4f, music);
-		Assert.Equal(0, Engine.ExceptionCount);
+		PlayerHands.AssertNoErrors();
 	}
 }

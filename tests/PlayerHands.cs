@@ -8,12 +8,13 @@ using Xunit;
 // buttons are pressed (onClick), keys are held for a frame, a name is typed into the input field.
 public static class PlayerHands
 {
-	public static string Why() => "last exception: " + Engine.LastException;
+	public static string Why() => "last exception: " + Engine.LastException + "; last logged error: " + Engine.LastError;
 
-	// No exception reached the engine and none was caught and shown by the game's error overlay.
+	// No exception reached the engine, none was logged as an error and none was caught and shown by the game's error overlay.
 	public static void AssertNoErrors()
 	{
 		Assert.True(Engine.ExceptionCount == 0, Engine.ExceptionCount + " exceptions; " + Why());
+		Assert.True(Engine.ErrorCount == 0, Engine.ErrorCount + " logged errors; " + Why());
 		var shown = DebugGUI.instance == null ? null : DebugGUI.instance.oobletsExceptions;
 		Assert.True(shown == null || shown.Count == 0, "game error: " + (shown == null || shown.Count == 0 ? "" : shown[0].exception));
 	}

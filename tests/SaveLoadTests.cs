@@ -88,6 +88,7 @@ public class SaveLoadTests : GameTest
 		PlayerHands.Run(1f);
 		Assert.NotNull(UIManager.I().GetOpenPanel<UI_MultisaveLoadGame>());
 		Assert.True(Player.instance == null, "a game was started");
-		PlayerHands.AssertNoErrors();
+		// The game logs the missing file as an error (NewSaveManager) and shows the tip; nothing else goes wrong.
+		Assert.True(Engine.ExceptionCount == 0 && Engine.ErrorCount == 1 && Engine.LastError.StartsWith("file does not exist"), PlayerHands.Why());
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Debug: logs go to standard output (Log) or standard error (warnings, errors, exceptions) and raise Application.logMessageReceived.
+// Stand-in for UnityEngine.Debug: logs go to standard output (Log) or standard error (warnings, errors, exceptions) raise Application.logMessageReceived; errors and exceptions count in Engine.ErrorCount.
 using System;
 
 namespace UnityEngine
@@ -47,6 +47,7 @@ namespace UnityEngine
                 case LogType.Exception: Console.Error.WriteLine("Exception: " + line + (stack.Length > 0 ? Environment.NewLine + stack : "")); break;
                 default: Console.Error.WriteLine("Error: " + line + (stack.Length > 0 ? Environment.NewLine + stack : "")); break;
             }
+            if (type == LogType.Error || type == LogType.Exception) Engine.ErrorLogged(line);
             if (inHandler) return;
             inHandler = true;
             try { Application.RaiseLogMessage(text, stack, type); }

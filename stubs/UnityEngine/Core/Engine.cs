@@ -17,6 +17,9 @@ namespace UnityEngine
         public static int ExceptionCount { get; private set; }
         public static Exception LastException { get; private set; }
         public static bool LogExceptions = true;
+        // Errors and exceptions logged through Debug (LogError, LogException), as Unity's console counts them.
+        public static int ErrorCount { get; private set; }
+        public static string LastError { get; private set; }
 
         static readonly List<GameObject> live = new List<GameObject>();
         static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
@@ -46,6 +49,7 @@ namespace UnityEngine
             Time.scaledDelta = Time.unscaledDelta = 0f; Time.timeScale = 1f; Time.inFixedStep = false;
             QuitRequested = false; quitNotified = false;
             ExceptionCount = 0; LastException = null;
+            ErrorCount = 0; LastError = null;
             Input.Reset();
             AssetLoader.Clear();
             Random.InitState(0);
@@ -104,6 +108,12 @@ namespace UnityEngine
             ExceptionCount++;
             LastException = e;
             if (LogExceptions) Console.Error.WriteLine("[" + context + "] " + e);
+        }
+
+        internal static void ErrorLogged(string text)
+        {
+            ErrorCount++;
+            LastError = text;
         }
 
         // ---------- registry ----------
