@@ -52,7 +52,6 @@ namespace UnityEngine
             ErrorCount = 0; LastError = null;
             Input.Reset();
             AssetLoader.Clear();
-            Random.InitState(0);
         }
 
         public static void RequestQuit() => QuitRequested = true;

@@ -1,11 +1,11 @@
-// Stand-in for UnityEngine.Random: xorshift128 generator as Unity uses; starts from a fixed seed so runs repeat.
+// Stand-in for UnityEngine.Random: xorshift128 generator as Unity uses; seeded from the clock at the start as Unity does (a test fixes a seed with InitState).
 namespace UnityEngine
 {
     public static class Random
     {
         static uint s0, s1, s2, s3;
 
-        static Random() { InitState(0); }
+        static Random() { InitState((int)System.DateTime.Now.Ticks); }
 
         public static void InitState(int seed)
         {
