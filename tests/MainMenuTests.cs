@@ -50,7 +50,9 @@ public class MainMenuTests : GameTest
 		PlayerHands.Press(settings, "panel/music/down");
 		PlayerHands.Press(settings, "panel/music/down");
 		PlayerHands.Press(settings, "panel/farmMode/toggle");
+		PlayerHands.Press(settings, "panel/resolution/up");
 		Assert.Equal("92%", settings.musicVolText.text);
+		Assert.Equal("1024 x 576", settings.resolutionText.text);
 		Assert.Equal("off", settings.farmModeText.text);
 		PlayerHands.Press(settings, "panel/apply");
 		Assert.True(GameHost.RunUntil(() => UIManager.I().GetOpenPanel<UI_Settings>() == null, 120));
@@ -62,6 +64,8 @@ public class MainMenuTests : GameTest
 		Assert.Equal((-4f, false), (MetaManager.I().UserPrefs().musicVolume, MetaManager.I().UserPrefs().farmToggle));
 		AudioManager.I().audioMixer.GetFloat(UI_Settings.musicChannel, out float music);
 		Assert.Equal(-4f, music);
+		// The window kept its size across the restart, so the game's fit check keeps the chosen resolution.
+		Assert.Equal(((int)MetaManager.UserPreferences.Resolution._1024x576, 1024, 576), (MetaManager.I().UserPrefs().resolution, Screen.width, Screen.height));
 		PlayerHands.AssertNoErrors();
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's Screen, Resolution, Cursor, QualitySettings and RenderSettings: values kept as set.
+// Stand-in for UnityEngine's Screen, Resolution, Cursor, QualitySettings and RenderSettings: values kept as set (the window's size in the prefs).
 namespace UnityEngine
 {
     public struct Resolution
@@ -11,10 +11,12 @@ namespace UnityEngine
 
     public enum FullScreenMode { ExclusiveFullScreen = 0, FullScreenWindow = 1, MaximizedWindow = 2, Windowed = 3 }
 
+    // The window's size is kept across starts in the player's prefs, as Unity's player does; currentResolution is the display's.
     public static class Screen
     {
-        public static int width { get; private set; } = 1920;
-        public static int height { get; private set; } = 1080;
+        const string widthKey = "Screenmanager Resolution Width", heightKey = "Screenmanager Resolution Height";
+        public static int width => PlayerPrefs.GetInt(widthKey, currentResolution.width);
+        public static int height => PlayerPrefs.GetInt(heightKey, currentResolution.height);
         public static float dpi => 96f;
         public static FullScreenMode fullScreenMode { get; set; } = FullScreenMode.FullScreenWindow;
         public static bool fullScreen
@@ -22,10 +24,10 @@ namespace UnityEngine
             get => fullScreenMode != FullScreenMode.Windowed;
             set => fullScreenMode = value ? FullScreenMode.FullScreenWindow : FullScreenMode.Windowed;
         }
-        public static Resolution currentResolution => new Resolution { width = width, height = height, refreshRate = 60 };
+        public static Resolution currentResolution => new Resolution { width = 1920, height = 1080, refreshRate = 60 };
         public static Resolution[] resolutions => new[] { currentResolution };
-        public static void SetResolution(int w, int h, FullScreenMode mode) { width = w; height = h; fullScreenMode = mode; }
-        public static void SetResolution(int w, int h, bool fullscreen) { width = w; height = h; fullScreen = fullscreen; }
+        public static void SetResolution(int w, int h, FullScreenMode mode) { PlayerPrefs.SetInt(widthKey, w); PlayerPrefs.SetInt(heightKey, h); fullScreenMode = mode; }
+        public static void SetResolution(int w, int h, bool fullscreen) => SetResolution(w, h, fullscreen ? FullScreenMode.FullScreenWindow : FullScreenMode.Windowed);
     }
 
     public enum CursorLockMode { None = 0, Locked = 1, Confined = 2 }
