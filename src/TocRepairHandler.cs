@@ -91,6 +91,7 @@ public class TocRepairHandler : MonoBehaviour
         for (int i = 0; i < directories.Length; i++)
         {
             string targetPath = directories[i];
+            int dirIndex = i;
 
             ServiceManager.Service.GetFiles(targetPath,
                 pathsToIndividualAutoSaves =>
@@ -99,6 +100,7 @@ public class TocRepairHandler : MonoBehaviour
                     for (int j = 0; j < pathsToIndividualAutoSaves.Length; j++)
                     {
                         string pathToIndividualAutoSave = pathsToIndividualAutoSaves[j];
+                        int fileIndex = j;
 
                         ServiceManager.Service.LoadFileAsync(pathToIndividualAutoSave,
                             (result, content) =>
@@ -112,7 +114,7 @@ public class TocRepairHandler : MonoBehaviour
                                     Debug.LogError("could not load" + pathToIndividualAutoSave);
                                 }
 
-                                if (i == directories.Length - 1 && j == pathsToIndividualAutoSaves.Length - 1)
+                                if (dirIndex == directories.Length - 1 && fileIndex == pathsToIndividualAutoSaves.Length - 1)
                                 {
                                     repairToc_collectionDone = true;
                                 }

@@ -90,4 +90,51 @@ public class SaveLoadTests : GameTest
 		Assert.True(Player.instance == null, "a game was started");
 		PlayerHands.AssertNoErrors();
 	}
+
+	// A crash while the index was written leaves it cut short: the next boot shows the save error
+	// with repair; repairing rebuilds the index from the save files and the menu opens with the game.
+	[Fact]
+	public void DamagedIndexIsRepairedFromTheMenu()
+	{
+		GameHost.Boot();
+		PlayerHands.StartNewGame("Tess");
+		Autosaved(out string game);
+		string toc = Path.Combine(data, OobSave.NewSaveManager.oobletsTocPath);
+		string text = File.ReadAllText(toc);
+		File.WriteAllText(toc, text.Substring(0, text.Length / 2));
+
+		GameHost.Boot();
+		var error = PlayerHands.WaitForPanel<UI_PlatformSaveError>();
+		Assert.Null(UIManager.I().GetOpenPanel<UI_NewMainMenu>());
+		PlayerHands.Press(error, "panel/repairGrp/repair");
+		PlayerHands.Press(PlayerHands.WaitForPanel<UI_ConfirmationDialog>(), "panel/box/yep");
+
+		PlayerHands.WaitForPanel<UI_NewMainMenu>(1800);
+		Assert.Null(UIManager.I().GetOpenPanel<UI_PlatformSaveError>());
+		Assert.Equal("Tess", OobSave.OobletsTOC.Get().GetSave(game, false).playerName);
+		Assert.Contains(game, File.ReadAllText(toc));
+		// The one error is the cut-short index's, shown by the game's error overlay.
+		Assert.Equal(0, Engine.ExceptionCount);
+		Assert.Single(DebugGUI.instance.oobletsExceptions);
+	}
+
+	// A save the disk refuses (every slot of the game is taken by a folder) reaches the save error;
+	// "continue without saving" closes it and the game goes on.
+	[Fact]
+	public void FailedSaveShowsSaveErrorAndContinues()
+	{
+		GameHost.Boot();
+		PlayerHands.StartNewGame("Tess");
+		for (int i = 0; i < ServiceManager.Service.GetNumberOfSavesPerSlot(); i++)
+			Directory.CreateDirectory(Path.Combine(data, "SaveData", MetaManager.I().gameName, i + ".sav"));
+
+		var error = PlayerHands.WaitForPanel<UI_PlatformSaveError>(60 * 90);
+		Assert.True(error.continueBtnGrp.activeSelf && !error.repairBtnGrp.activeSelf);
+		Assert.StartsWith("Oh no! A save error", error.transform.Find("panel/text").GetComponent<TMPro.TMP_Text>().text);
+		Assert.False(File.Exists(Path.Combine(data, OobSave.NewSaveManager.oobletsTocPath)));
+		PlayerHands.Press(error, "panel/continueGrp/continue");
+		Assert.True(GameHost.RunUntil(() => UI_PlatformSaveError.instance == null && GameManager.I().InNormalState(), 120), PlayerHands.Why());
+		Assert.NotNull(Player.instance);
+		PlayerHands.AssertNoErrors();
+	}
 }

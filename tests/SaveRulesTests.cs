@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using OobSave;
 using UnityEngine;
@@ -176,5 +177,33 @@ public class SaveRulesTests : GameTest
 		dev.buildBranch = DeveloperSettings.BuildBranch.developerDebug;
 		Assert.True((bool)debugBuild.Invoke(null, null));
 		Assert.Equal("v1.2.3_g_cc", dev.VersionString());
+	}
+
+	// The repair counts its collection done only once the last file of the last game folder has
+	// been read, so every save of every game is in hand before the index is rebuilt from the newest.
+	[Fact]
+	public void RepairIsDoneOnlyOnceEverySaveIsCollected()
+	{
+		MainMenuTests.BootToMenu();
+		void Write(string game, int index, int day)
+		{
+			string dir = Path.Combine(data, "SaveData", game);
+			Directory.CreateDirectory(dir);
+			File.WriteAllText(Path.Combine(dir, index + ".sav"), "{\"listOfMetaManager\":[{},{\"saveIndex\":" + index + "}],\"listOfGameManager\":[{},{\"day\":" + day + "}]}");
+		}
+		Write("a", 0, 1); Write("a", 1, 2); Write("b", 2, 5);
+
+		var repair = new GameObject().AddComponent<TocRepairHandler>();
+		var flags = BindingFlags.Instance | BindingFlags.NonPublic;
+		var repairer = new TocRepairHandler.TocRepairer();
+		typeof(TocRepairHandler).GetField("tocRepairer", flags).SetValue(repair, repairer);
+		var done = typeof(TocRepairHandler).GetField("repairToc_collectionDone", flags);
+		MetaManager.GetExistingSaves(repair.RepairToc_ProcessDirectories);
+
+		Assert.True(GameHost.RunUntil(() => (bool)done.GetValue(repair), 10), "the repair never counted its collection done");
+		Assert.Equal(new[] { ("a", 2), ("b", 1) }, repairer.saveFiles.Select(f => (f.gameName, f.datas.Count)));
+		var a = repairer.saveFiles[0];
+		a.GetNewest();
+		Assert.Equal((1, 2), (a.GenerateTocEntry().latestSave, a.GenerateTocEntry().gameDay));
 	}
 }
