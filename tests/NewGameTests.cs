@@ -23,6 +23,11 @@ public class NewGameTests : GameTest
 		Assert.Equal(look.playerCreator_possibleSkinColours[1], InventoryManager.I().playerSkinIndex);
 		Assert.Same(look.playerCreator_possibleHairs[1], InventoryManager.I().hair);
 		Assert.Equal(look.playerCreator_possibleHairColours[1], InventoryManager.I().hairColor);
+		// The outfit chooser's "next": the second preset's clothes are worn; its top is the body's, the legs hidden under it.
+		var outfit = look.playerCreator_possibleOutfits[1].wornItems;
+		Assert.Equal<CollectableItem>(outfit, InventoryManager.I().wornItems);
+		Assert.Equal(((WearableItem)outfit[0]).wearableProperties.skin, PlayerCreator.worldInstance.upperSkin.sharedMesh.name);
+		Assert.True(PlayerCreator.worldInstance.lowerSkin == null);
 
 		// The scenario's first day.
 		var scenario = DeveloperSettings.Get().normalStart;

@@ -13,22 +13,22 @@ public class WardrobeJobTests : GameTest
 		GameHost.Boot();
 		PlayerHands.StartNewGame("Tess");
 		var scarf = InventoryManager.I().clothingInventory.Single(w => w.name == "scarf");
-		Assert.Empty(InventoryManager.I().wornItems ?? new System.Collections.Generic.List<WearableItem>());
+		Assert.DoesNotContain(scarf, InventoryManager.I().wornItems);
 
 		var page = PlayerHands.OpenJournal();
 		PlayerHands.Press(page, "panel/clothingBtnGrp/clothing");
 		var wardrobe = PlayerHands.WaitForPanel<UI_Wardrobe>();
 		PlayerHands.Run(0.3f);
 		Assert.Null(UIManager.I().GetOpenPanel<UI_Inventory>());
-		Assert.Same(scarf, wardrobe.wardrobe.Single());
+		Assert.Same(scarf, wardrobe.wardrobe[0]);
 
 		PlayerHands.Press(InventoryJobTests.Row(wardrobe, "panel/wardrobe", 0).GetComponent<Button>());
 		PlayerHands.Run(0.3f);
 		Assert.Contains(scarf, InventoryManager.I().wornItems);
 		Assert.True(wardrobe.wardrobeLbh.uiList.items[0].transform.Find("check").gameObject.activeSelf);
-		Assert.Equal(1, wardrobe.wornItemsLbh.uiList.items.Count(i => i.activeSelf));
+		Assert.Equal(2, wardrobe.wornItemsLbh.uiList.items.Count(i => i.activeSelf));
 
-		PlayerHands.Press(InventoryJobTests.Row(wardrobe, "panel/worn/list", 0).GetComponent<Button>());
+		PlayerHands.Press(InventoryJobTests.Row(wardrobe, "panel/worn/list", 1).GetComponent<Button>());
 		PlayerHands.Run(0.3f);
 		Assert.DoesNotContain(scarf, InventoryManager.I().wornItems);
 		Assert.False(wardrobe.wardrobeLbh.uiList.items[0].transform.Find("check").gameObject.activeSelf);
