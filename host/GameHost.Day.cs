@@ -1,25 +1,18 @@
-// The root objects the sleep, clock, mail and travel jobs find in their scenes.
+// The root objects the mail and travel jobs find in their scenes.
 using UnityEngine;
 
 public static partial class GameHost
 {
-	// Badgetown, south of where the player walks in: a bed to sleep in, with the hooks the player
-	// lies down on, wakes up at and stands at afterwards, and the mailbox.
+	// Badgetown: the ways to travel the town has (filled in below).
 	static void BadgetownDay()
 	{
-		var bed = Inactive("bed", new Vector3(-5f, 0f, -12f));
-		var sleeper = AddSceneComponent<SleeperBed>(bed);
-		var hook = new SleeperBed.SleepHook();
-		hook.sleepHook = Child(bed, "sleepHook").transform;
-		hook.wakeupHook = Child(bed, "wakeupHook").transform;
-		hook.wakeupHook.localPosition = new Vector3(0.8f, 0f, 0f);
-		hook.finalPositionHook = Child(bed, "finalPositionHook").transform;
-		hook.finalPositionHook.localPosition = new Vector3(0f, 0f, -1.2f);
-		sleeper.hooks = new[] { hook };
-		Interactive(bed, sleeper);
+	}
 
-		// The player's mailbox, beside the bed: it glows (animation and sparkles) while a letter waits.
-		var box = Inactive("mailbox", new Vector3(1f, 0f, -14f));
+	// The farm, by the path up to the house: the player's mailbox; it glows (animation and
+	// sparkles) while a letter waits.
+	static void PlayerFarmMailbox()
+	{
+		var box = Inactive("mailbox", new Vector3(-2f, 0f, -1f));
 		var mailBox = AddSceneComponent<MailBox>(box);
 		mailBox.animationComponent = box.AddComponent<Animation>();
 		Interactive(box, mailBox);

@@ -33,6 +33,7 @@ public static partial class GameHost
 		SceneRoot("CameraSettings/Farm", new Vector3(0f, 0f, -6f));
 		PlayerFarmTilesAndHose();
 		PlayerFarmHouseDoor();
+		PlayerFarmMailbox();
 		PlayerFarmTownPath();
 	}
 

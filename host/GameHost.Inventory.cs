@@ -18,18 +18,25 @@ public static partial class GameHost
 	}
 
 	// The farm: the player's house door (rendered at the farm's house hook): walking into it loads
-	// the house.
+	// the house; coming out of the house the player stands in front of it, facing the farm.
 	static void PlayerFarmHouseDoor()
 	{
 		PathToScene("houseDoor", new Vector3(-5f, 0f, 1f), 1.5f, SceneTag.playerHouse);
+		var entrance = Child(Object.FindObjectOfType<SceneData>().sceneEntrances.gameObject, "sceneEntrance_house");
+		entrance.transform.position = new Vector3(-5f, 0f, -0.5f);
+		entrance.transform.rotation = Quaternion.LookRotation(Vector3.back);
+		AddSceneComponent<SceneEntrance>(entrance).connectedScene = SceneTag.playerHouse;
+		Child(entrance, "player");
 	}
 
-	// The player's house: camera rig, scene data with the entrance by the door (south wall) and the
-	// hook the interior is rendered at (WorldItemManager.RenderPlayerHouseInterior).
+	// The player's house: camera rig, scene data with the entrance by the door (south wall), the
+	// door out to the farm behind it and the hook the interior is rendered at
+	// (WorldItemManager.RenderPlayerHouseInterior).
 	static void BuildPlayerHouse()
 	{
 		GameCameraRig();
 		SceneRoot("CameraSettings/House", new Vector3(0f, 0f, -2f));
+		SceneDoor("door_playerFarm", new Vector3(0f, 0f, -3f), SceneTag.playerFarm, new Vector3(0f, 0f, -1f));
 		new GameObject("buildingHook");
 	}
 }

@@ -180,7 +180,7 @@ public static partial class GameHost
 	}
 
 	// The spots the townsfolk stand at (their schedules name these hooks), and the scene's lighting
-	// rig the NPCs count themselves into, held at its inspector state (manual control, no presets).
+	// rig the NPCs count themselves into.
 	static void BadgetownNpcs()
 	{
 		StandPointHooks(SceneTag.newBadgetown_whitebox);
@@ -198,13 +198,18 @@ public static partial class GameHost
 		}
 	}
 
-	// The scene's lighting rig the NPCs count themselves into, at its inspector state (manual control, no presets).
+	// The scene's lighting rig with its inspector fields: the sun, the camera whose colour ramp it
+	// sets, the ramp it blends into and the scene's skybox it tints; it lights the scene from the
+	// day presets for the weather and the time.
 	static void LightingRig()
 	{
 		var lights = Inactive("LightingSystem");
 		var ls = AddSceneComponent<LightingSystem>(lights);
-		ls.manualControl = true;
 		ls.primaryLight = Child(lights, "sun").AddComponent<Light>();
+		ls.cam = Camera.main;
+		ls.cam.gameObject.AddComponent<UnityStandardAssets.ImageEffects.ColorCorrectionRamp>();
+		ls.templateRamp = new Texture2D(256, 1) { name = "rampTemplate" };
+		RenderSettings.skybox = ls.skybox = new Material { name = "Skybox" };
 		lights.SetActive(true);
 	}
 

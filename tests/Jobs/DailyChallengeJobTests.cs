@@ -14,6 +14,7 @@ public class DailyChallengeJobTests : GameTest
 		DayJobTests.GoToBed();
 		DayJobTests.ThroughSummaries();
 		DayJobTests.ReadDailyChallengeNotes();
+		DayJobTests.WalkToTown();
 
 		var daily = QuestManager.I().dailyChallenges[0];
 		Assert.Equal("daily-badgetownBuildingEntered", daily.template.referenceUUID);

@@ -1,8 +1,10 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// The day's round: the clock runs on the frames, the player sleeps in the bed, the day summary and
-// the herds' summary come up, the next day starts; letters sent on a day arrive in the mailbox.
+// The day's round: the clock runs on the frames, the player sleeps in the bed in the house, the day
+// summary and the herds' summary come up, the next day starts; letters sent on a day arrive in the
+// mailbox on the farm.
 public class DayJobTests : GameTest
 {
 	// The player steps up to a scene object, facing it, so the interact key picks it.
@@ -32,11 +34,36 @@ public class DayJobTests : GameTest
 		Assert.True(ok, "the clock stopped at " + GameManager.I().timeOfDayInTicks + "; " + PlayerHands.Why());
 	}
 
-	// In the evening the player goes to the bed and agrees to sleep until morning.
+	// The player walks up to a piece of furniture placed in the house, round to its front (south),
+	// until it is the one looked at.
+	internal static void StepUpToFurniture(string itemName)
+	{
+		var placed = TileStuff.TileManager.I().furniture.Single(f => f.item.name == itemName && f.scene == SceneTag.playerHouse);
+		var front = placed.position + new Vector3(0f, 0f, -1.5f);
+		PlayerHands.WalkTo(front, 0f, () => Vector3.Distance(Player.instance.transform.position, front) < 0.2f);
+		PlayerHands.WalkTo(placed.position, 0f, () => InputController.I().lookingAt == placed.interactor.GetComponent<Interactable>(), 120);
+	}
+
+	// Out of the house by its door onto the farm, then down the farm's path into town.
+	internal static void WalkToTown()
+	{
+		if (GameManager.I().currentScene == SceneTag.playerHouse)
+		{
+			StandBefore("door_playerFarm");
+			PlayerHands.PressKey(KeyCode.Return);
+			ArriveIn(SceneTag.playerFarm);
+		}
+		WalkTo(GameObject.Find("townPath").transform.position, 0f);
+		ArriveIn(SceneTag.newBadgetown_whitebox);
+	}
+
+	// In the evening the player goes home to the camper bed in the house and agrees to sleep until
+	// morning.
 	internal static void GoToBed()
 	{
 		PlayUntilClock(20 * 60 + 1);
-		StandBefore("bed");
+		if (GameManager.I().currentScene != SceneTag.playerHouse) StorageJobTests.WalkHome();
+		StepUpToFurniture("camperBed");
 		PlayerHands.PressKey(KeyCode.Return);
 		var confirm = PlayerHands.WaitForPanel<UI_ConfirmationDialog>();
 		Assert.Equal("Sleep until morning?", confirm.text.text);
@@ -160,8 +187,8 @@ public class DayJobTests : GameTest
 		PlayerHands.AssertNoErrors();
 	}
 
-	// Job 22: the town's letter goes out on the second day and arrives the morning after; at the
-	// glowing mailbox the player reads it and the mailbox is empty again (the letters sent on the
+	// Job 22: the town's letter goes out on the second day and arrives the morning after; out of the
+	// house at the farm's glowing mailbox the player reads it and the mailbox is empty again (the letters sent on the
 	// third day come the day after).
 	[Fact]
 	public void ReadMail()
@@ -176,14 +203,16 @@ public class DayJobTests : GameTest
 		Assert.Single(InventoryManager.I().mail2);
 		var letter = InventoryManager.I().mail2[0];
 		Assert.Equal(3, letter.deliverOnDay);
-		Assert.False(Object.FindObjectOfType<MailBox>().CanBeInteractedWith());
 		ReadDailyChallengeNotes();
 
 		GoToBed();
 		ThroughSummaries();
 		Assert.Equal(3, gm.day);
-		Assert.True(Object.FindObjectOfType<MailBox>().CanBeInteractedWith(), "no letter in the mailbox");
 
+		StandBefore("door_playerFarm");
+		PlayerHands.PressKey(KeyCode.Return);
+		ArriveIn(SceneTag.playerFarm);
+		Assert.True(Object.FindObjectOfType<MailBox>().CanBeInteractedWith(), "no letter in the mailbox");
 		StandBefore("mailbox");
 		PlayerHands.PressKey(KeyCode.Return);
 		var mail = PlayerHands.WaitForPanel<UI_MailMessage>();
