@@ -42,4 +42,61 @@ public class FurnitureJobTests : GameTest
 		Assert.True(GameManager.I().InNormalState());
 		PlayerHands.AssertNoErrors();
 	}
+
+	// The furniture cursor takes half-tile steps from the stick, turned by the camera's yaw; it is
+	// steered onto a point one step at a time.
+	static void CursorTo(Vector3 point)
+	{
+		var helper = PlaceItemHelper.instance;
+		for (int n = 0; n < 40 && Vector3.Distance(Flat(helper.unSnappedCursor.position), Flat(point)) > 0.3f; n++)
+		{
+			Vector3 d = Quaternion.Euler(0f, -CameraLerp.instance.transform.eulerAngles.y, 0f) * (point - helper.unSnappedCursor.position);
+			if (Mathf.Abs(d.x) > Mathf.Abs(d.z)) PlayerHands.Stick(Mathf.Sign(d.x), 0f); else PlayerHands.Stick(0f, Mathf.Sign(d.z));
+			GameHost.RunFrames(1);
+			PlayerHands.Stick(0f, 0f);
+			GameHost.RunFrames(1);
+		}
+	}
+
+	static Vector3 Flat(Vector3 v) => new Vector3(v.x, 0f, v.z);
+
+	// Job 21: at home Q starts the edit mode; the cursor picks the chest the game placed, confirm
+	// lifts it and puts it down two tiles west, E takes it back into the furniture inventory.
+	[Fact]
+	public void MoveAndRemovePlacedChest()
+	{
+		GameHost.Boot();
+		PlayerHands.StartNewGame("Tess");
+		StorageJobTests.WalkHome();
+		var tiles = TileStuff.TileManager.I();
+		var chest = tiles.furniture.Single(f => f.item.name == "chest" && f.scene == SceneTag.playerHouse);
+		Vector3 from = chest.position, to = chest.position + new Vector3(-2f, 0f, 0f);
+
+		PlayerHands.PressKey(KeyCode.Q);
+		var helper = PlaceItemHelper.instance;
+		Assert.Equal(PlaceItemHelper.EditMode.select, helper.mode);
+		CursorTo(from);
+		Assert.Same(chest, helper.selectionCandidate);
+
+		PlayerHands.PressKey(KeyCode.Return);
+		Assert.Equal(PlaceItemHelper.EditMode.move, helper.mode);
+		Assert.DoesNotContain(chest, tiles.furniture);
+		CursorTo(to);
+		PlayerHands.Run(0.2f);
+		Assert.True(helper.canPlace);
+		PlayerHands.PressKey(KeyCode.Return);
+		Assert.Equal(PlaceItemHelper.EditMode.select, helper.mode);
+		var moved = tiles.furniture.Single(f => f.item.name == "chest" && f.scene == SceneTag.playerHouse);
+		Assert.Equal(to.x, moved.position.x);
+		Assert.Equal(TileStuff.TileStatus.furniture, tiles.FindTile(SceneTag.playerHouse, moved.position).status);
+		Assert.NotEqual(TileStuff.TileStatus.furniture, tiles.FindTile(SceneTag.playerHouse, from).status);
+
+		PlayerHands.PressKey(KeyCode.E);
+		Assert.DoesNotContain(tiles.furniture, f => f.item.name == "chest" && f.scene == SceneTag.playerHouse);
+		Assert.True(InventoryManager.I().furnitureInventory.HasItem(moved.item));
+		PlayerHands.PressKey(KeyCode.Q);
+		PlayerHands.Run(0.5f);
+		Assert.True(GameManager.I().InNormalState());
+		PlayerHands.AssertNoErrors();
+	}
 }
