@@ -90,6 +90,9 @@ public static class BattleHands
 		var lvlUp = PlayerHands.WaitForPanel<UI_OobletLevelUp>(3000);
 		Assert.True(GameHost.RunUntil(() => lvlUp.defaultButton.activeInHierarchy, 600), "the level-up card has no button");
 		PlayerHands.Press(lvlUp, "panel/done");
+		// A level that teaches a move shows its card; "ok!" takes it.
+		var move = UI_JunkGet_BattleMove.instance;
+		if (move != null) { PlayerHands.Run(1f); PlayerHands.Press(move, "panel/get"); Assert.True(GameHost.RunUntil(UI_JunkGet_BattleMove.ClosedOrClosing, 600)); }
 		return lvlUp;
 	}
 

@@ -44,4 +44,36 @@ public class OobletPartyJobTests : GameTest
 		Assert.Equal("at home", homeList.items[0].transform.Find("btn/status/n").GetComponent<TMPro.TMP_Text>().text);
 		PlayerHands.AssertNoErrors();
 	}
+
+	// Job 26: a won battle levels the starter up to 2, which teaches the next move of its set; in the
+	// journal the moves button shows its cards, the learnt ones by name and the locked one as "?".
+	[Fact]
+	public void LevelUpTeachesAMoveShownInTheMovesViewer()
+	{
+		GameHost.Boot();
+		PlayerHands.StartNewGame("Tess");
+		var starter = OobletManager.I().playerOoblets[0].stats;
+		BattleHands.BeginBattle(BattleHands.ChallengeWildHerd());
+		BattleHands.PlayBattle();
+		BattleHands.TakeXP();
+		BattleHands.TakeSeed();
+		Assert.Equal(2, starter.level);
+		Assert.Equal(2, starter.moveSet.AvailableMovesOnly().Count);
+
+		PlayerHands.PressKey(KeyCode.Tab);
+		PlayerHands.WaitForPanel<UI_Inventory>();
+		PlayerHands.Tap("hotbarDown");
+		var page = PlayerHands.WaitForPanel<UI_GrumboireNewOoblets>();
+		PlayerHands.PressListItem(page, "panel/lists/content/follow/list", 0);
+		PlayerHands.Run(0.5f);
+		PlayerHands.Press(page, "panel/info/menu/moves");
+		var viewer = PlayerHands.WaitForPanel<UI_MovesViewer>();
+		PlayerHands.Run(0.5f);
+		string Name(int i, string state) => viewer.cardRenderers.uiList.items[i].transform.Find("nameOfCard_" + state + "/text").GetComponent<TMPro.TMP_Text>().text;
+		Assert.Equal(3, viewer.cardRenderers.uiList.currentSize);
+		Assert.Equal(new[] { "Shrumbo Shimmy", "Twirl", "?" }, new[] { Name(0, "unlocked"), Name(1, "unlocked"), Name(2, "locked") });
+		PlayerHands.Tap("cancel");
+		Assert.True(GameHost.RunUntil(() => UI_MovesViewer.instance == null, 300), "the moves viewer did not close");
+		PlayerHands.AssertNoErrors();
+	}
 }
