@@ -1,4 +1,5 @@
-// The wildlands gate in Badgetown (where ooblets are sent to the wildlands) and the farm's path back to town.
+// The wildlands gate in Badgetown (where ooblets are sent to the wildlands), the wildlands behind it
+// and the farm's path back to town.
 using UnityEngine;
 
 public static partial class GameHost
@@ -8,13 +9,7 @@ public static partial class GameHost
 	// from and to and its camera setting.
 	static void BadgetownWildlands()
 	{
-		var gate = Inactive("wildlandsGate", new Vector3(-12f, 0f, 12f));
-		var door = AddSceneComponent<DoorToScene>(gate);
-		door.leadsToScene = SceneTag.badgetownWilds;
-		door.doors = new Door[0];
-		door.enterFromHere = Child(gate, "enterFromHere").transform;
-		door.goIntoHere = Child(gate, "goIntoHere").transform;
-		gate.SetActive(true);
+		SceneDoor("wildlandsGate", new Vector3(-12f, 0f, 12f), SceneTag.badgetownWilds, new Vector3(0f, 0f, 1f));
 
 		var entrance = Child(UnityEngine.Object.FindObjectOfType<SceneData>().sceneEntrances.gameObject, "sceneEntrance_wilds");
 		entrance.SetActive(false);
@@ -39,5 +34,45 @@ public static partial class GameHost
 	static void PlayerFarmTownPath()
 	{
 		PathToScene("townPath", new Vector3(0f, 0f, -15f), 2f, SceneTag.newBadgetown_whitebox);
+	}
+
+	// The wildlands: camera rig, scene data (its entrances come from the scene's connections prefab),
+	// the path back to town,
+	// the spots deposited ooblets stand at, and the controller with its three areas (spicy scrub,
+	// pond, mine), each with the radius the player may not enter while it is shut, the obstacle
+	// that blocks it and the traffic cone that tells when it opens.
+	static void BuildBadgetownWilds()
+	{
+		GameCameraRig();
+		var data = Inactive("SceneData");
+		AddSceneComponent<SceneData>(data).cameraSetting = Resources.Load<CameraSetting>("CameraSettings/Badgetown");
+		data.SetActive(true);
+		PathToScene("townPath", new Vector3(0f, 0f, -10f), 2f, SceneTag.newBadgetown_whitebox);
+
+		var hooks = new GameObject("depositedOobletHooksRoot");
+		for (int i = 0; i < 4; i++)
+			Child(hooks, "hook" + i).transform.position = new Vector3(-3f + 2f * i, 0f, 0f);
+
+		var root = Inactive("WildlandsController");
+		var controller = AddSceneComponent<WildlandsController>(root);
+		controller.spicy = WildlandsArea(root, "spicy", new Vector3(-8f, 0f, 6f), out controller.spicyArea);
+		controller.fishing = WildlandsArea(root, "fishing", new Vector3(0f, 0f, 8f), out controller.fishingArea);
+		controller.nurnyMine = WildlandsArea(root, "mine", new Vector3(8f, 0f, 6f), out controller.nurnyArea);
+		root.SetActive(true);
+	}
+
+	static WildlandsController.WildlandsArea WildlandsArea(GameObject root, string unlock, Vector3 at, out Transform area)
+	{
+		area = Child(root, unlock + "Area").transform;
+		var radius = Child(area.gameObject, "radius").transform;
+		radius.position = at;
+		radius.localScale = Vector3.one * 3f;
+		var obstacle = Child(root, unlock + "Obstacle");
+		obstacle.transform.position = at;
+		var cone = Inactive(unlock + "Cone", at + new Vector3(0f, 0f, -3f));
+		cone.transform.SetParent(root.transform, true);
+		AddSceneComponent<WildlandsCone>(cone).unlock = unlock;
+		Interactive(cone, cone.GetComponent<WildlandsCone>());
+		return new WildlandsController.WildlandsArea { obstacles = new[] { obstacle }, trafficCone = cone };
 	}
 }

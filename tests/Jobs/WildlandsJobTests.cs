@@ -74,4 +74,31 @@ public class WildlandsJobTests : GameTest
 		Assert.Equal(ready ? 25 : 0, WorldManager.I().wildlandsPoints + 25 * WorldManager.I().wildlandsLevel);
 		PlayerHands.AssertNoErrors();
 	}
+
+	// Job 29: through the gate's door the player walks into the wildlands; the spicy scrub is shut
+	// at level 1 and its traffic cone tells at which level it opens; the path south leads back to town.
+	[Fact]
+	public void TheWildlandsAreVisitedThroughTheGate()
+	{
+		GameHost.Boot();
+		PlayerHands.StartNewGame("Tess");
+		var gate = GameObject.Find("wildlandsGate").transform;
+		PlayerHands.StepUpTo(gate);
+		BattleHands.Face(gate);
+		PlayerHands.PressKey(KeyCode.Return);
+		DayJobTests.ArriveIn(SceneTag.badgetownWilds);
+		var cone = Object.FindObjectOfType<WildlandsCone>().transform;
+		Assert.Equal("spicy", cone.GetComponent<WildlandsCone>().unlock);
+		PlayerHands.StepUpTo(cone);
+		BattleHands.Face(cone);
+		PlayerHands.PressKey(KeyCode.Return);
+		var info = PlayerHands.WaitForPanel<UI_WildlandsInfo>();
+		Assert.Equal("Spicyspear Scrub", info.header.textComponent.text);
+		Assert.Contains("level 2", info.desc.textComponent.text);
+		PlayerHands.Tap("cancel");
+		Assert.True(GameHost.RunUntil(() => UIManager.I().GetOpenPanel<UI_WildlandsInfo>() == null, 300), "the info did not close");
+		PlayerHands.WalkTo(GameObject.Find("townPath").transform.position, 0.2f, until: () => GameManager.I().currentScene != SceneTag.badgetownWilds);
+		DayJobTests.ArriveIn(SceneTag.newBadgetown_whitebox);
+		PlayerHands.AssertNoErrors();
+	}
 }
