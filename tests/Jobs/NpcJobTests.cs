@@ -1,4 +1,7 @@
+using System.IO;
 using System.Linq;
+using System.Text.Json.Nodes;
+using TownProjects;
 using TMPro;
 using UnityEngine;
 using Xunit;
@@ -162,6 +165,102 @@ public class NpcJobTests : GameTest
 		Assert.Equal("Meed", friends.npcName.textComponent.text);
 		Assert.Contains("Badgetown", friends.currentLocation.text);
 		Assert.Equal(UILibrary.GrumboirePage.friends, UI_GrumboireModal.lastPage);
+		PlayerHands.AssertNoErrors();
+	}
+
+	// A game whose town projects are done (their own path is the town projects' job): a new game is
+	// played to its autosave, the pause menu saves and goes back to the main menu, the save file gets
+	// the projects' states set done (and any other edit, in the save's own form) and is loaded.
+	internal static void PlayFromSaveWith(string data, TownProjectTag[] done, System.Action<JsonObject> edit = null)
+	{
+		GameHost.Boot();
+		PlayerHands.StartNewGame("Tess");
+		string dir = Path.Combine(data, "SaveData", MetaManager.I().gameName);
+		Assert.True(GameHost.RunUntil(() => Directory.Exists(dir) && Directory.GetFiles(dir, "*.sav").Length > 0, 60 * 90), "no autosave");
+		var menu = SaveLoadTests.QuitToMainMenu();
+		string file = Directory.GetFiles(dir, "*.sav").OrderBy(File.GetLastWriteTimeUtc).Last();
+		var save = JsonNode.Parse(File.ReadAllText(file)).AsObject();
+		foreach (var state in save["listOfTownProjectState"].AsArray().Skip(1))
+			if (done.Contains((TownProjectTag)(int)state["id"])) state["status"] = (int)TownProjectStatus.done;
+		edit?.Invoke(save);
+		File.WriteAllText(file, save.ToJsonString());
+		PlayerHands.PressListItem(SaveLoadTests.OpenLoadGame(menu), "panel/saves", 0);
+		Assert.True(GameHost.RunUntil(() => GameManager.I().currentScene == SceneTag.newBadgetown_whitebox && GameManager.I().InNormalState() && Player.instance != null, 1800), "the save did not load; " + PlayerHands.Why());
+		PlayerHands.Run(0.5f);
+	}
+
+	// The saved status of an NPC, in the save's own form.
+	static JsonObject SavedNpc(JsonObject save, NPCName npc) => save["listOfNPCStatus"].AsArray().Skip(1).Single(n => (int)n["npc"] == (int)npc).AsObject();
+
+	// Job 30 in the cafe: Dubble stands at her counter by her schedule; the player walks in from town,
+	// talks to her, reads her greeting and confirms; the talk ends and they have met.
+	[Fact]
+	public void TalkToDubbleInTheCafe()
+	{
+		GameHost.Boot();
+		PlayerHands.StartNewGame("Tess");
+		PlayerHands.WalkTo(GameObject.Find("door_cafe").transform.position);
+		PlayerHands.PressKey(KeyCode.Return);
+		DayJobTests.ArriveIn(SceneTag.cafe);
+
+		var bubble = TalkTo(NPCController.Get(NPCName.dubble));
+		ConfirmLine(bubble, "Welcome to the cafe, Tess! Bring me your goods any time.");
+		Assert.True(GameHost.RunUntil(() => GameManager.I().InNormalState() && UI_DialogueBubble_NPC.instance == null, 300), "the talk did not end; " + PlayerHands.Why());
+		Assert.True(NPCStatus.Get(NPCName.dubble).met);
+		Assert.Contains("dg-dubble-hello", NPCStatus.Get(NPCName.dubble).storyProgress);
+		PlayerHands.AssertNoErrors();
+	}
+
+	// Job 30, gifts: with the hankerbot and print press projects done, Meed hankers for a cookie;
+	// the player holds the starter cookie and gives it (E at Meed): it is taken, she thanks the
+	// player, the friendship HUD fills its meters to her 30 points and the gift is counted.
+	[Fact]
+	public void GiveMeedTheCookieSheHankersFor()
+	{
+		PlayFromSaveWith(data, new[] { TownProjectTag.hankerbot, TownProjectTag.printyPress }, save => SavedNpc(save, NPCName.meed)["hanker"] = "item-cookie");
+		var meed = NPCStatus.Get(NPCName.meed);
+		Assert.Equal("Cookie", meed.hanker.DisplayName(false));
+		int cookies = FarmingJobTests.Count("cookie");
+		FarmingJobTests.Select("cookie");
+		PlayerHands.Run(1.5f);
+		var npc = NPCController.Get(NPCName.meed);
+		Vector3 from = npc.transform.position + npc.transform.forward * 1.5f;
+		Player.instance.Teleport(from, Quaternion.LookRotation(npc.transform.position - from));
+		PlayerHands.Run(0.2f);
+		PlayerHands.PressKey(KeyCode.E);
+
+		var hud = PlayerHands.WaitForPanel<UI_FriendshipHUD>();
+		ConfirmLine(PlayerHands.WaitForPanel<UI_DialogueBubble_NPC>(), "Oh, just what I wanted! Thank you!");
+		Assert.True(GameHost.RunUntil(() => GameManager.I().InNormalState() && UI_FriendshipHUD.instance == null, 600), "the thanks did not end; " + PlayerHands.Why());
+		Assert.Equal(cookies - 1, FarmingJobTests.Count("cookie"));
+		Assert.True(meed.hankerRecieved);
+		Assert.Equal(30, meed.friendshipPoints);
+		Assert.Equal(30f, hud.fastMeter.value);
+		Assert.Equal(30f, hud.slowMeter.value);
+		Assert.Equal(1, Stats.Statistics.I().GetCountOfAction(Stats.ActionType.giftItem));
+		PlayerHands.AssertNoErrors();
+	}
+
+	// Job 30, stickers: with the print press project done and Meed at 75 points, today's talk adds
+	// 10; the 80 roll over into a sticker: after her greeting she says her sticker line and hands a
+	// sticker over, and 5 points are left.
+	[Fact]
+	public void MeedGivesAStickerWhenHerPointsRollOver()
+	{
+		PlayFromSaveWith(data, new[] { TownProjectTag.printyPress }, save => SavedNpc(save, NPCName.meed)["friendshipPoints"] = 75);
+		var bubble = TalkTo(NPCController.Get(NPCName.meed));
+		var rows = WaitForResponses(bubble);
+		PlayerHands.Press(rows[0].GetComponent<UnityEngine.UI.Button>());
+		ConfirmLine(bubble, "Come and chat any time.");
+		ConfirmLine(bubble, "Here, have a sticker!");
+		var get = PlayerHands.WaitForPanel<UI_JunkGet_Simple>();
+		PlayerHands.Press(get, "panel/get");
+		Assert.True(GameHost.RunUntil(() => GameManager.I().InNormalState() && UI_JunkGet_Simple.ClosedOrClosing(), 600), "the sticker was not handed over; " + PlayerHands.Why());
+
+		var meed = NPCStatus.Get(NPCName.meed);
+		Assert.Equal(new[] { 0 }, meed.stickers);
+		Assert.Equal(5, meed.friendshipPoints);
+		Assert.Equal(1, Stats.Statistics.I().GetCountOfAction(Stats.ActionType.friendStickerGot));
 		PlayerHands.AssertNoErrors();
 	}
 }
