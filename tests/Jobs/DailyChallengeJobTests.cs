@@ -47,4 +47,38 @@ public class DailyChallengeJobTests : GameTest
 
 		PlayerHands.AssertNoErrors();
 	}
+
+	// Job 32: the tool challenge counts the tiles the player tills with the hoe (nothing in the game
+	// counts a plain "tool used"). On the second day the player goes to the farm and, in farming
+	// mode, tills tile after tile, stepping the cursor along, until the challenge is completed.
+	[Fact]
+	public void TillTilesForTheToolChallenge()
+	{
+		GameHost.Boot();
+		PlayerHands.StartNewGame("Tess");
+		DayJobTests.GoToBed();
+		DayJobTests.ThroughSummaries();
+		DayJobTests.ReadDailyChallengeNotes();
+		var daily = System.Array.Find(QuestManager.I().dailyChallenges, d => d.template.referenceUUID == "daily-tileTilled");
+		Assert.Equal("Till tiles", daily.template.description);
+		int target = daily.template.numberOfTimes[daily.template.difficulty.IndexOf(daily.difficulty)];
+
+		PlayerHands.WalkTo(GameObject.Find("farmPath").transform.position, 0.1f, () => GameManager.I().currentScene != SceneTag.newBadgetown_whitebox);
+		DayJobTests.ArriveIn(SceneTag.playerFarm);
+		PlayerHands.PressKey(KeyCode.Q);
+		FarmingJobTests.Select("hoe");
+		// The farm is three by three: the cursor goes to its near left corner, then along the rows.
+		void Step(float h, float v) { PlayerHands.Stick(h, v); GameHost.RunFrames(1); PlayerHands.Stick(0, 0); PlayerHands.Run(0.3f); }
+		for (int i = 0; i < 2; i++) { Step(-1, 0); Step(0, -1); }
+		for (int i = 0; i < target; i++)
+		{
+			FarmingJobTests.Interact();
+			if (i % 3 == 2) Step(0, 1);
+			else Step(i / 3 % 2 == 0 ? 1 : -1, 0);
+		}
+		Assert.Equal(target, Stats.Statistics.I().GetCountOfAction(Stats.ActionType.tileTilled));
+		Assert.True(GameHost.RunUntil(() => daily.totallyComplete, 60 * 30), "the challenge was not completed; " + PlayerHands.Why());
+		Assert.DoesNotContain(daily.quest, QuestManager.I().quests);
+		PlayerHands.AssertNoErrors();
+	}
 }
