@@ -1,4 +1,3 @@
-using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -45,8 +44,7 @@ public class CraftingJobTests : GameTest
 		GameHost.Boot();
 		PlayerHands.StartNewGame("Tess");
 		StorageJobTests.WalkHome();
-		var stove = TileStuff.TileManager.I().furniture.Single(f => f.item.IsTaggedAs(ItemTag.oven) && f.scene == SceneTag.playerHouse);
-		WardrobeJobTests.StepUpTo(stove);
+		DayJobTests.StepUpToFurniture("camperStove");
 		PlayerHands.PressKey(KeyCode.Return);
 		var oven = PlayerHands.WaitForPanel<UI_Oven>();
 		Assert.Equal("Camper Stove", oven.ovenName.textComponent.text);

@@ -43,23 +43,14 @@ public class WardrobeJobTests : GameTest
 		GameHost.Boot();
 		PlayerHands.StartNewGame("Tess");
 		StorageJobTests.WalkHome();
-		var mirror = TileStuff.TileManager.I().furniture.Single(f => f.item.IsTaggedAs(ItemTag.mirror) && f.scene == SceneTag.playerHouse);
-		StepUpTo(mirror);
+		DayJobTests.StepUpToFurniture("mirror");
 		PlayerHands.PressKey(KeyCode.Return);
 		var wardrobe = PlayerHands.WaitForPanel<UI_Wardrobe>();
-		Assert.Equal("scarf", wardrobe.wardrobe.Single().name);
+		Assert.Contains(wardrobe.wardrobe, w => w.name == "scarf");
 		PlayerHands.Run(0.5f);
 		PlayerHands.Pad().TapButton("cancel");
 		Assert.True(GameHost.RunUntil(() => UIManager.I().GetOpenPanel<UI_Wardrobe>() == null && GameManager.I().InNormalState(), 300), "the wardrobe did not close; " + PlayerHands.Why());
 		PlayerHands.AssertNoErrors();
-	}
-
-	// Round to a placed item's front (south) and step up to it, facing it.
-	internal static void StepUpTo(TileStuff.TileObject_Furniture item)
-	{
-		var front = item.position + new Vector3(0f, 0f, -1.5f);
-		PlayerHands.WalkTo(front, 0f, () => Vector3.Distance(Player.instance.transform.position, front) < 0.2f);
-		PlayerHands.WalkTo(item.position, 0f, () => InputController.I().lookingAt == item.interactor.GetComponent<Interactable>(), 120);
 	}
 }
 

@@ -1,3 +1,4 @@
+using System.Linq;
 using TMPro;
 using UnityEngine;
 using Xunit;
@@ -37,9 +38,9 @@ public class WishyWellJobTests : GameTest
 		PlayerHands.AssertNoErrors();
 	}
 
-	// Job 19: the day's easy challenge (visit a building) earns 5 zowies, which go to the well's
-	// balance, not the pockets; at the well the cupcake wish is bought with them. It was the last
-	// wish on offer, so the list is left empty and play goes on.
+	// Job 19: the day's challenge to till tiles (one of the three set each morning) earns zowies,
+	// which go to the well's balance, not the pockets; at the well the cupcake wish is bought with
+	// them. It was the last wish on offer, so the list is left empty and play goes on.
 	[Fact]
 	public void ZowiesBuyAWish()
 	{
@@ -48,28 +49,40 @@ public class WishyWellJobTests : GameTest
 		DayJobTests.GoToBed();
 		DayJobTests.ThroughSummaries();
 		DayJobTests.ReadDailyChallengeNotes();
-		PlayerHands.WalkTo(GameObject.Find("door_cafe").transform.position);
-		PlayerHands.PressKey(KeyCode.Return);
-		DayJobTests.ArriveIn(SceneTag.cafe);
+		var daily = QuestManager.I().dailyChallenges.Single(d => d.template.referenceUUID == "daily-tileTilled");
+		DayJobTests.WalkToTown();
+		PlayerHands.WalkTo(GameObject.Find("farmPath").transform.position, 0.1f, () => GameManager.I().currentScene != SceneTag.newBadgetown_whitebox);
+		DayJobTests.ArriveIn(SceneTag.playerFarm);
+		PlayerHands.PressKey(KeyCode.Q);
+		FarmingJobTests.Select("hoe");
+		// The farm is three by three: the cursor goes to its near left corner, then along the rows.
+		void Step(float h, float v) { PlayerHands.Stick(h, v); GameHost.RunFrames(1); PlayerHands.Stick(0, 0); PlayerHands.Run(0.3f); }
+		for (int i = 0; i < 2; i++) { Step(-1, 0); Step(0, -1); }
+		for (int i = 0; i < daily.template.numberOfTimes[daily.template.difficulty.IndexOf(daily.difficulty)]; i++)
+		{
+			FarmingJobTests.Interact();
+			if (i % 3 == 2) Step(0, 1);
+			else Step(i / 3 % 2 == 0 ? 1 : -1, 0);
+		}
+		PlayerHands.PressKey(KeyCode.Q);
 		PlayerHands.Press(PlayerHands.WaitForPanel<UI_JunkGet_Simple>(60 * 40), "panel/get");
 		Assert.True(GameHost.RunUntil(() => UI_JunkGet_Simple.ClosedOrClosing() && GameManager.I().InNormalState(), 600), PlayerHands.Why());
-		Assert.Equal(5, InventoryManager.I().sparklePoints.amt);
+		int zowies = daily.Zowies();
+		Assert.Equal(zowies, InventoryManager.I().sparklePoints.amt);
 		Assert.Equal(0, InventoryManager.PlayerInv().HowManyOfThis(ItemLibrary.Get().zowie as CollectableItem));
 
-		DayJobTests.StandBefore("door_badgetown");
-		PlayerHands.PressKey(KeyCode.Return);
-		DayJobTests.ArriveIn(SceneTag.newBadgetown_whitebox);
+		DayJobTests.WalkToTown();
 		DayJobTests.StandBefore("wishyWell");
 		PlayerHands.PressKey(KeyCode.Return);
 		var wishes = PlayerHands.WaitForPanel<UI_SparkleSpend>();
-		Assert.Equal("5 " + ItemLibrary.Get().zowie.DisplayName(), wishes.zowiesText.text);
+		Assert.Equal(zowies + " " + ItemLibrary.Get().zowie.DisplayName(), wishes.zowiesText.text);
 		PlayerHands.PressListItem(wishes, "panel/scroll/list", 0);
 		PlayerHands.Press(PlayerHands.WaitForPanel<UI_ConfirmationDialog>(), "panel/box/yep");
 		PlayerHands.Press(PlayerHands.WaitForPanel<UI_JunkGet_Simple>(), "panel/get");
 		PlayerHands.Run(1f);
 		Assert.Equal(3, InventoryManager.PlayerInv().NumberOfThisItem(FullItemLibrary.Get().GetItem("Cupcake")));
-		Assert.Equal(0, InventoryManager.I().sparklePoints.amt);
-		Assert.Equal("0 " + ItemLibrary.Get().zowie.DisplayName(), wishes.zowiesText.text);
+		Assert.Equal(zowies - 5, InventoryManager.I().sparklePoints.amt);
+		Assert.Equal(zowies - 5 + " " + ItemLibrary.Get().zowie.DisplayName(), wishes.zowiesText.text);
 		Assert.Empty(wishes.rewardlbh.uiList.items);
 		PlayerHands.AssertNoErrors();
 	}
