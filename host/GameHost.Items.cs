@@ -30,8 +30,8 @@ public static partial class GameHost
 		var fruitTree = AddSceneComponent<FruitTree>(tree);
 		fruitTree.id = 0;
 		var foliage = Child(tree, "foliage");
-		foliage.transform.localPosition = new Vector3(0f, 2f, 0f);
-		for (int i = 0; i < 3; i++) Child(foliage, "fruit" + i).transform.localPosition = new Vector3(i - 1f, 0f, 0f);
+		foliage.transform.localPosition = new Vector3(0f, 1f, 0f);
+		for (int i = 0; i < 3; i++) Child(foliage, "fruit" + i).transform.localPosition = new Vector3(0.5f * i - 0.5f, 0f, 0f);
 		Interactive(tree, fruitTree);
 
 		var sign = Inactive("townSign", new Vector3(5f, 0f, -1f));

@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -28,5 +29,52 @@ public class ForagingJobTests : GameTest
 		Assert.Empty(region.staticPickups);
 		Assert.True(pickup == null, "the picked item is still in the world");
 		PlayerHands.AssertNoErrors();
+	}
+
+	// Job 11 (wild things in town): the fallen branch and the nurny rock that grew on the town's
+	// growth hooks on day one, and the crumberry tree. Tapping the interact key snaps the branch
+	// into planklets and smashes the rock into nurnies (three taps each) and shakes the tree's
+	// crumberries down (four taps); planklets and nurnies drop beside the player and the branch and
+	// rock are gone.
+	[Fact]
+	public void SnapSmashAndShakeInTown()
+	{
+		GameHost.Boot();
+		PlayerHands.StartNewGame("Tess");
+		var region = RegionLog.Get(SceneTag.newBadgetown_whitebox);
+		Transform Grown(RegionLog.StaticPickupData.PickupType t) => region.staticPickups.Single(p => p.useHook && p.pickupType == t).loadedInWorld.transform;
+
+		var branch = Grown(RegionLog.StaticPickupData.PickupType.fallenBranch);
+		Tap(branch, () => branch == null);
+		Assert.Equal(5, Dropped("planklet"));
+		var rock = Grown(RegionLog.StaticPickupData.PickupType.nurnyRock);
+		Tap(rock, () => rock == null);
+		Assert.Equal(5, Dropped("nurny"));
+		Assert.DoesNotContain(region.staticPickups, p => p.useHook);
+		Tap(GameObject.Find("fruitTree").transform, () => region.fruitTrees[0].fruits == 0);
+		// The crumberries fall by the player's hand and are caught: the first ever found is shown,
+		// then all three are pocketed.
+		PlayerHands.Press(PlayerHands.WaitForPanel<UI_JunkGet_Simple>(), "panel/get");
+		Assert.True(GameHost.RunUntil(() => FarmingJobTests.Count("crumberry") == 3, 600), PlayerHands.Why());
+		PlayerHands.AssertNoErrors();
+	}
+
+	static int Dropped(string itemName)
+	{
+		PlayerHands.Run(1f);
+		return Object.FindObjectsOfType<NewPhysicsPickup>().Count(p => p.item.name == itemName);
+	}
+
+	// Steps up to the thing and taps the interact key, a moment between taps, until done() holds
+	// (the first press walks the player up to it).
+	static void Tap(Transform thing, System.Func<bool> done)
+	{
+		PlayerHands.WalkTo(thing.position, 1.2f);
+		for (int i = 0; i < 6 && !done(); i++)
+		{
+			PlayerHands.PressKey(KeyCode.Return);
+			PlayerHands.Run(0.5f);
+		}
+		Assert.True(done(), "still there: " + thing + "; " + PlayerHands.Why());
 	}
 }
