@@ -40,18 +40,18 @@ public static partial class GameHost
 		readable.cameraHook = Child(sign, "cameraHook").transform;
 		Interactive(sign, readable);
 
-		Discovery("badgetownFoundingStone", new Vector3(7f, 0f, -1f), "Art/Nature/foundingStone");
-		var pieces = new[] { new Vector3(3f, 0f, 3f), new Vector3(-2f, 0f, 3f), new Vector3(10f, 0f, 1f), new Vector3(-3f, 0f, -6f) };
+		Discovery("badgetownFoundingStone", new Vector3(7f, 0f, -1f), "foundingStone");
+		var pieces = new[] { new Vector3(3f, 0f, 3f), new Vector3(-2f, 0f, 3f), new Vector3(10f, 0f, 1f), new Vector3(1f, 0f, 7f) };
 		for (int i = 0; i < pieces.Length; i++) Discovery("recipePiece" + i, pieces[i], null);
 	}
 
-	// A discovery (its id names its record in the discovery library) with its mesh, if it has one.
+	// A discovery (its id names its record in the discovery library) with its (blank) mesh, if it has one.
 	static void Discovery(string id, Vector3 at, string mesh)
 	{
 		var spot = Inactive(id, at);
 		if (mesh != null)
 		{
-			spot.AddComponent<MeshFilter>().sharedMesh = Resources.Load<Mesh>(mesh);
+			spot.AddComponent<MeshFilter>().sharedMesh = new Mesh { name = mesh };
 			spot.AddComponent<MeshRenderer>();
 		}
 		var discovery = AddSceneComponent<DiscoveryItem_Interactable>(spot);

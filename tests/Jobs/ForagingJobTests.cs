@@ -59,6 +59,24 @@ public class ForagingJobTests : GameTest
 		PlayerHands.AssertNoErrors();
 	}
 
+	// Job 11 (lore item): the founding stone in town tells its story in the lore panel; once read,
+	// cancel closes it and the player walks on, the discovery counted.
+	[Fact]
+	public void FindALoreItem()
+	{
+		GameHost.Boot();
+		PlayerHands.StartNewGame("Tess");
+		DayJobTests.StandBefore("badgetownFoundingStone");
+		PlayerHands.PressKey(KeyCode.Return);
+		var lore = PlayerHands.WaitForPanel<UI_LoreItem>();
+		Assert.True(GameHost.RunUntil(() => lore.belowText.IsComplete(), 600), "the story was not told; " + PlayerHands.Why());
+		Assert.Equal("\"" + RegionData.DiscoveryObject.Get("badgetownFoundingStone").texts[0] + "\"", lore.belowText.GetComponent<TMPro.TMP_Text>().text);
+		PlayerHands.Pad().TapButton("cancel");
+		Assert.True(GameHost.RunUntil(() => UI_LoreItem.instance == null && GameManager.I().InNormalState(), 300), "the lore panel stayed; " + PlayerHands.Why());
+		Assert.Equal(1, Stats.Statistics.I().GetCountOfAction(Stats.ActionType.discovery));
+		PlayerHands.AssertNoErrors();
+	}
+
 	static int Dropped(string itemName)
 	{
 		PlayerHands.Run(1f);
