@@ -1,5 +1,5 @@
-// The root objects the item jobs find in their scenes: the salon's colour chair, the town's fruit
-// tree, sign, lore item and the spots where recipe pieces lie.
+// The root objects the item jobs find in their scenes: the salon's colour chair, the reconstitooter,
+// the town's fruit tree, sign, lore item and the spots where recipe pieces lie.
 using UnityEngine;
 
 public static partial class GameHost
@@ -19,6 +19,19 @@ public static partial class GameHost
 		Interactive(chair, launcher);
 
 		BadgetownForaging();
+
+		// West of the fountain: the reconstitooter (its town project opens it), the spot the player
+		// stands at while using it, its top (where the HUD points) and where its baits drop.
+		var machine = Inactive("reconstitooter", new Vector3(-9f, 0f, 2f));
+		var recon = AddSceneComponent<NewReconstitooter>(machine);
+		recon.camSetting = Resources.Load<CameraSetting>("CameraSettings/Badgetown");
+		recon.top = Child(machine, "top").transform;
+		recon.top.localPosition = new Vector3(0f, 2f, 0f);
+		recon.pickupHook = Child(machine, "pickupHook").transform;
+		recon.pickupHook.localPosition = new Vector3(1f, 0f, -1f);
+		recon.playerHook = Child(machine, "playerHook").transform;
+		recon.playerHook.localPosition = new Vector3(0f, 0f, -1.2f);
+		Interactive(machine, recon);
 	}
 
 	// Badgetown, east of the entrance: the fruit tree (the scene's fruit tree 0, its fruits hang in

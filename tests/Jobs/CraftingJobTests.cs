@@ -97,3 +97,29 @@ public class CraftingJobTests : GameTest
 		PlayerHands.AssertNoErrors();
 	}
 }
+
+public class ReconstitooterJobTests : GameTest
+{
+	// Job 16: with its town project done (from a save), the reconstitooter in town seats the player
+	// and opens its panel: the pockets, no slurry and the first bait; a cookie is refused; cancel
+	// leaves the machine and play goes on.
+	[Fact]
+	public void UseTheReconstitooter()
+	{
+		NpcJobTests.PlayFromSaveWith(data, new[] { TownProjects.TownProjectTag.reconstitooterNew });
+		DayJobTests.StandBefore("reconstitooter");
+		PlayerHands.PressKey(KeyCode.Return);
+		var panel = PlayerHands.WaitForPanel<UI_NewReconstitooter>();
+		Assert.Equal(GameManager.GameState.cutscene, GameManager.I().currentState);
+		Assert.Equal("0", panel.slurryCount.text);
+		Assert.Equal(1, panel.baitsLbh.uiList.items.Count(i => i.activeSelf));
+
+		int cookie = InventoryManager.PlayerInv().itms.FindIndex(c => !c.IsEmpty() && c.template.name == "cookie");
+		PlayerHands.Press(InventoryJobTests.Row(panel, "panel/inv/grid", cookie).GetComponent<UnityEngine.UI.Button>());
+		Assert.Equal("Can't reconstitoot this!", PlayerHands.WaitForPanel<UI_ErrorTip>().textContainer.textComponent.text);
+		PlayerHands.Run(0.5f);
+		PlayerHands.Pad().TapButton("cancel");
+		Assert.True(GameHost.RunUntil(() => UI_NewReconstitooter.instance == null && GameManager.I().InNormalState(), 300), "the machine did not let go; " + PlayerHands.Why());
+		PlayerHands.AssertNoErrors();
+	}
+}
