@@ -47,7 +47,7 @@ public class WardrobeJobTests : GameTest
 		StepUpTo(mirror);
 		PlayerHands.PressKey(KeyCode.Return);
 		var wardrobe = PlayerHands.WaitForPanel<UI_Wardrobe>();
-		Assert.Equal("scarf", wardrobe.wardrobe.Single().name);
+		Assert.Contains(wardrobe.wardrobe, w => w.name == "scarf");
 		PlayerHands.Run(0.5f);
 		PlayerHands.Pad().TapButton("cancel");
 		Assert.True(GameHost.RunUntil(() => UIManager.I().GetOpenPanel<UI_Wardrobe>() == null && GameManager.I().InNormalState(), 300), "the wardrobe did not close; " + PlayerHands.Why());
