@@ -48,7 +48,7 @@ namespace UnityEngine
     // Asset files: {"type":"<TypeName>","fields":{...}} for an asset (ScriptableObject or engine asset type), or a prefab:
     // {"type":"GameObject","name":"X","active":true,"tag":"Untagged","layer":0,"components":[{"type":"T","fields":{...}}],"children":[{...}]}.
     // Fields follow JsonUtility's rules. A UnityEngine.Object field holds a Resources path (a missing file gives a blank placeholder
-    // for engine asset types), or inside a prefab "./child/path" ("./" = the prefab root): the component of the field's type there.
+    // for art and sound, null and an error for anything else), or inside a prefab "./child/path" ("./" = the prefab root): the component of the field's type there.
     internal static class AssetLoader
     {
         static readonly object gate = new object();
@@ -268,13 +268,14 @@ namespace UnityEngine
                 return fit;
             }
             if (IsPlaceholderType(fieldType)) return Placeholder(Normalize(s), fieldType);
-            Debug.LogWarning("Resources: no asset '" + s + "' for a " + fieldType.Name + " field");
+            Debug.LogError("Resources: no asset '" + s + "' for a " + fieldType.Name + " field");
             return null;
         }
 
-        // Art and sound types defined by the engine stand-in (Sprite, Texture2D, Material, AudioClip, TMP_FontAsset...).
-        static bool IsPlaceholderType(Type t) =>
-            t.Assembly == typeof(Object).Assembly && t != typeof(Object) && t != typeof(ScriptableObject) && t != typeof(GameObject) && !typeof(Component).IsAssignableFrom(t);
+        // Art and sound (no art files ship): a missing one is a blank placeholder; a missing text, data asset, mixer or prefab is an error.
+        static readonly Type[] artTypes = { typeof(Sprite), typeof(Texture), typeof(Mesh), typeof(Material), typeof(Shader), typeof(AudioClip),
+            typeof(Motion), typeof(Font), typeof(TMPro.TMP_FontAsset), typeof(RuntimeAnimatorController) };
+        static bool IsPlaceholderType(Type t) => artTypes.Any(a => a.IsAssignableFrom(t));
 
         static Object Placeholder(string rel, Type t)
         {

@@ -215,8 +215,10 @@ namespace UnityEngine
     public class TextAsset : Object
     {
         public TextAsset() : this("") { }
-        public TextAsset(string text) { this.text = text; }
-        public string text { get; set; }
+        public TextAsset(string text) { m_Script = text; }
+        // The text as the asset file holds it.
+        [SerializeField] internal string m_Script;
+        public string text => m_Script;
         public byte[] bytes => System.Text.Encoding.UTF8.GetBytes(text ?? "");
         public override string ToString() => text;
     }
