@@ -128,7 +128,7 @@ public static partial class GameHost
 		mm.SetActive(true);
 	}
 
-	// The manager objects a scene carries (the audio manager with its mixer, the game manager). The
+	// The manager objects a scene carries (the audio manager with the mixer the music's group is part of, the game manager). The
 	// ones kept from an earlier scene stay and a scene's copies remove themselves on Awake, so only
 	// missing ones are made: after the game goes back to the menu (DebugGUI.RestartApp destroys them).
 	static void SceneManagers()
@@ -136,7 +136,7 @@ public static partial class GameHost
 		if (UnityEngine.Object.FindObjectOfType<AudioManager>() == null)
 		{
 			var audio = Inactive("AudioManager");
-			AddSceneComponent<AudioManager>(audio).audioMixer = new AudioMixer { name = "MainMixer" };
+			AddSceneComponent<AudioManager>(audio).audioMixer = Resources.Load<AudioMixer>("Audio/MainMixer");
 			audio.SetActive(true);
 		}
 		if (UnityEngine.Object.FindObjectOfType<GameManager>() == null)

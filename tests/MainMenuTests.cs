@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -62,7 +63,9 @@ public class MainMenuTests : GameTest
 
 		BootToMenu();
 		Assert.Equal((-4f, false), (MetaManager.I().UserPrefs().musicVolume, MetaManager.I().UserPrefs().farmToggle));
-		AudioManager.I().audioMixer.GetFloat(UI_Settings.musicChannel, out float music);
+		// The volume reaches the mixer that the menu's music plays through (its sources' group's mixer).
+		var musicSource = UnityEngine.Object.FindObjectsOfType<AudioSource>().First(s => s.outputAudioMixerGroup != null);
+		musicSource.outputAudioMixerGroup.audioMixer.GetFloat(UI_Settings.musicChannel, out float music);
 		Assert.Equal(-4f, music);
 		// The window kept its size across the restart, so the game's fit check keeps the chosen resolution.
 		Assert.Equal(((int)MetaManager.UserPreferences.Resolution._1024x576, 1024, 576), (MetaManager.I().UserPrefs().resolution, Screen.width, Screen.height));

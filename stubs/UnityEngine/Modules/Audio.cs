@@ -16,13 +16,15 @@ namespace UnityEngine.Audio
         public AudioMixerGroup[] FindMatchingGroups(string subPath)
         {
             string key = subPath ?? "";
-            if (!groups.TryGetValue(key, out var g)) groups[key] = g = new AudioMixerGroup { name = key == "" ? "Master" : key, audioMixer = this };
+            if (!groups.TryGetValue(key, out var g)) groups[key] = g = new AudioMixerGroup { name = key == "" ? "Master" : key, m_AudioMixer = this };
             return new[] { g };
         }
     }
 
     public class AudioMixerGroup : Object
     {
-        public AudioMixer audioMixer { get; internal set; }
+        // The mixer asset the group is part of, as the group's asset names it.
+        [SerializeField] internal AudioMixer m_AudioMixer;
+        public AudioMixer audioMixer => m_AudioMixer;
     }
 }
