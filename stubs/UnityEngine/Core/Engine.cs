@@ -92,6 +92,8 @@ namespace UnityEngine
             ProcessDestroys();
             CallAll("LateUpdate");
             ProcessDestroys();
+            CallAll("OnGUI");
+            ProcessDestroys();
             ResumeCoroutines(w => w is WaitForEndOfFrame);
             ProcessDestroys();
             if (QuitRequested && !quitNotified)

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's immediate-mode GUI: OnGUI is never called, so every control draws nothing and returns its default.
+// Stand-in for UnityEngine's immediate-mode GUI: the engine calls OnGUI each frame; every control draws nothing and returns its default (no click).
 namespace UnityEngine
 {
     public class GUIStyleState
