@@ -3,33 +3,77 @@ using TileStuff;
 using UnityEngine;
 using Xunit;
 
-// Job 24, second half: the seed the beaten wild ooblet left is planted on the farm, watered and
-// grown into a bulb; harvesting it (WorldItemManager.HarvestCreature -> UI_OobletGet) brings a new
-// ooblet into the player's ooblets.
+// Jobs 24-26 in one play: a wild herd in the first game scene is challenged, the dance battle is
+// played out from the hand of cards, the club starter earns XP and levels up, the beaten herd leaves
+// its seed, and the seed planted on the farm grows into a bulb whose harvest
+// (WorldItemManager.HarvestCreature -> UI_OobletGet) brings a new ooblet into the player's ooblets.
 public class CatchingJobTests : GameTest
 {
 	[Fact]
-	public void WildOobletSeedGrowsIntoANewOoblet()
+	public void WildHerdIsBeatenTheStarterLevelsUpAndTheSeedGrowsIntoANewOoblet()
 	{
 		GameHost.Boot();
 		PlayerHands.StartNewGame("Tess");
-		int owned = OobletManager.I().playerOoblets.Count;
-		var farm = PlantWildSeed();
-		HarvestBulb(farm);
+		var food = Resources.Load<CollectableItem>("Items/Materials/Sunbell");
+		Assert.Equal(1, InventoryManager.PlayerInv().NumberOfThisItem(food));
+		var starter = OobletManager.I().playerOoblets[0].stats;
+		Assert.Equal((1, 0), (starter.level, starter.XP));
+		var wild = BattleHands.Herd().ooblets[0];
 
+		// Job 25: herd challenge -> planner -> BattleHandler.BeginBattle -> cards chosen and performed
+		// until the points target is reached -> results.
+		var planner = BattleHands.ChallengeWildHerd();
+		Assert.Equal("<color=#000000>Shrumbo</color> challenges you to a dance battle!", planner.challengeText.text);
+		var battle = BattleHands.BeginBattle(planner);
+		Assert.True(BattleHandler.currentlyInBattle);
+		Assert.Equal(GameManager.GameState.battle, GameManager.I().currentState);
+		Assert.Equal(BattleHandler.BattleState.playerChooseMove, battle.battleState_new);
+		Assert.Equal(2, battle.playerTeam.hand.Count); // the starter's signature move and the player's groove
+		Assert.Equal(0, InventoryManager.PlayerInv().NumberOfThisItem(food)); // the herd's favourite food went to the challenge
+		Assert.Equal("20", UI_BattleOobletSelector.instance.playerTeam_info.targetPoints.text);
+		BattleHands.PlayBattle();
+		Assert.True(OobletManager.I().playerWonLastBattle);
+		Assert.True(battle.playerTeam.teamPoints >= battle.PointsTarget() && battle.enemyTeam.teamPoints < battle.PointsTarget());
+
+		// Job 26: the XP (enemy level x 40, shared by the team) takes the starter from level 1 to 2
+		// with the rest carried over, shown on the level-up card.
+		var mine = battle.BD().GetPlayerOoblets()[0];
+		Assert.Equal(battle.BD().GetEnemyOoblets()[0].oob.level * 40, mine.XPEarned());
+		var card = BattleHands.TakeXP();
+		Assert.Equal((2, mine.XPEarned() - starter.oobletType.GetLevelInfo(2).xpRequiredToUnlock), (starter.level, starter.XP));
+		Assert.Equal("lvl 2", card.creatureLevel.text);
+
+		// Job 24: the primary wild ooblet leaves its seed and the herd leaves.
+		BattleHands.TakeSeed();
+		SeedItem seed = wild.GetSeed_PostBattle();
+		Assert.Equal((OobletSpecies.shrumbo, wild.rarity), (seed.associatedOoblet, seed.oobletRarity));
+		Assert.Equal(1, InventoryManager.PlayerInv().NumberOfThisItem(seed));
+		Assert.Null(BattleHands.Herd().GetChallenger());
+		Assert.Equal(1, Stats.Statistics.I().GetCountOfAction(Stats.ActionType.winBattle));
+		Assert.Equal(1, Stats.Statistics.I().GetCountOfAction(Stats.ActionType.wildOobletDefeated));
+
+		int owned = OobletManager.I().playerOoblets.Count;
+		var farm = PlantSeed();
+		HarvestBulb(farm);
 		Assert.False(farm.cropPlanted);
 		Assert.Equal(owned + 1, OobletManager.I().playerOoblets.Count);
 		Assert.Equal(OobletSpecies.shrumbo, OobletManager.I().playerOoblets.Last().stats.oobletType.species);
 		PlayerHands.AssertNoErrors();
 	}
 
-	// Beats the wild herd, takes its seed to the farm and plants it in a watered, hoed tile.
+	// Beats the wild herd and plants its seed.
 	internal static TileObject_Farm PlantWildSeed()
 	{
 		BattleHands.BeginBattle(BattleHands.ChallengeWildHerd());
 		BattleHands.PlayBattle();
 		BattleHands.TakeXP();
 		BattleHands.TakeSeed();
+		return PlantSeed();
+	}
+
+	// Takes the won seed to the farm and plants it in a watered, hoed tile.
+	static TileObject_Farm PlantSeed()
+	{
 		Assert.Equal(1, FarmingJobTests.Count("shrumboSeed"));
 
 		// From the herd's meadow straight onto the path out of town, which takes the player to the farm.
