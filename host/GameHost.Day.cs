@@ -3,9 +3,28 @@ using UnityEngine;
 
 public static partial class GameHost
 {
-	// Badgetown: the ways to travel the town has (filled in below).
+	// Badgetown: the town map board by the entrance, with the town's corner markers the map places
+	// what it shows between; east of the square the balloon spot: the bell that calls the balloon
+	// down from high above onto its landing place, with the spot the player boards from.
 	static void BadgetownDay()
 	{
+		var board = Inactive("townMap", new Vector3(3f, 0f, -10f));
+		Interactive(board, AddSceneComponent<TownMap_Interactor>(board));
+		new GameObject("badgetown_topLeft").transform.position = new Vector3(-20f, 0f, 20f);
+		new GameObject("badgetown_bottomRight").transform.position = new Vector3(20f, 0f, -20f);
+
+		var bell = Inactive("balloonCaller", new Vector3(12f, 0f, 0f));
+		var caller = AddSceneComponent<HotAirBalloonCaller>(bell);
+		caller.balloon_groundTarget = Child(bell, "groundTarget").transform;
+		caller.balloon_groundTarget.position = new Vector3(14f, 0f, 3f);
+		caller.balloonStart = Child(bell, "balloonStart").transform;
+		caller.balloonStart.position = new Vector3(14f, 40f, 3f);
+		caller.enterFromHere = Child(bell, "enterFromHere").transform;
+		caller.enterFromHere.position = new Vector3(13f, 0f, 1.5f);
+		caller.lowerTime = 4f;
+		caller.time1 = 1.5f;
+		caller.curve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+		Interactive(bell, caller);
 	}
 
 	// The farm, by the path up to the house: the player's mailbox; it glows (animation and

@@ -187,6 +187,55 @@ public class DayJobTests : GameTest
 		PlayerHands.AssertNoErrors();
 	}
 
+	// Job 7: the player stays up in town: late in the evening the town is lit by the night of the
+	// day's lighting preset, and at midnight the next day starts on its own: the clock runs on from
+	// zero, yesterday's weather moves back and the town's letter for the new day goes out.
+	[Fact]
+	public void StayUpPastMidnight()
+	{
+		GameHost.Boot();
+		PlayerHands.StartNewGame("Tess");
+		var gm = GameManager.I();
+		int day = gm.day;
+
+		PlayUntilClock(23 * 60);
+		Assert.Equal(Resources.Load<LightingSettings>("Data/Lighting/Night").lightIntensity, LightingSystem.instance.primaryLight.intensity, 3);
+		Assert.True(GameHost.RunUntil(() => gm.day == day + 1, 60 * 60 * 2), "no new day; " + PlayerHands.Why());
+		PlayerHands.Run(2f);
+		Assert.InRange(gm.timeOfDayInTicks, 1, 3);
+		Assert.Equal(GameManager.DayTag.sunny, gm.yesterdayTag);
+		Assert.Single(InventoryManager.I().mail2);
+		Assert.Equal(GameManager.GameState.normal, gm.currentState);
+		PlayerHands.AssertNoErrors();
+	}
+
+	// Job 8 (food): a cupcake bought in the cafe is eaten from the inventory page: its energy is
+	// added, its stamina effect is slotted and the HUD shows the effect's pill with its time left.
+	[Fact]
+	public void EatACupcake()
+	{
+		GameHost.Boot();
+		PlayerHands.StartNewGame("Tess");
+		ShopHands.WalkIntoCafe();
+		ShopHands.Buy("Cupcake", 1);
+		float before = InventoryManager.I().currentPlayerEnergy;
+
+		var menu = InventoryJobTests.OpenCellMenu(InventoryManager.PlayerInv().itms.FindIndex(c => !c.IsEmpty() && c.template.name == "Cupcake"));
+		InventoryJobTests.Choose(menu, "consume");
+		Assert.Equal(0, InventoryManager.PlayerInv().NumberOfThisItem(FullItemLibrary.Get().GetItem("Cupcake")));
+		Assert.Equal(System.Math.Min(before + 15, NumberLibrary.PlayerEnergySize(true)), InventoryManager.I().currentPlayerEnergy);
+		Assert.Equal(1.5f, InventoryManager.I().GetFoodEffectMultiplier(HarvestedItem.ItemConsumeEffect.incSprintDuration));
+
+		Assert.True(GameHost.RunUntil(() => UI_ContextMenu.instance == null, 300), "the menu stayed");
+		PlayerHands.Tap("cancel");
+		Assert.True(GameHost.RunUntil(() => UIManager.I().GetOpenPanel<UI_Inventory>() == null, 300), "the journal did not close");
+		PlayerHands.Run(3f);
+		var pill = UIManager.I().GetOpenPanel<UI_GameHUD>().pills[(int)HarvestedItem.ItemConsumeEffect.incSprintDuration];
+		Assert.True(pill.activeInHierarchy, "no effect pill on the HUD");
+		Assert.Matches(@"^\+50% stamina for 01:5\d$", pill.GetComponentInChildren<TMPro.TMP_Text>().text);
+		PlayerHands.AssertNoErrors();
+	}
+
 	// Job 22: the town's letter goes out on the second day and arrives the morning after; out of the
 	// house at the farm's glowing mailbox the player reads it and the mailbox is empty again (the letters sent on the
 	// third day come the day after).

@@ -1,0 +1,78 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// Job 6, travel: the door out of the player's house, the town map board and the balloon's bell.
+public class TravelJobTests : GameTest
+{
+	// Out of the house by its door: the farm loads and the player comes out in front of the house.
+	[Fact]
+	public void HouseDoorBackToTheFarm()
+	{
+		GameHost.Boot();
+		PlayerHands.StartNewGame("Tess");
+		StorageJobTests.WalkHome();
+
+		DayJobTests.StandBefore("door_playerFarm");
+		PlayerHands.PressKey(KeyCode.Return);
+		DayJobTests.ArriveIn(SceneTag.playerFarm);
+		Assert.Equal(SceneTag.playerHouse, GameManager.I().sceneTransition._sceneFrom);
+		Assert.True(Vector3.Distance(GameObject.Find("houseDoor").transform.position, Player.instance.transform.position) < 5f,
+			"the player is at " + Player.instance.transform.position);
+		PlayerHands.AssertNoErrors();
+	}
+
+	// The town map board: the map lists the villagers the player has met (and Polt), the town's
+	// herds and the open town tasks, placed on the map; cancel closes it.
+	[Fact]
+	public void ReadTheTownMap()
+	{
+		GameHost.Boot();
+		PlayerHands.StartNewGame("Tess");
+
+		DayJobTests.StandBefore("townMap");
+		PlayerHands.PressKey(KeyCode.Return);
+		var map = PlayerHands.WaitForPanel<UI_TownMap>();
+		PlayerHands.Run(0.5f);
+		string[] Names(ListBehaviourHandler l) => l.uiList.items.Select(i => i.GetComponentInChildren<ContainedText>(true).textComponent.text).ToArray();
+		Assert.Equal(map.befriendable.Select(n => StaticNPCData.Get(n).visualName), Names(map.npcsList));
+		Assert.Equal("Polt", Names(map.npcsList).Last());
+		Assert.Equal(RegionLog.Get(SceneTag.newBadgetown_whitebox).herdLogs.Select(h => h.ooblets[0].oobletType.visualName), Names(map.oobletsList));
+		Assert.Equal(map.availableTownProjects.Count, map.tinstleTasksList.uiList.items.Length);
+
+		PlayerHands.Tap("cancel");
+		Assert.True(GameHost.RunUntil(() => UIManager.I().GetOpenPanel<UI_TownMap>() == null && GameManager.I().InNormalState(), 300), "the map stayed open; " + PlayerHands.Why());
+		PlayerHands.AssertNoErrors();
+	}
+
+	// The balloon's bell (second interact button): the list of places the balloon flies to; before
+	// the town's Oobnet tower is built none can be chosen (Port Forward is coming soon), and choosing
+	// one says why.
+	[Fact]
+	public void BalloonDestinations()
+	{
+		GameHost.Boot();
+		PlayerHands.StartNewGame("Tess");
+
+		DayJobTests.StandBefore("balloonCaller");
+		PlayerHands.PressKey(KeyCode.E);
+		var picker = PlayerHands.WaitForPanel<UI_QuickRegionChange>();
+		PlayerHands.Run(0.3f);
+		var rows = picker.lbh.uiList.items;
+		Assert.Equal(new[] { "Mamoonia", "Nullwhere", "Port Forward" }, rows.Select(r => r.transform.Find("btn/text").GetComponent<TMPro.TMP_Text>().text));
+		Assert.All(rows, r => Assert.True(r.GetComponentInChildren<AltButtonJuice2>().IsDisabled()));
+		Assert.Equal(new[] { false, false, true }, rows.Select(r => r.transform.Find("btn/comingSoon").gameObject.activeSelf));
+		Assert.False(picker.noDestinations.activeSelf);
+
+		PlayerHands.Press(rows[0].GetComponentInChildren<UnityEngine.UI.Button>());
+		var why = PlayerHands.WaitForPanel<UI_TutorializedText>();
+		Assert.Same(picker.badgetownTowerReq, TutorialTextLibrary.current);
+		Assert.True(GameHost.RunUntil(() => why.scrollingText.IsComplete(), 600), "the note did not finish");
+		PlayerHands.PressKey(KeyCode.Return);
+		Assert.True(GameHost.RunUntil(() => UIManager.I().GetOpenPanel<UI_TutorializedText>() == null, 300), "the note stayed");
+		PlayerHands.Tap("cancel");
+		Assert.True(GameHost.RunUntil(() => UIManager.I().GetOpenPanel<UI_QuickRegionChange>() == null, 300), "the list stayed open");
+		Assert.Equal(SceneTag.newBadgetown_whitebox, GameManager.I().currentScene);
+		PlayerHands.AssertNoErrors();
+	}
+}
