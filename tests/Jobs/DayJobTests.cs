@@ -187,6 +187,22 @@ public class DayJobTests : GameTest
 		PlayerHands.AssertNoErrors();
 	}
 
+	// Job 8: in the morning the bed answers that the player is not sleepy; ok closes the answer.
+	[Fact]
+	public void NotSleepyInTheMorning()
+	{
+		GameHost.Boot();
+		PlayerHands.StartNewGame("Tess");
+		StorageJobTests.WalkHome();
+		StepUpToFurniture("camperBed");
+		PlayerHands.PressKey(KeyCode.Return);
+		var answer = PlayerHands.WaitForPanel<UI_InfoDialog>();
+		Assert.Equal("You're not even sleepy!", answer.scrollingText.GetComponent<TMPro.TMP_Text>().text);
+		PlayerHands.Press(answer, "panel/box/ok");
+		Assert.True(GameHost.RunUntil(() => UIManager.I().GetOpenPanel<UI_InfoDialog>() == null && GameManager.I().InNormalState(), 300), "the answer stayed");
+		PlayerHands.AssertNoErrors();
+	}
+
 	// Job 7: the player stays up in town: late in the evening the town is lit by the night of the
 	// day's lighting preset, and at midnight the next day starts on its own: the clock runs on from
 	// zero, yesterday's weather moves back and the town's letter for the new day goes out.
