@@ -205,7 +205,8 @@ public class DayJobTests : GameTest
 
 	// Job 7: the player stays up in town: late in the evening the town is lit by the night of the
 	// day's lighting preset, and at midnight the next day starts on its own: the clock runs on from
-	// zero, yesterday's weather moves back and the town's letter for the new day goes out.
+	// zero, yesterday's weather moves back, the town's letter for the new day goes out and the
+	// HUD's clock shows the new day.
 	[Fact]
 	public void StayUpPastMidnight()
 	{
@@ -222,6 +223,7 @@ public class DayJobTests : GameTest
 		Assert.Equal(GameManager.DayTag.sunny, gm.yesterdayTag);
 		Assert.Single(InventoryManager.I().mail2);
 		Assert.Equal(GameManager.GameState.normal, gm.currentState);
+		Assert.Equal(HelperMonkey.DayToString(day + 1), UIManager.I().GetOpenPanel<UI_EnergyHUD>().day.text);
 		PlayerHands.AssertNoErrors();
 	}
 
