@@ -2,8 +2,8 @@ using UnityEngine;
 using Xunit;
 
 // Job 32, daily challenges: on the second day three challenges are set; the player does the easy
-// one (visit a building in town: walks into the cafe, as in the day's round), it is completed with
-// an alert and ticked off on the HUD, and its zowies are handed over.
+// one (visit a building in town: from the house back to town and into the cafe, as in the day's
+// round), it is completed with an alert and ticked off on the HUD, and its zowies are handed over.
 public class DailyChallengeJobTests : GameTest
 {
 	[Fact]
