@@ -4,10 +4,13 @@ using UnityEngine;
 
 public static partial class GameHost
 {
-	// Badgetown: the cafe's door, a few steps ahead of where the player walks in, and the wishy well.
+	// Badgetown: the cafe's door, a few steps ahead of where the player walks in, the furniture
+	// shop's door east of it, the figurine room's north-west of it, and the wishy well.
 	static void BadgetownShops()
 	{
 		SceneDoor("door_cafe", new Vector3(0f, 0f, -3.5f), SceneTag.cafe, new Vector3(0f, 0f, 1f));
+		SceneDoor("door_furnitureShop", new Vector3(5f, 0f, -3.5f), SceneTag.furnitureShop, new Vector3(0f, 0f, 1f));
+		SceneDoor("door_figurineRoom", new Vector3(-8f, 0f, 3f), SceneTag.figurineRoom, new Vector3(0f, 0f, 1f));
 
 		// The wishy well, south-west of the entrance, where zowies buy wishes.
 		var well = Inactive("wishyWell", new Vector3(-6f, 0f, -13f));
@@ -64,5 +67,21 @@ public static partial class GameHost
 		// the lighting rig the NPCs count themselves into.
 		StandPointHooks(SceneTag.cafe);
 		LightingRig();
+	}
+
+	// The furniture shop: camera rig, scene data with the entrance from Badgetown, the door back out
+	// and the shelf's purchase hooks that the shop's goods (the house upgrades) are put on.
+	static void BuildFurnitureShop()
+	{
+		GameCameraRig();
+		SceneRoot("CameraSettings/Badgetown", new Vector3(0f, 0f, -4f));
+		Object.FindObjectOfType<SceneEntrance>().connectedScene = SceneTag.newBadgetown_whitebox;
+		SceneDoor("door_badgetown", new Vector3(0f, 0f, -5.5f), SceneTag.newBadgetown_whitebox, new Vector3(0f, 0f, -1f));
+		for (int i = 0; i < 2; i++)
+		{
+			var hook = Inactive("shelf_hk" + i, new Vector3(-1.5f + 3f * i, 0f, 0.2f));
+			AddSceneComponent<PurchaseHook>(hook).hookData.displayType = PurchaseDisplayType.simple;
+			hook.SetActive(true);
+		}
 	}
 }

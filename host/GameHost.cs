@@ -83,6 +83,8 @@ public static partial class GameHost
 			case "newBadgetown_whitebox": BuildBadgetown(); break;
 			case "residential_north": BuildResidentialNorth(); break;
 			case "cafe": BuildCafe(); break;
+			case "furnitureShop": BuildFurnitureShop(); break;
+			case "figurineRoom": BuildFigurineRoom(); break;
 			case "playerFarm": BuildPlayerFarm(); break;
 			case "playerHouse": BuildPlayerHouse(); break;
 		}

@@ -79,7 +79,7 @@ public class PlacedItemInteractor : MonoBehaviour, IInteractable, IStandHelper
             }
 
 
-            else if(this.name == "oobnetComputer")
+            else if(item.name == "oobnetComputer")
             {
                 i.completeAction += LaunchOobnet;
             }

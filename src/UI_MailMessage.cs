@@ -176,6 +176,12 @@ public class UI_MailMessage : UI_Panel, IRecordInstance
             UIManager.I().GetPanel<UI_JunkGet_Simple>().Go(mail.Gift().AsRewards(), NPCName.nobody);
         }
     }
+
+    // Cancel on the open letter does what its button does.
+    void Update()
+    {
+        if (!closing && UIManager.I().highestModal == this && InputController.I().CancelBtn()) { Done(); }
+    }
     /// <summary>
     /// Both bracket spellings are accepted for the player name placeholder.
     /// </summary>

@@ -280,7 +280,7 @@ public class WorldItemManager : MonoBehaviour, SaveableClass {
     public void BuyOobayItem(int index) {
         OobayItem i = itemsOnOobay[index];
         InventoryManager.I().playerInventory.Add(i.itemForSale, i.quantity);
-        InventoryManager.I().DepleteMoney(i.quantity, PurchaseHook.Currency.gummies);
+        InventoryManager.I().DepleteMoney(i.TotalCost(), PurchaseHook.Currency.gummies);
         itemsOnOobay.Remove(i);
     }
     #endregion

@@ -99,4 +99,61 @@ public class FurnitureJobTests : GameTest
 		Assert.True(GameManager.I().InNormalState());
 		PlayerHands.AssertNoErrors();
 	}
+
+	// Job 21: the furniture shop, by its door east of the cafe's, sells the house upgrade; buying it
+	// makes the house bigger for its price, and the next upgrade becomes the one to buy.
+	[Fact]
+	public void BuyHouseUpgrade()
+	{
+		OobnetJobTests.LoadSavedGameWithMoney(data, 1200);
+		PlayerHands.StepUpTo(GameObject.Find("door_furnitureShop").transform);
+		PlayerHands.PressKey(KeyCode.Return);
+		Assert.True(GameHost.RunUntil(() => GameManager.I().currentScene == SceneTag.furnitureShop && GameManager.I().InNormalState(), 1200), "did not get into the shop; " + PlayerHands.Why());
+
+		var upgrade = ShopHands.OnShelf("houseUpgrade1").sellItem.item;
+		Assert.Equal(0, WorldItemManager.PlayerBuildingTemplate.CanBuyThisUpgrade(upgrade));
+		ShopHands.Buy("houseUpgrade1", 1);
+		Assert.Equal(1, WorldItemManager.I().playerHouse.buildingSize);
+		Assert.Equal(200, InventoryManager.I().money);
+		Assert.Equal(-1, WorldItemManager.PlayerBuildingTemplate.CanBuyThisUpgrade(upgrade));
+		Assert.Equal(0, WorldItemManager.PlayerBuildingTemplate.CanBuyThisUpgrade(ShopHands.OnShelf("houseUpgrade2").sellItem.item));
+		PlayerHands.AssertNoErrors();
+	}
+
+	// Job 21, figurines: in the figurine room (its door is west of the cafe's) the shrumbo shelf
+	// takes the shrumbo figurine the player holds (in the save, in place of the cookies); the set is
+	// complete and Tinstle's thanks come by mail.
+	[Fact]
+	public void PlaceFigurineOnShelf()
+	{
+		OobnetJobTests.LoadSavedGame(data, save =>
+		{
+			var cell = save["listOfInventoryCell"].AsArray().First(c => (string)c["template"] == "item-cookie");
+			cell["template"] = "item-figurine-shrumbo_common";
+			cell["amt"] = 1;
+		});
+		var figurine = FigurineLibrary.Get().GetFig(OobletSpecies.shrumbo, OobletSpeciesData.SpeciesVariation.Rarity.common);
+		Assert.True(InventoryManager.PlayerInv().HasItem(figurine));
+		PlayerHands.StepUpTo(GameObject.Find("door_figurineRoom").transform);
+		PlayerHands.PressKey(KeyCode.Return);
+		Assert.True(GameHost.RunUntil(() => GameManager.I().currentScene == SceneTag.figurineRoom && GameManager.I().InNormalState(), 1200), "did not get into the room; " + PlayerHands.Why());
+
+		var shelf = Object.FindObjectOfType<FigurineGroup>();
+		PlayerHands.StepUpTo(shelf.transform);
+		PlayerHands.PressKey(KeyCode.Return);
+		var panel = PlayerHands.WaitForPanel<UI_FigurineGroup>();
+		Assert.Equal("shrumbos", panel.header.textComponent.text);
+		PlayerHands.Press(panel.hooks.uiList.items[0].transform.Find("addBtn").GetComponent<UnityEngine.UI.Button>());
+		var picker = PlayerHands.WaitForPanel<UI_FilteredInventoryList>();
+		PlayerHands.Press(InventoryJobTests.Row(picker, "panel/cells/list", 0).GetComponentInChildren<UnityEngine.UI.Button>());
+		PlayerHands.Run(0.5f);
+		Assert.Same(figurine, shelf.groupStatus.inSlots[0]);
+		Assert.False(InventoryManager.PlayerInv().HasItem(figurine));
+		Assert.True(shelf.groupStatus.rewardGiven);
+		Assert.Contains(InventoryManager.I().mail2, m => m.fromWhom == NPCName.tinstle && m.hasCustomGift);
+
+		PlayerHands.Tap("cancel");
+		Assert.True(GameHost.RunUntil(() => UIManager.I().GetOpenPanel<UI_FigurineGroup>() == null && GameManager.I().InNormalState(), 600), "the shelf stayed open");
+		PlayerHands.AssertNoErrors();
+	}
 }

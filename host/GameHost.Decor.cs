@@ -1,0 +1,27 @@
+// The root objects the figurine job finds in the figurine room (its door is among Badgetown's shops).
+using UnityEngine;
+
+public static partial class GameHost
+{
+	// The figurine room: camera rig, scene data with the entrance from Badgetown, the door back out
+	// and the shelf of the "shrumbos" figurine group, one slot a species of the group.
+	static void BuildFigurineRoom()
+	{
+		GameCameraRig();
+		SceneRoot("CameraSettings/House", new Vector3(0f, 0f, -4f));
+		Object.FindObjectOfType<SceneEntrance>().connectedScene = SceneTag.newBadgetown_whitebox;
+		SceneDoor("door_badgetown", new Vector3(0f, 0f, -5.5f), SceneTag.newBadgetown_whitebox, new Vector3(0f, 0f, -1f));
+
+		var shelf = Inactive("figurineShelf", new Vector3(0f, 0f, 1f));
+		var group = AddSceneComponent<FigurineGroup>(shelf);
+		group.figurineGroup = "shrumbos";
+		group.emptySlotMesh = Resources.Load<Mesh>("Art/Meshes/figurineBase");
+		group.cameraSetting = Resources.Load<CameraSetting>("CameraSettings/House");
+		group.slots = Child(shelf, "slots").transform;
+		var slot = Child(group.slots.gameObject, "slot0");
+		slot.transform.localPosition = new Vector3(0f, 1f, 0f);
+		slot.AddComponent<MeshFilter>();
+		slot.AddComponent<MeshRenderer>();
+		Interactive(shelf, group);
+	}
+}

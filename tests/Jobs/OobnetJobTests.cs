@@ -1,0 +1,72 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+using UnityEngine;
+using Xunit;
+
+// Job 18, the online store: the computer in the player's house opens the Oobnet, whose store lists
+// the black backpack; buying it takes the price the store shows.
+public class OobnetJobTests : GameTest
+{
+	// (Each manager's record is the last of its list in the save file.)
+	// A new game saved by play (the pause menu's "main menu" saves it), with what a player gains
+	// before the job (gummies, an item) written into the save file as the game writes it, then
+	// loaded from the main menu.
+	internal static void LoadSavedGame(string data, Action<JsonNode> write)
+	{
+		GameHost.Boot();
+		PlayerHands.StartNewGame("Tess");
+		string game = MetaManager.I().gameName;
+		PlayerHands.PressKey(KeyCode.Escape);
+		PlayerHands.Press(PlayerHands.WaitForPanel<UI_PauseMenu>(), "panel/mainMenuGrp/mainMenu");
+		var menu = PlayerHands.WaitForPanel<UI_NewMainMenu>(1800);
+		string file = Directory.GetFiles(Path.Combine(data, "SaveData", game), "*.sav").Single();
+		var save = JsonNode.Parse(File.ReadAllText(file));
+		write(save);
+		File.WriteAllText(file, save.ToJsonString());
+
+		PlayerHands.Press(menu, "panel/loadGame");
+		PlayerHands.PressListItem(PlayerHands.WaitForPanel<UI_MultisaveLoadGame>(), "panel/saves", 0);
+		Assert.True(GameHost.RunUntil(() => GameManager.I().currentScene == SceneTag.newBadgetown_whitebox
+			&& GameManager.I().InNormalState() && Player.instance != null, 1800), "the saved game did not start; " + PlayerHands.Why());
+	}
+
+	internal static void LoadSavedGameWithMoney(string data, int money)
+	{
+		LoadSavedGame(data, save => save["listOfInventoryManager"].AsArray().Last()["money"] = money);
+		Assert.Equal(money, InventoryManager.I().money);
+	}
+
+	[Fact]
+	public void BuyBackpackFromOobnet()
+	{
+		LoadSavedGameWithMoney(data, 400);
+		StorageJobTests.WalkHome();
+		var computer = TileStuff.TileManager.I().furniture.Single(f => f.item.name == "oobnetComputer" && f.scene == SceneTag.playerHouse);
+		var front = computer.position + new Vector3(0f, 0f, -1.5f);
+		PlayerHands.WalkTo(front, 0f, () => Vector3.Distance(Player.instance.transform.position, front) < 0.2f);
+		PlayerHands.WalkTo(computer.position, 0f, () => InputController.I().lookingAt == computer.interactor.GetComponent<Interactable>(), 120);
+		PlayerHands.PressKey(KeyCode.Return);
+
+		var oobnet = PlayerHands.WaitForPanel<UI_Oobnet>();
+		PlayerHands.Press(oobnet, "panel/mainMenu/oobay");
+		Assert.True(oobnet.oobay.activeSelf);
+		var row = oobnet.purchaseableItems.items[0].transform;
+		Assert.Equal("Black Backpack", row.Find("itemName").GetComponent<UnityEngine.UI.Text>().text);
+		Assert.Equal("300", row.Find("price_bg/price").GetComponent<UnityEngine.UI.Text>().text);
+		var backpack = WorldItemManager.I().itemsOnOobay[0].itemForSale;
+
+		PlayerHands.Press(row.Find("buy_btn/btn").GetComponent<UnityEngine.UI.Button>());
+		Assert.Equal(100, InventoryManager.I().money);
+		Assert.Contains(backpack as WearableItem, InventoryManager.I().clothingInventory);
+		Assert.Empty(WorldItemManager.I().itemsOnOobay);
+
+		// Cancel steps back to the computer's menu, then closes it and hands the player back.
+		PlayerHands.Tap("cancel");
+		Assert.True(oobnet.mainMenu.activeSelf);
+		PlayerHands.Tap("cancel");
+		Assert.True(GameHost.RunUntil(() => UIManager.I().GetOpenPanel<UI_Oobnet>() == null && GameManager.I().InNormalState(), 600), "the Oobnet stayed open");
+		PlayerHands.AssertNoErrors();
+	}
+}
