@@ -45,7 +45,7 @@ public class FurnitureJobTests : GameTest
 
 	// The furniture cursor takes half-tile steps from the stick, turned by the camera's yaw; it is
 	// steered onto a point one step at a time.
-	static void CursorTo(Vector3 point)
+	internal static void CursorTo(Vector3 point)
 	{
 		var helper = PlaceItemHelper.instance;
 		for (int n = 0; n < 40 && Vector3.Distance(Flat(helper.unSnappedCursor.position), Flat(point)) > 0.3f; n++)

@@ -28,8 +28,8 @@ public class MailJobTests : GameTest
 	}
 
 	// Padrig's letter comes on day 4 with the planklets it speaks of: "done" hands them over. The
-	// night after, Sprin's and Tinstle's letters come (Outgrid's is on its way); cancel puts each away
-	// like its button.
+	// night after, Sprin's and Tinstle's letters come (Outgrid's is on its way); cancel puts a letter
+	// away like its button.
 	[Fact]
 	public void ReadDay4AndDay5Letters()
 	{
@@ -60,15 +60,37 @@ public class MailJobTests : GameTest
 		Night();
 		Assert.Equal(5, GameManager.I().day);
 		Assert.Equal(new[] { NPCName.sprin, NPCName.tinstle }, InventoryManager.I().mail2.Where(m => m.deliverOnDay == 5).Select(m => m.fromWhom).OrderBy(n => n).ToArray());
+		// The first is put away by its button, the second by cancel.
 		for (int i = 0; i < 2; i++)
 		{
 			var letter = Next();
-			OpenLetter(letter);
-			PlayerHands.Tap("cancel");
+			var mail = OpenLetter(letter);
+			if (i == 0) PlayerHands.Press(mail, "panel/done"); else PlayerHands.Tap("cancel");
 			if (letter.HasGift()) PlayerHands.Press(PlayerHands.WaitForPanel<UI_JunkGet_Simple>(), "panel/get");
-			Assert.True(GameHost.RunUntil(() => UIManager.I().GetOpenPanel<UI_MailMessage>() == null && GameManager.I().InNormalState(), 600), "cancel left the letter open");
+			Assert.True(GameHost.RunUntil(() => UIManager.I().GetOpenPanel<UI_MailMessage>() == null && GameManager.I().InNormalState(), 600), "the letter stayed open");
+			PlayerHands.Run(0.5f);
 		}
 		Assert.Equal(NPCName.outgrid, InventoryManager.I().mail2.Single().fromWhom);
+		PlayerHands.AssertNoErrors();
+	}
+
+	// Every letter the default chain sends over the first twenty days has its text and a sender the
+	// NPC library knows, and a gift it has is an item.
+	[Fact]
+	public void EveryScheduledLetterHasItsSender()
+	{
+		GameHost.Boot();
+		PlayerHands.StartNewGame("Tess");
+		var chain = Object.FindObjectOfType<EventChain_Default>();
+		for (int day = 2; day <= 20; day++) chain.NewDay_Instance(day, GameManager.DayTag.sunny);
+		var sent = InventoryManager.I().mail2;
+		Assert.Equal(13, sent.Count);
+		foreach (var letter in sent)
+		{
+			Assert.False(string.IsNullOrEmpty(letter.mailTemplate.Message));
+			Assert.False(string.IsNullOrEmpty(StaticNPCData.Get(letter.fromWhom).visualName));
+			Assert.True(!letter.HasGift() || letter.Gift().items.All(g => g.itm != null && g.amount > 0));
+		}
 		PlayerHands.AssertNoErrors();
 	}
 }
