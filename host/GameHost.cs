@@ -86,6 +86,7 @@ public static partial class GameHost
 			case "playerFarm": BuildPlayerFarm(); break;
 			case "playerHouse": BuildPlayerHouse(); break;
 			case "badgetownWilds": BuildBadgetownWilds(); break;
+			case "oobcoop": BuildOobCoop(); break;
 		}
 	}
 
@@ -178,6 +179,7 @@ public static partial class GameHost
 		BadgetownBattle();
 		BadgetownInventory();
 		BadgetownWildlands();
+		BadgetownCreatures();
 	}
 
 	// The spots the townsfolk stand at (their schedules name these hooks), and the scene's lighting

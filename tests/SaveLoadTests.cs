@@ -18,7 +18,7 @@ public class SaveLoadTests : GameTest
 	}
 
 	// Escape opens the pause menu (InputController), its "main menu" button saves and restarts to the menu.
-	static UI_NewMainMenu QuitToMainMenu()
+	internal static UI_NewMainMenu QuitToMainMenu()
 	{
 		PlayerHands.PressKey(KeyCode.Escape);
 		var pause = PlayerHands.WaitForPanel<UI_PauseMenu>();
@@ -28,7 +28,7 @@ public class SaveLoadTests : GameTest
 		return menu;
 	}
 
-	static UI_MultisaveLoadGame OpenLoadGame(UI_NewMainMenu menu)
+	internal static UI_MultisaveLoadGame OpenLoadGame(UI_NewMainMenu menu)
 	{
 		PlayerHands.Press(menu, "panel/loadGame");
 		return PlayerHands.WaitForPanel<UI_MultisaveLoadGame>();

@@ -8,7 +8,7 @@ public class OobletPartyJobTests : GameTest
 {
 	// The journal opens on the inventory; the page before it (wrapping round) is the ooblets page,
 	// where the first follower is chosen.
-	static UI_GrumboireNewOoblets ChooseFirstFollower()
+	internal static UI_GrumboireNewOoblets ChooseFirstFollower()
 	{
 		PlayerHands.PressKey(KeyCode.Tab);
 		PlayerHands.WaitForPanel<UI_Inventory>();

@@ -1,0 +1,81 @@
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// Jobs 27-28 from later in the game: the oobcoop, the tournament, the dance barn and the treabie
+// shrine; each starts from a save of the new game, edited in the save's own form.
+public class CreatureJobTests : GameTest
+{
+	// The new game is played to its autosave, the pause menu saves and goes back to the main menu,
+	// the save files get the edit and the game is loaded from the main menu.
+	internal static void PlayFromSave(string data, System.Action<JsonObject> edit)
+	{
+		GameHost.Boot();
+		PlayerHands.StartNewGame("Tess");
+		string dir = Path.Combine(data, "SaveData", MetaManager.I().gameName);
+		Assert.True(GameHost.RunUntil(() => Directory.Exists(dir) && Directory.GetFiles(dir, "*.sav").Length > 0, 60 * 90), "no autosave");
+		var menu = SaveLoadTests.QuitToMainMenu();
+		foreach (string file in Directory.GetFiles(dir, "*.sav"))
+		{
+			var save = JsonNode.Parse(File.ReadAllText(file)).AsObject();
+			edit(save);
+			File.WriteAllText(file, save.ToJsonString());
+		}
+		PlayerHands.PressListItem(SaveLoadTests.OpenLoadGame(menu), "panel/saves", 0);
+		DayJobTests.ArriveIn(SceneTag.newBadgetown_whitebox);
+	}
+
+	// A piece of furniture standing on a tile of a scene, in the save's own form (as placed on its tile).
+	internal static void PlacedInSave(JsonObject save, string uuid, SceneTag scene, int x, int z)
+	{
+		var furniture = save["listOfTileStuffTileObject_Furniture"].AsArray();
+		var placed = furniture[1].DeepClone().AsObject();
+		placed["item"] = uuid;
+		placed["scene"] = (int)scene;
+		placed["position"] = new JsonObject { ["x"] = x, ["y"] = 0, ["z"] = z };
+		placed["contents"] = -1;
+		furniture.Add(placed);
+		int n = furniture.Count - 1;
+		save["listOfTileStuffTileManager"][1]["furniture"].AsArray().Add(n);
+		var tile = save["listOfTileStuffTileData"].AsArray().Single(t => (int)t["scene"] == (int)scene && (int)t["position"]["x"] == x && (int)t["position"]["z"] == z);
+		tile["status"] = (int)TileStuff.TileStatus.furniture;
+		tile["furnitureOnMe"] = new JsonArray(n, n, n, n, -1, -1, -1, -1, -1, -1, -1, -1);
+	}
+
+	// Job 28: from a save with an oobcoop on the farm: going into it opens the coop's panel, where the starter is put in its slot; back on the farm it
+	// works the tiles around the coop.
+	[Fact]
+	public void CoopOobletWorksTheFarm()
+	{
+		PlayFromSave(data, save => PlacedInSave(save, "item-oobcoop1", SceneTag.playerFarm, 0, 0));
+		var starter = OobletManager.I().playerOoblets[0].stats;
+		PlayerHands.WalkTo(GameObject.Find("farmPath").transform.position, 0.2f, until: () => GameManager.I().currentScene != SceneTag.newBadgetown_whitebox);
+		DayJobTests.ArriveIn(SceneTag.playerFarm);
+		var coop = TileStuff.TileManager.I().furniture.Single(f => f.item.name == "oobcoop1");
+		// Only an ooblet at home takes a job: the starter is sent home from the journal first.
+		PlayerHands.Press(OobletPartyJobTests.ChooseFirstFollower(), "panel/info/menu/sendHome");
+		PlayerHands.Run(0.5f);
+		PlayerHands.PressKey(KeyCode.Tab);
+		Assert.True(GameHost.RunUntil(() => GameManager.I().InNormalState() && !UIManager.I().modalOpen, 300), "the journal did not close");
+		PlayerHands.StepUpTo(coop.interactor.transform);
+		PlayerHands.PressKey(KeyCode.Return);
+		var ui = PlayerHands.WaitForPanel<UI_OobCoopUI>(1800);
+		Assert.Equal(SceneTag.oobcoop, GameManager.I().currentScene);
+		PlayerHands.PressListItem(ui, "panel/ooblets", 0);
+		var picker = PlayerHands.WaitForPanel<UI_GenericOobletList>();
+		PlayerHands.Run(0.3f);
+		PlayerHands.Press(picker.transform.Find("panel/lists/content/home/list").GetComponentInChildren<Button>());
+		Assert.Equal(OobletStats.Status.oobcoop_new, starter.status);
+		Assert.Same(starter, coop.oobcoop_assignedOoblets[0]);
+		PlayerHands.Run(0.5f);
+		PlayerHands.Tap("cancel");
+		DayJobTests.ArriveIn(SceneTag.playerFarm);
+
+		Assert.True(GameHost.RunUntil(() => starter.job != null && starter.job.jobState == PlayerOoblet.OobletJobState.doing, 60 * 60), "the coop ooblet took no job; " + PlayerHands.Why());
+		Assert.Contains(starter.job.jobLocation_tile, coop.NearbyTiles());
+		PlayerHands.AssertNoErrors();
+	}
+}
