@@ -88,6 +88,7 @@ public static partial class GameHost
 			case "playerFarm": BuildPlayerFarm(); break;
 			case "playerHouse": BuildPlayerHouse(); break;
 			case "badgetownWilds": BuildBadgetownWilds(); break;
+			case "oobcoop": BuildOobCoop(); break;
 		}
 	}
 
@@ -181,6 +182,7 @@ public static partial class GameHost
 		BadgetownInventory();
 		BadgetownWildlands();
 		BadgetownItems();
+		BadgetownCreatures();
 	}
 
 	// The spots the townsfolk stand at (their schedules name these hooks), and the scene's lighting
