@@ -85,6 +85,8 @@ public static partial class GameHost
 			case "cafe": BuildCafe(); break;
 			case "playerFarm": BuildPlayerFarm(); break;
 			case "playerHouse": BuildPlayerHouse(); break;
+			case "townhall": BuildTownhall(); break;
+			case "laboratory": BuildLaboratory(); break;
 		}
 	}
 
@@ -177,6 +179,7 @@ public static partial class GameHost
 		BadgetownBattle();
 		BadgetownInventory();
 		BadgetownWildlands();
+		BadgetownTownHall();
 	}
 
 	// The spots the townsfolk stand at (their schedules name these hooks), and the scene's lighting

@@ -1,3 +1,4 @@
+using System.Linq;
 using TMPro;
 using TownProjects;
 using UnityEngine;
@@ -5,23 +6,12 @@ using Xunit;
 
 public class TownProjectJobTests : GameTest
 {
-	// Job 33: on the first day Tinstle's cardboard desk stands in town while the town hall project is
-	// available; the player walks up and presses confirm: the task prompt shows the project; "yes"
-	// begins it (TownProjectState.Begin), which plays its opening cutscene (the player's thought),
-	// after which the project is active and seen.
-	[Fact]
-	public void DeskBeginsTheTownHallProject()
+	// Tinstle's desk offers the town hall project; "yes" begins it and its thought is read through.
+	static void BeginTownHall()
 	{
-		GameHost.Boot();
-		PlayerHands.StartNewGame("Tess");
-
-		var state = TownProjectState.Get(TownProjectTag.openTownHall, true);
-		Assert.Equal(TownProjectStatus.available, state.Status);
 		var desk = Object.FindObjectOfType<EnvironmentalObject>();
 		Assert.True(desk != null && desk.objTag == EnvironmentalObject.ObjTag.cardboardDesk, "no desk in town");
-
-		Vector3 from = desk.transform.position + Vector3.back * 1.2f;
-		Player.instance.Teleport(from, Quaternion.LookRotation(desk.transform.position - from));
+		PlayerHands.StepUpTo(desk.transform, 1.2f);
 		PlayerHands.Run(0.2f);
 		PlayerHands.Tap("confirm");
 		var prompt = PlayerHands.WaitForPanel<UI_TinstleTaskInitiate>();
@@ -35,9 +25,120 @@ public class TownProjectJobTests : GameTest
 		Assert.True(GameHost.RunUntil(() => thought.scrollingText.IsComplete(), 600));
 		PlayerHands.Tap("confirm");
 		Assert.True(GameHost.RunUntil(() => GameManager.I().InNormalState() && NewCutsceneSystem.instance == null, 600), "the cutscene did not end; " + PlayerHands.Why());
+	}
+
+	// Through the town hall's door with the starter: the hall's ooblet challenges, the dance is won,
+	// its seed taken and the thoughts read; returns once the task-ended card shows.
+	static UI_TinstleTaskEnded WinTownHall()
+	{
+		DayJobTests.StandBefore("door_townhall");
+		PlayerHands.Tap("confirm");
+		var challenge = PlayerHands.WaitForPanel<UI_ConfirmationDialog>(3000);
+		Assert.Equal(SceneTag.townhall, GameManager.I().currentScene);
+		Assert.Contains("Dance challenge from", challenge.text.text);
+		PlayerHands.Press(challenge, "panel/box/yep");
+		BattleHands.BeginBattle(PlayerHands.WaitForPanel<UI_BattlePlanner>());
+		BattleHands.PlayBattle();
+		Assert.True(OobletManager.I().playerWonLastBattle, "the dance was lost");
+		BattleHands.TakeXP();
+		PlayerHands.Press(PlayerHands.WaitForPanel<UI_ConfirmationDialog>(3000), "panel/box/yep");
+		UI_TinstleTaskEnded ended = null;
+		for (int i = 0; i < 30 && (ended = UIManager.I().GetOpenPanel<UI_TinstleTaskEnded>()) == null; i++)
+		{
+			var junk = UIManager.I().GetOpenPanel<UI_JunkGet_Simple>();
+			if (junk != null && !junk.opening) PlayerHands.Press(junk, "panel/get");
+			PlayerHands.Run(1f);
+			PlayerHands.Tap("confirm");
+		}
+		Assert.True(ended != null, "the task-ended card did not show; " + PlayerHands.Why());
+		return ended;
+	}
+
+	// Job 33: on the first day Tinstle's cardboard desk stands in town while the town hall project is
+	// available; the player walks up and presses confirm: the task prompt shows the project; "yes"
+	// begins it (TownProjectState.Begin), which plays its opening cutscene (the player's thought),
+	// after which the project is active and seen.
+	[Fact]
+	public void DeskBeginsTheTownHallProject()
+	{
+		GameHost.Boot();
+		PlayerHands.StartNewGame("Tess");
+
+		var state = TownProjectState.Get(TownProjectTag.openTownHall, true);
+		Assert.Equal(TownProjectStatus.available, state.Status);
+		BeginTownHall();
 
 		Assert.Equal(TownProjectStatus.activeSeen, state.Status);
 		Assert.True(state.HasBegun());
+		PlayerHands.AssertNoErrors();
+	}
+
+	// Job 33: with the project begun, the town hall's door lets the player in with an ooblet; the
+	// hall's ooblet forces a dance (EventChain_TownProjects.TownhallLoaded); winning it plays the
+	// hall's cutscene, finishes the project (the task-ended card), makes the next projects available
+	// and sends Arah's letter; cancel closes the card and play goes on.
+	[Fact]
+	public void WinningTheTownHallDanceOpensTheHall()
+	{
+		GameHost.Boot();
+		PlayerHands.StartNewGame("Tess");
+		BeginTownHall();
+
+		var ended = WinTownHall();
+		Assert.Equal(TownProjectStatus.done, TownProjectState.Get(TownProjectTag.openTownHall).Status);
+		Assert.Equal("Open the town hall", ended.tinstleTaskRenderer.Find("btn/bg/taskName_container/text").GetComponent<TMP_Text>().text);
+		Assert.Equal(TownProjectStatus.available, TownProjectState.Get(TownProjectTag.hankerbot).Status);
+		Assert.Contains(InventoryManager.I().mail2, m => m.mailTemplate == QuestLibrary.Get().scheduledMail_day2 && m.fromWhom == NPCName.arah);
+
+		PlayerHands.Tap("cancel");
+		Assert.True(GameHost.RunUntil(() => GameManager.I().InNormalState() && UI_TinstleTaskEnded.instance == null, 600), "the card did not close");
+		PlayerHands.AssertNoErrors();
+	}
+
+	// Job 33: with the hall open, the journal's tasks list shows the Hanker Bot as available; in
+	// Rugnolia's lab the bot offers the project, "yes" begins it and its crate appears; the player
+	// deposits all and presses ready: the cookie goes in and the project is done.
+	[Fact]
+	public void DepositFinishesTheHankerBotProject()
+	{
+		GameHost.Boot();
+		PlayerHands.StartNewGame("Tess");
+		BeginTownHall();
+		WinTownHall();
+		PlayerHands.Tap("cancel");
+		Assert.True(GameHost.RunUntil(() => GameManager.I().InNormalState() && UI_TinstleTaskEnded.instance == null, 600));
+
+		PlayerHands.Press(PlayerHands.OpenJournal(), "panel/tinstleTasks");
+		var tasks = PlayerHands.WaitForPanel<UI_TinstleTasks_New>();
+		var row = tasks.lbh.uiList.items[0].transform;
+		Assert.Equal("Fix the Hanker Bot", row.Find("btn/bg/taskName_container/text").GetComponent<TMP_Text>().text);
+		Assert.Equal("available", row.Find("btn/bg/tag/text").GetComponent<TMP_Text>().text);
+		PlayerHands.Tap("cancel");
+
+		DayJobTests.StandBefore("door_badgetown");
+		PlayerHands.Tap("confirm");
+		DayJobTests.ArriveIn(SceneTag.newBadgetown_whitebox);
+		DayJobTests.StandBefore("door_laboratory");
+		PlayerHands.Tap("confirm");
+		DayJobTests.ArriveIn(SceneTag.laboratory);
+		DayJobTests.StandBefore("hankerbot");
+		PlayerHands.Tap("confirm");
+		PlayerHands.Press(PlayerHands.WaitForPanel<UI_TinstleTaskInitiate>(), "panel/buttons/yes");
+		Assert.True(GameHost.RunUntil(() => GameManager.I().currentState == GameManager.GameState.dialogue, 600));
+		for (int i = 0; i < 6 && !(GameManager.I().InNormalState() && Object.FindObjectOfType<DepositTest>() != null); i++) { PlayerHands.Run(1f); PlayerHands.Tap("confirm"); }
+
+		DayJobTests.StandBefore("HankerbotDeposit(Clone)");
+		PlayerHands.Tap("confirm");
+		var deposit = PlayerHands.WaitForPanel<UI_DepositTest>();
+		Assert.Equal("Hanker Bot parts", deposit.depositName.textComponent.text);
+		PlayerHands.Press(deposit, "panel/depositAll");
+		Assert.Equal(1, InventoryManager.PlayerInv().NumberOfThisItem(FullItemLibrary.Get().GetItem("cookie")));
+		PlayerHands.Press(deposit, "panel/ready");
+		PlayerHands.Press(PlayerHands.WaitForPanel<UI_ConfirmationDialog>(), "panel/box/yep");
+
+		Assert.True(GameHost.RunUntil(() => TownProjectState.Get(TownProjectTag.hankerbot).IsDone(), 600));
+		for (int i = 0; i < 6 && UIManager.I().GetOpenPanel<UI_TinstleTaskEnded>() == null; i++) { PlayerHands.Run(1f); PlayerHands.Tap("confirm"); }
+		PlayerHands.WaitForPanel<UI_TinstleTaskEnded>();
 		PlayerHands.AssertNoErrors();
 	}
 }

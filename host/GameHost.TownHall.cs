@@ -1,0 +1,39 @@
+// The root objects the town projects find: the town hall and Rugnolia's lab, with their doors in town.
+using UnityEngine;
+
+public static partial class GameHost
+{
+	// Badgetown: the town hall's door behind Tinstle's desk, and the lab's door west of it.
+	static void BadgetownTownHall()
+	{
+		SceneDoor("door_townhall", new Vector3(4f, 0f, 2f), SceneTag.townhall, new Vector3(0f, 0f, 1f));
+		SceneDoor("door_laboratory", new Vector3(-3f, 0f, 3f), SceneTag.laboratory, new Vector3(0f, 0f, 1f));
+	}
+
+	// The town hall: camera rig, scene data with the entrance from town, the door back out behind
+	// it, the spot the hall's ooblets line up at to challenge the player and where the dance happens.
+	// The project's walk-in goes straight into a cutscene, so the rig starts from its setting.
+	static void BuildTownhall()
+	{
+		GameCameraRig("CameraSettings/House");
+		SceneRoot("CameraSettings/House", new Vector3(0f, 0f, -3f));
+		Object.FindObjectOfType<SceneEntrance>().connectedScene = SceneTag.newBadgetown_whitebox;
+		SceneDoor("door_badgetown", new Vector3(0f, 0f, -5.5f), SceneTag.newBadgetown_whitebox, new Vector3(0f, 0f, -1f));
+		new GameObject("oobletSpotThing").transform.position = new Vector3(0f, 0f, 0f);
+		var arena = new GameObject("arenaBattleHook");
+		arena.transform.position = new Vector3(0f, 0f, 0f);
+		Object.FindObjectOfType<SceneData>().arenaBattleHook = arena.transform;
+	}
+
+	// Rugnolia's lab: camera rig, scene data with the entrance from town, the door back out behind
+	// it, and her Hanker Bot at the back wall.
+	static void BuildLaboratory()
+	{
+		GameCameraRig();
+		SceneRoot("CameraSettings/House", new Vector3(0f, 0f, -3f));
+		Object.FindObjectOfType<SceneEntrance>().connectedScene = SceneTag.newBadgetown_whitebox;
+		SceneDoor("door_badgetown", new Vector3(0f, 0f, -5.5f), SceneTag.newBadgetown_whitebox, new Vector3(0f, 0f, -1f));
+		var bot = Inactive("hankerbot", new Vector3(0f, 0f, 2f));
+		Interactive(bot, AddSceneComponent<Hankerbot>(bot));
+	}
+}
