@@ -5,9 +5,9 @@ public class EventChainJobTests : GameTest
 {
 	// Job 37: beginning a new game creates the first day's event chains (CreateEventChains on the
 	// scenario's chain list plus the forced Nullwhere trail; the Halloween chain only in its months,
-	// though its flag is forced on):
-	// the Nullwhere trail runs from its first step, its cast's schedules cleared, and its flag is on
-	// in the game's chain list that the save keeps.
+	// though its flag is forced on): the town projects' chain runs, the Nullwhere trail runs from its
+	// first step, its cast's schedules cleared, and its flag is on in the game's chain list that the
+	// save keeps.
 	[Fact]
 	public void NewGameStartsTheNullwhereTrailChain()
 	{
@@ -19,6 +19,7 @@ public class EventChainJobTests : GameTest
 		Assert.True(flags[(int)EventChainType.halloweenEvent]);
 
 		var chains = WorldManager.I().currentEventChains;
+		Assert.Same(EventChain_TownProjects.instance, chains.OfType<EventChain_TownProjects>().Single());
 		var trail = chains.OfType<EventChain_NullwhereTrail3>().Single();
 		Assert.Same(trail, EventChain_NullwhereTrail3.instance);
 		Assert.Equal(GameManager.HalloweenDate(), chains.OfType<EventChain_HalloweenEvent>().Any());

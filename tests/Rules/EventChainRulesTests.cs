@@ -1,0 +1,63 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using static InventoryRulesTests;
+
+// Rules of the scenarios' event chains and of a town project's deposit (jobs 33, 37).
+public class EventChainRulesTests : GameTest
+{
+	static bool[] Chains(StartingScenario s) => s.GetEventChains();
+
+	// Each scenario the developer settings name flags the chains its name implies; a first-time load
+	// (Load with the forced trail) makes exactly the flagged chains, the halloween one only in season.
+	[Fact]
+	public void ScenariosLoadTheChainsTheirNamesImply()
+	{
+		var dev = DeveloperSettings.Get();
+		bool On(StartingScenario s, EventChainType t) => HelperMonkey.SafeFetch((int)t, Chains(s));
+		foreach (var s in new[] { dev.normalStart, dev.quickStart, dev.quickIntro })
+		{
+			Assert.True(On(s, EventChainType.normal) && On(s, EventChainType.townProjects), s.name);
+			Assert.False(On(s, EventChainType.nullwhere) || On(s, EventChainType.newNullwhere), s.name);
+		}
+		Assert.True(On(dev.quickIntro, EventChainType.newIntroA));
+		Assert.False(On(dev.quickStart, EventChainType.newIntroA));
+		Assert.Equal(StartingScenario.GameInitType.quickstart_normal, dev.quickStart.gameInitType);
+
+		// The copy handed out is the scenario's own: a change to it leaves the asset as it was.
+		Chains(dev.quickStart)[0] = false;
+		Assert.True(On(dev.quickStart, EventChainType.normal));
+
+		MetaManager.I().currentScenario = dev.quickStart;
+		GameManager.I().eventChains = Chains(dev.quickStart);
+		EventChainHelper.Load(true, true, false);
+		var made = WorldManager.I().currentEventChains.Select(c => c.GetType()).ToList();
+		Assert.Equal(new[] { typeof(EventChain_Default), typeof(EventChain_TownProjects), typeof(EventChain_NullwhereTrail3) }, made);
+		Assert.Same(WorldManager.I().currentEventChains[1], EventChain_TownProjects.instance);
+	}
+
+	// Deposit all moves only what each requirement still owes from the player's stacks into the
+	// requirement's slot; the project can be finished only once every requirement is in.
+	[Fact]
+	public void DepositTakesWhatIsOwedAndCompletesOnlyWhenFull()
+	{
+		CollectableItem cookie = Item("cookie"), bell = Item("bell");
+		InventoryManager.PlayerInv().itms = Box(Cell(cookie, 5), Cell(bell, 1)).itms;
+		var deposit = new GameObject("crate").AddComponent<DepositTest>();
+		deposit.depositRequirements = new ItemLibrary.ItemAndAmountGroup { items = new[] {
+			new ItemLibrary.ItemAndAmount { itm = cookie, amount = 2 }, new ItemLibrary.ItemAndAmount { itm = bell, amount = 3 } } };
+		deposit.depositedItems = Box(Cell(cookie, 1), new InventoryCell());
+
+		deposit.PullAllFromPlayerInventory();
+		Assert.Equal(2, deposit.depositedItems.itms[0].amt);
+		Assert.Equal(4, InventoryManager.PlayerInv().NumberOfThisItem(cookie));
+		Assert.Equal((bell, 1), (deposit.depositedItems.itms[1].template, deposit.depositedItems.itms[1].amt));
+		Assert.False(deposit.RequirementsHaveBeenDeposited());
+
+		InventoryManager.PlayerInv().itms[1] = Cell(bell, 5);
+		deposit.PullAllFromPlayerInventory();
+		Assert.Equal(3, deposit.depositedItems.itms[1].amt);
+		Assert.Equal(3, InventoryManager.PlayerInv().NumberOfThisItem(bell));
+		Assert.True(deposit.RequirementsHaveBeenDeposited());
+	}
+}
