@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -59,5 +60,32 @@ public class EventChainRulesTests : GameTest
 		Assert.Equal(3, deposit.depositedItems.itms[1].amt);
 		Assert.Equal(3, InventoryManager.PlayerInv().NumberOfThisItem(bell));
 		Assert.True(deposit.RequirementsHaveBeenDeposited());
+	}
+
+	// A tutorial hint with arrows shows the pointer panel (one arrow a position) while it is current;
+	// a hint a character says shows the bubble within a modal at that character's portrait; both close.
+	[Fact]
+	public void TutorialHintsShowTheirArrowsAndTheirSpeakersBubble()
+	{
+		GameHost.Boot();
+		PlayerHands.StartNewGame("Tess");
+		var arrows = new TutorialTextObject { texts = new[] { "This is your hotbar." }, usesArrow = true, npcSayingIt = NPCName.nobody,
+			arrowPos_l = new[] { Vector2.zero, Vector2.one * 100f }, arrowRot_l = new[] { 0, 180 } };
+		var said = new TutorialTextObject { texts = new[] { "Welcome to town!" }, npcSayingIt = NPCName.tinstle };
+		IEnumerator Hints() { yield return null; arrows.ShowIfNotShowing(); yield return new WaitForSeconds(1f); arrows.End(); said.ShowIfNotShowing(); }
+		WorldManager.I().StartCoroutine(Hints());
+
+		var pointer = PlayerHands.WaitForPanel<UI_TutorialPointer>();
+		PlayerHands.Run(0.5f);
+		Assert.Equal(2, pointer.pointersList.items.Length);
+		Assert.Equal(1f, pointer.GetCanvasGroup().alpha);
+		var bubble = PlayerHands.WaitForPanel<UI_DialogueBubble_WithinModal>();
+		Assert.True(GameHost.RunUntil(() => bubble.scrollingText.IsComplete(), 600));
+		Assert.Equal("Welcome to town!", bubble.scrollingText.GetComponent<TMPro.TMP_Text>().text);
+		Assert.Same(UINPC.Gat(NPCName.tinstle).mouth, bubble.customHk);
+		Assert.Equal(0f, pointer.GetCanvasGroup().alpha);
+		said.End();
+		Assert.True(GameHost.RunUntil(() => UI_DialogueBubble_WithinModal.instance == null, 600));
+		PlayerHands.AssertNoErrors();
 	}
 }
