@@ -89,6 +89,8 @@ public static partial class GameHost
 			case "playerHouse": BuildPlayerHouse(); break;
 			case "badgetownWilds": BuildBadgetownWilds(); break;
 			case "oobcoop": BuildOobCoop(); break;
+			case "townhall": BuildTownhall(); break;
+			case "laboratory": BuildLaboratory(); break;
 		}
 	}
 
@@ -183,6 +185,7 @@ public static partial class GameHost
 		BadgetownWildlands();
 		BadgetownItems();
 		BadgetownCreatures();
+		BadgetownTownHall();
 	}
 
 	// The spots the townsfolk stand at (their schedules name these hooks), and the scene's lighting
