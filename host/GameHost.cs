@@ -177,6 +177,7 @@ public static partial class GameHost
 		BadgetownBattle();
 		BadgetownInventory();
 		BadgetownWildlands();
+		BadgetownQuestBoard();
 	}
 
 	// The spots the townsfolk stand at (their schedules name these hooks), and the scene's lighting

@@ -1,0 +1,47 @@
+using TownProjects;
+using UnityEngine;
+using Xunit;
+
+// Job 32: the quest board in town and the clubhouse's todoozie board.
+public class QuestBoardJobTests : GameTest
+{
+	// With the three-orders project done the board takes orders: the player walks up and presses
+	// confirm, accepts the first order, gathers what it wants and delivers it at the board for its
+	// payment.
+	[Fact]
+	public void AcceptAndFulfilAnOrderAtTheQuestBoard()
+	{
+		NpcJobTests.PlayFromSaveWith(data, new[] { TownProjectTag.threePlennysOrders });
+		PlayerHands.StepUpTo(GameObject.Find("questBoard").transform, 1f);
+		PlayerHands.Run(0.2f);
+		PlayerHands.Tap("confirm");
+		var board = PlayerHands.WaitForPanel<UI_QuestBoardQuests>();
+		var order = WorldManager.I().questBoardQuests[0];
+		Assert.Equal("FROM: " + order.orderFrom, board.questsLbh.uiList.items[0].transform.Find("from").GetComponent<TMPro.TMP_Text>().text);
+		Assert.StartsWith("You can currently accept ", board.maxNumberText.text);
+
+		PlayerHands.PressListItem(board, "panel/orders", 0);
+		Confirm("Accept?");
+		Assert.True(order.accepted);
+		Assert.Contains(order.generatedQuest, QuestManager.I().quests);
+
+		InventoryManager.PlayerInv().Add(order.wanted_itm[0], order.wanted_amt[0]);
+		int money = InventoryManager.I().money, had = InventoryManager.PlayerInv().HowManyOfThis(order.wanted_itm[0]);
+		PlayerHands.PressListItem(board, "panel/orders", 0);
+		Confirm("Deliver goods and receive payment?");
+		Assert.DoesNotContain(order, WorldManager.I().questBoardQuests);
+		Assert.Equal(had - order.wanted_amt[0], InventoryManager.PlayerInv().HowManyOfThis(order.wanted_itm[0]));
+		PlayerHands.Press(PlayerHands.WaitForPanel<UI_JunkGet_Simple>(), "panel/get");
+		Assert.True(GameHost.RunUntil(() => InventoryManager.I().money == money + order.payment, 600), "not paid; " + PlayerHands.Why());
+		Assert.Equal(1, Stats.Statistics.I().GetCountOfAction(Stats.ActionType.plennysOrderComplete));
+		PlayerHands.AssertNoErrors();
+	}
+
+	static void Confirm(string question)
+	{
+		var confirm = PlayerHands.WaitForPanel<UI_ConfirmationDialog>();
+		Assert.Equal(question, confirm.text.text);
+		PlayerHands.Press(confirm, "panel/box/yep");
+		PlayerHands.Run(0.5f);
+	}
+}
