@@ -85,6 +85,7 @@ public static partial class GameHost
 			case "cafe": BuildCafe(); break;
 			case "playerFarm": BuildPlayerFarm(); break;
 			case "playerHouse": BuildPlayerHouse(); break;
+			case "mossprouts": BuildMossproutsClubhouse(); break;
 		}
 	}
 

@@ -37,6 +37,32 @@ public class QuestBoardJobTests : GameTest
 		PlayerHands.AssertNoErrors();
 	}
 
+	// With the Mossprouts clubhouse's project done the player walks in through its door in town,
+	// looks at the club's todoozie board and takes the quest it offers; the board's panel closes and
+	// the quest is the clubhouse's current one.
+	[Fact]
+	public void TakeTheClubhouseQuest()
+	{
+		NpcJobTests.PlayFromSaveWith(data, new[] { TownProjectTag.mossprouts });
+		PlayerHands.WalkTo(GameObject.Find("door_mossprouts").transform.position);
+		PlayerHands.PressKey(KeyCode.Return);
+		DayJobTests.ArriveIn(SceneTag.mossprouts);
+
+		PlayerHands.StepUpTo(GameObject.Find("clubhouseQuests").transform);
+		PlayerHands.Run(0.2f);
+		PlayerHands.Tap("confirm");
+		var todoozies = PlayerHands.WaitForPanel<UI_ClubhouseQuest>();
+		Assert.Equal("mossprouts todoozies", todoozies.header1.textComponent.text);
+		Assert.Equal("Harvest 5 crops", todoozies.questRoot.Find("bg/text").GetComponent<ContainedText>().textComponent.text);
+		Assert.False(todoozies.active.activeSelf);
+
+		PlayerHands.Press(todoozies, "panel/acceptRow/accept");
+		Assert.True(GameHost.RunUntil(() => UI_ClubhouseQuest.instance == null && GameManager.I().InNormalState(), 300), "the board stayed open; " + PlayerHands.Why());
+		var quest = WorldManager.I().GetClubhouseQuest(Clubhouse.mossprouts);
+		Assert.Equal("quest-mossprouts-todoozie1", quest.questData.referenceUUID);
+		PlayerHands.AssertNoErrors();
+	}
+
 	static void Confirm(string question)
 	{
 		var confirm = PlayerHands.WaitForPanel<UI_ConfirmationDialog>();
