@@ -200,13 +200,18 @@ public static partial class GameHost
 		}
 	}
 
-	// The scene's lighting rig the NPCs count themselves into, at its inspector state (manual control, no presets).
+	// The scene's lighting rig the NPCs count themselves into, at its inspector state (manual control, no presets;
+	// the camera with its colour ramp, the ramp template and the skybox it tints).
 	static void LightingRig()
 	{
 		var lights = Inactive("LightingSystem");
 		var ls = AddSceneComponent<LightingSystem>(lights);
 		ls.manualControl = true;
 		ls.primaryLight = Child(lights, "sun").AddComponent<Light>();
+		ls.cam = Camera.main;
+		if (ls.cam.GetComponent<UnityStandardAssets.ImageEffects.ColorCorrectionRamp>() == null) ls.cam.gameObject.AddComponent<UnityStandardAssets.ImageEffects.ColorCorrectionRamp>();
+		ls.templateRamp = new Texture2D(256, 1);
+		RenderSettings.skybox = ls.skybox = new Material { name = "Skybox" };
 		lights.SetActive(true);
 	}
 

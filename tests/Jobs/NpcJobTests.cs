@@ -263,4 +263,30 @@ public class NpcJobTests : GameTest
 		Assert.Equal(1, Stats.Statistics.I().GetCountOfAction(Stats.ActionType.friendStickerGot));
 		PlayerHands.AssertNoErrors();
 	}
+
+	// Job 36: from the friends page the journal's main tab opens its main page: the player's portrait and name and the
+	// quests running now (or a note that there are none); Tab closes the journal.
+	[Fact]
+	public void JournalMainTabShowsThePlayerAndQuests()
+	{
+		GameHost.Boot();
+		PlayerHands.StartNewGame("Tess");
+		PlayerHands.PressKey(KeyCode.Tab);
+		var journal = PlayerHands.WaitForPanel<UI_GrumboireModal>();
+		PlayerHands.WaitForPanel<UI_Inventory>();
+		PlayerHands.Tap("hotbarUp"); // to the friends page, whose tabs take clicks
+		PlayerHands.WaitForPanel<UI_AlmanacFriends>();
+		PlayerHands.Press(journal, "panel/tabs/main");
+		var main = PlayerHands.WaitForPanel<UI_AlmanacMain>();
+		PlayerHands.Run(0.5f);
+
+		Assert.Equal("Tess", main.playerName[0].text);
+		int running = QuestManager.I().quests.Count;
+		Assert.Equal(running == 0, main.noQuests.activeSelf);
+		Assert.Equal(running, main.questsLbh.uiList.items.Length);
+		Assert.True(main.portrait.texture != null, "no portrait; " + PlayerHands.Why());
+		PlayerHands.PressKey(KeyCode.Tab);
+		Assert.True(GameHost.RunUntil(() => UI_GrumboireModal.instance == null && UI_AlmanacMain.instance == null && GameManager.I().InNormalState(), 300), "the journal stayed open; " + PlayerHands.Why());
+		PlayerHands.AssertNoErrors();
+	}
 }
