@@ -13,7 +13,6 @@ public class NpcQuestRulesTests : GameTest
 
 	static Block B(int start, int end, SceneTag scene = SceneTag.mamoonia) => new Block { startTime = start, endTime = end, scene = scene };
 
-	// The rollover at 80 ends in the friendship HUD panel, which is not shipped; only the switched-off path is reachable.
 	[Fact]
 	public void FriendshipEarnsNothingUntilThePrintyPressIsDone()
 	{
@@ -22,6 +21,46 @@ public class NpcQuestRulesTests : GameTest
 		Assert.Equal(0, status.friendshipPoints);
 		Assert.Equal(0, Stats.Statistics.I().GetCountOfAction(Stats.ActionType.friendshipPointsEarned));
 		Assert.Null(DialogueHelper.lateTalky);
+	}
+
+	// Once the print press is done, points reaching 80 roll over: 80 come off, the rest stays, and
+	// the sticker talk is queued for after the current one; below 80 nothing is queued.
+	[Fact]
+	public void EightyPointsRollOverIntoAStickerTalk()
+	{
+		OobletRulesTests.NoBadges();
+		foreach (TownProjects.TownProjectTag tag in System.Enum.GetValues(typeof(TownProjects.TownProjectTag))) TownProjectState.Get(tag);
+		TownProjectState.Get(TownProjects.TownProjectTag.printyPress).status = TownProjects.TownProjectStatus.done;
+		var status = NPCStatus.Get(NPCName.meed);
+		status.FriendshipEarn(75);
+		Assert.Equal(75, status.friendshipPoints);
+		Assert.Null(DialogueHelper.lateTalky);
+		status.FriendshipEarn(30);
+		Assert.Equal(25, status.friendshipPoints);
+		Assert.Same(NPCLibrary.Get().hereSticker, DialogueHelper.lateTalky);
+		Assert.Equal(1, Stats.Statistics.I().GetCountOfAction(Stats.ActionType.friendStickerGot));
+		Assert.Equal(105, Stats.Statistics.I().GetCountOfAction(Stats.ActionType.friendshipPointsEarned));
+	}
+
+	// Only harvested things (crops, food) can be given, so every item the NPCs hanker for must be
+	// one; an NPC takes only the item it hankers for, and only once.
+	[Fact]
+	public void GiftsAreHarvestedItemsAndOnlyTheHankerIsTaken()
+	{
+		foreach (var set in NPCLibrary.Get().hankers)
+			foreach (var want in set.items) Assert.True(want.itm.IsGiftable(), want.itm.name + " is hankered for but can't be given");
+		var sunbell = FullItemLibrary.Get().GetItem("Sunbell") as CollectableItem;
+		Assert.False(sunbell.IsGiftable());
+
+		var status = NPCStatus.Get(NPCName.meed);
+		status.hanker = FullItemLibrary.Get().GetItem("cookie") as CollectableItem;
+		var held = new InventoryCell { template = sunbell, amt = 1 };
+		Assert.False(status.GiveHanker(new PlayerInteraction(null, held, 1)));
+		Assert.Equal(1, held.amt);
+		status.hankerRecieved = true;
+		held.template = status.hanker;
+		Assert.False(status.GiveHanker(new PlayerInteraction(null, held, 1)));
+		Assert.Equal(1, held.amt);
 	}
 
 	[Fact]
