@@ -91,6 +91,7 @@ public static partial class GameHost
 			case "oobcoop": BuildOobCoop(); break;
 			case "townhall": BuildTownhall(); break;
 			case "laboratory": BuildLaboratory(); break;
+			case "mossprouts": BuildMossproutsClubhouse(); break;
 		}
 	}
 
@@ -186,6 +187,7 @@ public static partial class GameHost
 		BadgetownItems();
 		BadgetownCreatures();
 		BadgetownTownHall();
+		BadgetownQuestBoard();
 	}
 
 	// The spots the townsfolk stand at (their schedules name these hooks), and the scene's lighting
@@ -216,7 +218,7 @@ public static partial class GameHost
 		var ls = AddSceneComponent<LightingSystem>(lights);
 		ls.primaryLight = Child(lights, "sun").AddComponent<Light>();
 		ls.cam = Camera.main;
-		ls.cam.gameObject.AddComponent<UnityStandardAssets.ImageEffects.ColorCorrectionRamp>();
+		if (ls.cam.GetComponent<UnityStandardAssets.ImageEffects.ColorCorrectionRamp>() == null) ls.cam.gameObject.AddComponent<UnityStandardAssets.ImageEffects.ColorCorrectionRamp>();
 		ls.templateRamp = new Texture2D(256, 1) { name = "rampTemplate" };
 		RenderSettings.skybox = ls.skybox = new Material { name = "Skybox" };
 		lights.SetActive(true);
