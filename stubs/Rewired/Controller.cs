@@ -41,13 +41,6 @@ namespace Rewired
 
 	public class ControllerStatusChangedEventArgs
 	{
-		public ControllerStatusChangedEventArgs(string name, int controllerId, ControllerType controllerType)
-		{
-			this.name = name;
-			this.controllerId = controllerId;
-			this.controllerType = controllerType;
-		}
-
 		public string name { get; }
 		public int controllerId { get; }
 		public ControllerType controllerType { get; }

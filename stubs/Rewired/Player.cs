@@ -39,12 +39,6 @@ namespace Rewired
 			controllers.AddController(ReInput.controllers.Mouse, false);
 		}
 
-		// Host/test API: hold or release a button action. `from` defaults to the keyboard.
-		public void SetButton(string action, bool down, Controller from = null)
-		{
-			Set(action, down ? 1f : 0f, false, from);
-		}
-
 		// Host/test API: set an axis action's value (-1..1); it stays until set again.
 		public void SetAxis(string action, float value, Controller from = null)
 		{
@@ -55,13 +49,6 @@ namespace Rewired
 		public void TapButton(string action, Controller from = null)
 		{
 			Set(action, 1f, true, from);
-		}
-
-		// Host/test API: release every action.
-		public void ReleaseAll()
-		{
-			foreach (string a in new List<string>(actions.Keys))
-				Set(a, 0f, false, actions[a].source);
 		}
 
 		void Set(string action, float value, bool tap, Controller from)
@@ -106,12 +93,6 @@ namespace Rewired
 		{
 			int f = Time.frameCount;
 			return Value(actionName, f) > 0f && Value(actionName, f - 1) <= 0f;
-		}
-
-		public bool GetButtonUp(string actionName)
-		{
-			int f = Time.frameCount;
-			return Value(actionName, f) <= 0f && Value(actionName, f - 1) > 0f;
 		}
 
 		public bool GetAnyButton()

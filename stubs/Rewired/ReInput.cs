@@ -18,12 +18,6 @@ namespace Rewired
 		{
 			players.players.Clear();
 			controllers.joysticks.Clear();
-			controllers.nextJoystickId = 0;
-		}
-
-		internal static void RaiseDisconnected(Controller c)
-		{
-			ControllerDisconnectedEvent?.Invoke(new ControllerStatusChangedEventArgs(c.name, c.id, c.type));
 		}
 
 		public class PlayerHelper
@@ -47,31 +41,11 @@ namespace Rewired
 		public class ControllerHelper
 		{
 			internal readonly List<Joystick> joysticks = new List<Joystick>();
-			internal int nextJoystickId;
 
 			public readonly Controller Keyboard = new Controller(ControllerType.Keyboard, 0, "Keyboard");
 			public readonly Controller Mouse = new Controller(ControllerType.Mouse, 0, "Mouse");
 
 			public IList<Joystick> Joysticks => joysticks.AsReadOnly();
-
-			// Plugs in a joystick; player 0 gets it.
-			public Joystick ConnectJoystick(string name = "Joystick")
-			{
-				Joystick j = new Joystick(nextJoystickId++, name);
-				joysticks.Add(j);
-				ReInput.players.GetPlayer(0).controllers.AddController(j, false);
-				return j;
-			}
-
-			// Unplugs a joystick: every player loses it, then ControllerDisconnectedEvent is raised.
-			public void DisconnectJoystick(Joystick j)
-			{
-				if (!joysticks.Remove(j))
-					return;
-				foreach (Player p in ReInput.players.AllPlayers)
-					p.controllers.RemoveController(j);
-				RaiseDisconnected(j);
-			}
 
 			public Joystick GetJoystick(int id) => joysticks.Find(j => j.id == id);
 		}

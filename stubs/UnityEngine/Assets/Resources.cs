@@ -18,31 +18,15 @@ namespace UnityEngine
     {
         public static Object Load(string path) => AssetLoader.Load(path, typeof(Object));
         public static T Load<T>(string path) where T : Object => (T)AssetLoader.Load(path, typeof(T));
-        public static Object Load(string path, Type systemTypeInstance) => AssetLoader.Load(path, systemTypeInstance);
 
         // Loads at once; the request is done when returned.
         public static ResourceRequest LoadAsync(string path) => LoadAsync(path, typeof(Object));
-        public static ResourceRequest LoadAsync<T>(string path) where T : Object => LoadAsync(path, typeof(T));
         public static ResourceRequest LoadAsync(string path, Type type)
         {
             var r = new ResourceRequest { loaded = AssetLoader.Load(path, type) };
             r.Complete();
             return r;
         }
-
-        public static Object[] LoadAll(string path) => AssetLoader.LoadAll(path, typeof(Object)).ToArray();
-        public static T[] LoadAll<T>(string path) where T : Object => AssetLoader.LoadAll(path, typeof(T)).Cast<T>().ToArray();
-        public static Object[] LoadAll(string path, Type systemTypeInstance) => AssetLoader.LoadAll(path, systemTypeInstance).ToArray();
-
-        // Loaded assets stay loaded (the same path keeps giving the same instance).
-        public static AsyncOperation UnloadUnusedAssets()
-        {
-            var op = new AsyncOperation();
-            op.Complete();
-            return op;
-        }
-
-        public static void UnloadAsset(Object assetToUnload) => AssetLoader.Forget(assetToUnload);
     }
 
     // Asset files: {"type":"<TypeName>","fields":{...}} for an asset (ScriptableObject or engine asset type), or a prefab:

@@ -9,11 +9,8 @@ namespace UnityEngine
         internal float startTime, stateLength, stateSpeed;
         internal bool unscaled;
 
-        public int fullPathHash => Animator.StringToHash(stateName ?? "");
         public int shortNameHash => Animator.StringToHash(stateName ?? "");
         public int nameHash => shortNameHash;
-        public float length => stateLength;
-        public float speed => stateSpeed;
         public float normalizedTime => stateLength <= 0f || stateName == null ? 0f : ((unscaled ? Time.unscaledTime : Time.time) - startTime) * stateSpeed / stateLength;
         public bool IsName(string name) => stateName != null && (stateName == name || name.EndsWith("." + stateName));
         public bool IsTag(string tag) => false;
@@ -22,7 +19,6 @@ namespace UnityEngine
     public class StateMachineBehaviour : ScriptableObject
     {
         public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
-        public virtual void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
         public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
     }
 
@@ -49,26 +45,17 @@ namespace UnityEngine
         public RuntimeAnimatorController runtimeAnimatorController;
         public float speed = 1f;
         public AnimatorUpdateMode updateMode;
-        public bool applyRootMotion;
         public bool isInitialized => runtimeAnimatorController != null;
         public int layerCount => 1 + (layerWeights.Count > 0 ? MaxLayer() : 0);
 
         int MaxLayer() { int m = 0; foreach (var k in layerWeights.Keys) if (k > m) m = k; return m; }
 
         public void SetFloat(string name, float value) => floats[StringToHash(name)] = value;
-        public void SetFloat(int id, float value) => floats[id] = value;
         public float GetFloat(string name) => GetFloat(StringToHash(name));
         public float GetFloat(int id) => floats.TryGetValue(id, out var v) ? v : 0f;
         public void SetInteger(string name, int value) => ints[StringToHash(name)] = value;
-        public void SetInteger(int id, int value) => ints[id] = value;
-        public int GetInteger(string name) => GetInteger(StringToHash(name));
-        public int GetInteger(int id) => ints.TryGetValue(id, out var v) ? v : 0;
         public void SetBool(string name, bool value) => bools[StringToHash(name)] = value;
-        public void SetBool(int id, bool value) => bools[id] = value;
-        public bool GetBool(string name) => GetBool(StringToHash(name));
-        public bool GetBool(int id) => bools.TryGetValue(id, out var v) && v;
         public void SetTrigger(string name) { if (!EnterTriggeredState(name)) triggers.Add(StringToHash(name)); }
-        public void SetTrigger(int id) => triggers.Add(id);
 
         // A trigger that the controller asset maps to a state consumes itself and plays that state's
         // clip (the override controller's clip for the motion slot); the clip's events are sent to this
@@ -113,15 +100,9 @@ namespace UnityEngine
                 if (t >= clip.length && a.eventClip == clip) { a.eventClip = null; playingEvents.Remove(a); }
             }
         }
-        public void ResetTrigger(string name) => triggers.Remove(StringToHash(name));
-        public void ResetTrigger(int id) => triggers.Remove(id);
-        public bool IsTriggerSet(string name) => triggers.Contains(StringToHash(name));
 
         public void SetLayerWeight(int layerIndex, float weight) => layerWeights[layerIndex] = weight;
-        public float GetLayerWeight(int layerIndex) => layerWeights.TryGetValue(layerIndex, out var w) ? w : (layerIndex == 0 ? 1f : 0f);
 
-        public void Play(string stateName) => Play(stateName, -1, float.NegativeInfinity);
-        public void Play(string stateName, int layer) => Play(stateName, layer, float.NegativeInfinity);
         public void Play(string stateName, int layer, float normalizedTime)
         {
             float len = 1f;
@@ -134,20 +115,14 @@ namespace UnityEngine
         }
         public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity) =>
             Play(stateNames.TryGetValue(stateNameHash, out var n) ? n : stateNameHash.ToString(), layer, normalizedTime);
-        public void CrossFade(string stateName, float normalizedTransitionDuration, int layer = -1, float normalizedTimeOffset = float.NegativeInfinity) =>
-            Play(stateName, layer, normalizedTimeOffset);
-        public void CrossFadeInFixedTime(string stateName, float fixedTransitionDuration, int layer = -1, float fixedTimeOffset = 0f) =>
-            Play(stateName, layer, float.NegativeInfinity);
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => current.TryGetValue(layerIndex, out var s) ? s : default;
-        public bool IsInTransition(int layerIndex) => false;
 
         public void SetIKPosition(AvatarIKGoal goal, Vector3 goalPosition) { }
         public void SetIKRotation(AvatarIKGoal goal, Quaternion goalRotation) { }
         public void SetIKPositionWeight(AvatarIKGoal goal, float value) { }
         public void SetIKRotationWeight(AvatarIKGoal goal, float value) { }
         public void Update(float deltaTime) { }
-        public void Rebind() { }
     }
 
     public class AnimationState
@@ -178,7 +153,6 @@ namespace UnityEngine
         readonly Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
 
         public AnimationClip clip;
-        public bool playAutomatically = true;
         public WrapMode wrapMode;
 
         AnimationState State(string name, AnimationClip c)
@@ -191,12 +165,7 @@ namespace UnityEngine
         // Any name gives a state (placeholder prefabs may not list their clips); the default clip backs the state of its name.
         public AnimationState this[string name] => name == null ? null : State(name, clip != null && clip.name == name ? clip : null);
 
-        public void AddClip(AnimationClip c, string newName) => State(newName, c);
-        public AnimationClip GetClip(string name) => this[name]?.clip;
-        public int GetClipCount() => states.Count;
-
         public bool Play() => clip != null && Play(clip.name);
-        public bool Play(PlayMode mode) => Play();
         public bool Play(string animation, PlayMode mode = PlayMode.StopSameLayer)
         {
             var s = this[animation];
@@ -205,12 +174,7 @@ namespace UnityEngine
             s.playing = true; s.enabled = true; s.startTime = Time.time;
             return true;
         }
-        public void CrossFade(string animation, float fadeLength = 0.3f, PlayMode mode = PlayMode.StopSameLayer) => Play(animation, mode);
         public void Stop() { foreach (var s in states.Values) { s.playing = false; s.enabled = false; } }
-        public void Stop(string name) { if (states.TryGetValue(name, out var s)) { s.playing = false; s.enabled = false; } }
-        public bool IsPlaying(string name) => states.TryGetValue(name, out var s) && s.IsPlaying;
         public bool isPlaying { get { foreach (var s in states.Values) if (s.IsPlaying) return true; return false; } }
-        public void Rewind() { foreach (var s in states.Values) s.startTime = Time.time; }
-        public void Sample() { }
     }
 }

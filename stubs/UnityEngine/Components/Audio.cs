@@ -8,20 +8,18 @@ namespace UnityEngine
         public float volume = 1f;
         public float pitch = 1f;
         public bool loop;
-        public bool mute;
-        public bool playOnAwake = true;
         public float spatialBlend;
         public float panStereo;
         public Audio.AudioMixerGroup outputAudioMixerGroup;
 
-        bool playing, paused;
-        float startTime, pausedAt;
+        bool playing;
+        float startTime;
 
-        float Now => paused ? pausedAt : Time.unscaledTime;
+        float Now => Time.unscaledTime;
         float Length => clip != null ? clip.length : 0f;
         float Elapsed => (Now - startTime) * Mathf.Abs(pitch);
 
-        public bool isPlaying => playing && !paused && (loop || Elapsed < Length);
+        public bool isPlaying => playing && (loop || Elapsed < Length);
 
         public float time
         {
@@ -34,20 +32,11 @@ namespace UnityEngine
             set => time = value / (float)(clip != null ? clip.frequency : 44100);
         }
 
-        public void Play() { playing = true; paused = false; startTime = Time.unscaledTime; }
-        public void PlayDelayed(float delay) { Play(); startTime += delay; }
-        public void PlayOneShot(AudioClip oneShot) { }
-        public void PlayOneShot(AudioClip oneShot, float volumeScale) { }
-        public void Stop() { playing = false; paused = false; }
-        public void Pause() { if (playing && !paused) { pausedAt = Time.unscaledTime; paused = true; } }
-        public void UnPause() { if (paused) { startTime += Time.unscaledTime - pausedAt; paused = false; } }
-        public static void PlayClipAtPoint(AudioClip clip, Vector3 position) { }
-        public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume) { }
+        public void Play() { playing = true; startTime = Time.unscaledTime; }
+        public void Stop() { playing = false; }
     }
 
     public class AudioListener : Behaviour
     {
-        public static float volume { get; set; } = 1f;
-        public static bool pause { get; set; }
     }
 }

@@ -13,7 +13,6 @@ namespace UnityEngine
             public float constantMax { get; set; }
             public float constant { get => constantMax; set => constantMax = value; }
             public MinMaxCurve(float constant) { mode = ParticleSystemCurveMode.Constant; constantMin = 0f; constantMax = constant; }
-            public MinMaxCurve(float min, float max) { mode = ParticleSystemCurveMode.TwoConstants; constantMin = min; constantMax = max; }
             public static implicit operator MinMaxCurve(float constant) => new MinMaxCurve(constant);
         }
 
@@ -25,9 +24,7 @@ namespace UnityEngine
             public Color color { get => colorMax; set => colorMax = value; }
             public Gradient gradient { get; set; }
             public MinMaxGradient(Color color) { mode = ParticleSystemGradientMode.Color; colorMin = default; colorMax = color; gradient = null; }
-            public MinMaxGradient(Gradient gradient) { mode = ParticleSystemGradientMode.Gradient; colorMin = default; colorMax = default; this.gradient = gradient; }
             public static implicit operator MinMaxGradient(Color color) => new MinMaxGradient(color);
-            public static implicit operator MinMaxGradient(Gradient gradient) => new MinMaxGradient(gradient);
         }
 
         public struct MainModule
@@ -77,9 +74,6 @@ namespace UnityEngine
         bool Alive => playing && (loop || Elapsed < startDelay.constantMax + duration + startLifetime.constantMax);
 
         public bool isPlaying => Alive && !paused;
-        public bool isPaused => playing && paused;
-        public bool isStopped => !Alive;
-        public bool isEmitting => isPlaying && (loop || Elapsed < startDelay.constantMax + duration);
         public bool IsAlive() => IsAlive(true);
         public bool IsAlive(bool withChildren) => Alive;
 
@@ -94,11 +88,6 @@ namespace UnityEngine
         }
         public void Stop() => Stop(true);
         public void Stop(bool withChildren) { foreach (var p in Systems(withChildren)) { p.playing = false; p.paused = false; } }
-        public void Pause() => Pause(true);
-        public void Pause(bool withChildren) { foreach (var p in Systems(withChildren)) if (p.playing) p.paused = true; }
-        public void Clear() => Clear(true);
-        public void Clear(bool withChildren) { }
-        public void Emit(int count) { }
         public void Simulate(float t, bool withChildren = true, bool restart = true, bool fixedTimeStep = true)
         {
             foreach (var p in Systems(withChildren))

@@ -7,12 +7,6 @@ namespace UnityEngine
     public class MaterialPropertyBlock
     {
         internal readonly Dictionary<string, object> values = new Dictionary<string, object>();
-        public void SetColor(string name, Color value) => values[name] = value;
-        public void SetFloat(string name, float value) => values[name] = value;
-        public void SetTexture(string name, Texture value) => values[name] = value;
-        public Color GetColor(string name) => values.TryGetValue(name, out var v) && v is Color c ? c : default;
-        public float GetFloat(string name) => values.TryGetValue(name, out var v) && v is float f ? f : 0f;
-        public void Clear() => values.Clear();
     }
 
     public class Renderer : Component
@@ -20,7 +14,6 @@ namespace UnityEngine
         // Serialized as in Unity, so Instantiate and asset files carry the materials.
         [SerializeField] Material[] m_Materials = new Material[0];
         bool[] instanced;
-        MaterialPropertyBlock block;
 
         bool[] Instanced()
         {
@@ -30,11 +23,7 @@ namespace UnityEngine
         }
 
         public bool enabled = true;
-        public bool isVisible => enabled && gameObject.activeInHierarchy;
         public ShadowCastingMode shadowCastingMode = ShadowCastingMode.On;
-        public bool receiveShadows = true;
-        public int sortingOrder;
-        public string sortingLayerName = "Default";
 
         public Material sharedMaterial
         {
@@ -78,17 +67,6 @@ namespace UnityEngine
                 return new Bounds(transform.TransformPoint(b.center), Vector3.Scale(b.size, transform.lossyScale));
             }
         }
-
-        public void SetPropertyBlock(MaterialPropertyBlock properties)
-        {
-            block = new MaterialPropertyBlock();
-            foreach (var kv in properties.values) block.values[kv.Key] = kv.Value;
-        }
-        public void GetPropertyBlock(MaterialPropertyBlock dest)
-        {
-            dest.Clear();
-            if (block != null) foreach (var kv in block.values) dest.values[kv.Key] = kv.Value;
-        }
     }
 
     public class MeshRenderer : Renderer { }
@@ -97,7 +75,6 @@ namespace UnityEngine
     {
         public Mesh sharedMesh;
         public Transform[] bones = new Transform[0];
-        public Transform rootBone;
         public bool updateWhenOffscreen;
     }
 
@@ -105,31 +82,21 @@ namespace UnityEngine
     {
         [SerializeField] Vector3[] positions = new Vector3[0];
         public int positionCount { get => positions.Length; set => System.Array.Resize(ref positions, value); }
-        public bool useWorldSpace = true;
-        public float startWidth = 1f;
-        public float endWidth = 1f;
         public float widthMultiplier = 1f;
-        public Color startColor = Color.white;
-        public Color endColor = Color.white;
         public Gradient colorGradient = new Gradient();
         public void SetPosition(int index, Vector3 position) => positions[index] = position;
-        public Vector3 GetPosition(int index) => positions[index];
         public void SetPositions(Vector3[] newPositions) { positionCount = newPositions.Length; newPositions.CopyTo(positions, 0); }
     }
 
     public class TrailRenderer : Renderer
     {
         public float time = 5f;
-        public bool emitting = true;
-        public void Clear() { }
     }
 
     public class SpriteRenderer : Renderer
     {
         public Sprite sprite;
         public Color color = Color.white;
-        public bool flipX;
-        public bool flipY;
     }
 
     public class ParticleSystemRenderer : Renderer

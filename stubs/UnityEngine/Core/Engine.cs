@@ -1,4 +1,4 @@
-// The player loop of the engine stand-in: life cycle by reflection, coroutines, Invoke, Destroy, scene loads, time.
+// The player loop of the engine stand-in: life cycle by reflection, coroutines, Destroy, scene loads, time.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -25,7 +25,6 @@ namespace UnityEngine
         static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         static readonly List<MonoBehaviour> startQueue = new List<MonoBehaviour>();
         static readonly List<Coroutine> coroutines = new List<Coroutine>();
-        static readonly List<(MonoBehaviour owner, string method, float time, float repeat)> invokes = new List<(MonoBehaviour, string, float, float)>();
         static readonly List<(Object obj, float time)> destroyQueue = new List<(Object, float)>();
         static readonly List<(string name, LoadSceneMode mode, AsyncOperation op)> sceneOps = new List<(string, LoadSceneMode, AsyncOperation)>();
         static bool quitNotified, needsCompact;
@@ -42,7 +41,7 @@ namespace UnityEngine
         public static void Reset()
         {
             foreach (var go in live) { go.destroyed = true; foreach (var c in go.components) c.destroyed = true; }
-            live.Clear(); behaviours.Clear(); startQueue.Clear(); coroutines.Clear(); invokes.Clear(); destroyQueue.Clear(); sceneOps.Clear();
+            live.Clear(); behaviours.Clear(); startQueue.Clear(); coroutines.Clear(); destroyQueue.Clear(); sceneOps.Clear();
             SceneManager.ClearEvents();
             SceneManager.Reset();
             Time.frame = 0; Time.scaledTime = Time.unscaledTimeValue = Time.fixedTimeValue = 0f;
@@ -87,7 +86,6 @@ namespace UnityEngine
             }
             RunStarts();
             CallAll("Update");
-            RunInvokes();
             ResumeCoroutines(null);
             ProcessDestroys();
             CallAll("LateUpdate");
@@ -308,7 +306,7 @@ namespace UnityEngine
                         {
                             foreach (var t in all)
                                 foreach (var c in t.gameObject.components.ToArray())
-                                    if (c is MonoBehaviour mb) { Disable(mb); StopCoroutines(mb, co => true); CancelInvoke(mb, null); }
+                                    if (c is MonoBehaviour mb) { Disable(mb); StopCoroutines(mb, co => true); }
                             foreach (var t in all)
                                 foreach (var c in t.gameObject.components.ToArray())
                                     if (c is MonoBehaviour mb && mb.awoken && !mb.destroyed) Call(mb, "OnDestroy");
@@ -332,7 +330,7 @@ namespace UnityEngine
                         {
                             if (comp.go != null && comp.go.IsLive)
                             {
-                                Disable(mb); StopCoroutines(mb, co => true); CancelInvoke(mb, null);
+                                Disable(mb); StopCoroutines(mb, co => true);
                                 if (mb.awoken) Call(mb, "OnDestroy");
                             }
                             needsCompact = true;
@@ -422,31 +420,7 @@ namespace UnityEngine
                 if (co.Owner == (object)owner && match(co)) Finish(co);
         }
 
-        // ---------- Invoke ----------
-        internal static void AddInvoke(MonoBehaviour owner, string method, float delay, float repeat) => invokes.Add((owner, method, Time.time + delay, repeat));
-        internal static void CancelInvoke(MonoBehaviour owner, string method) => invokes.RemoveAll(i => i.owner == (object)owner && (method == null || i.method == method));
-        internal static bool IsInvoking(MonoBehaviour owner, string method) => invokes.Any(i => i.owner == (object)owner && (method == null || i.method == method));
-
-        static void RunInvokes()
-        {
-            foreach (var inv in invokes.ToArray())
-            {
-                if (inv.time > Time.time) continue;
-                int idx = invokes.IndexOf(inv);
-                if (idx < 0) continue;
-                invokes.RemoveAt(idx);
-                if (inv.owner.destroyed) continue;
-                if (inv.repeat > 0f) invokes.Add((inv.owner, inv.method, inv.time + inv.repeat, inv.repeat));
-                var m = FindMethod(inv.owner.GetType(), inv.method, null);
-                if (m == null || m.GetParameters().Length != 0) { Console.Error.WriteLine("Trying to Invoke method: " + inv.owner.GetType().Name + "." + inv.method + " couldn't be called."); continue; }
-                try { m.Invoke(inv.owner, BindingFlags.DoNotWrapExceptions, null, null, null); }
-                catch (Exception e) { ReportException(e, inv.owner.GetType().Name + "." + inv.method); }
-            }
-        }
-
         // ---------- scenes ----------
-        internal static string SceneNameOf(int index) => index >= 0 && index < BuildScenes.Count ? BuildScenes[index] : "Scene" + index;
-
         internal static void QueueSceneLoad(string name, LoadSceneMode mode, AsyncOperation op) => sceneOps.Add((name, mode, op));
 
         static void ProcessSceneOps()

@@ -22,22 +22,15 @@ namespace UnityEngine.SceneManagement
         internal Scene(SceneData d) { data = d; }
 
         public string name => data?.name;
-        public int buildIndex => data?.buildIndex ?? -1;
-        public bool isLoaded => data != null && data.loaded;
-        public string path => data == null ? "" : "Assets/Scenes/" + data.name + ".unity";
-        public bool IsValid() => data != null;
         public GameObject[] GetRootGameObjects()
         {
             var d = data;
             return d == null ? new GameObject[0] : Engine.LiveGameObjects().Where(g => g.sceneData == d && g.transform.parent == null).ToArray();
         }
-        public void GetRootGameObjects(List<GameObject> roots) { roots.Clear(); roots.AddRange(GetRootGameObjects()); }
 
         public bool Equals(Scene other) => data == other.data;
         public override bool Equals(object obj) => obj is Scene s && Equals(s);
         public override int GetHashCode() => data?.handle ?? 0;
-        public static bool operator ==(Scene a, Scene b) => a.data == b.data;
-        public static bool operator !=(Scene a, Scene b) => a.data != b.data;
         public override string ToString() => name;
     }
 
@@ -48,8 +41,6 @@ namespace UnityEngine.SceneManagement
         internal static SceneData ddol;
 
         public static event UnityEngine.Events.UnityAction<Scene, LoadSceneMode> sceneLoaded;
-        public static event UnityEngine.Events.UnityAction<Scene> sceneUnloaded;
-        public static event UnityEngine.Events.UnityAction<Scene, Scene> activeSceneChanged;
 
         internal static void Reset()
         {
@@ -66,23 +57,16 @@ namespace UnityEngine.SceneManagement
         internal static int RootIndex(Transform t) =>
             Array.IndexOf(new Scene(t.gameObject.sceneData).GetRootGameObjects(), t.gameObject);
 
-        public static int sceneCount => loaded.Count;
         public static Scene GetActiveScene() => new Scene(ActiveSceneData);
-        public static Scene GetSceneAt(int index) => new Scene(loaded[index]);
-        public static Scene GetSceneByName(string name) => new Scene(loaded.FirstOrDefault(s => string.Equals(s.name, name, StringComparison.OrdinalIgnoreCase)));
         public static bool SetActiveScene(Scene scene)
         {
             if (scene.data == null || !scene.data.loaded) return false;
-            var old = new Scene(active);
             active = scene.data;
-            if (old.data != active) activeSceneChanged?.Invoke(old, scene);
             return true;
         }
 
         public static void LoadScene(string sceneName) => LoadScene(sceneName, LoadSceneMode.Single);
         public static void LoadScene(string sceneName, LoadSceneMode mode) => Engine.QueueSceneLoad(sceneName, mode, new AsyncOperation());
-        public static void LoadScene(int sceneBuildIndex) => LoadScene(Engine.SceneNameOf(sceneBuildIndex), LoadSceneMode.Single);
-        public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode) => LoadScene(Engine.SceneNameOf(sceneBuildIndex), mode);
 
         public static AsyncOperation LoadSceneAsync(string sceneName) => LoadSceneAsync(sceneName, LoadSceneMode.Single);
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
@@ -91,8 +75,6 @@ namespace UnityEngine.SceneManagement
             Engine.QueueSceneLoad(sceneName, mode, op);
             return op;
         }
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) => LoadSceneAsync(Engine.SceneNameOf(sceneBuildIndex), LoadSceneMode.Single);
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode) => LoadSceneAsync(Engine.SceneNameOf(sceneBuildIndex), mode);
 
         internal static SceneData BeginLoad(string name, LoadSceneMode mode)
         {
@@ -122,9 +104,8 @@ namespace UnityEngine.SceneManagement
             s.loaded = false;
             loaded.Remove(s);
             if (active == s) active = loaded.FirstOrDefault();
-            sceneUnloaded?.Invoke(new Scene(s));
         }
 
-        internal static void ClearEvents() { sceneLoaded = null; sceneUnloaded = null; activeSceneChanged = null; }
+        internal static void ClearEvents() { sceneLoaded = null; }
     }
 }

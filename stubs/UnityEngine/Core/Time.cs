@@ -12,7 +12,6 @@ namespace UnityEngine
         public static float time => inFixedStep ? fixedTimeValue : scaledTime;
         public static float unscaledTime => unscaledTimeValue;
         public static float realtimeSinceStartup => unscaledTimeValue;
-        public static float fixedTime => fixedTimeValue;
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static int frameCount => frame;
         public static float timeScale { get; set; } = 1f;

@@ -13,25 +13,11 @@ namespace UnityEngine
         public int value { get => m_Bits; set => m_Bits = value; }
 
         public static implicit operator int(LayerMask mask) => mask.m_Bits;
-        public static implicit operator LayerMask(int intVal) => new LayerMask { m_Bits = intVal };
 
         public static int NameToLayer(string layerName)
         {
             for (int i = 0; i < names.Length; i++) if (names[i] != null && names[i] == layerName) return i;
             return -1;
-        }
-
-        public static string LayerToName(int layer) => layer >= 0 && layer < names.Length && names[layer] != null ? names[layer] : "";
-
-        public static int GetMask(params string[] layerNames)
-        {
-            int mask = 0;
-            foreach (string n in layerNames)
-            {
-                int layer = NameToLayer(n);
-                if (layer != -1) mask |= 1 << layer;
-            }
-            return mask;
         }
     }
 }

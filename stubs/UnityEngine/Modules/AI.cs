@@ -20,7 +20,6 @@ namespace UnityEngine.AI
         internal Vector3[] cornerPoints = new Vector3[0];
         public Vector3[] corners => (Vector3[])cornerPoints.Clone();
         public NavMeshPathStatus status { get; internal set; } = NavMeshPathStatus.PathInvalid;
-        public void ClearCorners() { cornerPoints = new Vector3[0]; status = NavMeshPathStatus.PathInvalid; }
     }
 
     public static class NavMesh
@@ -98,7 +97,6 @@ namespace UnityEngine.AI
             get => velocityValue;
             set { velocityValue = value; Track(); }
         }
-        public Vector3 desiredVelocity => hasPath && !isStopped ? (pathEndPosition - transform.position).normalized * speed : Vector3.zero;
 
         void Track() { moving.Add(this); ModuleTicker.Ensure(tick); }
 
@@ -132,8 +130,6 @@ namespace UnityEngine.AI
             velocityValue = Vector3.zero;
             return true;
         }
-
-        public void Move(Vector3 offset) => transform.position += offset;
 
         static void Tick()
         {
@@ -202,7 +198,5 @@ namespace UnityEngine.AI
     {
         public Transform startTransform;
         public Transform endTransform;
-        public bool activated = true;
-        public bool biDirectional = true;
     }
 }

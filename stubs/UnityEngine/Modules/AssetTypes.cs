@@ -10,16 +10,8 @@ namespace UnityEngine
         static readonly Dictionary<string, float> globalFloats = new Dictionary<string, float>();
         static readonly Dictionary<string, Color> globalColors = new Dictionary<string, Color>();
 
-        public static Shader Find(string name)
-        {
-            if (!found.TryGetValue(name, out var s)) found[name] = s = new Shader { name = name };
-            return s;
-        }
-        public static int PropertyToID(string name) => Animator.StringToHash(name);
         public static void SetGlobalFloat(string name, float value) { globalFloats[name] = value; }
-        public static float GetGlobalFloat(string name) => globalFloats.TryGetValue(name, out var v) ? v : 0f;
         public static void SetGlobalColor(string name, Color value) { globalColors[name] = value; }
-        public static Color GetGlobalColor(string name) => globalColors.TryGetValue(name, out var v) ? v : default;
     }
 
     public class Material : Object
@@ -46,7 +38,6 @@ namespace UnityEngine
         }
 
         public Material() { }
-        public Material(Shader shader) { this.shader = shader; }
         public Material(Material source) { name = source.name; CopyPropertiesFromMaterial(source); }
 
         public Shader shader { get; set; }
@@ -59,16 +50,12 @@ namespace UnityEngine
         public void SetColor(string name, Color value) { Own().colors[name] = value; }
         public Color GetColor(string name) => Own().colors.TryGetValue(name, out var v) ? v : Color.white;
         public void SetFloat(string name, float value) { Own().floats[name] = value; }
-        public float GetFloat(string name) => Own().floats.TryGetValue(name, out var v) ? v : 0f;
-        public void SetVector(string name, Vector4 value) { Own().vectors[name] = value; }
-        public Vector4 GetVector(string name) => Own().vectors.TryGetValue(name, out var v) ? v : default;
         public void SetTexture(string name, Texture value) { Own().textures[name] = value; }
         public Texture GetTexture(string name) => Own().textures.TryGetValue(name, out var v) ? v : null;
         public void SetTextureOffset(string name, Vector2 value) { Own().offsets[name] = value; }
         public Vector2 GetTextureOffset(string name) => Own().offsets.TryGetValue(name, out var v) ? v : Vector2.zero;
         public void SetTextureScale(string name, Vector2 value) { Own().scales[name] = value; }
         public Vector2 GetTextureScale(string name) => Own().scales.TryGetValue(name, out var v) ? v : Vector2.one;
-        public bool HasProperty(string name) => Own().colors.ContainsKey(name) || floats.ContainsKey(name) || vectors.ContainsKey(name) || textures.ContainsKey(name);
 
         public void CopyPropertiesFromMaterial(Material source)
         {
@@ -106,7 +93,6 @@ namespace UnityEngine
         }
 
         public Color GetPixel(int x, int y) => Pixels()[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)];
-        public void SetPixel(int x, int y, Color color) { if (x >= 0 && y >= 0 && x < width && y < height) Pixels()[y * width + x] = color; }
         public Color[] GetPixels() => (Color[])Pixels().Clone();
         public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
         {
@@ -137,8 +123,6 @@ namespace UnityEngine
         public Texture2D texture { get; private set; }
         public Vector2 pivot { get; private set; } = new Vector2(50, 50);
         public float pixelsPerUnit { get; private set; } = 100f;
-        public Bounds bounds => new Bounds(new Vector3((rect.width / 2 - pivot.x) / pixelsPerUnit, (rect.height / 2 - pivot.y) / pixelsPerUnit, 0f),
-            new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0f));
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => Create(texture, rect, pivot, 100f);
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit) =>
@@ -162,15 +146,10 @@ namespace UnityEngine
         Color32[] cols32 = new Color32[0];
         static T[] Copy<T>(T[] a) => a == null ? new T[0] : (T[])a.Clone();
         public Vector3[] vertices { get => Copy(verts); set => verts = Copy(value); }
-        public int[] triangles { get => Copy(tris); set => tris = Copy(value); }
-        public Vector3[] normals { get => Copy(norms); set => norms = Copy(value); }
         public Vector2[] uv { get => Copy(uvs); set => uvs = Copy(value); }
         public Color[] colors { get => Copy(cols); set => cols = Copy(value); }
         public Color32[] colors32 { get => Copy(cols32); set => cols32 = Copy(value); }
         public Bounds bounds { get; set; }
-        public int vertexCount => verts.Length;
-
-        public void Clear() { verts = new Vector3[0]; tris = new int[0]; norms = new Vector3[0]; uvs = new Vector2[0]; cols = new Color[0]; cols32 = new Color32[0]; }
 
         public void RecalculateBounds()
         {
@@ -180,21 +159,7 @@ namespace UnityEngine
             bounds = new Bounds((min + max) * 0.5f, max - min);
         }
 
-        public void RecalculateNormals()
-        {
-            var n = new Vector3[verts.Length];
-            for (int i = 0; i + 2 < tris.Length; i += 3)
-            {
-                int a = tris[i], b = tris[i + 1], c = tris[i + 2];
-                Vector3 f = Vector3.Cross(verts[b] - verts[a], verts[c] - verts[a]);
-                n[a] += f; n[b] += f; n[c] += f;
-            }
-            for (int i = 0; i < n.Length; i++) n[i] = n[i].normalized;
-            norms = n;
-        }
-
         public void CombineMeshes(CombineInstance[] combine) => CombineMeshes(combine, true, true);
-        public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes) => CombineMeshes(combine, mergeSubMeshes, true);
         public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes, bool useMatrices)
         {
             var v = new List<Vector3>(); var t = new List<int>(); var u = new List<Vector2>();
@@ -219,7 +184,6 @@ namespace UnityEngine
         // The text as the asset file holds it.
         [SerializeField] internal string m_Script;
         public string text => m_Script;
-        public byte[] bytes => System.Text.Encoding.UTF8.GetBytes(text ?? "");
         public override string ToString() => text;
     }
 
@@ -237,7 +201,6 @@ namespace UnityEngine
         public float length { get; set; } = 1f;
         public float frameRate { get; set; } = 60f;
         public WrapMode wrapMode { get; set; }
-        public bool legacy { get; set; }
         public bool isLooping => wrapMode == WrapMode.Loop || wrapMode == WrapMode.PingPong;
         // The clip's events as the asset serializes them (an Animator playing the clip sends them to its GameObject).
         [SerializeField] internal AnimationEvent[] m_Events;
@@ -249,19 +212,12 @@ namespace UnityEngine
     {
         public float time;
         public string functionName;
-        public string stringParameter;
-        public float floatParameter;
-        public int intParameter;
-        public Object objectReferenceParameter;
     }
 
     public class Font : Object { }
 
     public class PhysicMaterial : Object
     {
-        public float bounciness { get; set; }
-        public float dynamicFriction { get; set; } = 0.6f;
-        public float staticFriction { get; set; } = 0.6f;
     }
 
     public class RuntimeAnimatorController : Object
@@ -287,7 +243,6 @@ namespace UnityEngine
         }
 
         public AnimatorOverrideController() { }
-        public AnimatorOverrideController(RuntimeAnimatorController controller) { runtimeAnimatorController = controller; }
 
         public RuntimeAnimatorController runtimeAnimatorController { get; set; }
 
@@ -295,11 +250,6 @@ namespace UnityEngine
         {
             get => Overrides().TryGetValue(name, out var c) ? c : null;
             set => Overrides()[name] = value;
-        }
-        public AnimationClip this[AnimationClip clip]
-        {
-            get => clip == null ? null : this[clip.name];
-            set { if (clip != null) this[clip.name] = value; }
         }
 
         public override AnimationClip[] animationClips => new List<AnimationClip>(Overrides().Values).ToArray();

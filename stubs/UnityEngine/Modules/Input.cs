@@ -15,8 +15,6 @@ namespace UnityEngine
         // and last for that one frame; a held key stays held until Release.
         public static void Press(KeyCode key) { if (held.Add(key)) nextDown.Add(key); }
         public static void Release(KeyCode key) { if (held.Remove(key)) nextUp.Add(key); }
-        public static void SetAxis(string axisName, float value) { axes[axisName] = value; }
-        public static void SetMousePosition(Vector3 position) { mouse = position; }
 
         // Called by the frame loop once at the start of each frame, before any Update.
         public static void NewFrame()
@@ -33,15 +31,9 @@ namespace UnityEngine
 
         public static bool GetKey(KeyCode key) => held.Contains(key);
         public static bool GetKeyDown(KeyCode key) => down.Contains(key);
-        public static bool GetKeyUp(KeyCode key) => up.Contains(key);
         public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
-        public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
         public static Vector3 mousePosition => mouse;
-        public static bool anyKey => held.Count > 0;
-        public static bool anyKeyDown => down.Count > 0;
-        public static float GetAxis(string axisName) => axes.TryGetValue(axisName, out var v) ? v : 0f;
-        public static float GetAxisRaw(string axisName) => GetAxis(axisName);
     }
 
     public enum KeyCode

@@ -8,7 +8,6 @@ namespace UnityEngine
     {
         readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
         public void AddField(string fieldName, string value) => fields.Add(new KeyValuePair<string, string>(fieldName, value));
-        public void AddField(string fieldName, int i) => AddField(fieldName, i.ToString());
         public byte[] data
         {
             get
@@ -26,7 +25,6 @@ namespace UnityEngine.Networking
     public class DownloadHandler : IDisposable
     {
         public string text => "";
-        public byte[] data => new byte[0];
         public bool isDone { get; internal set; }
         public void Dispose() { }
     }
@@ -61,15 +59,10 @@ namespace UnityEngine.Networking
         public long responseCode { get; private set; }
         public bool isDone { get; private set; }
         public bool isNetworkError => result == Result.ConnectionError;
-        public bool isHttpError => result == Result.ProtocolError;
 
         public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri, kHttpVerbGET);
         public static UnityWebRequest Post(string uri, WWWForm formData) =>
             new UnityWebRequest(uri, kHttpVerbPOST) { uploadHandler = new UploadHandler { data = formData?.data } };
-        public static UnityWebRequest Post(string uri, string postData) =>
-            new UnityWebRequest(uri, kHttpVerbPOST) { uploadHandler = new UploadHandler { data = System.Text.Encoding.UTF8.GetBytes(postData ?? "") } };
-
-        public void SetRequestHeader(string name, string value) { }
 
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
@@ -83,7 +76,6 @@ namespace UnityEngine.Networking
         }
         public AsyncOperation Send() => SendWebRequest();
 
-        public void Abort() { }
         public void Dispose() { downloadHandler?.Dispose(); uploadHandler?.Dispose(); }
     }
 }

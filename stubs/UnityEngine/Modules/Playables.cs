@@ -20,27 +20,20 @@ namespace UnityEngine.Playables
 
         public PlayableAsset playableAsset;
         public DirectorWrapMode extrapolationMode = DirectorWrapMode.None;
-        public bool playOnAwake = true;
         public double time;
         public double initialTime;
         public double duration => playableAsset != null ? playableAsset.duration : 0.0;
         public PlayState state { get; private set; } = PlayState.Paused;
 
-        public event Action<PlayableDirector> played;
-        public event Action<PlayableDirector> paused;
         public event Action<PlayableDirector> stopped;
 
-        public void Play(PlayableAsset asset) { playableAsset = asset; Play(); }
         public void Play()
         {
             if (state != PlayState.Playing) time = initialTime;
             state = PlayState.Playing;
             playing.Add(this);
             ModuleTicker.Ensure(tick);
-            played?.Invoke(this);
         }
-        public void Pause() { if (state == PlayState.Playing) { state = PlayState.Paused; paused?.Invoke(this); } }
-        public void Resume() { if (playing.Contains(this)) state = PlayState.Playing; }
         public void Stop()
         {
             bool wasActive = playing.Remove(this);
@@ -48,10 +41,8 @@ namespace UnityEngine.Playables
             time = initialTime;
             if (wasActive) stopped?.Invoke(this);
         }
-        public void Evaluate() { }
 
         public void SetGenericBinding(Object key, Object value) { if (key != null) bindings[key] = value; }
-        public Object GetGenericBinding(Object key) => key != null && bindings.TryGetValue(key, out var v) ? v : null;
 
         static void Tick()
         {
@@ -75,7 +66,6 @@ namespace UnityEngine.Timeline
 
     public class TrackAsset : PlayableAsset
     {
-        public bool muted;
     }
 
     public class TimelineAsset : PlayableAsset
@@ -84,6 +74,5 @@ namespace UnityEngine.Timeline
         public double fixedDuration;
         public override double duration => fixedDuration;
         public IEnumerable<TrackAsset> GetOutputTracks() => tracks;
-        public int outputTrackCount => tracks.Count;
     }
 }

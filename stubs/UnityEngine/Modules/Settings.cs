@@ -17,7 +17,6 @@ namespace UnityEngine
         const string widthKey = "Screenmanager Resolution Width", heightKey = "Screenmanager Resolution Height";
         public static int width => PlayerPrefs.GetInt(widthKey, currentResolution.width);
         public static int height => PlayerPrefs.GetInt(heightKey, currentResolution.height);
-        public static float dpi => 96f;
         public static FullScreenMode fullScreenMode { get; set; } = FullScreenMode.FullScreenWindow;
         public static bool fullScreen
         {
@@ -25,9 +24,7 @@ namespace UnityEngine
             set => fullScreenMode = value ? FullScreenMode.FullScreenWindow : FullScreenMode.Windowed;
         }
         public static Resolution currentResolution => new Resolution { width = 1920, height = 1080, refreshRate = 60 };
-        public static Resolution[] resolutions => new[] { currentResolution };
         public static void SetResolution(int w, int h, FullScreenMode mode) { PlayerPrefs.SetInt(widthKey, w); PlayerPrefs.SetInt(heightKey, h); fullScreenMode = mode; }
-        public static void SetResolution(int w, int h, bool fullscreen) => SetResolution(w, h, fullscreen ? FullScreenMode.FullScreenWindow : FullScreenMode.Windowed);
     }
 
     public enum CursorLockMode { None = 0, Locked = 1, Confined = 2 }

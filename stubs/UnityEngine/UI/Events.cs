@@ -89,8 +89,6 @@ namespace UnityEngine.Events
         private readonly List<Delegate> listeners = new List<Delegate>();
 
         protected void AddDelegate(Delegate d) { if (d != null) listeners.Add(d); }
-        protected void RemoveDelegate(Delegate d) { listeners.RemoveAll(x => x.Equals(d)); }
-        public void RemoveAllListeners() { listeners.Clear(); }
 
         protected Delegate[] Prepare(params object[] args)
         {
@@ -104,7 +102,6 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) { AddDelegate(call); }
-        public void RemoveListener(UnityAction call) { RemoveDelegate(call); }
         public void Invoke() { foreach (Delegate d in Prepare()) ((UnityAction)d)(); }
     }
 
@@ -112,7 +109,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) { AddDelegate(call); }
-        public void RemoveListener(UnityAction<T0> call) { RemoveDelegate(call); }
         public void Invoke(T0 arg0) { foreach (Delegate d in Prepare(arg0)) ((UnityAction<T0>)d)(arg0); }
     }
 }

@@ -127,7 +127,6 @@ namespace TMPro
     public abstract class TMP_Text : MaskableGraphic
     {
         [SerializeField] protected string m_text = "";
-        [SerializeField] protected TMP_FontAsset m_fontAsset;
         [SerializeField] protected Material m_sharedMaterial;
         [SerializeField] protected Color m_fontColor = Color.white;
         [SerializeField] protected float m_fontSize = 36f;
@@ -153,14 +152,12 @@ namespace TMPro
             }
         }
         public override Color color { get { return m_fontColor; } set { m_fontColor = value; m_dirty = true; } }
-        public TMP_FontAsset font { get { return m_fontAsset; } set { m_fontAsset = value; } }
         public Material fontSharedMaterial { get { return m_sharedMaterial; } set { m_sharedMaterial = value; } }
         public float fontSize { get { return m_fontSize; } set { m_fontSize = value; m_dirty = true; } }
         public FontStyles fontStyle { get { return m_fontStyle; } set { m_fontStyle = value; m_dirty = true; } }
         public TextAlignmentOptions alignment { get { return m_textAlignment; } set { m_textAlignment = value; m_dirty = true; } }
         public bool enableWordWrapping { get { return m_enableWordWrapping; } set { m_enableWordWrapping = value; m_dirty = true; } }
         public bool richText { get { return m_isRichText; } set { m_isRichText = value; m_dirty = true; } }
-        public float characterSpacing { get { return m_characterSpacing; } set { m_characterSpacing = value; m_dirty = true; } }
         public int maxVisibleCharacters { get { return m_maxVisibleCharacters; } set { m_maxVisibleCharacters = value; } }
         public virtual Vector4 margin { get { return m_margin; } set { m_margin = value; m_dirty = true; } }
 
@@ -173,8 +170,6 @@ namespace TMPro
             }
         }
 
-        public void SetText(string sourceText) { text = sourceText; }
-
         public void ForceMeshUpdate(bool ignoreActiveState = false, bool forceTextReparsing = false)
         {
             // A copy made by Instantiate gets its own text info.
@@ -186,20 +181,13 @@ namespace TMPro
 
         public virtual void UpdateGeometry(Mesh mesh, int index) { }
 
-        public float preferredWidth { get { return GetPreferredValues().x; } }
-        public float preferredHeight { get { return GetPreferredValues().y; } }
         public float renderedWidth { get { return Measure(m_text, WrapWidth()).x; } }
         public float renderedHeight { get { return Measure(m_text, WrapWidth()).y; } }
 
         public Vector2 GetPreferredValues() { return GetPreferredValues(m_text); }
-        public Vector2 GetPreferredValues(float width, float height) { return GetPreferredValues(m_text, width, height); }
         public Vector2 GetPreferredValues(string text)
         {
             return new Vector2(Measure(text, 0f).x + m_margin.x + m_margin.z, Measure(text, WrapWidth()).y + m_margin.y + m_margin.w);
-        }
-        public Vector2 GetPreferredValues(string text, float width, float height)
-        {
-            return new Vector2(Measure(text, 0f).x + m_margin.x + m_margin.z, Measure(text, width - m_margin.x - m_margin.z).y + m_margin.y + m_margin.w);
         }
 
         // ---- plain layout: each glyph is half the font size wide, a sprite a full em; lines are 1.2 em apart.
@@ -432,8 +420,6 @@ namespace TMPro
         [SerializeField] private OnChangeEvent m_OnValueChanged = new OnChangeEvent();
 
         public TMP_Text textComponent { get { return m_TextComponent; } set { m_TextComponent = value; } }
-        public int characterLimit { get { return m_CharacterLimit; } set { m_CharacterLimit = Math.Max(0, value); } }
-        public OnChangeEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
 
         public string text
         {
