@@ -1,4 +1,5 @@
-// The root objects the figurine job finds in the figurine room (its door is among Badgetown's shops).
+// The root objects the figurine and Oobnet tower jobs find in their rooms (their doors are among
+// Badgetown's shops).
 using UnityEngine;
 
 public static partial class GameHost
@@ -23,5 +24,24 @@ public static partial class GameHost
 		slot.AddComponent<MeshFilter>();
 		slot.AddComponent<MeshRenderer>();
 		Interactive(shelf, group);
+	}
+
+	// The Oobnet tower's room: camera rig, scene data with the entrance from Badgetown, the door back
+	// out, the tower's lever (its first child is the arm that swings down), the signal the camera
+	// turns to once it is pulled, and the spot the tower's ooblets are shown at.
+	static void BuildTowerRoom()
+	{
+		GameCameraRig();
+		SceneRoot("CameraSettings/Badgetown", new Vector3(0f, 0f, -4f));
+		Object.FindObjectOfType<SceneEntrance>().connectedScene = SceneTag.newBadgetown_whitebox;
+		SceneDoor("door_badgetown", new Vector3(0f, 0f, -5.5f), SceneTag.newBadgetown_whitebox, new Vector3(0f, 0f, -1f));
+
+		var lever = Inactive("oobnetLever", new Vector3(2f, 0f, 1f));
+		Child(lever, "arm");
+		var oobnetLever = AddSceneComponent<OobnetLever>(lever);
+		oobnetLever.leverTag = "badgetown";
+		Interactive(lever, oobnetLever);
+		new GameObject("signal1").transform.position = new Vector3(0f, 8f, 4f);
+		new GameObject("oobletSpotThing").transform.position = new Vector3(0f, 0f, 2f);
 	}
 }

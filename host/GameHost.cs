@@ -85,6 +85,7 @@ public static partial class GameHost
 			case "cafe": BuildCafe(); break;
 			case "furnitureShop": BuildFurnitureShop(); break;
 			case "figurineRoom": BuildFigurineRoom(); break;
+			case "badgetownTowerRoom": BuildTowerRoom(); break;
 			case "playerFarm": BuildPlayerFarm(); break;
 			case "playerHouse": BuildPlayerHouse(); break;
 			case "badgetownWilds": BuildBadgetownWilds(); break;

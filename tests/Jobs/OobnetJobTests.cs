@@ -2,11 +2,12 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
+using TownProjects;
 using UnityEngine;
 using Xunit;
 
-// Job 18, the online store: the computer in the player's house opens the Oobnet, whose store lists
-// the black backpack; buying it takes the price the store shows.
+// Job 18, the Oobnet: the tower's lever, and the computer in the player's house whose online store
+// lists the black backpack; buying it takes the price the store shows.
 public class OobnetJobTests : GameTest
 {
 	// (Each manager's record is the last of its list in the save file.)
@@ -67,6 +68,39 @@ public class OobnetJobTests : GameTest
 		Assert.True(oobnet.mainMenu.activeSelf);
 		PlayerHands.Tap("cancel");
 		Assert.True(GameHost.RunUntil(() => UIManager.I().GetOpenPanel<UI_Oobnet>() == null && GameManager.I().InNormalState(), 600), "the Oobnet stayed open");
+		PlayerHands.AssertNoErrors();
+	}
+
+	// Job 18, the tower: with its town project under way and the town's money given (both in the
+	// save), the player walks into the Oobnet tower and pulls its lever; the project is done and the
+	// player's thought about the signal closes the cutscene, and the task is shown as done.
+	[Fact]
+	public void PullTowerLever()
+	{
+		LoadSavedGame(data, save =>
+		{
+			save["listOfTownProjectState"].AsArray().Last(p => (int)p["id"] == (int)TownProjectTag.badgetownOobnetTower)["status"] = (int)TownProjectStatus.active;
+			save["listOfQuestManager"].AsArray().Last()["eventChain_customBools"] =
+				new JsonArray(Enumerable.Range(0, 100).Select(i => (JsonNode)(i == WorldEventChain.ValueKey.SCOOP_has_money_been_given)).ToArray());
+		});
+		PlayerHands.StepUpTo(GameObject.Find("door_tower").transform);
+		PlayerHands.PressKey(KeyCode.Return);
+		DayJobTests.ArriveIn(SceneTag.badgetownTowerRoom);
+
+		var lever = UnityEngine.Object.FindObjectOfType<OobnetLever>();
+		PlayerHands.StepUpTo(lever.transform);
+		PlayerHands.PressKey(KeyCode.Return);
+		Assert.True(GameHost.RunUntil(() => TownProjectState.Get(TownProjectTag.badgetownOobnetTower).IsDone(), 300), "the lever was not pulled; " + PlayerHands.Why());
+		Assert.True(WorldEventChain.GetBool(EventChain_TownProjects.leverPulled));
+
+		var thought = PlayerHands.WaitForPanel<UI_DialogueBubble_Player_Zoom>();
+		Assert.True(GameHost.RunUntil(() => thought.scrollingText.IsComplete(), 600));
+		PlayerHands.Tap("confirm");
+		// Then the town shows the project as done.
+		PlayerHands.WaitForPanel<UI_TinstleTaskEnded>();
+		PlayerHands.Tap("cancel");
+		Assert.True(GameHost.RunUntil(() => GameManager.I().InNormalState() && NewCutsceneSystem.instance == null && UI_TinstleTaskEnded.instance == null, 600), "the cutscene did not end; " + PlayerHands.Why());
+		Assert.Equal(50f, lever.transform.GetChild(0).localEulerAngles.x, 1);
 		PlayerHands.AssertNoErrors();
 	}
 }
