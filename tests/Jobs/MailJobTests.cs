@@ -14,10 +14,16 @@ public class MailJobTests : GameTest
 
 	static SentMail Next() => InventoryManager.I().mail2.First(m => m.deliverOnDay <= GameManager.I().day);
 
-	// At the mailbox the player opens the next letter; it shows its sender and text to its end.
+	// At the mailbox on the farm (out of the house by its door) the player opens the next letter; it
+	// shows its sender and its text to the end.
 	static UI_MailMessage OpenLetter(SentMail letter)
 	{
-		if (GameObject.Find("mailbox") == null) FarmingJobTests.WalkToFarm();
+		if (GameManager.I().currentScene == SceneTag.playerHouse)
+		{
+			DayJobTests.StandBefore("door_playerFarm");
+			PlayerHands.PressKey(KeyCode.Return);
+			DayJobTests.ArriveIn(SceneTag.playerFarm);
+		}
 		DayJobTests.StandBefore("mailbox");
 		PlayerHands.PressKey(KeyCode.Return);
 		var mail = PlayerHands.WaitForPanel<UI_MailMessage>();
