@@ -1,4 +1,5 @@
-// The creature jobs' places: the ooblet scanner in Badgetown and the oobcoop's inside.
+// The creature jobs' places: the ooblet scanner and the dance barn's door in Badgetown, the dance
+// barn (tournament sign-up sheet, practice spots) and the oobcoop's inside.
 using UnityEngine;
 using UnityEngine.Playables;
 
@@ -19,6 +20,36 @@ public static partial class GameHost
 		s.woosh = Child(scanner, "woosh").AddComponent<ParticleSystem>();
 		s.cameraSetting = Resources.Load<CameraSetting>("CameraSettings/Badgetown");
 		Interactive(scanner, s);
+
+		// The dance barn, north-east of the square, and the entrance the player comes back out by.
+		SceneDoor("door_danceBarn", new Vector3(10f, 0f, 4f), SceneTag.danceBarn, new Vector3(0f, 0f, 1f));
+		var entrance = Child(Object.FindObjectOfType<SceneData>().sceneEntrances.gameObject, "sceneEntrance_danceBarn");
+		entrance.SetActive(false);
+		entrance.transform.position = new Vector3(10f, 0f, 2.5f);
+		AddSceneComponent<SceneEntrance>(entrance).connectedScene = SceneTag.danceBarn;
+		Child(entrance, "player");
+		entrance.SetActive(true);
+	}
+
+	// The dance barn: camera rig, scene data with the entrance from town and the door back out, the
+	// hooks its stand points name (the tournament's spot, the practice spots), the tournament's
+	// sign-up sheet, the spot its battles are previewed and danced at and where the dancer stands then.
+	static void BuildDanceBarn()
+	{
+		GameCameraRig();
+		SceneRoot("CameraSettings/House", new Vector3(0f, 0f, -4f));
+		Object.FindObjectOfType<SceneEntrance>().connectedScene = SceneTag.newBadgetown_whitebox;
+		SceneDoor("door_badgetown", new Vector3(0f, 0f, -5.5f), SceneTag.newBadgetown_whitebox, new Vector3(0f, 0f, -1f));
+		StandPointHooks(SceneTag.danceBarn);
+		var sheet = Inactive("tournamentSignup", new Vector3(3f, 0f, -2f));
+		Interactive(sheet, AddSceneComponent<TournamentInteractor>(sheet));
+		new GameObject("oobletSpotThing").transform.position = new Vector3(0f, 0f, 1f);
+		var arena = new GameObject("arenaBattleHook");
+		arena.transform.position = new Vector3(0f, 0f, 1f);
+		Object.FindObjectOfType<SceneData>().arenaBattleHook = arena.transform;
+		var npcHook = Inactive("battlePreview_npc", new Vector3(0f, 0f, 4f));
+		AddSceneComponent<InteractionHook>(npcHook).standType = InteractionHook.StandType.free;
+		npcHook.SetActive(true);
 	}
 
 	// The inside of an oobcoop: camera rig, scene data with the entrance the player comes in by,

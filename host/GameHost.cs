@@ -87,6 +87,7 @@ public static partial class GameHost
 			case "playerHouse": BuildPlayerHouse(); break;
 			case "badgetownWilds": BuildBadgetownWilds(); break;
 			case "oobcoop": BuildOobCoop(); break;
+			case "danceBarn": BuildDanceBarn(); break;
 		}
 	}
 

@@ -114,7 +114,7 @@ public class DanceBarnPracticeMatch : SaveableClass
     {
         return WorldManager.I().danceBarnPracticeMatches;
     }
-    public const int numberOfSpotsInDanceBarn = 0;
+    public const int numberOfSpotsInDanceBarn = 2;
     public int savedIndex { get; set; }
     public bool isSaved { set; get; }
     public NPCName npc;

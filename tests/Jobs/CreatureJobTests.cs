@@ -78,4 +78,53 @@ public class CreatureJobTests : GameTest
 		Assert.Contains(starter.job.jobLocation_tile, coop.NearbyTiles());
 		PlayerHands.AssertNoErrors();
 	}
+
+	// A town project's state set to the given status, in the save's own form.
+	internal static void ProjectInSave(JsonObject save, TownProjects.TownProjectTag tag, TownProjects.TownProjectStatus status)
+	{
+		save["listOfTownProjectState"].AsArray().Skip(1).Single(p => (int)p["id"] == (int)tag)["status"] = (int)status;
+	}
+
+	// Walks through a Badgetown door and waits for the scene behind it.
+	static void GoThrough(string door, SceneTag to)
+	{
+		PlayerHands.StepUpTo(GameObject.Find(door).transform);
+		PlayerHands.PressKey(KeyCode.Return);
+		DayJobTests.ArriveIn(to);
+	}
+
+	// Job 27: with the dance barn built, the player goes in and reads the tournament's sign-up
+	// sheet: the ledger lists today's three dancers (townsfolk who dance in the barn) and the week
+	// ahead; "let's go!" previews the first battle, and yes opens the battle planner against that
+	// dancer; the won battle is marked on today's tournament.
+	[Fact]
+	public void TournamentBattleFromTheSignUpSheet()
+	{
+		PlayFromSave(data, save =>
+		{
+			ProjectInSave(save, TownProjects.TownProjectTag.dancebarn, TownProjects.TownProjectStatus.done);
+			save["listOfSystemToggle"][1]["danceBarn"] = true;
+		});
+		GoThrough("door_danceBarn", SceneTag.danceBarn);
+		GoThrough("tournamentSignup", SceneTag.danceBarn);
+		var ledger = PlayerHands.WaitForPanel<UI_TournamentLedger>(600);
+		var tournament = Tournament.Get();
+		Assert.Equal(3, ledger.battlesInTodaysTournament.uiList.currentSize);
+		Assert.Equal(new[] { -1, -1, -1 }, tournament.state);
+		Assert.All(tournament.battleWhom, n => Assert.True(NPCStatus.Get(n).canDanceBarn));
+		Assert.Contains(StaticNPCData.Get(tournament.battleWhom[0]).visualName, ledger.msg.text);
+		PlayerHands.Press(ledger, "panel/letsGo");
+		var preview = PlayerHands.WaitForPanel<UI_ConfirmationDialog>(600);
+		PlayerHands.Press(preview, "panel/box/yep");
+		var battle = BattleHands.BeginBattle(PlayerHands.WaitForPanel<UI_BattlePlanner>());
+		Assert.Equal(BattlePlan.BattleType.tournament, battle.BD().plan.battleType);
+		BattleHands.PlayBattle();
+		Assert.True(OobletManager.I().playerWonLastBattle);
+		// The win's XP, then the first stage's prize.
+		BattleHands.TakeXP();
+		PlayerHands.Press(PlayerHands.WaitForPanel<UI_JunkGet_Simple>(3000), "panel/get");
+		Assert.True(GameHost.RunUntil(() => tournament.state[0] != -1, 3000), "the battle's result was not marked; " + PlayerHands.Why());
+		Assert.Equal(new[] { 1, -1, -1 }, tournament.state);
+		PlayerHands.AssertNoErrors();
+	}
 }
