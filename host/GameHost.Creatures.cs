@@ -1,15 +1,28 @@
-// The creature jobs' places: the ooblet scanner and the dance barn's door in Badgetown, the dance
-// barn (tournament sign-up sheet, practice spots) and the oobcoop's inside.
+// The creature jobs' places: the dance barn's door in Badgetown, the ooblet scanner in the
+// laboratory, the dance barn (tournament sign-up sheet, practice spots) and the oobcoop's inside.
 using UnityEngine;
 using UnityEngine.Playables;
 
 public static partial class GameHost
 {
-	// Badgetown's ooblet scanner, east of the square: the hook Rugnolia talks from, the hook the
-	// scanned ooblet stands on, where the player stands, its particles and its camera setting.
+	// Badgetown: the dance barn's door, north-east of the square, and the entrance the player comes
+	// back out by.
 	static void BadgetownCreatures()
 	{
-		var scanner = Inactive("oobletScanner", new Vector3(10f, 0f, -2f));
+		SceneDoor("door_danceBarn", new Vector3(10f, 0f, 4f), SceneTag.danceBarn, new Vector3(0f, 0f, 1f));
+		var entrance = Child(Object.FindObjectOfType<SceneData>().sceneEntrances.gameObject, "sceneEntrance_danceBarn");
+		entrance.SetActive(false);
+		entrance.transform.position = new Vector3(10f, 0f, 2.5f);
+		AddSceneComponent<SceneEntrance>(entrance).connectedScene = SceneTag.danceBarn;
+		Child(entrance, "player");
+		entrance.SetActive(true);
+	}
+
+	// Rugnolia's ooblet scanner in her laboratory: the hook she talks from, the hook the
+	// scanned ooblet stands on, where the player stands, its particles and its camera setting.
+	static void LaboratoryScanner()
+	{
+		var scanner = Inactive("oobletScanner", new Vector3(3f, 0f, 1f));
 		var s = AddSceneComponent<OobletScanner>(scanner);
 		var talk = Child(scanner, "dialogueHook");
 		talk.transform.localPosition = new Vector3(1.5f, 0f, -1f);
@@ -20,15 +33,6 @@ public static partial class GameHost
 		s.woosh = Child(scanner, "woosh").AddComponent<ParticleSystem>();
 		s.cameraSetting = Resources.Load<CameraSetting>("CameraSettings/Badgetown");
 		Interactive(scanner, s);
-
-		// The dance barn, north-east of the square, and the entrance the player comes back out by.
-		SceneDoor("door_danceBarn", new Vector3(10f, 0f, 4f), SceneTag.danceBarn, new Vector3(0f, 0f, 1f));
-		var entrance = Child(Object.FindObjectOfType<SceneData>().sceneEntrances.gameObject, "sceneEntrance_danceBarn");
-		entrance.SetActive(false);
-		entrance.transform.position = new Vector3(10f, 0f, 2.5f);
-		AddSceneComponent<SceneEntrance>(entrance).connectedScene = SceneTag.danceBarn;
-		Child(entrance, "player");
-		entrance.SetActive(true);
 	}
 
 	// The dance barn: camera rig, scene data with the entrance from town and the door back out, the

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -28,7 +29,7 @@ public class MainMenuTests : GameTest
 		BootToMenu();
 		Assert.True(OobletsTOCHolder.instance.loaded && OobSave.OobletsTOC.Get().eulaAgreed);
 		Assert.Null(UIManager.I().GetOpenPanel<UI_Eula>());
-		Assert.Equal(0, Engine.ExceptionCount);
+		PlayerHands.AssertNoErrors();
 	}
 
 	[Fact]
@@ -38,7 +39,7 @@ public class MainMenuTests : GameTest
 		Assert.True(menu.quitBtn.activeInHierarchy && !Engine.QuitRequested);
 		PlayerHands.Press(menu, "panel/quit");
 		Assert.True(Engine.QuitRequested);
-		Assert.Equal(0, Engine.ExceptionCount);
+		PlayerHands.AssertNoErrors();
 	}
 
 	[Fact]
@@ -50,7 +51,9 @@ public class MainMenuTests : GameTest
 		PlayerHands.Press(settings, "panel/music/down");
 		PlayerHands.Press(settings, "panel/music/down");
 		PlayerHands.Press(settings, "panel/farmMode/toggle");
+		PlayerHands.Press(settings, "panel/resolution/up");
 		Assert.Equal("92%", settings.musicVolText.text);
+		Assert.Equal("1024 x 576", settings.resolutionText.text);
 		Assert.Equal("off", settings.farmModeText.text);
 		PlayerHands.Press(settings, "panel/apply");
 		Assert.True(GameHost.RunUntil(() => UIManager.I().GetOpenPanel<UI_Settings>() == null, 120));
@@ -60,8 +63,12 @@ public class MainMenuTests : GameTest
 
 		BootToMenu();
 		Assert.Equal((-4f, false), (MetaManager.I().UserPrefs().musicVolume, MetaManager.I().UserPrefs().farmToggle));
-		AudioManager.I().audioMixer.GetFloat(UI_Settings.musicChannel, out float music);
+		// The volume reaches the mixer that the menu's music plays through (its sources' group's mixer).
+		var musicSource = UnityEngine.Object.FindObjectsOfType<AudioSource>().First(s => s.outputAudioMixerGroup != null);
+		musicSource.outputAudioMixerGroup.audioMixer.GetFloat(UI_Settings.musicChannel, out float music);
 		Assert.Equal(-4f, music);
-		Assert.Equal(0, Engine.ExceptionCount);
+		// The window kept its size across the restart, so the game's fit check keeps the chosen resolution.
+		Assert.Equal(((int)MetaManager.UserPreferences.Resolution._1024x576, 1024, 576), (MetaManager.I().UserPrefs().resolution, Screen.width, Screen.height));
+		PlayerHands.AssertNoErrors();
 	}
 }
