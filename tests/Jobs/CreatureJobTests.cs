@@ -125,6 +125,9 @@ public class CreatureJobTests : GameTest
 		PlayerHands.Press(PlayerHands.WaitForPanel<UI_JunkGet_Simple>(3000), "panel/get");
 		Assert.True(GameHost.RunUntil(() => tournament.state[0] != -1, 3000), "the battle's result was not marked; " + PlayerHands.Why());
 		Assert.Equal(new[] { 1, -1, -1 }, tournament.state);
+		// The dancer has a word after the battle; then the game goes on in the barn.
+		for (int i = 0; i < 8 && !GameManager.I().InNormalState(); i++) { PlayerHands.Run(1f); PlayerHands.Tap("confirm"); }
+		Assert.True(GameHost.RunUntil(() => GameManager.I().InNormalState(), 600), "the tournament battle did not end; " + PlayerHands.Why());
 		PlayerHands.AssertNoErrors();
 	}
 }
