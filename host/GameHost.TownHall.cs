@@ -35,5 +35,6 @@ public static partial class GameHost
 		SceneDoor("door_badgetown", new Vector3(0f, 0f, -5.5f), SceneTag.newBadgetown_whitebox, new Vector3(0f, 0f, -1f));
 		var bot = Inactive("hankerbot", new Vector3(0f, 0f, 2f));
 		Interactive(bot, AddSceneComponent<Hankerbot>(bot));
+		LaboratoryScanner();
 	}
 }

@@ -90,6 +90,7 @@ public static partial class GameHost
 			case "playerHouse": BuildPlayerHouse(); break;
 			case "badgetownWilds": BuildBadgetownWilds(); break;
 			case "oobcoop": BuildOobCoop(); break;
+			case "danceBarn": BuildDanceBarn(); break;
 			case "townhall": BuildTownhall(); break;
 			case "laboratory": BuildLaboratory(); break;
 			case "mossprouts": BuildMossproutsClubhouse(); break;
