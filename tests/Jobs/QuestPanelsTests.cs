@@ -1,0 +1,62 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Xunit;
+
+// The quest and journal panels of collection 19 that no job test above opens: each opens through
+// UIManager as the game's code opens it, shows its views and closes again, with no error.
+public class QuestPanelsTests : GameTest
+{
+	static void CloseAndWait(UI_Panel panel)
+	{
+		panel.BeginClose();
+		Assert.True(GameHost.RunUntil(() => panel == null, 300), panel.GetType().Name + " did not close; " + PlayerHands.Why());
+	}
+
+	[Fact]
+	public void QuestAndJournalPanelsOpenShowTheirViewsAndClose()
+	{
+		GameHost.Boot();
+		PlayerHands.StartNewGame("Tess");
+
+		// The quest HUD (UI_GameHUD opens it for a fancy-HUD quest) and the quest panel.
+		var hud = UIManager.I().GetPanel<UI_QuestHUD>();
+		PlayerHands.Run(0.5f);
+		Assert.Empty(hud.questRequirements.uiList.items);
+		CloseAndWait(hud);
+		UIManager.I().GetPanel<UI_QuestPanel>().Init();
+		var quests = PlayerHands.WaitForPanel<UI_QuestPanel>();
+		Assert.Equal(quests.qs.HasQuests(), quests.questsTitle.activeSelf);
+		CloseAndWait(quests);
+
+		// The badge page's info box follows the badge the player selects.
+		PlayerHands.PressKey(KeyCode.Tab);
+		var journal = PlayerHands.WaitForPanel<UI_GrumboireModal>();
+		PlayerHands.WaitForPanel<UI_Inventory>();
+		PlayerHands.Tap("hotbarUp");
+		PlayerHands.WaitForPanel<UI_AlmanacFriends>();
+		PlayerHands.Press(journal, "panel/tabs/badges");
+		var badges = PlayerHands.WaitForPanel<UI_GrumboireBadges>();
+		PlayerHands.Run(0.2f);
+		EventSystem.current.SetSelectedGameObject(badges.badgesLbh.uiList.items[0].transform.Find("slot").gameObject);
+		var info = PlayerHands.WaitForPanel<UI_BadgeInfo>();
+		PlayerHands.Run(0.2f);
+		Assert.True(info.infoBox.activeSelf);
+		Assert.NotEqual("", info.infoBox_desc.textComponent.text);
+		PlayerHands.PressKey(KeyCode.Tab);
+		Assert.True(GameHost.RunUntil(() => UI_BadgeInfo.instance == null && UI_GrumboireModal.instance == null, 300), "the badge info stayed; " + PlayerHands.Why());
+
+		// The almanac page opens on its species tab; each tab shows its own list.
+		UIManager.I().GetPanel<UI_GrumboireAlmanac>().Init();
+		var almanac = PlayerHands.WaitForPanel<UI_GrumboireAlmanac>();
+		Assert.True(almanac.ooblets.gameObject.activeSelf);
+		for (int tab = 1; tab < 4; tab++)
+		{
+			almanac.tabs.SelectTab(tab);
+			PlayerHands.Run(0.2f);
+			Assert.Equal(tab, almanac.currentTab);
+		}
+		Assert.True(almanac.found.gameObject.activeSelf && !almanac.ooblets.gameObject.activeSelf);
+		CloseAndWait(almanac);
+		PlayerHands.AssertNoErrors();
+	}
+}
