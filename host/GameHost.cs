@@ -150,7 +150,7 @@ public static partial class GameHost
 
 	// The character creator (the scenario's default scene): its camera rig, scene data with the
 	// entrance the player is made at, the stand the creator pins the player to, and the spots the
-	// club starter ooblets dance on (found by Clubhouse name).
+	// club starter ooblets dance on (found by Clubhouse name) and the ring the club picker marks the chosen one with.
 	static void BuildPlayerCreator()
 	{
 		GameCameraRig();
@@ -162,6 +162,7 @@ public static partial class GameHost
 
 		for (var club = Clubhouse.mossprouts; club <= Clubhouse.mimpins; club++)
 			new GameObject(club.ToString()).transform.position = new Vector3(-3f + 2f * (int)club, 0f, 3f);
+		new GameObject("ring");
 	}
 
 	// The first game scene: its camera rig and its scene data with the entrance the player walks in by.

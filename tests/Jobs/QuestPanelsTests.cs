@@ -59,4 +59,27 @@ public class QuestPanelsTests : GameTest
 		CloseAndWait(almanac);
 		PlayerHands.AssertNoErrors();
 	}
+
+	// The intro's club picker opens in the character creator's scene: one card per club, the ring
+	// on the first club's spot; right steps to the next club; it closes again.
+	[Fact]
+	public void ClubPickerShowsEachClubAndClosesAgain()
+	{
+		GameHost.Boot();
+		PlayerHands.Press(PlayerHands.WaitForPanel<UI_NewMainMenu>(), "panel/newGame");
+		PlayerHands.WaitForPanel<UI_NewOnScreenKeyboard>();
+		var picker = UIManager.I().GetPanel<UI_ClubhouseChooser>();
+		PlayerHands.Run(1f);
+		var card = picker.clubhouses.uiList.items[(int)Clubhouse.mossprouts].transform;
+		Assert.Equal("Mossprouts", card.Find("top/clubhouseName/text").GetComponent<TMPro.TMP_Text>().text);
+		Assert.Equal("Gardening", card.Find("bottom/function").GetComponent<TMPro.TMP_Text>().text);
+		Assert.Equal(GameObject.Find("mossprouts").transform.position, picker.rings[(int)Clubhouse.mossprouts].position);
+		PlayerHands.Stick(1, 0);
+		GameHost.RunFrames(1);
+		PlayerHands.Stick(0, 0);
+		PlayerHands.Run(1f);
+		Assert.Equal(GameObject.Find("frunbuns").transform.position, picker.rings[(int)Clubhouse.frunbuns].position);
+		CloseAndWait(picker);
+		PlayerHands.AssertNoErrors();
+	}
 }
