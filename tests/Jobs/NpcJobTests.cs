@@ -41,6 +41,7 @@ public class NpcJobTests : GameTest
 		Assert.Equal(GameManager.GameState.dialogue, GameManager.I().currentState);
 		Assert.Equal("Hi Tess! I'm Meed. Welcome to Badgetown!", BubbleText(bubble));
 		var rows = WaitForResponses(bubble);
+		PlayerHands.Run(0.5f); // the player reads the answers (their rows start up meanwhile)
 		Assert.Equal(new[] { "Nice to meet you!", "Need any help?" }, rows.Select(r => r.GetComponentInChildren<TMP_Text>().text).ToArray());
 		PlayerHands.Press(rows[0].GetComponent<UnityEngine.UI.Button>());
 
