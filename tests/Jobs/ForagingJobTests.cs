@@ -59,13 +59,21 @@ public class ForagingJobTests : GameTest
 		PlayerHands.AssertNoErrors();
 	}
 
-	// Job 11 (lore item): the founding stone in town tells its story in the lore panel; once read,
-	// cancel closes it and the player walks on, the discovery counted.
+	// Job 11 (sign and lore item): the town sign shows its words until ok; the founding stone in
+	// town tells its story in the lore panel; once read, cancel closes it and the player walks on,
+	// the discovery counted.
 	[Fact]
-	public void FindALoreItem()
+	public void ReadASignAndFindALoreItem()
 	{
 		GameHost.Boot();
 		PlayerHands.StartNewGame("Tess");
+		DayJobTests.StandBefore("townSign");
+		PlayerHands.PressKey(KeyCode.Return);
+		var sign = PlayerHands.WaitForPanel<UI_InfoDialog>();
+		Assert.Equal(GameObject.Find("townSign").GetComponent<ReadableSign>().textToRead, sign.scrollingText.GetComponent<TMPro.TMP_Text>().text);
+		PlayerHands.Press(sign, "panel/box/ok");
+		Assert.True(GameHost.RunUntil(() => UI_InfoDialog.instance == null && GameManager.I().InNormalState(), 300), "the sign stayed; " + PlayerHands.Why());
+
 		DayJobTests.StandBefore("badgetownFoundingStone");
 		PlayerHands.PressKey(KeyCode.Return);
 		var lore = PlayerHands.WaitForPanel<UI_LoreItem>();
