@@ -4,11 +4,11 @@ using UnityEngine;
 
 public static partial class GameHost
 {
-	// Badgetown, beside the salon chair: the salon's colour chair, which opens the hair-colour
+	// Badgetown, beside the salon chair (west of it): the salon's colour chair, which opens the hair-colour
 	// chooser (the player sits on its hook and stands up at its stand hook).
 	static void BadgetownItems()
 	{
-		var chair = Inactive("salonColourChair", new Vector3(2.5f, 0f, -11f));
+		var chair = Inactive("salonColourChair", new Vector3(-2.5f, 0f, -11f));
 		var launcher = AddSceneComponent<HairLauncher>(chair);
 		launcher.colour = true;
 		launcher.sitHook = Child(chair, "sitHook").transform;
@@ -20,9 +20,9 @@ public static partial class GameHost
 
 		BadgetownForaging();
 
-		// West of the fountain: the reconstitooter (its town project opens it), the spot the player
+		// Far west of the fountain: the reconstitooter (its town project opens it), the spot the player
 		// stands at while using it, its top (where the HUD points) and where its baits drop.
-		var machine = Inactive("reconstitooter", new Vector3(-9f, 0f, 2f));
+		var machine = Inactive("reconstitooter", new Vector3(-14f, 0f, 3f));
 		var recon = AddSceneComponent<NewReconstitooter>(machine);
 		recon.camSetting = Resources.Load<CameraSetting>("CameraSettings/Badgetown");
 		recon.top = Child(machine, "top").transform;
@@ -34,12 +34,12 @@ public static partial class GameHost
 		Interactive(machine, recon);
 	}
 
-	// Badgetown, east of the entrance: the fruit tree (the scene's fruit tree 0, its fruits hang in
+	// Badgetown, its south-east corner: the fruit tree (the scene's fruit tree 0, its fruits hang in
 	// its foliage), the town sign and the founding stone (a lore item); and the recipe pieces lying
 	// about town (resource discoveries).
 	static void BadgetownForaging()
 	{
-		var tree = Inactive("fruitTree", new Vector3(9f, 0f, -3f));
+		var tree = Inactive("fruitTree", new Vector3(16f, 0f, -8f));
 		var fruitTree = AddSceneComponent<FruitTree>(tree);
 		fruitTree.id = 0;
 		var foliage = Child(tree, "foliage");
@@ -47,14 +47,14 @@ public static partial class GameHost
 		for (int i = 0; i < 3; i++) Child(foliage, "fruit" + i).transform.localPosition = new Vector3(0.5f * i - 0.5f, 0f, 0f);
 		Interactive(tree, fruitTree);
 
-		var sign = Inactive("townSign", new Vector3(5f, 0f, -1f));
+		var sign = Inactive("townSign", new Vector3(15f, 0f, -11f));
 		var readable = AddSceneComponent<ReadableSign>(sign);
 		readable.textToRead = "Welcome to Badgetown! Please wipe your boots.";
 		readable.cameraHook = Child(sign, "cameraHook").transform;
 		Interactive(sign, readable);
 
-		Discovery("badgetownFoundingStone", new Vector3(7f, 0f, -1f), "foundingStone");
-		var pieces = new[] { new Vector3(3f, 0f, 3f), new Vector3(-2f, 0f, 3f), new Vector3(10f, 0f, 1f), new Vector3(1f, 0f, 7f) };
+		Discovery("badgetownFoundingStone", new Vector3(17f, 0f, -11f), "foundingStone");
+		var pieces = new[] { new Vector3(-14f, 0f, -2f), new Vector3(-14f, 0f, -8f), new Vector3(14f, 0f, -14f), new Vector3(18f, 0f, -14f) };
 		for (int i = 0; i < pieces.Length; i++) Discovery("recipePiece" + i, pieces[i], null);
 	}
 
