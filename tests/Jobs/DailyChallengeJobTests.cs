@@ -50,8 +50,9 @@ public class DailyChallengeJobTests : GameTest
 	}
 
 	// Job 32: the tool challenge counts the tiles the player tills with the hoe (nothing in the game
-	// counts a plain "tool used"). On the second day the player goes to the farm and, in farming
-	// mode, tills tile after tile, stepping the cursor along, until the challenge is completed.
+	// counts a plain "tool used"). On the second day the player steps out of the house onto the farm
+	// and, in farming mode, tills tile after tile, stepping the cursor along, until the challenge is
+	// completed.
 	[Fact]
 	public void TillTilesForTheToolChallenge()
 	{
@@ -64,16 +65,16 @@ public class DailyChallengeJobTests : GameTest
 		Assert.Equal("Till tiles", daily.template.description);
 		int target = daily.template.numberOfTimes[daily.template.difficulty.IndexOf(daily.difficulty)];
 
-		PlayerHands.WalkTo(GameObject.Find("farmPath").transform.position, 0.1f, () => GameManager.I().currentScene != SceneTag.newBadgetown_whitebox);
-		DayJobTests.ArriveIn(SceneTag.playerFarm);
+		DayJobTests.OutOfTheHouse();
 		PlayerHands.PressKey(KeyCode.Q);
 		FarmingJobTests.Select("hoe");
 		// The farm is three by three: the cursor goes to its near left corner, then along the rows.
 		void Step(float h, float v) { PlayerHands.Stick(h, v); GameHost.RunFrames(1); PlayerHands.Stick(0, 0); PlayerHands.Run(0.3f); }
 		for (int i = 0; i < 2; i++) { Step(-1, 0); Step(0, -1); }
-		for (int i = 0; i < target; i++)
+		// A tile the night's rocks lie on is stepped past.
+		for (int i = 0, tilled = 0; tilled < target; i++)
 		{
-			FarmingJobTests.Interact();
+			if (TileStuff.TileManager.I().FindTile(SceneTag.playerFarm, FarmingCursor.I().cursor).status != TileStuff.TileStatus.furniture) { FarmingJobTests.Interact(); tilled++; }
 			if (i % 3 == 2) Step(0, 1);
 			else Step(i / 3 % 2 == 0 ? 1 : -1, 0);
 		}

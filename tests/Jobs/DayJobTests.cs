@@ -44,15 +44,18 @@ public class DayJobTests : GameTest
 		PlayerHands.WalkTo(placed.position, 0f, () => InputController.I().lookingAt == placed.interactor.GetComponent<Interactable>(), 120);
 	}
 
-	// Out of the house by its door onto the farm, then down the farm's path into town.
+	// Out of the house by its door onto the farm.
+	internal static void OutOfTheHouse()
+	{
+		StandBefore("door_playerFarm");
+		PlayerHands.PressKey(KeyCode.Return);
+		ArriveIn(SceneTag.playerFarm);
+	}
+
+	// Out of the house onto the farm, then down the farm's path into town.
 	internal static void WalkToTown()
 	{
-		if (GameManager.I().currentScene == SceneTag.playerHouse)
-		{
-			StandBefore("door_playerFarm");
-			PlayerHands.PressKey(KeyCode.Return);
-			ArriveIn(SceneTag.playerFarm);
-		}
+		if (GameManager.I().currentScene == SceneTag.playerHouse) OutOfTheHouse();
 		WalkTo(GameObject.Find("townPath").transform.position, 0f);
 		ArriveIn(SceneTag.newBadgetown_whitebox);
 	}

@@ -17,7 +17,7 @@ public class MailJobTests : GameTest
 	// At the mailbox the player opens the next letter; it shows its sender and text to its end.
 	static UI_MailMessage OpenLetter(SentMail letter)
 	{
-		if (GameObject.Find("mailbox") == null) FarmingJobTests.WalkToFarm();
+		if (GameObject.Find("mailbox") == null) DayJobTests.OutOfTheHouse();
 		DayJobTests.StandBefore("mailbox");
 		PlayerHands.PressKey(KeyCode.Return);
 		var mail = PlayerHands.WaitForPanel<UI_MailMessage>();

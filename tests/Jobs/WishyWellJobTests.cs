@@ -48,6 +48,7 @@ public class WishyWellJobTests : GameTest
 		DayJobTests.GoToBed();
 		DayJobTests.ThroughSummaries();
 		DayJobTests.ReadDailyChallengeNotes();
+		DayJobTests.WalkToTown();
 		PlayerHands.WalkTo(GameObject.Find("door_cafe").transform.position);
 		PlayerHands.PressKey(KeyCode.Return);
 		DayJobTests.ArriveIn(SceneTag.cafe);
