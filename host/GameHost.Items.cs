@@ -1,5 +1,5 @@
-// The root objects the item jobs find in their scenes: the salon's colour chair, the town's fruit
-// tree, sign, lore item and the spots where recipe pieces lie.
+// The root objects the item jobs find in their scenes: the salon's colour chair, the reconstitooter,
+// the town's fruit tree, sign, lore item and the spots where recipe pieces lie.
 using UnityEngine;
 
 public static partial class GameHost
@@ -19,6 +19,19 @@ public static partial class GameHost
 		Interactive(chair, launcher);
 
 		BadgetownForaging();
+
+		// West of the fountain: the reconstitooter (its town project opens it), the spot the player
+		// stands at while using it, its top (where the HUD points) and where its baits drop.
+		var machine = Inactive("reconstitooter", new Vector3(-9f, 0f, 2f));
+		var recon = AddSceneComponent<NewReconstitooter>(machine);
+		recon.camSetting = Resources.Load<CameraSetting>("CameraSettings/Badgetown");
+		recon.top = Child(machine, "top").transform;
+		recon.top.localPosition = new Vector3(0f, 2f, 0f);
+		recon.pickupHook = Child(machine, "pickupHook").transform;
+		recon.pickupHook.localPosition = new Vector3(1f, 0f, -1f);
+		recon.playerHook = Child(machine, "playerHook").transform;
+		recon.playerHook.localPosition = new Vector3(0f, 0f, -1.2f);
+		Interactive(machine, recon);
 	}
 
 	// Badgetown, east of the entrance: the fruit tree (the scene's fruit tree 0, its fruits hang in
@@ -40,18 +53,18 @@ public static partial class GameHost
 		readable.cameraHook = Child(sign, "cameraHook").transform;
 		Interactive(sign, readable);
 
-		Discovery("badgetownFoundingStone", new Vector3(7f, 0f, -1f), "Art/Nature/foundingStone");
-		var pieces = new[] { new Vector3(3f, 0f, 3f), new Vector3(-2f, 0f, 3f), new Vector3(10f, 0f, 1f), new Vector3(-3f, 0f, -6f) };
+		Discovery("badgetownFoundingStone", new Vector3(7f, 0f, -1f), "foundingStone");
+		var pieces = new[] { new Vector3(3f, 0f, 3f), new Vector3(-2f, 0f, 3f), new Vector3(10f, 0f, 1f), new Vector3(1f, 0f, 7f) };
 		for (int i = 0; i < pieces.Length; i++) Discovery("recipePiece" + i, pieces[i], null);
 	}
 
-	// A discovery (its id names its record in the discovery library) with its mesh, if it has one.
+	// A discovery (its id names its record in the discovery library) with its (blank) mesh, if it has one.
 	static void Discovery(string id, Vector3 at, string mesh)
 	{
 		var spot = Inactive(id, at);
 		if (mesh != null)
 		{
-			spot.AddComponent<MeshFilter>().sharedMesh = Resources.Load<Mesh>(mesh);
+			spot.AddComponent<MeshFilter>().sharedMesh = new Mesh { name = mesh };
 			spot.AddComponent<MeshRenderer>();
 		}
 		var discovery = AddSceneComponent<DiscoveryItem_Interactable>(spot);
