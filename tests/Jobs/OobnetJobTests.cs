@@ -10,10 +10,9 @@ using Xunit;
 // lists the black backpack; buying it takes the price the store shows.
 public class OobnetJobTests : GameTest
 {
-	// (Each manager's record is the last of its list in the save file.)
 	// A new game saved by play (the pause menu's "main menu" saves it), with what a player gains
-	// before the job (gummies, an item) written into the save file as the game writes it, then
-	// loaded from the main menu.
+	// before the job (gummies, an item, a project's progress) written into the save file as the game
+	// writes it, then loaded from the main menu. Each manager's record is the last of its list.
 	internal static void LoadSavedGame(string data, Action<JsonNode> write)
 	{
 		GameHost.Boot();
