@@ -89,6 +89,11 @@ public static partial class GameHost
 			case "playerFarm": BuildPlayerFarm(); break;
 			case "playerHouse": BuildPlayerHouse(); break;
 			case "badgetownWilds": BuildBadgetownWilds(); break;
+			case "oobcoop": BuildOobCoop(); break;
+			case "danceBarn": BuildDanceBarn(); break;
+			case "townhall": BuildTownhall(); break;
+			case "laboratory": BuildLaboratory(); break;
+			case "mossprouts": BuildMossproutsClubhouse(); break;
 		}
 	}
 
@@ -132,7 +137,7 @@ public static partial class GameHost
 		mm.SetActive(true);
 	}
 
-	// The manager objects a scene carries (the audio manager with its mixer, the game manager). The
+	// The manager objects a scene carries (the audio manager with the mixer the music's group is part of, the game manager). The
 	// ones kept from an earlier scene stay and a scene's copies remove themselves on Awake, so only
 	// missing ones are made: after the game goes back to the menu (DebugGUI.RestartApp destroys them).
 	static void SceneManagers()
@@ -140,7 +145,7 @@ public static partial class GameHost
 		if (UnityEngine.Object.FindObjectOfType<AudioManager>() == null)
 		{
 			var audio = Inactive("AudioManager");
-			AddSceneComponent<AudioManager>(audio).audioMixer = new AudioMixer { name = "MainMixer" };
+			AddSceneComponent<AudioManager>(audio).audioMixer = Resources.Load<AudioMixer>("Audio/MainMixer");
 			audio.SetActive(true);
 		}
 		if (UnityEngine.Object.FindObjectOfType<GameManager>() == null)
@@ -153,7 +158,7 @@ public static partial class GameHost
 
 	// The character creator (the scenario's default scene): its camera rig, scene data with the
 	// entrance the player is made at, the stand the creator pins the player to, and the spots the
-	// club starter ooblets dance on (found by Clubhouse name).
+	// club starter ooblets dance on (found by Clubhouse name) and the ring the club picker marks the chosen one with.
 	static void BuildPlayerCreator()
 	{
 		GameCameraRig();
@@ -165,6 +170,7 @@ public static partial class GameHost
 
 		for (var club = Clubhouse.mossprouts; club <= Clubhouse.mimpins; club++)
 			new GameObject(club.ToString()).transform.position = new Vector3(-3f + 2f * (int)club, 0f, 3f);
+		new GameObject("ring");
 	}
 
 	// The first game scene: its camera rig and its scene data with the entrance the player walks in by.
@@ -182,6 +188,9 @@ public static partial class GameHost
 		BadgetownInventory();
 		BadgetownWildlands();
 		BadgetownItems();
+		BadgetownCreatures();
+		BadgetownTownHall();
+		BadgetownQuestBoard();
 	}
 
 	// The spots the townsfolk stand at (their schedules name these hooks), and the scene's lighting
@@ -212,7 +221,7 @@ public static partial class GameHost
 		var ls = AddSceneComponent<LightingSystem>(lights);
 		ls.primaryLight = Child(lights, "sun").AddComponent<Light>();
 		ls.cam = Camera.main;
-		ls.cam.gameObject.AddComponent<UnityStandardAssets.ImageEffects.ColorCorrectionRamp>();
+		if (ls.cam.GetComponent<UnityStandardAssets.ImageEffects.ColorCorrectionRamp>() == null) ls.cam.gameObject.AddComponent<UnityStandardAssets.ImageEffects.ColorCorrectionRamp>();
 		ls.templateRamp = new Texture2D(256, 1) { name = "rampTemplate" };
 		RenderSettings.skybox = ls.skybox = new Material { name = "Skybox" };
 		lights.SetActive(true);

@@ -1,0 +1,73 @@
+// The creature jobs' places: the dance barn's door in Badgetown, the ooblet scanner in the
+// laboratory, the dance barn (tournament sign-up sheet, practice spots) and the oobcoop's inside.
+using UnityEngine;
+using UnityEngine.Playables;
+
+public static partial class GameHost
+{
+	// Badgetown: the dance barn's door, north-east of the square, and the entrance the player comes
+	// back out by.
+	static void BadgetownCreatures()
+	{
+		SceneDoor("door_danceBarn", new Vector3(10f, 0f, 4f), SceneTag.danceBarn, new Vector3(0f, 0f, 1f));
+		var entrance = Child(Object.FindObjectOfType<SceneData>().sceneEntrances.gameObject, "sceneEntrance_danceBarn");
+		entrance.SetActive(false);
+		entrance.transform.position = new Vector3(10f, 0f, 2.5f);
+		AddSceneComponent<SceneEntrance>(entrance).connectedScene = SceneTag.danceBarn;
+		Child(entrance, "player");
+		entrance.SetActive(true);
+	}
+
+	// Rugnolia's ooblet scanner in her laboratory: the hook she talks from, the hook the
+	// scanned ooblet stands on, where the player stands, its particles and its camera setting.
+	static void LaboratoryScanner()
+	{
+		var scanner = Inactive("oobletScanner", new Vector3(3f, 0f, 1f));
+		var s = AddSceneComponent<OobletScanner>(scanner);
+		var talk = Child(scanner, "dialogueHook");
+		talk.transform.localPosition = new Vector3(1.5f, 0f, -1f);
+		AddSceneComponent<InteractionHook>(talk).standType = InteractionHook.StandType.free;
+		s.dialogueHook = talk.transform;
+		s.oobletHook = Child(scanner, "oobletHook").transform;
+		Child(scanner, "playerHook").transform.localPosition = new Vector3(0f, 0f, -1.5f);
+		s.woosh = Child(scanner, "woosh").AddComponent<ParticleSystem>();
+		s.cameraSetting = Resources.Load<CameraSetting>("CameraSettings/Badgetown");
+		Interactive(scanner, s);
+	}
+
+	// The dance barn: camera rig, scene data with the entrance from town and the door back out, the
+	// hooks its stand points name (the tournament's spot, the practice spots), the tournament's
+	// sign-up sheet, the spot its battles are previewed and danced at and where the dancer stands then.
+	static void BuildDanceBarn()
+	{
+		GameCameraRig();
+		SceneRoot("CameraSettings/House", new Vector3(0f, 0f, -4f));
+		Object.FindObjectOfType<SceneEntrance>().connectedScene = SceneTag.newBadgetown_whitebox;
+		SceneDoor("door_badgetown", new Vector3(0f, 0f, -5.5f), SceneTag.newBadgetown_whitebox, new Vector3(0f, 0f, -1f));
+		StandPointHooks(SceneTag.danceBarn);
+		var sheet = Inactive("tournamentSignup", new Vector3(3f, 0f, -2f));
+		Interactive(sheet, AddSceneComponent<TournamentInteractor>(sheet));
+		new GameObject("oobletSpotThing").transform.position = new Vector3(0f, 0f, 1f);
+		var arena = new GameObject("arenaBattleHook");
+		arena.transform.position = new Vector3(0f, 0f, 1f);
+		Object.FindObjectOfType<SceneData>().arenaBattleHook = arena.transform;
+		var npcHook = Inactive("battlePreview_npc", new Vector3(0f, 0f, 4f));
+		AddSceneComponent<InteractionHook>(npcHook).standType = InteractionHook.StandType.free;
+		npcHook.SetActive(true);
+	}
+
+	// The inside of an oobcoop: camera rig, scene data with the entrance the player comes in by,
+	// and the system that plays the way in (its director) and opens the coop's panel.
+	static void BuildOobCoop()
+	{
+		GameCameraRig();
+		SceneRoot("CameraSettings/House", new Vector3(0f, 0f, -2f));
+		var root = Inactive("OobCoopInteriorSystem");
+		var coop = AddSceneComponent<OobCoopInteriorSystem>(root);
+		coop.director = Child(root, "director").AddComponent<RuntimeDirectorAssistant>();
+		coop.director.directors = new[] { coop.director.gameObject.AddComponent<PlayableDirector>() };
+		coop.fromHook = Child(root, "fromHook").transform;
+		coop.toHook = Child(root, "toHook").transform;
+		root.SetActive(true);
+	}
+}
