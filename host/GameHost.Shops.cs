@@ -5,14 +5,14 @@ using UnityEngine;
 public static partial class GameHost
 {
 	// Badgetown: the cafe's door, a few steps ahead of where the player walks in, the furniture
-	// shop's door east of it, the figurine room's north-west of it, the Oobnet tower's further east,
-	// and the wishy well.
+	// shop's and the figurine room's doors to the west, the Oobnet tower's to the east, and the
+	// wishy well.
 	static void BadgetownShops()
 	{
 		SceneDoor("door_cafe", new Vector3(0f, 0f, -3.5f), SceneTag.cafe, new Vector3(0f, 0f, 1f));
-		SceneDoor("door_furnitureShop", new Vector3(5f, 0f, -3.5f), SceneTag.furnitureShop, new Vector3(0f, 0f, 1f));
+		SceneDoor("door_furnitureShop", new Vector3(-12f, 0f, 2f), SceneTag.furnitureShop, new Vector3(0f, 0f, 1f));
 		SceneDoor("door_figurineRoom", new Vector3(-8f, 0f, 3f), SceneTag.figurineRoom, new Vector3(0f, 0f, 1f));
-		SceneDoor("door_tower", new Vector3(10f, 0f, 2f), SceneTag.badgetownTowerRoom, new Vector3(0f, 0f, 1f));
+		SceneDoor("door_tower", new Vector3(16f, 0f, -4f), SceneTag.badgetownTowerRoom, new Vector3(0f, 0f, 1f));
 
 		// The wishy well, south-west of the entrance, where zowies buy wishes.
 		var well = Inactive("wishyWell", new Vector3(-6f, 0f, -13f));

@@ -100,8 +100,8 @@ public class FurnitureJobTests : GameTest
 		PlayerHands.AssertNoErrors();
 	}
 
-	// Job 21: the furniture shop, by its door east of the cafe's, sells the house upgrade; buying it
-	// makes the house bigger for its price, and the next upgrade becomes the one to buy.
+	// Job 21: the furniture shop, by its door in the west of the town, sells the house upgrade;
+	// buying it makes the house bigger for its price, and the next upgrade becomes the one to buy.
 	[Fact]
 	public void BuyHouseUpgrade()
 	{
