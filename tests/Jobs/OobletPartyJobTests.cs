@@ -6,13 +6,13 @@ using Xunit;
 // player chooses it, pets it, and sends it home.
 public class OobletPartyJobTests : GameTest
 {
-	// The journal opens on the inventory; the page before it (wrapping round) is the ooblets page,
-	// where the first follower is chosen.
+	// The journal opens on the inventory; its ooblets tab turns to the ooblets page, where the first
+	// follower is chosen.
 	internal static UI_GrumboireNewOoblets ChooseFirstFollower()
 	{
 		PlayerHands.PressKey(KeyCode.Tab);
 		PlayerHands.WaitForPanel<UI_Inventory>();
-		PlayerHands.Tap("hotbarDown");
+		PlayerHands.Press(UIManager.I().GetOpenPanel<UI_GrumboireModal>(), "panel/tabs/ooblets");
 		var page = PlayerHands.WaitForPanel<UI_GrumboireNewOoblets>();
 		PlayerHands.PressListItem(page, "panel/lists/content/follow/list", 0);
 		PlayerHands.Run(0.5f);
