@@ -1,4 +1,4 @@
-// The creature jobs' places: the dance barn's door in Badgetown, the ooblet scanner in the
+// The creature jobs' places: the dance barn's door and the treabie shrine in Badgetown, the ooblet scanner in the
 // laboratory, the dance barn (tournament sign-up sheet, practice spots) and the oobcoop's inside.
 using UnityEngine;
 using UnityEngine.Playables;
@@ -6,7 +6,7 @@ using UnityEngine.Playables;
 public static partial class GameHost
 {
 	// Badgetown: the dance barn's door, north-east of the square, and the entrance the player comes
-	// back out by.
+	// back out by; the treabie shrine.
 	static void BadgetownCreatures()
 	{
 		SceneDoor("door_danceBarn", new Vector3(10f, 0f, 4f), SceneTag.danceBarn, new Vector3(0f, 0f, 1f));
@@ -16,6 +16,21 @@ public static partial class GameHost
 		AddSceneComponent<SceneEntrance>(entrance).connectedScene = SceneTag.danceBarn;
 		Child(entrance, "player");
 		entrance.SetActive(true);
+
+		// The treabie shrine, north of the square: where the player stands to place a treabie, the
+		// hook it is shown on, where the ooblets it draws come from, and the camera move it plays.
+		var altar = Inactive("treabieShrine", new Vector3(2f, 0f, 11f));
+		var shrine = AddSceneComponent<TreabieShrine>(altar);
+		Child(altar, "standHook").transform.localPosition = new Vector3(0f, 0f, -1f);
+		shrine.treabieHook = Child(altar, "treabieHook").transform;
+		shrine.hidePosition = Child(altar, "hidePosition").transform;
+		shrine.hidePosition.localPosition = new Vector3(0f, 0f, 5f);
+		shrine.sizeMult = 0.5f;
+		Interactive(altar, shrine);
+		var cam = Inactive("TreabieCam");
+		AddSceneComponent<FancyCameraMovement>(cam).movementSteps = new[] { new FancyCameraMovement.MovementStep {
+			hook = altar.transform, setting = Resources.Load<CameraSetting>("CameraSettings/Badgetown"), time = 0.5f, speed = 1f } };
+		cam.SetActive(true);
 	}
 
 	// Rugnolia's ooblet scanner in her laboratory: the hook she talks from, the hook the

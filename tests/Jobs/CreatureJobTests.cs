@@ -130,4 +130,35 @@ public class CreatureJobTests : GameTest
 		Assert.True(GameHost.RunUntil(() => GameManager.I().InNormalState(), 600), "the tournament battle did not end; " + PlayerHands.Why());
 		PlayerHands.AssertNoErrors();
 	}
+
+	// Job 27: with the treabie altar's project done, a plamp from the pockets is offered at the
+	// shrine north of the square; the player places it and three wild ooblets come to it.
+	[Fact]
+	public void TreabieOfferedAtTheShrineDrawsOoblets()
+	{
+		PlayFromSave(data, save =>
+		{
+			ProjectInSave(save, TownProjects.TownProjectTag.legacy_treabieAltar, TownProjects.TownProjectStatus.done);
+			int pockets = (int)save["listOfInventoryManager"][1]["playerInventory"];
+			var cells = save["listOfInventoryCell"].AsArray();
+			var empty = save["listOfInventoryContainer"][pockets]["itms"].AsArray().Select(i => cells[(int)i]).First(c => (string)c["template"] == "null");
+			empty["template"] = "item-plamp";
+			empty["amt"] = 1;
+		});
+		var plamp = FullItemLibrary.Get().GetItem("plamp");
+		var shrine = Object.FindObjectOfType<TreabieShrine>();
+		PlayerHands.StepUpTo(shrine.transform);
+		PlayerHands.PressKey(KeyCode.Return);
+		var panel = PlayerHands.WaitForPanel<UI_TreabieShrine>();
+		PlayerHands.PressListItem(panel, "panel/bg/treabies", 0);
+		var confirm = PlayerHands.WaitForPanel<UI_ConfirmationDialog>();
+		Assert.Contains("Plamp", confirm.text.text);
+		PlayerHands.Press(confirm, "panel/box/yep");
+
+		Assert.True(GameHost.RunUntil(() => Object.FindObjectsOfType<OobletController>().Count(o => Vector3.Distance(o.transform.position, shrine.treabieHook.position) < 1f) == 3, 60 * 30),
+			"no ooblets came to the treabie; " + PlayerHands.Why());
+		Assert.Same(plamp, RegionLog.Get(SceneTag.newBadgetown_whitebox).shrine.item);
+		Assert.Equal(0, InventoryManager.PlayerInv().NumberOfThisItem(plamp));
+		PlayerHands.AssertNoErrors();
+	}
 }
