@@ -161,4 +161,19 @@ public class CreatureJobTests : GameTest
 		Assert.Equal(0, InventoryManager.PlayerInv().NumberOfThisItem(plamp));
 		PlayerHands.AssertNoErrors();
 	}
+
+	// Job 23 (research): in Rugnolia's laboratory the ooblet scanner, while its project is open,
+	// offers the project that fixes it up; taking it on begins the project.
+	[Fact]
+	public void ScannerOffersItsProject()
+	{
+		PlayFromSave(data, save => ProjectInSave(save, TownProjects.TownProjectTag.scanner, TownProjects.TownProjectStatus.available));
+		GoThrough("door_laboratory", SceneTag.laboratory);
+		GoThrough("oobletScanner", SceneTag.laboratory);
+		var offer = PlayerHands.WaitForPanel<UI_TinstleTaskInitiate>();
+		Assert.Equal("Fix up the scanner", offer.tpheader.textComponent.text);
+		PlayerHands.Press(offer, "panel/buttons/yes");
+		Assert.True(GameHost.RunUntil(() => TownProjectState.Get(TownProjects.TownProjectTag.scanner).HasBegun(), 600), "the scanner's project did not begin; " + PlayerHands.Why());
+		PlayerHands.AssertNoErrors();
+	}
 }
