@@ -67,6 +67,37 @@ public class CreatureRulesTests : GameTest
 		Assert.NotSame(today, Tournament.Get());
 	}
 
+	[Fact]
+	public void PracticeSpotsTakeBarnDancersOutsideTheTournamentForAShift()
+	{
+		var barn = new[] { NPCName.meed, NPCName.dubble, NPCName.wilba, NPCName.tinstle, NPCName.churles };
+		Dancers(barn);
+		GameManager.I().systemToggle = new SystemToggle();
+		GameManager.I().timeOfDayInTicks = 600;
+		DanceBarnPracticeMatch.HourlyTick();
+		Assert.Null(WorldManager.I().danceBarnPracticeMatches); // the barn isn't open yet
+		GameManager.I().systemToggle.danceBarn = true;
+		DanceBarnPracticeMatch.HourlyTick();
+
+		var spots = WorldManager.I().danceBarnPracticeMatches;
+		var hooks = SceneDataLibrary.Get().danceBarnMatch_hooks;
+		Assert.Equal(hooks.Length, spots.Length);
+		var practising = spots.Select(m => m.npc).ToArray();
+		Assert.Equal(barn.Except(Tournament.Get().battleWhom).OrderBy(n => n), practising.OrderBy(n => n));
+		for (int i = 0; i < spots.Length; i++)
+		{
+			Assert.Same(hooks[i], NPCStatus.Get(practising[i]).currentSchedule);
+			Assert.InRange(spots[i].untilTime - 600, 6 * 60, 9 * 60);
+		}
+
+		// Once the shifts are over the dancers are let go and the spots taken again; a shift past
+		// midnight ends the next day.
+		GameManager.I().timeOfDayInTicks = 1200;
+		DanceBarnPracticeMatch.HourlyTick();
+		Assert.Equal(practising, spots.Select(m => m.npc));
+		Assert.All(spots, m => Assert.Equal(GameManager.I().day + 1, m.untilDay));
+	}
+
 	// A coop on the farm at the origin whose jobs reach the tile east of it, and an ooblet put in it.
 	static (OobletStats, TileData) CoopWorker(params OobletJobType[] jobs)
 	{
