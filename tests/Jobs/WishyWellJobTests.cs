@@ -60,7 +60,9 @@ public class WishyWellJobTests : GameTest
 		Assert.Equal(zowies, InventoryManager.I().sparklePoints.amt);
 		Assert.Equal(0, InventoryManager.PlayerInv().HowManyOfThis(ItemLibrary.Get().zowie as CollectableItem));
 
-		DayJobTests.WalkToTown();
+		DayJobTests.StandBefore("door_badgetown");
+		PlayerHands.PressKey(KeyCode.Return);
+		DayJobTests.ArriveIn(SceneTag.newBadgetown_whitebox);
 		DayJobTests.StandBefore("wishyWell");
 		PlayerHands.PressKey(KeyCode.Return);
 		var wishes = PlayerHands.WaitForPanel<UI_SparkleSpend>();
