@@ -18,12 +18,7 @@ public class MailJobTests : GameTest
 	// shows its sender and its text to the end.
 	static UI_MailMessage OpenLetter(SentMail letter)
 	{
-		if (GameManager.I().currentScene == SceneTag.playerHouse)
-		{
-			DayJobTests.StandBefore("door_playerFarm");
-			PlayerHands.PressKey(KeyCode.Return);
-			DayJobTests.ArriveIn(SceneTag.playerFarm);
-		}
+		if (GameObject.Find("mailbox") == null) DayJobTests.OutOfTheHouse();
 		DayJobTests.StandBefore("mailbox");
 		PlayerHands.PressKey(KeyCode.Return);
 		var mail = PlayerHands.WaitForPanel<UI_MailMessage>();

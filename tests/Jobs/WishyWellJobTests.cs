@@ -38,9 +38,9 @@ public class WishyWellJobTests : GameTest
 		PlayerHands.AssertNoErrors();
 	}
 
-	// Job 19: the day's challenge to till tiles (one of the three set each morning) earns zowies,
-	// which go to the well's balance, not the pockets; at the well the cupcake wish is bought with
-	// them. It was the last wish on offer, so the list is left empty and play goes on.
+	// Job 19: the day's challenge to visit a building (one of the three set each morning) earns
+	// zowies, which go to the well's balance, not the pockets; at the well the cupcake wish is bought
+	// with them. It was the last wish on offer, so the list is left empty and play goes on.
 	[Fact]
 	public void ZowiesBuyAWish()
 	{
@@ -49,29 +49,20 @@ public class WishyWellJobTests : GameTest
 		DayJobTests.GoToBed();
 		DayJobTests.ThroughSummaries();
 		DayJobTests.ReadDailyChallengeNotes();
-		var daily = QuestManager.I().dailyChallenges.Single(d => d.template.referenceUUID == "daily-tileTilled");
+		var daily = QuestManager.I().dailyChallenges.Single(d => d.template.referenceUUID == "daily-badgetownBuildingEntered");
 		DayJobTests.WalkToTown();
-		PlayerHands.WalkTo(GameObject.Find("farmPath").transform.position, 0.1f, () => GameManager.I().currentScene != SceneTag.newBadgetown_whitebox);
-		DayJobTests.ArriveIn(SceneTag.playerFarm);
-		PlayerHands.PressKey(KeyCode.Q);
-		FarmingJobTests.Select("hoe");
-		// The farm is three by three: the cursor goes to its near left corner, then along the rows.
-		void Step(float h, float v) { PlayerHands.Stick(h, v); GameHost.RunFrames(1); PlayerHands.Stick(0, 0); PlayerHands.Run(0.3f); }
-		for (int i = 0; i < 2; i++) { Step(-1, 0); Step(0, -1); }
-		for (int i = 0; i < daily.template.numberOfTimes[daily.template.difficulty.IndexOf(daily.difficulty)]; i++)
-		{
-			FarmingJobTests.Interact();
-			if (i % 3 == 2) Step(0, 1);
-			else Step(i / 3 % 2 == 0 ? 1 : -1, 0);
-		}
-		PlayerHands.PressKey(KeyCode.Q);
+		PlayerHands.WalkTo(GameObject.Find("door_cafe").transform.position);
+		PlayerHands.PressKey(KeyCode.Return);
+		DayJobTests.ArriveIn(SceneTag.cafe);
 		PlayerHands.Press(PlayerHands.WaitForPanel<UI_JunkGet_Simple>(60 * 40), "panel/get");
 		Assert.True(GameHost.RunUntil(() => UI_JunkGet_Simple.ClosedOrClosing() && GameManager.I().InNormalState(), 600), PlayerHands.Why());
 		int zowies = daily.Zowies();
 		Assert.Equal(zowies, InventoryManager.I().sparklePoints.amt);
 		Assert.Equal(0, InventoryManager.PlayerInv().HowManyOfThis(ItemLibrary.Get().zowie as CollectableItem));
 
-		DayJobTests.WalkToTown();
+		DayJobTests.StandBefore("door_badgetown");
+		PlayerHands.PressKey(KeyCode.Return);
+		DayJobTests.ArriveIn(SceneTag.newBadgetown_whitebox);
 		DayJobTests.StandBefore("wishyWell");
 		PlayerHands.PressKey(KeyCode.Return);
 		var wishes = PlayerHands.WaitForPanel<UI_SparkleSpend>();
