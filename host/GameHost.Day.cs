@@ -1,25 +1,37 @@
-// The root objects the sleep, clock, mail and travel jobs find in their scenes.
+// The root objects the mail and travel jobs find in their scenes.
 using UnityEngine;
 
 public static partial class GameHost
 {
-	// Badgetown, south of where the player walks in: a bed to sleep in, with the hooks the player
-	// lies down on, wakes up at and stands at afterwards, and the mailbox.
+	// Badgetown: the town map board by the entrance, with the town's corner markers the map places
+	// what it shows between; east of the square the balloon spot: the bell that calls the balloon
+	// down from high above onto its landing place, with the spot the player boards from.
 	static void BadgetownDay()
 	{
-		var bed = Inactive("bed", new Vector3(-5f, 0f, -12f));
-		var sleeper = AddSceneComponent<SleeperBed>(bed);
-		var hook = new SleeperBed.SleepHook();
-		hook.sleepHook = Child(bed, "sleepHook").transform;
-		hook.wakeupHook = Child(bed, "wakeupHook").transform;
-		hook.wakeupHook.localPosition = new Vector3(0.8f, 0f, 0f);
-		hook.finalPositionHook = Child(bed, "finalPositionHook").transform;
-		hook.finalPositionHook.localPosition = new Vector3(0f, 0f, -1.2f);
-		sleeper.hooks = new[] { hook };
-		Interactive(bed, sleeper);
+		var board = Inactive("townMap", new Vector3(3f, 0f, -10f));
+		Interactive(board, AddSceneComponent<TownMap_Interactor>(board));
+		new GameObject("badgetown_topLeft").transform.position = new Vector3(-20f, 0f, 20f);
+		new GameObject("badgetown_bottomRight").transform.position = new Vector3(20f, 0f, -20f);
 
-		// The player's mailbox, beside the bed: it glows (animation and sparkles) while a letter waits.
-		var box = Inactive("mailbox", new Vector3(1f, 0f, -14f));
+		var bell = Inactive("balloonCaller", new Vector3(12f, 0f, 0f));
+		var caller = AddSceneComponent<HotAirBalloonCaller>(bell);
+		caller.balloon_groundTarget = Child(bell, "groundTarget").transform;
+		caller.balloon_groundTarget.position = new Vector3(14f, 0f, 3f);
+		caller.balloonStart = Child(bell, "balloonStart").transform;
+		caller.balloonStart.position = new Vector3(14f, 40f, 3f);
+		caller.enterFromHere = Child(bell, "enterFromHere").transform;
+		caller.enterFromHere.position = new Vector3(13f, 0f, 1.5f);
+		caller.lowerTime = 4f;
+		caller.time1 = 1.5f;
+		caller.curve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+		Interactive(bell, caller);
+	}
+
+	// The farm, by the path up to the house: the player's mailbox; it glows (animation and
+	// sparkles) while a letter waits.
+	static void PlayerFarmMailbox()
+	{
+		var box = Inactive("mailbox", new Vector3(-2f, 0f, -1f));
 		var mailBox = AddSceneComponent<MailBox>(box);
 		mailBox.animationComponent = box.AddComponent<Animation>();
 		Interactive(box, mailBox);

@@ -83,8 +83,16 @@ public static partial class GameHost
 			case "newBadgetown_whitebox": BuildBadgetown(); break;
 			case "residential_north": BuildResidentialNorth(); break;
 			case "cafe": BuildCafe(); break;
+			case "furnitureShop": BuildFurnitureShop(); break;
+			case "figurineRoom": BuildFigurineRoom(); break;
+			case "badgetownTowerRoom": BuildTowerRoom(); break;
 			case "playerFarm": BuildPlayerFarm(); break;
 			case "playerHouse": BuildPlayerHouse(); break;
+			case "badgetownWilds": BuildBadgetownWilds(); break;
+			case "oobcoop": BuildOobCoop(); break;
+			case "danceBarn": BuildDanceBarn(); break;
+			case "townhall": BuildTownhall(); break;
+			case "laboratory": BuildLaboratory(); break;
 			case "mossprouts": BuildMossproutsClubhouse(); break;
 		}
 	}
@@ -129,7 +137,7 @@ public static partial class GameHost
 		mm.SetActive(true);
 	}
 
-	// The manager objects a scene carries (the audio manager with its mixer, the game manager). The
+	// The manager objects a scene carries (the audio manager with the mixer the music's group is part of, the game manager). The
 	// ones kept from an earlier scene stay and a scene's copies remove themselves on Awake, so only
 	// missing ones are made: after the game goes back to the menu (DebugGUI.RestartApp destroys them).
 	static void SceneManagers()
@@ -137,7 +145,7 @@ public static partial class GameHost
 		if (UnityEngine.Object.FindObjectOfType<AudioManager>() == null)
 		{
 			var audio = Inactive("AudioManager");
-			AddSceneComponent<AudioManager>(audio).audioMixer = new AudioMixer { name = "MainMixer" };
+			AddSceneComponent<AudioManager>(audio).audioMixer = Resources.Load<AudioMixer>("Audio/MainMixer");
 			audio.SetActive(true);
 		}
 		if (UnityEngine.Object.FindObjectOfType<GameManager>() == null)
@@ -179,11 +187,14 @@ public static partial class GameHost
 		BadgetownBattle();
 		BadgetownInventory();
 		BadgetownWildlands();
+		BadgetownItems();
+		BadgetownCreatures();
+		BadgetownTownHall();
 		BadgetownQuestBoard();
 	}
 
 	// The spots the townsfolk stand at (their schedules name these hooks), and the scene's lighting
-	// rig the NPCs count themselves into, held at its inspector state (manual control, no presets).
+	// rig the NPCs count themselves into.
 	static void BadgetownNpcs()
 	{
 		StandPointHooks(SceneTag.newBadgetown_whitebox);
@@ -201,17 +212,17 @@ public static partial class GameHost
 		}
 	}
 
-	// The scene's lighting rig the NPCs count themselves into, at its inspector state (manual control, no presets;
-	// the camera with its colour ramp, the ramp template and the skybox it tints).
+	// The scene's lighting rig with its inspector fields: the sun, the camera whose colour ramp it
+	// sets, the ramp it blends into and the scene's skybox it tints; it lights the scene from the
+	// day presets for the weather and the time.
 	static void LightingRig()
 	{
 		var lights = Inactive("LightingSystem");
 		var ls = AddSceneComponent<LightingSystem>(lights);
-		ls.manualControl = true;
 		ls.primaryLight = Child(lights, "sun").AddComponent<Light>();
 		ls.cam = Camera.main;
 		if (ls.cam.GetComponent<UnityStandardAssets.ImageEffects.ColorCorrectionRamp>() == null) ls.cam.gameObject.AddComponent<UnityStandardAssets.ImageEffects.ColorCorrectionRamp>();
-		ls.templateRamp = new Texture2D(256, 1);
+		ls.templateRamp = new Texture2D(256, 1) { name = "rampTemplate" };
 		RenderSettings.skybox = ls.skybox = new Material { name = "Skybox" };
 		lights.SetActive(true);
 	}

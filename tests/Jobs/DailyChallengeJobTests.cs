@@ -2,8 +2,8 @@ using UnityEngine;
 using Xunit;
 
 // Job 32, daily challenges: on the second day three challenges are set; the player does the easy
-// one (visit a building in town: walks into the cafe, as in the day's round), it is completed with
-// an alert and ticked off on the HUD, and its zowies are handed over.
+// one (visit a building in town: from the house back to town and into the cafe, as in the day's
+// round), it is completed with an alert and ticked off on the HUD, and its zowies are handed over.
 public class DailyChallengeJobTests : GameTest
 {
 	[Fact]
@@ -14,6 +14,7 @@ public class DailyChallengeJobTests : GameTest
 		DayJobTests.GoToBed();
 		DayJobTests.ThroughSummaries();
 		DayJobTests.ReadDailyChallengeNotes();
+		DayJobTests.WalkToTown();
 
 		var daily = QuestManager.I().dailyChallenges[0];
 		Assert.Equal("daily-badgetownBuildingEntered", daily.template.referenceUUID);
@@ -43,7 +44,7 @@ public class DailyChallengeJobTests : GameTest
 		Assert.Equal("x5", get.quantity_text.text);
 		PlayerHands.Press(get, "panel/get");
 		Assert.True(GameHost.RunUntil(() => UI_JunkGet_Simple.ClosedOrClosing() && GameManager.I().InNormalState(), 600), "the zowies were not handed over; " + PlayerHands.Why());
-		Assert.Equal(zowies + 5, InventoryManager.PlayerInv().HowManyOfThis(zowie));
+		Assert.Equal(zowies + 5, InventoryManager.I().sparklePoints.amt);
 
 		PlayerHands.AssertNoErrors();
 	}
