@@ -44,20 +44,35 @@ public class UiRulesTests : GameTest
 		Assert.Empty(missing);
 	}
 
-	// The panels of the platform layer, the credits and the information boxes open through UIManager,
-	// show their views and close without an error.
+	// In a new game every panel the code asks for opens through UIManager as the game opens it, shows
+	// (active, done opening) and closes without an error. Skipped: those drawn from what the game passes
+	// to their Init or sets up around them (opened by their jobs' tests).
+	static readonly string[] openedByTheirCallers = {
+		// a battle's
+		"UI_BattleOobletButtons", "UI_BattleOobletSelector", "UI_BattlePlanner",
+		// the words, creature or machine their Init is given
+		"UI_DialogueBubble_NPC", "UI_DialogueBubble_Player", "UI_TutorializedText", "UI_GenericOobletList", "UI_GrumboireNewOoblets",
+		"UI_Wildlands", "UI_MovesViewer", "UI_OobletGet", "UI_OobletChallengePopup2", "UI_OobletChallengePopup3", "UI_Processor",
+		"UI_NewReconstitooter", "UI_ReconstitooterHUD",
+		// their place's scene objects (the creator's ring and outfit, the clubhouse's box, the coop), the alert queue
+		"UI_ClubhouseChooser", "UI_OutfitChooser", "UI_ClubhouseQuest", "UI_OobCoopUI", "UI_QueuedAlert",
+		// its leaders' figures are made in its Start, so they run one NPC Update as nobody before UINPC takes their controller
+		"UI_ClubhouseChooser2" };
+
 	[Fact]
-	public void PlatformAndInformationPanelsOpenAndClose()
+	public void EveryPanelTheCodeAsksForOpensShowsAndCloses()
 	{
 		MainMenuTests.BootToMenu();
-		foreach (var type in new[] { typeof(UI_PlatformUserInfo), typeof(UI_PlatformUserSignOut), typeof(UI_PlatformEngagementScreen),
-			typeof(UI_PlatformNoControllers), typeof(UI_PlatformSaveError), typeof(UI_Credits), typeof(UI_ExperimentalInfo), typeof(UI_Tooltip_New), typeof(UI_InformationText) })
+		PlayerHands.StartNewGame("Tess");
+		foreach (var name in InSource(@"GetPanel(?:MultiInstance)?<(UI_\w+)>").Select(m => m.Groups[1].Value).Distinct().Except(openedByTheirCallers))
 		{
+			var type = typeof(UIManager).Assembly.GetType(name);
 			var panel = (UI_Panel)typeof(UIManager).GetMethod("GetPanel").MakeGenericMethod(type).Invoke(UIManager.I(), new object[] { null, 0 });
-			PlayerHands.Run(0.5f);
-			Assert.True(panel.gameObject.activeInHierarchy && !panel.opening && panel.GetCanvasGroup() != null, type.Name + " did not open");
+			Assert.True(GameHost.RunUntil(() => !panel.opening, 300) && panel.gameObject.activeInHierarchy, name + " did not open");
+			PlayerHands.Run(0.2f);
 			panel.BeginClose();
-			Assert.True(GameHost.RunUntil(() => panel == null, 120), type.Name + " did not close");
+			Assert.True(GameHost.RunUntil(() => panel == null, 120), name + " did not close");
+			Assert.True(Engine.ExceptionCount + Engine.ErrorCount == 0, name + ": " + PlayerHands.Why());
 		}
 		PlayerHands.AssertNoErrors();
 	}
