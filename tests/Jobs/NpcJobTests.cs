@@ -128,6 +128,8 @@ public class NpcJobTests : GameTest
 		Assert.Equal(NPCName.meed, quest.npc);
 		Assert.Equal("Bring Meed a Sunbell", quest.QuestDescription());
 		Assert.True(GameHost.RunUntil(() => quest.fulfil, 600), "the task was not fulfilled");
+		var row = UI_GameHUD.instance.hudQuests.lbh.uiList.items[0];
+		Assert.True(row.activeInHierarchy && row.GetComponentInChildren<TMP_Text>().text.Contains("Sunbell"), "the HUD's quest row does not show");
 
 		bubble = TalkTo(meed);
 		ConfirmLine(bubble, "A Sunbell! Thank you so much. Here's something for your trouble.");
