@@ -24,6 +24,10 @@ public class QuestBoardJobTests : GameTest
 		Confirm("Accept?");
 		Assert.True(order.accepted);
 		Assert.Contains(order.generatedQuest, QuestManager.I().quests);
+		PlayerHands.PressListItem(board, "panel/orders", 0);
+		Refused("You don't even have the items for this order...");
+		PlayerHands.PressListItem(board, "panel/orders", 1);
+		Refused("You've already accepted 1 of these!");
 
 		InventoryManager.PlayerInv().Add(order.wanted_itm[0], order.wanted_amt[0]);
 		int money = InventoryManager.I().money, had = InventoryManager.PlayerInv().HowManyOfThis(order.wanted_itm[0]);
@@ -61,6 +65,15 @@ public class QuestBoardJobTests : GameTest
 		var quest = WorldManager.I().GetClubhouseQuest(Clubhouse.mossprouts);
 		Assert.Equal("quest-mossprouts-todoozie1", quest.questData.referenceUUID);
 		PlayerHands.AssertNoErrors();
+	}
+
+	// The board's answer to an order it can't take now, read and dismissed.
+	static void Refused(string why)
+	{
+		var info = PlayerHands.WaitForPanel<UI_InfoDialog>();
+		Assert.Equal(why, info.scrollingText.GetComponent<TMPro.TMP_Text>().text);
+		PlayerHands.Press(info, "panel/box/ok");
+		PlayerHands.Run(0.5f);
 	}
 
 	static void Confirm(string question)
