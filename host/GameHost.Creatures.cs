@@ -41,6 +41,7 @@ public static partial class GameHost
 	static void BuildDanceBarn()
 	{
 		GameCameraRig();
+		LightingRig(SceneTag.danceBarn);
 		SceneRoot("CameraSettings/House", new Vector3(0f, 0f, -4f));
 		Object.FindObjectOfType<SceneEntrance>().connectedScene = SceneTag.newBadgetown_whitebox;
 		SceneDoor("door_badgetown", new Vector3(0f, 0f, -5.5f), SceneTag.newBadgetown_whitebox, new Vector3(0f, 0f, -1f));
@@ -61,6 +62,7 @@ public static partial class GameHost
 	static void BuildOobCoop()
 	{
 		GameCameraRig();
+		LightingRig(SceneTag.oobcoop);
 		SceneRoot("CameraSettings/House", new Vector3(0f, 0f, -2f));
 		var root = Inactive("OobCoopInteriorSystem");
 		var coop = AddSceneComponent<OobCoopInteriorSystem>(root);

@@ -49,6 +49,7 @@ public static partial class GameHost
 	static void BuildResidentialNorth()
 	{
 		GameCameraRig();
+		LightingRig(SceneTag.residential_north);
 		SceneRoot("CameraSettings/Badgetown", new Vector3(0f, 0f, -6f));
 		Object.FindObjectOfType<SceneEntrance>().connectedScene = SceneTag.newBadgetown_whitebox;
 		AreaTrail("street_badgetown", new Vector3(0f, 0f, -12f), SceneTag.newBadgetown_whitebox);

@@ -9,6 +9,7 @@ public static partial class GameHost
 	static void BuildFigurineRoom()
 	{
 		GameCameraRig();
+		LightingRig(SceneTag.figurineRoom);
 		SceneRoot("CameraSettings/House", new Vector3(0f, 0f, -4f));
 		Object.FindObjectOfType<SceneEntrance>().connectedScene = SceneTag.newBadgetown_whitebox;
 		SceneDoor("door_badgetown", new Vector3(0f, 0f, -5.5f), SceneTag.newBadgetown_whitebox, new Vector3(0f, 0f, -1f));
@@ -32,6 +33,7 @@ public static partial class GameHost
 	static void BuildTowerRoom()
 	{
 		GameCameraRig();
+		LightingRig(SceneTag.badgetownTowerRoom);
 		SceneRoot("CameraSettings/Badgetown", new Vector3(0f, 0f, -4f));
 		Object.FindObjectOfType<SceneEntrance>().connectedScene = SceneTag.newBadgetown_whitebox;
 		SceneDoor("door_badgetown", new Vector3(0f, 0f, -5.5f), SceneTag.newBadgetown_whitebox, new Vector3(0f, 0f, -1f));

@@ -30,6 +30,7 @@ public static partial class GameHost
 	static void BuildPlayerFarm()
 	{
 		GameCameraRig();
+		LightingRig(SceneTag.playerFarm);
 		SceneRoot("CameraSettings/Farm", new Vector3(0f, 0f, -6f));
 		PlayerFarmTilesAndHose();
 		PlayerFarmHouseDoor();

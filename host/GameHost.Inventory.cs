@@ -35,6 +35,7 @@ public static partial class GameHost
 	static void BuildPlayerHouse()
 	{
 		GameCameraRig();
+		LightingRig(SceneTag.playerHouse);
 		SceneRoot("CameraSettings/House", new Vector3(0f, 0f, -2f));
 		SceneDoor("door_playerFarm", new Vector3(0f, 0f, -3f), SceneTag.playerFarm, new Vector3(0f, 0f, -1f));
 		new GameObject("buildingHook");

@@ -17,6 +17,7 @@ public static partial class GameHost
 	static void BuildMossproutsClubhouse()
 	{
 		GameCameraRig();
+		LightingRig(SceneTag.mossprouts);
 		SceneRoot("CameraSettings/Badgetown", new Vector3(0f, 0f, -4f));
 		Object.FindObjectOfType<SceneEntrance>().connectedScene = SceneTag.newBadgetown_whitebox;
 		SceneDoor("door_badgetown", new Vector3(0f, 0f, -5.5f), SceneTag.newBadgetown_whitebox, new Vector3(0f, 0f, -1f));

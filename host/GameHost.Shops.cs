@@ -68,7 +68,7 @@ public static partial class GameHost
 		// The spots named by the cafe's stand points (Dubble's schedule stands her at one) and
 		// the lighting rig the NPCs count themselves into.
 		StandPointHooks(SceneTag.cafe);
-		LightingRig();
+		LightingRig(SceneTag.cafe);
 	}
 
 	// The furniture shop: camera rig, scene data with the entrance from Badgetown, the door back out
@@ -76,6 +76,7 @@ public static partial class GameHost
 	static void BuildFurnitureShop()
 	{
 		GameCameraRig();
+		LightingRig(SceneTag.furnitureShop);
 		SceneRoot("CameraSettings/Badgetown", new Vector3(0f, 0f, -4f));
 		Object.FindObjectOfType<SceneEntrance>().connectedScene = SceneTag.newBadgetown_whitebox;
 		SceneDoor("door_badgetown", new Vector3(0f, 0f, -5.5f), SceneTag.newBadgetown_whitebox, new Vector3(0f, 0f, -1f));

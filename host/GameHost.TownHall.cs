@@ -16,6 +16,7 @@ public static partial class GameHost
 	static void BuildTownhall()
 	{
 		GameCameraRig("CameraSettings/House");
+		LightingRig(SceneTag.townhall);
 		SceneRoot("CameraSettings/House", new Vector3(0f, 0f, -3f));
 		Object.FindObjectOfType<SceneEntrance>().connectedScene = SceneTag.newBadgetown_whitebox;
 		SceneDoor("door_badgetown", new Vector3(0f, 0f, -5.5f), SceneTag.newBadgetown_whitebox, new Vector3(0f, 0f, -1f));
@@ -30,6 +31,7 @@ public static partial class GameHost
 	static void BuildLaboratory()
 	{
 		GameCameraRig();
+		LightingRig(SceneTag.laboratory);
 		SceneRoot("CameraSettings/House", new Vector3(0f, 0f, -3f));
 		Object.FindObjectOfType<SceneEntrance>().connectedScene = SceneTag.newBadgetown_whitebox;
 		SceneDoor("door_badgetown", new Vector3(0f, 0f, -5.5f), SceneTag.newBadgetown_whitebox, new Vector3(0f, 0f, -1f));

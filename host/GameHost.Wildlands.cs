@@ -44,6 +44,7 @@ public static partial class GameHost
 	static void BuildBadgetownWilds()
 	{
 		GameCameraRig();
+		LightingRig(SceneTag.badgetownWilds);
 		var data = Inactive("SceneData");
 		AddSceneComponent<SceneData>(data).cameraSetting = Resources.Load<CameraSetting>("CameraSettings/Badgetown");
 		data.SetActive(true);

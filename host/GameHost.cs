@@ -198,7 +198,7 @@ public static partial class GameHost
 	static void BadgetownNpcs()
 	{
 		StandPointHooks(SceneTag.newBadgetown_whitebox);
-		if (UnityEngine.Object.FindObjectOfType<LightingSystem>() == null) LightingRig();
+		if (UnityEngine.Object.FindObjectOfType<LightingSystem>() == null) LightingRig(SceneTag.newBadgetown_whitebox);
 	}
 
 	// The spots a scene's stand points name (the NPCs' schedules stand them at these hooks).
@@ -213,12 +213,13 @@ public static partial class GameHost
 	}
 
 	// The scene's lighting rig with its inspector fields: the sun, the camera whose colour ramp it
-	// sets, the ramp it blends into and the scene's skybox it tints; it lights the scene from the
-	// day presets for the weather and the time.
-	static void LightingRig()
+	// sets, the ramp it blends into, the scene's skybox it tints and its tag (interior for the scenes
+	// whose SceneInfo marks them so); it lights the scene from the day presets for the weather and the time.
+	static void LightingRig(SceneTag scene)
 	{
 		var lights = Inactive("LightingSystem");
 		var ls = AddSceneComponent<LightingSystem>(lights);
+		ls.tag = SceneInfo.Get(scene).isInteriorScene ? LightingSceneTag.interior : LightingSceneTag.defaultOutdoors;
 		ls.primaryLight = Child(lights, "sun").AddComponent<Light>();
 		ls.cam = Camera.main;
 		if (ls.cam.GetComponent<UnityStandardAssets.ImageEffects.ColorCorrectionRamp>() == null) ls.cam.gameObject.AddComponent<UnityStandardAssets.ImageEffects.ColorCorrectionRamp>();

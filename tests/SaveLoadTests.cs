@@ -67,6 +67,23 @@ public class SaveLoadTests : GameTest
 		PlayerHands.AssertNoErrors();
 	}
 
+	// A game saved in the house loads, after a restart, into the house lit by its rig; the journal opens and closes there.
+	[Fact]
+	public void SavedInTheHouseLoadsThereAndOpensTheJournal()
+	{
+		GameHost.Boot();
+		PlayerHands.StartNewGame("Tess");
+		StorageJobTests.WalkHome();
+		QuitToMainMenu();
+		GameHost.Boot();
+		PlayerHands.PressListItem(OpenLoadGame(PlayerHands.WaitForPanel<UI_NewMainMenu>(1800)), "panel/saves", 0);
+		DayJobTests.ArriveIn(SceneTag.playerHouse);
+		PlayerHands.OpenJournal();
+		PlayerHands.PressKey(KeyCode.Tab);
+		Assert.True(GameHost.RunUntil(() => UIManager.I().GetOpenPanel<UI_Inventory>() == null, 300), PlayerHands.Why());
+		PlayerHands.AssertNoErrors();
+	}
+
 	[Fact]
 	public void MissingSaveFileShowsError()
 	{
