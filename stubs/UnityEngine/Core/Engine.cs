@@ -322,7 +322,7 @@ namespace UnityEngine
                         break;
                     }
                 case Transform _:
-                    Console.Error.WriteLine("Destroying the transform component is not permitted. Destroy the GameObject instead.");
+                    Debug.LogError("Destroying the transform component is not permitted. Destroy the GameObject instead.");
                     break;
                 case Component comp:
                     {
@@ -353,10 +353,10 @@ namespace UnityEngine
         // ---------- coroutines ----------
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
         {
-            if (routine == null) { Console.Error.WriteLine("StartCoroutine: routine is null"); return null; }
+            if (routine == null) { Debug.LogError("StartCoroutine: routine is null"); return null; }
             if (owner.destroyed || owner.go == null || !owner.go.activeInHierarchy)
             {
-                Console.Error.WriteLine("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
+                Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
                 return null;
             }
             var co = new Coroutine { Owner = owner, Routine = routine, MethodName = methodName };
