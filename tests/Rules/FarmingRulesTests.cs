@@ -148,13 +148,8 @@ public class FarmingRulesTests : GameTest
 	[Fact]
 	public void FertilizerAddsDaysOfGrowthRaisesWetnessAndGivesAntifreeze()
 	{
-		var playerGo = new GameObject("Player");
-		var rig = new GameObject("Rig");
-		rig.transform.SetParent(playerGo.transform);
-		rig.AddComponent<PlayerAnimator>();
-		rig.AddComponent<ToolJoint>();
-		Player.instance = playerGo.AddComponent<Player>();
-		Player.instance.animator = playerGo.AddComponent<Animator>();
+		GameHost.Boot();
+		PlayerHands.StartNewGame("Tess");
 		var target = new GameObject("Tile").AddComponent<Interactable>();
 
 		var farm = Planted(wetness: 100);
@@ -176,6 +171,8 @@ public class FarmingRulesTests : GameTest
 		farm.cropFrozen = true;
 		Apply(1, ItemTag.antiFreeze);
 		Assert.Equal((true, false, 2880), (farm.antiFreeze, farm.cropFrozen, farm.cropGrowthProgress));
+		PlayerHands.Run(2f);
+		PlayerHands.AssertNoErrors();
 	}
 
 	[Fact]
