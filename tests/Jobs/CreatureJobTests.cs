@@ -176,4 +176,29 @@ public class CreatureJobTests : GameTest
 		Assert.True(GameHost.RunUntil(() => TownProjectState.Get(TownProjects.TownProjectTag.scanner).HasBegun(), 600), "the scanner's project did not begin; " + PlayerHands.Why());
 		PlayerHands.AssertNoErrors();
 	}
+
+	// Job 23 (accessories): with a hat in the pockets (from the save), the journal's accessories
+	// view of the starter lists it; choosing it puts it on the starter and takes it from the pockets.
+	[Fact]
+	public void StarterWearsAHatFromThePockets()
+	{
+		PlayFromSave(data, save =>
+		{
+			int pockets = (int)save["listOfInventoryManager"][1]["playerInventory"];
+			var cells = save["listOfInventoryCell"].AsArray();
+			var empty = save["listOfInventoryContainer"][pockets]["itms"].AsArray().Select(i => cells[(int)i]).First(c => (string)c["template"] == "null");
+			empty["template"] = "item-sproutHat";
+			empty["amt"] = 1;
+		});
+		var hat = FullItemLibrary.Get().GetItem("sproutHat") as OobletAccessory;
+		var starter = OobletManager.I().playerOoblets[0].stats;
+		var page = OobletPartyJobTests.ChooseFirstFollower();
+		PlayerHands.Press(page, "panel/info/menu/accessories");
+		PlayerHands.Run(0.5f);
+		PlayerHands.PressListItem(page, "panel/info/accInv/list", 0);
+		PlayerHands.Run(0.3f);
+		Assert.Contains(hat, starter.accessories);
+		Assert.Equal(0, InventoryManager.PlayerInv().NumberOfThisItem(hat));
+		PlayerHands.AssertNoErrors();
+	}
 }
