@@ -22,6 +22,22 @@ public class CreatureRulesTests : GameTest
 		}
 	}
 
+	// Every species the random pick can land on has its own starter template, and its move set
+	// unlocks one more move a level.
+	[Fact]
+	public void EverySpeciesHasItsStarterAndAMoveSetThatGrowsWithLevels()
+	{
+		var lib = OobletLibrary.Get();
+		for (var sp = OobletSpecies.shrumbo; sp <= Enum.GetValues(typeof(OobletSpecies)).Cast<OobletSpecies>().Max(); sp++)
+		{
+			var stats = lib.GetRandomStarterMobletStats(sp);
+			Assert.Equal(sp, stats.oobletType.species);
+			Assert.Equal(stats.oobletType.idealMoveSet.name, stats.moveSet.name.Replace("(Clone)", ""));
+			for (int level = 1; level <= 3; level++)
+				Assert.Equal(level, stats.oobletType.ClonedMovesetForLevel(level).AvailableMovesOnly().Count);
+		}
+	}
+
 	[Fact]
 	public void TournamentDrawsThreeDifferentBarnDancersAndPlaysThemInOrder()
 	{
