@@ -188,6 +188,7 @@ public static partial class GameHost
 		BadgetownCreatures();
 		BadgetownTownHall();
 		BadgetownQuestBoard();
+		BadgetownIntro();
 	}
 
 	// The spots the townsfolk stand at (their schedules name these hooks), and the scene's lighting

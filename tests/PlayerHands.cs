@@ -113,8 +113,18 @@ public static class PlayerHands
 	// From the main menu: new game, name, look, outfit, begin; returns once the first game scene runs.
 	public static void StartNewGame(string playerName)
 	{
+		CreatePlayer(playerName, m => Press(m, "panel/newGame"));
+		bool inGame = GameHost.RunUntil(() => GameManager.instance != null && GameManager.I().currentScene == SceneTag.newBadgetown_whitebox
+			&& GameManager.I().InNormalState() && Player.instance != null, 1800);
+		Assert.True(inGame, "the first game scene did not start; " + Why());
+		Run(0.5f);
+	}
+
+	// The main menu's launch of a new game (its button, or a scenario's handler), then the player's creation.
+	public static void CreatePlayer(string playerName, Action<UI_NewMainMenu> launch)
+	{
 		var menu = WaitForPanel<UI_NewMainMenu>();
-		Press(menu, "panel/newGame");
+		launch(menu);
 
 		// With keyboard and mouse the name is typed into the keyboard panel's input field.
 		var keyboard = WaitForPanel<UI_NewOnScreenKeyboard>();
@@ -137,11 +147,6 @@ public static class PlayerHands
 
 		var preview = WaitForPanel<UI_PreviewCharacter>();
 		Press(preview, "panel/begin");
-
-		bool inGame = GameHost.RunUntil(() => GameManager.instance != null && GameManager.I().currentScene == SceneTag.newBadgetown_whitebox
-			&& GameManager.I().InNormalState() && Player.instance != null, 1800);
-		Assert.True(inGame, "the first game scene did not start; " + Why());
-		Run(0.5f);
 	}
 
 	// The button of a list's index-th row (rows are the clones the list made of its template).
