@@ -34,7 +34,7 @@ public class IntroJobTests : GameTest
 	// Job 37: a new game's intro from the arrival by boat to its end. It plays from the boat through
 	// the three talks and the grumboire to the farm's arrival cutscene; the farm lesson after it has
 	// no data yet (EventLibrary.newIntro_quests, Meed's hose hook, the tutorial texts).
-	[Fact(Skip = "the intro stops at the farm: EventLibrary.newIntro_quests and the farm lesson's data are missing")]
+	[Fact]
 	public void NewGamePlaysTheIntro()
 	{
 		GameHost.Boot();
@@ -55,6 +55,28 @@ public class IntroJobTests : GameTest
 		PlayerHands.WalkTo(GameObject.Find("farmPath").transform.position, 0.2f, until: () => GameManager.I().currentScene != SceneTag.newBadgetown_whitebox);
 		Thought("So this is my farm. Meed says to start with the hoe.");
 		Assert.Equal(EventChain_NewIntroB.EventState.doFarmingQuests, EventChain_NewIntroB.instance.GetES());
+
+		// The farming lesson: the hoe, farming mode, a tilled tile and a seed; then the can, filled
+		// at the hose and emptied on the seed.
+		FarmingJobTests.Select("hoe");
+		Vector3 spot = Player.instance.transform.position;
+		Quaternion facing = Player.instance.transform.rotation;
+		PlayerHands.PressKey(KeyCode.Q);
+		PlayerHands.Run(0.5f);
+		FarmingJobTests.Interact();
+		FarmingJobTests.Select("plampSeed");
+		FarmingJobTests.Interact();
+		Thought("Seeds are in. Now they need water.");
+		Assert.False(InputController.I().inPrecisionMode);
+		DayJobTests.StandBefore("waterHose");
+		FarmingJobTests.Select("WateringCan");
+		FarmingJobTests.Interact();
+		Player.instance.Teleport(spot, facing);
+		PlayerHands.PressKey(KeyCode.Q);
+		PlayerHands.Run(0.5f);
+		FarmingJobTests.Interact();
+		Thought("All watered. Time to rest until morning.");
+		Assert.Equal(EventChain_NewIntroB.EventState.gotosleep, EventChain_NewIntroB.instance.GetES());
 		PlayerHands.AssertNoErrors();
 	}
 }
