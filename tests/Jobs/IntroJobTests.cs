@@ -1,4 +1,3 @@
-using System.Linq;
 using TMPro;
 using UnityEngine;
 using Xunit;
@@ -31,11 +30,11 @@ public class IntroJobTests : GameTest
 		Assert.True(GameHost.RunUntil(() => GameManager.I().InNormalState(), 300), "the talk did not end; " + PlayerHands.Why());
 	}
 
-	// Job 37: a new game's intro from the arrival by boat to its end. It plays from the boat through
-	// the three talks and the grumboire to the farm's arrival cutscene; the farm lesson after it has
-	// no data yet (EventLibrary.newIntro_quests, Meed's hose hook, the tutorial texts).
+	// Job 37: a new game (the quick intro scenario) plays the intro from the arrival by boat: the three
+	// talks, the grumboire, the farm lesson and the night, the morning's watering, and in town the
+	// walk to Tinstle's desk, up to the club choice (its panel, UI_ClubhouseChooser, is not made yet).
 	[Fact]
-	public void NewGamePlaysTheIntro()
+	public void NewGamePlaysTheIntroToTheClubChoice()
 	{
 		GameHost.Boot();
 		PlayerHands.CreatePlayer("Tess", m => m.QuickIntro());
@@ -51,7 +50,7 @@ public class IntroJobTests : GameTest
 		Assert.True(SystemToggle.Get().grumboire);
 		Assert.Equal(EventChain_NewIntroA.EventState.goToFarm, EventChain_NewIntroA.instance.GetES());
 
-		// Tinstle walks the player to the farm, where Meed waits and the farming lesson begins.
+		// Tinstle follows the player to the farm, where the farming lesson begins.
 		PlayerHands.WalkTo(GameObject.Find("farmPath").transform.position, 0.2f, until: () => GameManager.I().currentScene != SceneTag.newBadgetown_whitebox);
 		Thought("So this is my farm. Meed says to start with the hoe.");
 		Assert.Equal(EventChain_NewIntroB.EventState.doFarmingQuests, EventChain_NewIntroB.instance.GetES());
@@ -71,12 +70,42 @@ public class IntroJobTests : GameTest
 		DayJobTests.StandBefore("waterHose");
 		FarmingJobTests.Select("WateringCan");
 		FarmingJobTests.Interact();
-		Player.instance.Teleport(spot, facing);
+		Player.instance.transform.position = spot;
+		Player.instance.transform.rotation = facing;
 		PlayerHands.PressKey(KeyCode.Q);
 		PlayerHands.Run(0.5f);
 		FarmingJobTests.Interact();
 		Thought("All watered. Time to rest until morning.");
 		Assert.Equal(EventChain_NewIntroB.EventState.gotosleep, EventChain_NewIntroB.instance.GetES());
+
+		// A night's sleep ends the farm lesson; the next morning the crops want water again.
+		Player.instance.transform.position = new Vector3(-5f, 0f, -1f);
+		PlayerHands.WalkTo(new Vector3(-5f, 0f, 3f), 0f, () => GameManager.I().currentScene == SceneTag.playerHouse);
+		DayJobTests.StepUpToFurniture("camperBed");
+		PlayerHands.PressKey(KeyCode.Return);
+		Assert.True(GameHost.RunUntil(() => EventChain_NewIntroC.instance != null && GameManager.I().InNormalState(), 60 * 60), "no morning; " + PlayerHands.Why());
+		Assert.Equal(2, GameManager.I().day);
+		DayJobTests.StandBefore("door_playerFarm");
+		PlayerHands.PressKey(KeyCode.Return);
+		Thought("Morning! The crops look thirsty again.");
+		// The plamp grew overnight: it is picked, and the soil watered again.
+		Player.instance.transform.position = spot;
+		Player.instance.transform.rotation = facing;
+		if (!InputController.I().inPrecisionMode) PlayerHands.PressKey(KeyCode.Q);
+		PlayerHands.Run(0.5f);
+		FarmingJobTests.Interact();
+		Assert.Equal(2, FarmingJobTests.Count("plamp"));
+		FarmingJobTests.Interact();
+		PlayerHands.PressKey(KeyCode.Q);
+		Assert.True(GameHost.RunUntil(() => EventChain_NewIntroC.instance.GetES() == EventChain_NewIntroC.EventState.findTinstle, 300), "the crops are not watered; " + PlayerHands.Why());
+
+		// In town Tinstle waits at her desk; the rocks and weeds are back.
+		PlayerHands.WalkTo(GameObject.Find("townPath").transform.position, 0f, () => GameManager.I().currentScene != SceneTag.playerFarm);
+		Thought("Tinstle is waiting at the desk in the square.");
+		Assert.True(SystemToggle.Get().weedsRocksAndJunk);
+		PlayerHands.WalkTo(new Vector3(2f, 0f, 11f), 0.5f, () => !GameManager.I().InNormalState());
+		Thought("Time to pick a club to join.");
+		Assert.Equal(EventChain_NewIntroC.EventState.doJoin, EventChain_NewIntroC.instance.GetES());
 		PlayerHands.AssertNoErrors();
 	}
 }
