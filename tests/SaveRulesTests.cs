@@ -42,6 +42,7 @@ public class SaveRulesTests : GameTest
 		Assert.False(OobletsTOC.ReachedGameCap());
 		toc.saveGames.Add(Slot("last"));
 		Assert.True(OobletsTOC.ReachedGameCap());
+		PlayerHands.AssertNoErrors();
 	}
 
 	[Fact]
@@ -145,6 +146,7 @@ public class SaveRulesTests : GameTest
 		Assert.False(NewSaveManager.SafeToSave());
 		GameHost.RunFrames(2);
 		Assert.True(NewSaveManager.SafeToSave());
+		PlayerHands.AssertNoErrors();
 	}
 
 	[Fact]
@@ -189,7 +191,7 @@ public class SaveRulesTests : GameTest
 		{
 			string dir = Path.Combine(data, "SaveData", game);
 			Directory.CreateDirectory(dir);
-			File.WriteAllText(Path.Combine(dir, index + ".sav"), "{\"listOfMetaManager\":[{},{\"saveIndex\":" + index + "}],\"listOfGameManager\":[{},{\"day\":" + day + "}]}");
+			File.WriteAllText(Path.Combine(dir, index + ".sav"), "{\"listOfMetaManager\":[{},{\"saveIndex\":" + index + "}],\"listOfGameManager\":[{},{\"day\":" + day + "}],\"listOfInventoryManager\":[{},{\"playerName\":\"Tess\"}]}");
 		}
 		Write("a", 0, 1); Write("a", 1, 2); Write("b", 2, 5);
 
@@ -205,5 +207,6 @@ public class SaveRulesTests : GameTest
 		var a = repairer.saveFiles[0];
 		a.GetNewest();
 		Assert.Equal((1, 2), (a.GenerateTocEntry().latestSave, a.GenerateTocEntry().gameDay));
+		PlayerHands.AssertNoErrors();
 	}
 }

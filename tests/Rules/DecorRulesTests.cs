@@ -26,6 +26,7 @@ public class DecorRulesTests : GameTest
 		Assert.Equal(1000 - listing.TotalCost(), InventoryManager.I().money);
 		Assert.Equal(had + 10, InventoryManager.PlayerInv().HowManyOfThis(seed));
 		Assert.Empty(WorldItemManager.I().itemsOnOobay);
+		PlayerHands.AssertNoErrors();
 	}
 
 	// In the edit mode a chest with something in it can be neither lifted nor taken away; once
