@@ -98,7 +98,7 @@ public class NpcJobTests : GameTest
 		return PlayerHands.WaitForPanel<UI_DialogueBubble_NPC>();
 	}
 
-	static void ConfirmLine(UI_NewDialogueBubble bubble, string text)
+	internal static void ConfirmLine(UI_NewDialogueBubble bubble, string text)
 	{
 		Assert.True(GameHost.RunUntil(() => UI_DialogueBubble_NPC.instance != null && BubbleText(UI_DialogueBubble_NPC.instance) == text, 300), "no line \"" + text + "\"; " + PlayerHands.Why());
 		bubble = UI_DialogueBubble_NPC.instance;

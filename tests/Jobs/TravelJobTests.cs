@@ -45,7 +45,8 @@ public class TravelJobTests : GameTest
 		PlayerHands.AssertNoErrors();
 	}
 
-	// The balloon's bell (second interact button): the list of places the balloon flies to; before
+	// The balloon's bell: its main button calls Gimble, who waits by the balloon spot while the
+	// balloon is broken and says so; the second button lists the places the balloon flies to; before
 	// the town's Oobnet tower is built none can be chosen (Port Forward is coming soon), and choosing
 	// one says why.
 	[Fact]
@@ -53,6 +54,11 @@ public class TravelJobTests : GameTest
 	{
 		GameHost.Boot();
 		PlayerHands.StartNewGame("Tess");
+
+		DayJobTests.StandBefore("balloonCaller");
+		PlayerHands.PressKey(KeyCode.Return);
+		NpcJobTests.ConfirmLine(PlayerHands.WaitForPanel<UI_DialogueBubble_NPC>(), "My balloon's torn to ribbons, Tess. Once it's patched up I'll fly you anywhere!");
+		Assert.True(GameHost.RunUntil(() => GameManager.I().InNormalState() && UI_DialogueBubble_NPC.instance == null, 300), "the talk did not end; " + PlayerHands.Why());
 
 		DayJobTests.StandBefore("balloonCaller");
 		PlayerHands.PressKey(KeyCode.E);
