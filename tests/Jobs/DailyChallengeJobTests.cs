@@ -6,6 +6,26 @@ using Xunit;
 // round), it is completed with an alert and ticked off on the HUD, and its zowies are handed over.
 public class DailyChallengeJobTests : GameTest
 {
+	// From town the player walks into as many of its buildings as the challenge asks for (the cafe,
+	// the furniture shop, the figurine room), back out of each but the last.
+	internal static void VisitBuildings(int n)
+	{
+		string[] doors = { "door_cafe", "door_furnitureShop", "door_figurineRoom" };
+		SceneTag[] scenes = { SceneTag.cafe, SceneTag.furnitureShop, SceneTag.figurineRoom };
+		for (int i = 0; i < n; i++)
+		{
+			if (i > 0)
+			{
+				DayJobTests.StandBefore("door_badgetown");
+				PlayerHands.PressKey(KeyCode.Return);
+				DayJobTests.ArriveIn(SceneTag.newBadgetown_whitebox);
+			}
+			PlayerHands.WalkTo(GameObject.Find(doors[i]).transform.position, 1.5f, () => GameManager.I().currentScene != SceneTag.newBadgetown_whitebox);
+			PlayerHands.PressKey(KeyCode.Return);
+			DayJobTests.ArriveIn(scenes[i]);
+		}
+	}
+
 	[Fact]
 	public void VisitABuildingForTheDailyChallenge()
 	{
@@ -16,16 +36,12 @@ public class DailyChallengeJobTests : GameTest
 		DayJobTests.ReadDailyChallengeNotes();
 		DayJobTests.WalkToTown();
 
-		var daily = QuestManager.I().dailyChallenges[0];
-		Assert.Equal("daily-badgetownBuildingEntered", daily.template.referenceUUID);
-		Assert.Equal(1, daily.difficulty);
+		var daily = System.Array.Find(QuestManager.I().dailyChallenges, d => d.template.referenceUUID == "daily-badgetownBuildingEntered");
 		Assert.False(daily.totallyComplete);
 
 		var zowie = ItemLibrary.Get().zowie as CollectableItem;
 		int zowies = InventoryManager.PlayerInv().HowManyOfThis(zowie);
-		PlayerHands.WalkTo(GameObject.Find("door_cafe").transform.position);
-		PlayerHands.PressKey(KeyCode.Return);
-		DayJobTests.ArriveIn(SceneTag.cafe);
+		VisitBuildings(daily.template.numberOfTimes[daily.template.difficulty.IndexOf(daily.difficulty)]);
 
 		// The visit is counted; at the next tick of the clock the challenge is done: "Task Completed!"
 		// pops up and the HUD's row shows the zowies as earned.
@@ -33,7 +49,7 @@ public class DailyChallengeJobTests : GameTest
 		Assert.DoesNotContain(daily.quest, QuestManager.I().quests);
 		var alert = UIManager.I().GetOpenPanel<UI_BetterLittleAlert>();
 		Assert.Contains(alert.GetComponentsInChildren<TMPro.TMP_Text>(), t => t.text == "Task Completed!");
-		Transform row = UI_GameHUD.instance.dailies.lbh.uiList.items[0].transform;
+		Transform row = UI_GameHUD.instance.dailies.lbh.uiList.items[daily.difficulty - 1].transform;
 		Assert.Equal("Visit buildings in town", row.GetComponentInChildren<ContainedText>(true).textComponent.text);
 		Assert.True(row.Find("bg/zowiesBgComplete").gameObject.activeSelf);
 		Assert.False(row.Find("bg/zowiesBg").gameObject.activeSelf);
@@ -41,10 +57,10 @@ public class DailyChallengeJobTests : GameTest
 		// Then the zowies are handed over.
 		var get = PlayerHands.WaitForPanel<UI_JunkGet_Simple>();
 		Assert.Equal(zowie.DisplayName(), get.itemName_text.textComponent.text);
-		Assert.Equal("x5", get.quantity_text.text);
+		Assert.Equal("x" + daily.Zowies(), get.quantity_text.text);
 		PlayerHands.Press(get, "panel/get");
 		Assert.True(GameHost.RunUntil(() => UI_JunkGet_Simple.ClosedOrClosing() && GameManager.I().InNormalState(), 600), "the zowies were not handed over; " + PlayerHands.Why());
-		Assert.Equal(zowies + 5, InventoryManager.I().sparklePoints.amt);
+		Assert.Equal(zowies + daily.Zowies(), InventoryManager.I().sparklePoints.amt);
 
 		PlayerHands.AssertNoErrors();
 	}

@@ -51,9 +51,7 @@ public class WishyWellJobTests : GameTest
 		DayJobTests.ReadDailyChallengeNotes();
 		var daily = QuestManager.I().dailyChallenges.Single(d => d.template.referenceUUID == "daily-badgetownBuildingEntered");
 		DayJobTests.WalkToTown();
-		PlayerHands.WalkTo(GameObject.Find("door_cafe").transform.position);
-		PlayerHands.PressKey(KeyCode.Return);
-		DayJobTests.ArriveIn(SceneTag.cafe);
+		DailyChallengeJobTests.VisitBuildings(daily.template.numberOfTimes[daily.template.difficulty.IndexOf(daily.difficulty)]);
 		PlayerHands.Press(PlayerHands.WaitForPanel<UI_JunkGet_Simple>(60 * 40), "panel/get");
 		Assert.True(GameHost.RunUntil(() => UI_JunkGet_Simple.ClosedOrClosing() && GameManager.I().InNormalState(), 600), PlayerHands.Why());
 		int zowies = daily.Zowies();
