@@ -1,4 +1,8 @@
+using System;
 using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+using TownProjects;
 using UnityEngine;
 using Xunit;
 
@@ -32,6 +36,32 @@ public class SaveLoadTests : GameTest
 	{
 		PlayerHands.Press(menu, "panel/loadGame");
 		return PlayerHands.WaitForPanel<UI_MultisaveLoadGame>();
+	}
+
+	// A new game played to a save (the pause menu's "main menu" saves it) and loaded from the main
+	// menu, its save files edited first in the game's own form: the given town projects set done (their
+	// own path is the town projects' job), then what a player gains before a job.
+	internal static void PlayFromSave(string data, Action<JsonObject> edit, params TownProjectTag[] done)
+	{
+		GameHost.Boot();
+		PlayerHands.StartNewGame("Tess");
+		string dir = Path.Combine(data, "SaveData", MetaManager.I().gameName);
+		var menu = QuitToMainMenu();
+		foreach (string file in Directory.GetFiles(dir, "*.sav"))
+		{
+			var save = JsonNode.Parse(File.ReadAllText(file)).AsObject();
+			foreach (var tag in done) ProjectInSave(save, tag, TownProjectStatus.done);
+			edit?.Invoke(save);
+			File.WriteAllText(file, save.ToJsonString());
+		}
+		PlayerHands.PressListItem(OpenLoadGame(menu), "panel/saves", 0);
+		DayJobTests.ArriveIn(SceneTag.newBadgetown_whitebox);
+	}
+
+	// A town project's state set to the given status, in the save's own form.
+	internal static void ProjectInSave(JsonObject save, TownProjectTag tag, TownProjectStatus status)
+	{
+		save["listOfTownProjectState"].AsArray().Skip(1).Single(p => (int)p["id"] == (int)tag)["status"] = (int)status;
 	}
 
 	[Fact]

@@ -106,7 +106,7 @@ public class ReconstitooterJobTests : GameTest
 	[Fact]
 	public void UseTheReconstitooter()
 	{
-		NpcJobTests.PlayFromSaveWith(data, new[] { TownProjects.TownProjectTag.reconstitooterNew });
+		SaveLoadTests.PlayFromSave(data, null, TownProjects.TownProjectTag.reconstitooterNew);
 		DayJobTests.StandBefore("reconstitooter");
 		PlayerHands.PressKey(KeyCode.Return);
 		var panel = PlayerHands.WaitForPanel<UI_NewReconstitooter>();

@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
 using UnityEngine;
@@ -9,25 +8,6 @@ using Xunit;
 // shrine; each starts from a save of the new game, edited in the save's own form.
 public class CreatureJobTests : GameTest
 {
-	// The new game is played to its autosave, the pause menu saves and goes back to the main menu,
-	// the save files get the edit and the game is loaded from the main menu.
-	internal static void PlayFromSave(string data, System.Action<JsonObject> edit)
-	{
-		GameHost.Boot();
-		PlayerHands.StartNewGame("Tess");
-		string dir = Path.Combine(data, "SaveData", MetaManager.I().gameName);
-		Assert.True(GameHost.RunUntil(() => Directory.Exists(dir) && Directory.GetFiles(dir, "*.sav").Length > 0, 60 * 90), "no autosave");
-		var menu = SaveLoadTests.QuitToMainMenu();
-		foreach (string file in Directory.GetFiles(dir, "*.sav"))
-		{
-			var save = JsonNode.Parse(File.ReadAllText(file)).AsObject();
-			edit(save);
-			File.WriteAllText(file, save.ToJsonString());
-		}
-		PlayerHands.PressListItem(SaveLoadTests.OpenLoadGame(menu), "panel/saves", 0);
-		DayJobTests.ArriveIn(SceneTag.newBadgetown_whitebox);
-	}
-
 	// A piece of furniture standing on a tile of a scene, in the save's own form (as placed on its tile).
 	internal static void PlacedInSave(JsonObject save, string uuid, SceneTag scene, int x, int z)
 	{
@@ -50,7 +30,7 @@ public class CreatureJobTests : GameTest
 	[Fact]
 	public void CoopOobletWorksTheFarm()
 	{
-		PlayFromSave(data, save => PlacedInSave(save, "item-oobcoop1", SceneTag.playerFarm, 0, 0));
+		SaveLoadTests.PlayFromSave(data, save => PlacedInSave(save, "item-oobcoop1", SceneTag.playerFarm, 0, 0));
 		var starter = OobletManager.I().playerOoblets[0].stats;
 		PlayerHands.WalkTo(GameObject.Find("farmPath").transform.position, 0.2f, until: () => GameManager.I().currentScene != SceneTag.newBadgetown_whitebox);
 		DayJobTests.ArriveIn(SceneTag.playerFarm);
@@ -79,10 +59,14 @@ public class CreatureJobTests : GameTest
 		PlayerHands.AssertNoErrors();
 	}
 
-	// A town project's state set to the given status, in the save's own form.
-	internal static void ProjectInSave(JsonObject save, TownProjects.TownProjectTag tag, TownProjects.TownProjectStatus status)
+	// One of an item in the first empty cell of the player's pockets, in the save's own form.
+	static void InPocketsInSave(JsonObject save, string uuid)
 	{
-		save["listOfTownProjectState"].AsArray().Skip(1).Single(p => (int)p["id"] == (int)tag)["status"] = (int)status;
+		int pockets = (int)save["listOfInventoryManager"][1]["playerInventory"];
+		var cells = save["listOfInventoryCell"].AsArray();
+		var empty = save["listOfInventoryContainer"][pockets]["itms"].AsArray().Select(i => cells[(int)i]).First(c => (string)c["template"] == "null");
+		empty["template"] = uuid;
+		empty["amt"] = 1;
 	}
 
 	// Walks through a Badgetown door and waits for the scene behind it.
@@ -100,11 +84,7 @@ public class CreatureJobTests : GameTest
 	[Fact]
 	public void TournamentBattleFromTheSignUpSheet()
 	{
-		PlayFromSave(data, save =>
-		{
-			ProjectInSave(save, TownProjects.TownProjectTag.dancebarn, TownProjects.TownProjectStatus.done);
-			save["listOfSystemToggle"][1]["danceBarn"] = true;
-		});
+		SaveLoadTests.PlayFromSave(data, save => save["listOfSystemToggle"][1]["danceBarn"] = true, TownProjects.TownProjectTag.dancebarn);
 		GoThrough("door_danceBarn", SceneTag.danceBarn);
 		GoThrough("tournamentSignup", SceneTag.danceBarn);
 		var ledger = PlayerHands.WaitForPanel<UI_TournamentLedger>(600);
@@ -136,15 +116,7 @@ public class CreatureJobTests : GameTest
 	[Fact]
 	public void TreabieOfferedAtTheShrineDrawsOoblets()
 	{
-		PlayFromSave(data, save =>
-		{
-			ProjectInSave(save, TownProjects.TownProjectTag.legacy_treabieAltar, TownProjects.TownProjectStatus.done);
-			int pockets = (int)save["listOfInventoryManager"][1]["playerInventory"];
-			var cells = save["listOfInventoryCell"].AsArray();
-			var empty = save["listOfInventoryContainer"][pockets]["itms"].AsArray().Select(i => cells[(int)i]).First(c => (string)c["template"] == "null");
-			empty["template"] = "item-plamp";
-			empty["amt"] = 1;
-		});
+		SaveLoadTests.PlayFromSave(data, save => InPocketsInSave(save, "item-plamp"), TownProjects.TownProjectTag.legacy_treabieAltar);
 		var plamp = FullItemLibrary.Get().GetItem("plamp");
 		var shrine = Object.FindObjectOfType<TreabieShrine>();
 		PlayerHands.StepUpTo(shrine.transform);
@@ -167,7 +139,7 @@ public class CreatureJobTests : GameTest
 	[Fact]
 	public void ScannerOffersItsProject()
 	{
-		PlayFromSave(data, save => ProjectInSave(save, TownProjects.TownProjectTag.scanner, TownProjects.TownProjectStatus.available));
+		SaveLoadTests.PlayFromSave(data, save => SaveLoadTests.ProjectInSave(save, TownProjects.TownProjectTag.scanner, TownProjects.TownProjectStatus.available));
 		GoThrough("door_laboratory", SceneTag.laboratory);
 		GoThrough("oobletScanner", SceneTag.laboratory);
 		var offer = PlayerHands.WaitForPanel<UI_TinstleTaskInitiate>();
@@ -182,14 +154,7 @@ public class CreatureJobTests : GameTest
 	[Fact]
 	public void StarterWearsAHatFromThePockets()
 	{
-		PlayFromSave(data, save =>
-		{
-			int pockets = (int)save["listOfInventoryManager"][1]["playerInventory"];
-			var cells = save["listOfInventoryCell"].AsArray();
-			var empty = save["listOfInventoryContainer"][pockets]["itms"].AsArray().Select(i => cells[(int)i]).First(c => (string)c["template"] == "null");
-			empty["template"] = "item-sproutHat";
-			empty["amt"] = 1;
-		});
+		SaveLoadTests.PlayFromSave(data, save => InPocketsInSave(save, "item-sproutHat"));
 		var hat = FullItemLibrary.Get().GetItem("sproutHat") as OobletAccessory;
 		var starter = OobletManager.I().playerOoblets[0].stats;
 		var page = OobletPartyJobTests.ChooseFirstFollower();

@@ -105,7 +105,7 @@ public class FurnitureJobTests : GameTest
 	[Fact]
 	public void BuyHouseUpgrade()
 	{
-		OobnetJobTests.LoadSavedGameWithMoney(data, 1200);
+		SaveLoadTests.PlayFromSave(data, save => save["listOfInventoryManager"][1]["money"] = 1200);
 		PlayerHands.StepUpTo(GameObject.Find("door_furnitureShop").transform);
 		PlayerHands.PressKey(KeyCode.Return);
 		Assert.True(GameHost.RunUntil(() => GameManager.I().currentScene == SceneTag.furnitureShop && GameManager.I().InNormalState(), 1200), "did not get into the shop; " + PlayerHands.Why());
@@ -126,7 +126,7 @@ public class FurnitureJobTests : GameTest
 	[Fact]
 	public void PlaceFigurineOnShelf()
 	{
-		OobnetJobTests.LoadSavedGame(data, save =>
+		SaveLoadTests.PlayFromSave(data, save =>
 		{
 			var cell = save["listOfInventoryCell"].AsArray().First(c => (string)c["template"] == "item-cookie");
 			cell["template"] = "item-figurine-shrumbo_common";

@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
 using TownProjects;
@@ -171,27 +170,6 @@ public class NpcJobTests : GameTest
 		PlayerHands.AssertNoErrors();
 	}
 
-	// A game whose town projects are done (their own path is the town projects' job): a new game is
-	// played to its autosave, the pause menu saves and goes back to the main menu, the save file gets
-	// the projects' states set done (and any other edit, in the save's own form) and is loaded.
-	internal static void PlayFromSaveWith(string data, TownProjectTag[] done, System.Action<JsonObject> edit = null)
-	{
-		GameHost.Boot();
-		PlayerHands.StartNewGame("Tess");
-		string dir = Path.Combine(data, "SaveData", MetaManager.I().gameName);
-		Assert.True(GameHost.RunUntil(() => Directory.Exists(dir) && Directory.GetFiles(dir, "*.sav").Length > 0, 60 * 90), "no autosave");
-		var menu = SaveLoadTests.QuitToMainMenu();
-		string file = Directory.GetFiles(dir, "*.sav").OrderBy(File.GetLastWriteTimeUtc).Last();
-		var save = JsonNode.Parse(File.ReadAllText(file)).AsObject();
-		foreach (var state in save["listOfTownProjectState"].AsArray().Skip(1))
-			if (done.Contains((TownProjectTag)(int)state["id"])) state["status"] = (int)TownProjectStatus.done;
-		edit?.Invoke(save);
-		File.WriteAllText(file, save.ToJsonString());
-		PlayerHands.PressListItem(SaveLoadTests.OpenLoadGame(menu), "panel/saves", 0);
-		Assert.True(GameHost.RunUntil(() => GameManager.I().currentScene == SceneTag.newBadgetown_whitebox && GameManager.I().InNormalState() && Player.instance != null, 1800), "the save did not load; " + PlayerHands.Why());
-		PlayerHands.Run(0.5f);
-	}
-
 	// The saved status of an NPC, in the save's own form.
 	static JsonObject SavedNpc(JsonObject save, NPCName npc) => save["listOfNPCStatus"].AsArray().Skip(1).Single(n => (int)n["npc"] == (int)npc).AsObject();
 
@@ -220,7 +198,7 @@ public class NpcJobTests : GameTest
 	[Fact]
 	public void GiveMeedTheCookieSheHankersFor()
 	{
-		PlayFromSaveWith(data, new[] { TownProjectTag.hankerbot, TownProjectTag.printyPress }, save => SavedNpc(save, NPCName.meed)["hanker"] = "item-cookie");
+		SaveLoadTests.PlayFromSave(data, save => SavedNpc(save, NPCName.meed)["hanker"] = "item-cookie", TownProjectTag.hankerbot, TownProjectTag.printyPress);
 		var meed = NPCStatus.Get(NPCName.meed);
 		Assert.Equal("Cookie", meed.hanker.DisplayName(false));
 		int cookies = FarmingJobTests.Count("cookie");
@@ -250,7 +228,7 @@ public class NpcJobTests : GameTest
 	[Fact]
 	public void MeedGivesAStickerWhenHerPointsRollOver()
 	{
-		PlayFromSaveWith(data, new[] { TownProjectTag.printyPress }, save => SavedNpc(save, NPCName.meed)["friendshipPoints"] = 75);
+		SaveLoadTests.PlayFromSave(data, save => SavedNpc(save, NPCName.meed)["friendshipPoints"] = 75, TownProjectTag.printyPress);
 		var bubble = TalkTo(NPCController.Get(NPCName.meed));
 		var rows = WaitForResponses(bubble);
 		PlayerHands.Press(rows[0].GetComponent<UnityEngine.UI.Button>());

@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
 using TownProjects;
@@ -10,38 +8,10 @@ using Xunit;
 // lists the black backpack; buying it takes the price the store shows.
 public class OobnetJobTests : GameTest
 {
-	// A new game saved by play (the pause menu's "main menu" saves it), with what a player gains
-	// before the job (gummies, an item, a project's progress) written into the save file as the game
-	// writes it, then loaded from the main menu. Each manager's record is the last of its list.
-	internal static void LoadSavedGame(string data, Action<JsonNode> write)
-	{
-		GameHost.Boot();
-		PlayerHands.StartNewGame("Tess");
-		string game = MetaManager.I().gameName;
-		PlayerHands.PressKey(KeyCode.Escape);
-		PlayerHands.Press(PlayerHands.WaitForPanel<UI_PauseMenu>(), "panel/mainMenuGrp/mainMenu");
-		var menu = PlayerHands.WaitForPanel<UI_NewMainMenu>(1800);
-		string file = Directory.GetFiles(Path.Combine(data, "SaveData", game), "*.sav").Single();
-		var save = JsonNode.Parse(File.ReadAllText(file));
-		write(save);
-		File.WriteAllText(file, save.ToJsonString());
-
-		PlayerHands.Press(menu, "panel/loadGame");
-		PlayerHands.PressListItem(PlayerHands.WaitForPanel<UI_MultisaveLoadGame>(), "panel/saves", 0);
-		Assert.True(GameHost.RunUntil(() => GameManager.I().currentScene == SceneTag.newBadgetown_whitebox
-			&& GameManager.I().InNormalState() && Player.instance != null, 1800), "the saved game did not start; " + PlayerHands.Why());
-	}
-
-	internal static void LoadSavedGameWithMoney(string data, int money)
-	{
-		LoadSavedGame(data, save => save["listOfInventoryManager"].AsArray().Last()["money"] = money);
-		Assert.Equal(money, InventoryManager.I().money);
-	}
-
 	[Fact]
 	public void BuyBackpackFromOobnet()
 	{
-		LoadSavedGameWithMoney(data, 400);
+		SaveLoadTests.PlayFromSave(data, save => save["listOfInventoryManager"][1]["money"] = 400);
 		StorageJobTests.WalkHome();
 		var computer = TileStuff.TileManager.I().furniture.Single(f => f.item.name == "oobnetComputer" && f.scene == SceneTag.playerHouse);
 		var front = computer.position + new Vector3(0f, 0f, -1.5f);
@@ -76,10 +46,10 @@ public class OobnetJobTests : GameTest
 	[Fact]
 	public void PullTowerLever()
 	{
-		LoadSavedGame(data, save =>
+		SaveLoadTests.PlayFromSave(data, save =>
 		{
-			save["listOfTownProjectState"].AsArray().Last(p => (int)p["id"] == (int)TownProjectTag.badgetownOobnetTower)["status"] = (int)TownProjectStatus.active;
-			save["listOfQuestManager"].AsArray().Last()["eventChain_customBools"] =
+			SaveLoadTests.ProjectInSave(save, TownProjectTag.badgetownOobnetTower, TownProjectStatus.active);
+			save["listOfQuestManager"][1]["eventChain_customBools"] =
 				new JsonArray(Enumerable.Range(0, 100).Select(i => (JsonNode)(i == WorldEventChain.ValueKey.SCOOP_has_money_been_given)).ToArray());
 		});
 		PlayerHands.StepUpTo(GameObject.Find("door_tower").transform);

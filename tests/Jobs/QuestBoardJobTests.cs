@@ -11,7 +11,7 @@ public class QuestBoardJobTests : GameTest
 	[Fact]
 	public void AcceptAndFulfilAnOrderAtTheQuestBoard()
 	{
-		NpcJobTests.PlayFromSaveWith(data, new[] { TownProjectTag.threePlennysOrders });
+		SaveLoadTests.PlayFromSave(data, null, TownProjectTag.threePlennysOrders);
 		PlayerHands.StepUpTo(GameObject.Find("questBoard").transform, 1f);
 		PlayerHands.Run(0.2f);
 		PlayerHands.Tap("confirm");
@@ -47,7 +47,7 @@ public class QuestBoardJobTests : GameTest
 	[Fact]
 	public void TakeTheClubhouseQuest()
 	{
-		NpcJobTests.PlayFromSaveWith(data, new[] { TownProjectTag.mossprouts });
+		SaveLoadTests.PlayFromSave(data, null, TownProjectTag.mossprouts);
 		PlayerHands.WalkTo(GameObject.Find("door_mossprouts").transform.position);
 		PlayerHands.PressKey(KeyCode.Return);
 		DayJobTests.ArriveIn(SceneTag.mossprouts);
