@@ -55,9 +55,7 @@ public class UiRulesTests : GameTest
 		"UI_Wildlands", "UI_MovesViewer", "UI_OobletGet", "UI_OobletChallengePopup2", "UI_OobletChallengePopup3", "UI_Processor",
 		"UI_NewReconstitooter", "UI_ReconstitooterHUD",
 		// their place's scene objects (the creator's ring and outfit, the clubhouse's box, the coop), the alert queue
-		"UI_ClubhouseChooser", "UI_OutfitChooser", "UI_ClubhouseQuest", "UI_OobCoopUI", "UI_QueuedAlert",
-		// its leaders' figures are made in its Start, so they run one NPC Update as nobody before UINPC takes their controller
-		"UI_ClubhouseChooser2" };
+		"UI_ClubhouseChooser", "UI_OutfitChooser", "UI_ClubhouseQuest", "UI_OobCoopUI", "UI_QueuedAlert" };
 
 	[Fact]
 	public void EveryPanelTheCodeAsksForOpensShowsAndCloses()

@@ -24,6 +24,9 @@ namespace UnityEngine
         static readonly List<GameObject> live = new List<GameObject>();
         static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         static readonly List<MonoBehaviour> startQueue = new List<MonoBehaviour>();
+        // Behaviours enabled while Starts run; as in Unity they start (and first update) in the next frame.
+        static readonly List<MonoBehaviour> nextFrameStarts = new List<MonoBehaviour>();
+        static bool inStarts;
         static readonly List<Coroutine> coroutines = new List<Coroutine>();
         static readonly List<(Object obj, float time)> destroyQueue = new List<(Object, float)>();
         static readonly List<(string name, LoadSceneMode mode, AsyncOperation op)> sceneOps = new List<(string, LoadSceneMode, AsyncOperation)>();
@@ -41,7 +44,7 @@ namespace UnityEngine
         public static void Reset()
         {
             foreach (var go in live) { go.destroyed = true; foreach (var c in go.components) c.destroyed = true; }
-            live.Clear(); behaviours.Clear(); startQueue.Clear(); coroutines.Clear(); destroyQueue.Clear(); sceneOps.Clear();
+            live.Clear(); behaviours.Clear(); startQueue.Clear(); nextFrameStarts.Clear(); inStarts = false; coroutines.Clear(); destroyQueue.Clear(); sceneOps.Clear();
             SceneManager.ClearEvents();
             SceneManager.Reset();
             Time.frame = 0; Time.scaledTime = Time.unscaledTimeValue = Time.fixedTimeValue = 0f;
@@ -72,6 +75,8 @@ namespace UnityEngine
 
             ProcessSceneOps();
             Compact();
+            startQueue.AddRange(nextFrameStarts);
+            nextFrameStarts.Clear();
             RunStarts();
             while (Time.fixedTimeValue + Time.fixedDeltaTime <= Time.scaledTime + 1e-5f)
             {
@@ -214,15 +219,16 @@ namespace UnityEngine
         {
             if (mb.started || mb.startQueued) return;
             mb.startQueued = true;
-            startQueue.Add(mb);
+            (inStarts ? nextFrameStarts : startQueue).Add(mb);
         }
 
         static void RunStarts()
         {
-            for (int guard = 0; startQueue.Count > 0 && guard < 100; guard++)
+            var batch = startQueue.ToArray();
+            startQueue.Clear();
+            inStarts = true;
+            try
             {
-                var batch = startQueue.ToArray();
-                startQueue.Clear();
                 foreach (var mb in batch)
                 {
                     mb.startQueued = false;
@@ -232,6 +238,7 @@ namespace UnityEngine
                     if (r is IEnumerator e) StartCoroutine(mb, e, "Start");
                 }
             }
+            finally { inStarts = false; }
         }
 
         internal static void ComponentAdded(Component c)
