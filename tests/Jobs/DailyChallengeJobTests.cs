@@ -12,6 +12,7 @@ public class DailyChallengeJobTests : GameTest
 		GameHost.Boot();
 		PlayerHands.StartNewGame("Tess");
 		DayJobTests.GoToBed();
+		UnityEngine.Random.InitState(0); // the night's dice, which give the building visit the first slot (difficulty 1)
 		DayJobTests.ThroughSummaries();
 		DayJobTests.ReadDailyChallengeNotes();
 		DayJobTests.WalkToTown();
@@ -64,7 +65,8 @@ public class DailyChallengeJobTests : GameTest
 		Assert.Equal("Till tiles", daily.template.description);
 		int target = daily.template.numberOfTimes[daily.template.difficulty.IndexOf(daily.difficulty)];
 
-		PlayerHands.WalkTo(GameObject.Find("farmPath").transform.position, 0.1f, () => GameManager.I().currentScene != SceneTag.newBadgetown_whitebox);
+		DayJobTests.StandBefore("door_playerFarm");
+		PlayerHands.PressKey(KeyCode.Return);
 		DayJobTests.ArriveIn(SceneTag.playerFarm);
 		PlayerHands.PressKey(KeyCode.Q);
 		FarmingJobTests.Select("hoe");
