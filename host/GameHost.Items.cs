@@ -41,7 +41,7 @@ public static partial class GameHost
 		Interactive(sign, readable);
 
 		Discovery("badgetownFoundingStone", new Vector3(7f, 0f, -1f), "Art/Nature/foundingStone");
-		var pieces = new[] { new Vector3(3f, 0f, 3f), new Vector3(-2f, 0f, 3f), new Vector3(10f, 0f, 1f), new Vector3(-3f, 0f, -6f) };
+		var pieces = new[] { new Vector3(3f, 0f, 3f), new Vector3(-2f, 0f, 3f), new Vector3(13f, 0f, -3f), new Vector3(-3f, 0f, -6f) };
 		for (int i = 0; i < pieces.Length; i++) Discovery("recipePiece" + i, pieces[i], null);
 	}
 
