@@ -55,11 +55,7 @@ public static partial class GameHost
 	// sign-up sheet, the spot its battles are previewed and danced at and where the dancer stands then.
 	static void BuildDanceBarn()
 	{
-		GameCameraRig();
-		LightingRig(SceneTag.danceBarn);
-		SceneRoot("CameraSettings/House", new Vector3(0f, 0f, -4f));
-		Object.FindObjectOfType<SceneEntrance>().connectedScene = SceneTag.newBadgetown_whitebox;
-		SceneDoor("door_badgetown", new Vector3(0f, 0f, -5.5f), SceneTag.newBadgetown_whitebox, new Vector3(0f, 0f, -1f));
+		TownInterior(SceneTag.danceBarn, "CameraSettings/House", -4f);
 		StandPointHooks(SceneTag.danceBarn);
 		var sheet = Inactive("tournamentSignup", new Vector3(3f, 0f, -2f));
 		Interactive(sheet, AddSceneComponent<TournamentInteractor>(sheet));

@@ -8,11 +8,7 @@ public static partial class GameHost
 	// and the shelf of the "shrumbos" figurine group, one slot a species of the group.
 	static void BuildFigurineRoom()
 	{
-		GameCameraRig();
-		LightingRig(SceneTag.figurineRoom);
-		SceneRoot("CameraSettings/House", new Vector3(0f, 0f, -4f));
-		Object.FindObjectOfType<SceneEntrance>().connectedScene = SceneTag.newBadgetown_whitebox;
-		SceneDoor("door_badgetown", new Vector3(0f, 0f, -5.5f), SceneTag.newBadgetown_whitebox, new Vector3(0f, 0f, -1f));
+		TownInterior(SceneTag.figurineRoom, "CameraSettings/House", -4f);
 
 		var shelf = Inactive("figurineShelf", new Vector3(0f, 0f, 1f));
 		var group = AddSceneComponent<FigurineGroup>(shelf);
@@ -32,11 +28,7 @@ public static partial class GameHost
 	// turns to once it is pulled, and the spot the tower's ooblets are shown at.
 	static void BuildTowerRoom()
 	{
-		GameCameraRig();
-		LightingRig(SceneTag.badgetownTowerRoom);
-		SceneRoot("CameraSettings/Badgetown", new Vector3(0f, 0f, -4f));
-		Object.FindObjectOfType<SceneEntrance>().connectedScene = SceneTag.newBadgetown_whitebox;
-		SceneDoor("door_badgetown", new Vector3(0f, 0f, -5.5f), SceneTag.newBadgetown_whitebox, new Vector3(0f, 0f, -1f));
+		TownInterior(SceneTag.badgetownTowerRoom, "CameraSettings/Badgetown", -4f);
 
 		var lever = Inactive("oobnetLever", new Vector3(2f, 0f, 1f));
 		Child(lever, "arm");

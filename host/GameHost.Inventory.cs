@@ -7,8 +7,15 @@ public static partial class GameHost
 	// the camera looks at its camera hook and the player stands up at its stand hook).
 	static void BadgetownInventory()
 	{
-		var chair = Inactive("salonChair", new Vector3(0f, 0f, -11f));
+		SalonChair("salonChair", new Vector3(0f, 0f, -11f), false);
+	}
+
+	// A salon chair; a colour chair opens the hair-colour chooser instead of the hair chooser.
+	static void SalonChair(string name, Vector3 at, bool colour)
+	{
+		var chair = Inactive(name, at);
 		var launcher = AddSceneComponent<HairLauncher>(chair);
+		launcher.colour = colour;
 		launcher.sitHook = Child(chair, "sitHook").transform;
 		launcher.cameraHook = Child(chair, "cameraHook").transform;
 		launcher.cameraHook.localPosition = new Vector3(0f, 1.5f, 2f);

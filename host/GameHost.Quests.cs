@@ -16,11 +16,7 @@ public static partial class GameHost
 	// back out and the club's todoozie board across the room.
 	static void BuildMossproutsClubhouse()
 	{
-		GameCameraRig();
-		LightingRig(SceneTag.mossprouts);
-		SceneRoot("CameraSettings/Badgetown", new Vector3(0f, 0f, -4f));
-		Object.FindObjectOfType<SceneEntrance>().connectedScene = SceneTag.newBadgetown_whitebox;
-		SceneDoor("door_badgetown", new Vector3(0f, 0f, -5.5f), SceneTag.newBadgetown_whitebox, new Vector3(0f, 0f, -1f));
+		TownInterior(SceneTag.mossprouts, "CameraSettings/Badgetown", -4f);
 
 		var board = Inactive("clubhouseQuests", new Vector3(0f, 0f, 2f));
 		var quests = AddSceneComponent<ClubhouseQuestInteractor>(board);

@@ -75,11 +75,7 @@ public static partial class GameHost
 	// and the shelf's purchase hooks that the shop's goods (the house upgrades) are put on.
 	static void BuildFurnitureShop()
 	{
-		GameCameraRig();
-		LightingRig(SceneTag.furnitureShop);
-		SceneRoot("CameraSettings/Badgetown", new Vector3(0f, 0f, -4f));
-		Object.FindObjectOfType<SceneEntrance>().connectedScene = SceneTag.newBadgetown_whitebox;
-		SceneDoor("door_badgetown", new Vector3(0f, 0f, -5.5f), SceneTag.newBadgetown_whitebox, new Vector3(0f, 0f, -1f));
+		TownInterior(SceneTag.furnitureShop, "CameraSettings/Badgetown", -4f);
 		for (int i = 0; i < 2; i++)
 		{
 			var hook = Inactive("shelf_hk" + i, new Vector3(-1.5f + 3f * i, 0f, 0.2f));

@@ -30,11 +30,7 @@ public static partial class GameHost
 	// it, and her Hanker Bot at the back wall.
 	static void BuildLaboratory()
 	{
-		GameCameraRig();
-		LightingRig(SceneTag.laboratory);
-		SceneRoot("CameraSettings/House", new Vector3(0f, 0f, -3f));
-		Object.FindObjectOfType<SceneEntrance>().connectedScene = SceneTag.newBadgetown_whitebox;
-		SceneDoor("door_badgetown", new Vector3(0f, 0f, -5.5f), SceneTag.newBadgetown_whitebox, new Vector3(0f, 0f, -1f));
+		TownInterior(SceneTag.laboratory, "CameraSettings/House", -3f);
 		var bot = Inactive("hankerbot", new Vector3(0f, 0f, 2f));
 		Interactive(bot, AddSceneComponent<Hankerbot>(bot));
 		LaboratoryScanner();
