@@ -106,6 +106,20 @@ public class IntroJobTests : GameTest
 		PlayerHands.WalkTo(new Vector3(2f, 0f, 11f), 0.5f, () => !GameManager.I().InNormalState());
 		Thought("Time to pick a club to join.");
 		Assert.Equal(EventChain_NewIntroC.EventState.doJoin, EventChain_NewIntroC.instance.GetES());
+
+		// The club picker: one step right, confirm and yes; the player joins and is back in town.
+		PlayerHands.WaitForPanel<UI_ClubhouseChooser>(1800);
+		PlayerHands.Run(1f);
+		PlayerHands.Stick(1, 0);
+		GameHost.RunFrames(1);
+		PlayerHands.Stick(0, 0);
+		PlayerHands.Run(1f);
+		PlayerHands.Tap("confirm");
+		PlayerHands.Press(PlayerHands.WaitForPanel<UI_ConfirmationDialog>(), "panel/box/yep");
+		Assert.Equal(Clubhouse.frunbuns, InventoryManager.I().playerClub);
+		Thought("I'm in a club now!");
+		Assert.Equal(SceneTag.newBadgetown_whitebox, GameManager.I().currentScene);
+		Assert.Equal(EventChain_NewIntroC.EventState.joinedClub, EventChain_NewIntroC.instance.GetES());
 		PlayerHands.AssertNoErrors();
 	}
 }
