@@ -32,7 +32,7 @@ public class IntroJobTests : GameTest
 
 	// Job 37: a new game (the quick intro scenario) plays the intro from the arrival by boat: the three
 	// talks, the grumboire, the farm lesson and the night, the morning's watering, and in town the
-	// walk to Tinstle's desk, up to the club choice (its panel, UI_ClubhouseChooser, is not made yet).
+	// walk to Tinstle's desk and the club choice, made in UI_ClubhouseChooser, back to town.
 	[Fact]
 	public void NewGamePlaysTheIntroToTheClubChoice()
 	{
