@@ -129,6 +129,7 @@ public class TreabieShrine : MonoBehaviour, IInteractable {
 			// SFS with treabie
 			SpawnOoblets_New();
 			yield return new WaitForSeconds(5);
+			CreateBattlePlan(ooblets[0]);
 		}
 		if (!attracted) {
 			yield return new WaitForSeconds(1);

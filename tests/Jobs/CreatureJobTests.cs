@@ -131,6 +131,10 @@ public class CreatureJobTests : GameTest
 			"no ooblets came to the treabie; " + PlayerHands.Why());
 		Assert.Same(plamp, RegionLog.Get(SceneTag.newBadgetown_whitebox).shrine.item);
 		Assert.Equal(0, InventoryManager.PlayerInv().NumberOfThisItem(plamp));
+		var challenge = PlayerHands.WaitForPanel<UI_ConfirmationDialog>();
+		Assert.Contains("Dance challenge", challenge.text.text);
+		PlayerHands.Press(challenge, "panel/box/nuh");
+		Assert.True(GameHost.RunUntil(() => GameManager.I().InNormalState(), 300), "declining the shrine's challenge left the player stuck; " + PlayerHands.Why());
 		PlayerHands.AssertNoErrors();
 	}
 
