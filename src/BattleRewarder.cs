@@ -108,11 +108,14 @@ public class BattleRewarder : MonoBehaviour
 
     public void FeedChosenTreabie(CollectableItem item)
     {
+        Stats.Statistics.I().LogAction(Stats.ActionType.fedOoblet);
         StartCoroutine(FeedChosenTreabie_Routine(item));
     }
 
     public void JustGetSeed()
     {
+        // Petting for the seed took the treabie feed's place, and counts as the feed.
+        Stats.Statistics.I().LogAction(Stats.ActionType.fedOoblet);
         StartCoroutine(JustGetSeed_Routine());
     }
 

@@ -70,10 +70,12 @@ public class EventChain_NewIntroD : WorldEventChain
         // matching, or the cutscene would start again every frame.
         if (GetES() == EventState.goodbyeTinstle)
         {
-            NewCutsceneSystem.StaticGO(CutsceneLibrary.Get().goodbyeTinstle);
             EventChainHelper.EndEC(EventChainType.newIntroD, this);
 
+            // The project's own cutscene follows the goodbye (chained in the goodbye's data), so
+            // the goodbye starts last.
             TownProjectState.Get(TownProjects.TownProjectTag.openTownHall, true).Begin();
+            NewCutsceneSystem.StaticGO(CutsceneLibrary.Get().goodbyeTinstle);
             SystemToggle.Get().danceBarn = true;
             SystemToggle.Get().wildOobletsChallenge = true;
 
@@ -88,6 +90,9 @@ public class EventChain_NewIntroD : WorldEventChain
 
     private void TreabieTutorial()
     {
+        // Once the ooblet is fed and the player is back in normal play, Tinstle says goodbye.
+        if (GetES() == EventState.treabieFed && GameManager.I().InNormalState())
+            SetES(EventState.goodbyeTinstle);
     }
 
     public void SetES(EventState state)

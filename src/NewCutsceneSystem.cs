@@ -111,8 +111,12 @@ public class NewCutsceneSystem : MonoBehaviour
         cam = 0;
         nodeCount = 0;
         template = t;
-        StartCoroutine(Cutscene());
+        // A cutscene started while another is still starting replaces it; both would read the
+        // one template.
+        if (running != null) StopCoroutine(running);
+        running = StartCoroutine(Cutscene());
     }
+    Coroutine running;
 
     [System.NonSerialized]
     public DialogueGroup.DialogueCutsceneCam currentCamFromCurrentNode;

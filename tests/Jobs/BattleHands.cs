@@ -98,7 +98,7 @@ public static class BattleHands
 
 	// After a wild win: "get seed?" yes, the player's thought is read on, the seed is taken; the
 	// battle then ends and the game is back in the scene.
-	public static void TakeSeed()
+	public static void TakeSeed(bool backInScene = true)
 	{
 		PlayerHands.Press(PlayerHands.WaitForPanel<UI_ConfirmationDialog>(3000), "panel/box/yep");
 		PlayerHands.WaitForPanel<UI_DialogueBubble_Player>(3000);
@@ -108,7 +108,7 @@ public static class BattleHands
 			PlayerHands.Tap("confirm");
 		}
 		PlayerHands.Press(PlayerHands.WaitForPanel<UI_JunkGet_Simple>(3000), "panel/get");
-		Assert.True(GameHost.RunUntil(() => BattleHandler.instance == null && !BattleHandler.currentlyInBattle && GameManager.I().InNormalState(), 3000),
+		if (backInScene) Assert.True(GameHost.RunUntil(() => BattleHandler.instance == null && !BattleHandler.currentlyInBattle && GameManager.I().InNormalState(), 3000),
 			"the battle did not end; " + PlayerHands.Why());
 	}
 }

@@ -5,13 +5,13 @@ using Xunit;
 public class IntroJobTests : GameTest
 {
 	// A cutscene's line in the player's own thoughts, read to its end and confirmed.
-	static void Thought(string text)
+	static void Thought(string text, bool last = true)
 	{
-		var thought = PlayerHands.WaitForPanel<UI_DialogueBubble_Player_Zoom>(1800);
-		Assert.Equal(text, thought.scrollingText.GetComponent<TMP_Text>().text);
+		UI_DialogueBubble_Player_Zoom thought = null;
+		Assert.True(GameHost.RunUntil(() => (thought = UI_DialogueBubble_Player_Zoom.instance) != null && thought.scrollingText.GetComponent<TMP_Text>().text == text, 1800), "no thought \"" + text + "\"; " + PlayerHands.Why());
 		Assert.True(GameHost.RunUntil(() => thought.scrollingText.IsComplete(), 600));
 		PlayerHands.Tap("confirm");
-		Assert.True(GameHost.RunUntil(() => GameManager.I().InNormalState() && NewCutsceneSystem.instance == null, 600), "the cutscene did not end; " + PlayerHands.Why());
+		if (last) Assert.True(GameHost.RunUntil(() => GameManager.I().InNormalState() && NewCutsceneSystem.instance == null, 600), "the cutscene did not end; " + PlayerHands.Why());
 	}
 
 	// Walks up to a villager, talks and reads their line to its end.
@@ -117,9 +117,36 @@ public class IntroJobTests : GameTest
 		PlayerHands.Tap("confirm");
 		PlayerHands.Press(PlayerHands.WaitForPanel<UI_ConfirmationDialog>(), "panel/box/yep");
 		Assert.Equal(Clubhouse.frunbuns, InventoryManager.I().playerClub);
-		Thought("I'm in a club now!");
+		Thought("I'm in a club now!", false);
 		Assert.Equal(SceneTag.newBadgetown_whitebox, GameManager.I().currentScene);
 		Assert.Equal(EventChain_NewIntroC.EventState.joinedClub, EventChain_NewIntroC.instance.GetES());
+
+		// The club's starter comes over; then a wild clomper challenges the player to the first dance.
+		Thought("My very own ooblet! Let's show this town a dance.");
+		var starter = Assert.Single(OobletManager.I().playerOoblets).stats;
+		Assert.Equal(1, starter.level);
+		var challenge = PlayerHands.WaitForPanel<UI_ConfirmationDialog>(600);
+		PlayerHands.Press(challenge, "panel/box/yep");
+		var battle = BattleHands.BeginBattle(PlayerHands.WaitForPanel<UI_BattlePlanner>());
+		for (int i = 0; i < 4; i++)
+		{
+			Assert.True(GameHost.RunUntil(() => UI_TutorializedText.instance != null && UI_TutorializedText.instance.scrollingText.IsComplete(), 600), "no battle hint; " + PlayerHands.Why());
+			PlayerHands.Tap("confirm");
+			PlayerHands.Run(0.2f);
+		}
+		BattleHands.PlayBattle();
+		Assert.True(OobletManager.I().playerWonLastBattle);
+		BattleHands.TakeXP();
+		BattleHands.TakeSeed(false);
+		Thought("What a dance! And a seed to plant, too.");
+
+		// Tinstle says goodbye: the intro ends and the town hall project, the dance barn and the
+		// wild ooblets' challenges begin.
+		Thought("Tinstle is off. Badgetown is mine to explore!", false);
+		Thought("Tinstle's town hall needs opening. Let's get to it!");
+		Assert.True(EventChain_NewIntroD.instance == null);
+		Assert.True(TownProjectState.Get(TownProjects.TownProjectTag.openTownHall).HasBegun());
+		Assert.True(SystemToggle.Get().danceBarn);
 		PlayerHands.AssertNoErrors();
 	}
 }
