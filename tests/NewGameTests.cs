@@ -30,7 +30,7 @@ public class NewGameTests : GameTest
 		Assert.True(PlayerCreator.worldInstance.lowerSkin == null);
 
 		// The scenario's first day.
-		var scenario = DeveloperSettings.Get().normalStart;
+		var scenario = DeveloperSettings.Get().quickStart;
 		Assert.Equal(scenario.money, InventoryManager.I().money);
 		Assert.Equal(scenario.startDay, GameManager.I().day);
 		Assert.NotNull(UIManager.I().GetOpenPanel<UI_GameHUD>());

@@ -110,10 +110,11 @@ public static class PlayerHands
 		GameHost.RunFrames(1);
 	}
 
-	// From the main menu: new game, name, look, outfit, begin; returns once the first game scene runs.
+	// From the main menu: a new game by the quick start (the intro skipped, see IntroJobTests), name,
+	// look, outfit, begin; returns once the first game scene runs.
 	public static void StartNewGame(string playerName)
 	{
-		CreatePlayer(playerName, m => Press(m, "panel/newGame"));
+		CreatePlayer(playerName, m => m.QuickLaunch());
 		bool inGame = GameHost.RunUntil(() => GameManager.instance != null && GameManager.I().currentScene == SceneTag.newBadgetown_whitebox
 			&& GameManager.I().InNormalState() && Player.instance != null, 1800);
 		Assert.True(inGame, "the first game scene did not start; " + Why());

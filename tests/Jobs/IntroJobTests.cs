@@ -30,14 +30,15 @@ public class IntroJobTests : GameTest
 		Assert.True(GameHost.RunUntil(() => GameManager.I().InNormalState(), 300), "the talk did not end; " + PlayerHands.Why());
 	}
 
-	// Job 37: a new game (the quick intro scenario) plays the intro from the arrival by boat: the three
-	// talks, the grumboire, the farm lesson and the night, the morning's watering, and in town the
-	// walk to Tinstle's desk and the club choice, made in UI_ClubhouseChooser, back to town.
+	// Job 37: a new game plays the intro from the arrival by boat: the three talks, the grumboire,
+	// the farm lesson and the night, the morning's watering, and in town the walk to Tinstle's desk,
+	// the club choice made in UI_ClubhouseChooser, the club's starter, the first dance, and Tinstle's
+	// goodbye, which begins the town hall project.
 	[Fact]
-	public void NewGamePlaysTheIntroToTheClubChoice()
+	public void NewGamePlaysTheIntroToTheTownHallProject()
 	{
 		GameHost.Boot();
-		PlayerHands.CreatePlayer("Tess", m => m.QuickIntro());
+		PlayerHands.CreatePlayer("Tess", m => PlayerHands.Press(m, "panel/newGame"));
 		PlayerHands.WaitForPanel<UI_BoatCutscene>(2400);
 		Assert.True(GameHost.RunUntil(() => NewCutsceneSystem.instance != null, 60 * 90), "the boat did not land; " + PlayerHands.Why());
 		Thought("Land at last! This must be Badgetown.");

@@ -21,7 +21,7 @@ public class EventChainRulesTests : GameTest
 			Assert.True(On(s, EventChainType.normal) && On(s, EventChainType.townProjects), s.name);
 			Assert.False(On(s, EventChainType.nullwhere) || On(s, EventChainType.newNullwhere), s.name);
 		}
-		Assert.True(On(dev.quickIntro, EventChainType.newIntroA));
+		Assert.True(On(dev.quickIntro, EventChainType.newIntroA) && On(dev.normalStart, EventChainType.newIntroA));
 		Assert.False(On(dev.quickStart, EventChainType.newIntroA));
 		Assert.Equal(StartingScenario.GameInitType.quickstart_normal, dev.quickStart.gameInitType);
 
