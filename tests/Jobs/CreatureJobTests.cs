@@ -8,39 +8,29 @@ using Xunit;
 // shrine; each starts from a save of the new game, edited in the save's own form.
 public class CreatureJobTests : GameTest
 {
-	// A piece of furniture standing on a tile of a scene, in the save's own form (as placed on its tile).
-	internal static void PlacedInSave(JsonObject save, string uuid, SceneTag scene, int x, int z)
-	{
-		var furniture = save["listOfTileStuffTileObject_Furniture"].AsArray();
-		var placed = furniture[1].DeepClone().AsObject();
-		placed["item"] = uuid;
-		placed["scene"] = (int)scene;
-		placed["position"] = new JsonObject { ["x"] = x, ["y"] = 0, ["z"] = z };
-		placed["contents"] = -1;
-		furniture.Add(placed);
-		int n = furniture.Count - 1;
-		save["listOfTileStuffTileManager"][1]["furniture"].AsArray().Add(n);
-		var tile = save["listOfTileStuffTileData"].AsArray().Single(t => (int)t["scene"] == (int)scene && (int)t["position"]["x"] == x && (int)t["position"]["z"] == z);
-		tile["status"] = (int)TileStuff.TileStatus.furniture;
-		tile["furnitureOnMe"] = new JsonArray(n, n, n, n, -1, -1, -1, -1, -1, -1, -1, -1);
-	}
-
-	// Job 28: from a save with an oobcoop on the farm: going into it opens the coop's panel, where the starter is put in its slot; back on the farm it
-	// works the tiles around the coop.
+	// Job 28: from a save with an oobcoop in the pockets: on the farm, in farming mode, the coop held in the hotbar is put down on the
+	// tile under the cursor; going into it opens the coop's panel, where the starter is put in its slot; back on the farm it works
+	// the tiles around the coop.
 	[Fact]
 	public void CoopOobletWorksTheFarm()
 	{
-		SaveLoadTests.PlayFromSave(data, save => PlacedInSave(save, "item-oobcoop1", SceneTag.playerFarm, 0, 0));
+		SaveLoadTests.PlayFromSave(data, save => InPocketsInSave(save, "item-oobcoop1"));
 		var starter = OobletManager.I().playerOoblets[0].stats;
 		PlayerHands.WalkTo(GameObject.Find("farmPath").transform.position, 0.2f, until: () => GameManager.I().currentScene != SceneTag.newBadgetown_whitebox);
 		DayJobTests.ArriveIn(SceneTag.playerFarm);
+		PlayerHands.PressKey(KeyCode.Q);
+		FarmingJobTests.Select("oobcoop1");
+		PlayerHands.PressKey(KeyCode.Return);
 		var coop = TileStuff.TileManager.I().furniture.Single(f => f.item.name == "oobcoop1");
+		Assert.Equal(0, FarmingJobTests.Count("oobcoop1"));
+		PlayerHands.PressKey(KeyCode.Q);
 		// Only an ooblet at home takes a job: the starter is sent home from the journal first.
 		PlayerHands.Press(OobletPartyJobTests.ChooseFirstFollower(), "panel/info/menu/sendHome");
 		PlayerHands.Run(0.5f);
 		PlayerHands.PressKey(KeyCode.Tab);
 		Assert.True(GameHost.RunUntil(() => GameManager.I().InNormalState() && !UIManager.I().modalOpen, 300), "the journal did not close");
 		PlayerHands.StepUpTo(coop.interactor.transform);
+		PlayerHands.Run(0.2f);
 		PlayerHands.PressKey(KeyCode.Return);
 		var ui = PlayerHands.WaitForPanel<UI_OobCoopUI>(1800);
 		Assert.Equal(SceneTag.oobcoop, GameManager.I().currentScene);
