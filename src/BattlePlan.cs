@@ -412,8 +412,7 @@ public class BattlePlan
 
     public void CreateArrows()
     {
-        // There are only three slots, so more than three opponents overflows this array.
-        sfs = new SimpleFollow[3];
+        sfs = new SimpleFollow[spawnJustForBattle.Length];
 
         for (int i = 0; i < spawnJustForBattle.Length; i++)
         {
@@ -610,8 +609,7 @@ public class BattlePlan
     {
         if (spawnJustForBattle[index])
         {
-            // A spawned opponent starts one unit right of layout hook index+2. Index 1 or more
-            // would need more than three hooks.
+            // A spawned opponent starts one unit right of layout hook index+2.
             Vector3 spawnPos = previewPositionHooks.Find("ooblets").GetChild(index + 2).position + Vector3.right;
             plannedOpponents[index].oob.oobletType.SpawnOoblet(plannedOpponents[index].oob, spawnPos, Quaternion.identity);
         }

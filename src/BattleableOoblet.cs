@@ -93,6 +93,11 @@ public class BattleableOoblet
                 herdICameFromIfApplicable.ForceRespawn();
             }
         }
+        // The shrine's ooblets run home after its battle, as when its challenge is declined.
+        if(type == BattleOobletType.primaryWild_fromShrine)
+        {
+            GameObject.FindObjectOfType<TreabieShrine>().CancelBattle();
+        }
     }
 
     public int XPEarned()

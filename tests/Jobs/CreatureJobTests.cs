@@ -102,7 +102,9 @@ public class CreatureJobTests : GameTest
 	}
 
 	// Job 27: with the treabie altar's project done, a plamp from the pockets is offered at the
-	// shrine north of the square; the player places it and three wild ooblets come to it.
+	// shrine north of the square; the player places it and three wild ooblets come to it. One
+	// challenges the player, who accepts and dances it down; its seed is taken and the shrine's
+	// ooblets go home.
 	[Fact]
 	public void TreabieOfferedAtTheShrineDrawsOoblets()
 	{
@@ -123,8 +125,15 @@ public class CreatureJobTests : GameTest
 		Assert.Equal(0, InventoryManager.PlayerInv().NumberOfThisItem(plamp));
 		var challenge = PlayerHands.WaitForPanel<UI_ConfirmationDialog>();
 		Assert.Contains("Dance challenge", challenge.text.text);
-		PlayerHands.Press(challenge, "panel/box/nuh");
-		Assert.True(GameHost.RunUntil(() => GameManager.I().InNormalState(), 300), "declining the shrine's challenge left the player stuck; " + PlayerHands.Why());
+		PlayerHands.Press(challenge, "panel/box/yep");
+		var battle = BattleHands.BeginBattle(PlayerHands.WaitForPanel<UI_BattlePlanner>());
+		var wild = battle.BD().GetPrimaryWildOoblet().oob;
+		BattleHands.PlayBattle();
+		Assert.True(OobletManager.I().playerWonLastBattle);
+		BattleHands.TakeXP();
+		BattleHands.TakeSeed();
+		Assert.Equal(1, InventoryManager.PlayerInv().NumberOfThisItem(wild.GetSeed_PostBattle()));
+		Assert.True(GameHost.RunUntil(() => !Object.FindObjectsOfType<OobletController>().Any(o => Vector3.Distance(o.transform.position, shrine.treabieHook.position) < 1f), 600), "the shrine's ooblets did not go home");
 		PlayerHands.AssertNoErrors();
 	}
 

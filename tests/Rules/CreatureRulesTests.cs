@@ -23,7 +23,7 @@ public class CreatureRulesTests : GameTest
 	}
 
 	// Every species the random pick can land on has its own starter template, and its move set
-	// unlocks one more move a level.
+	// unlocks one more move a level; each wild species has a friend of its biome to dance beside it.
 	[Fact]
 	public void EverySpeciesHasItsStarterAndAMoveSetThatGrowsWithLevels()
 	{
@@ -36,6 +36,7 @@ public class CreatureRulesTests : GameTest
 			for (int level = 1; level <= 3; level++)
 				Assert.Equal(level, stats.oobletType.ClonedMovesetForLevel(level).AvailableMovesOnly().Count);
 		}
+		Assert.All(lib.AppropriateOoblets(), sp => Assert.NotEqual(OobletSpecies.none, BattlePlan.GetRandomFriendOf(sp)));
 	}
 
 	[Fact]
@@ -72,7 +73,7 @@ public class CreatureRulesTests : GameTest
 		var prizes = WorldManager.I().tournamentPrizes;
 		Assert.Equal(7, week.Length);
 		Assert.Equal(7, prizes.Length);
-		Assert.All(prizes, p => Assert.Equal(OobletLibrary.Get().GetOobletType(OobletSpecies.shrumbo).seed, p));
+		Assert.All(prizes, p => Assert.Contains(p, OobletLibrary.Get().AppropriateOoblets().Select(s => OobletLibrary.Get().GetOobletType(s).seed)));
 		Assert.Same(prizes[0], Tournament.GrandPrize(0));
 		var today = Tournament.Get();
 
