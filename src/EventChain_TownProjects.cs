@@ -308,9 +308,9 @@ public class EventChain_TownProjects : WorldEventChain
 
         // load scene
         GameManager.I().sceneTransition = new SceneTransition(SceneTag.newBadgetown_whitebox, .5f,.5f, SceneTransition.TravelMode.simplestWalk);
-        // Called with no argument, which sets trueInstant travel and a 2 second fade; the line
-        // below then trims the fade time back to 1 second.
-        OverrideSceneTransitionForCutscene();
+        // Keeps the simplest walk-in (trueInstant would make no player in town for the cutscene)
+        // with a 2 second fade; the line below then trims the fade time back to 1 second.
+        OverrideSceneTransitionForCutscene(true);
         GameManager.I().sceneTransition._fifoTime = 1f;
 
         GameManager.I().BeginLoadScene();

@@ -52,8 +52,9 @@ public static class BattleHands
 	}
 
 	// Dances the battle out from the hand: on each of the player's turns clicks a card that can be
-	// performed and presses perform, or presses skip when none can; returns once the battle is won or lost.
-	public static void PlayBattle(int maxFrames = 20000)
+	// performed and presses perform, or presses skip when none can (or on every turn, to lose); returns once
+	// the battle is won or lost.
+	public static void PlayBattle(int maxFrames = 20000, bool skipAll = false)
 	{
 		var bh = BattleHandler.instance;
 		for (int guard = 0; guard < 200; guard++)
@@ -64,7 +65,7 @@ public static class BattleHands
 			if (bh.battleHasEnded) return;
 			GameHost.RunFrames(5);
 
-			var card = UI_BattleShowHand.instance.GetComponentsInChildren<BattleCardInHand>()
+			var card = skipAll ? null : UI_BattleShowHand.instance.GetComponentsInChildren<BattleCardInHand>()
 				.FirstOrDefault(c => c.state != BattleCardInHand.CardState.hidden && bh.playerTeam.hand.Contains(c.move) && c.move.CanBePerformed());
 			if (card == null)
 			{

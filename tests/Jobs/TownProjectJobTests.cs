@@ -27,9 +27,9 @@ public class TownProjectJobTests : GameTest
 		Assert.True(GameHost.RunUntil(() => GameManager.I().InNormalState() && NewCutsceneSystem.instance == null, 600), "the cutscene did not end; " + PlayerHands.Why());
 	}
 
-	// Through the town hall's door with the starter: the hall's ooblet challenges, the dance is won,
-	// its seed taken and the thoughts read; returns once the task-ended card shows.
-	static UI_TinstleTaskEnded WinTownHall()
+	// Through the town hall's door with the starter: the hall's ooblet challenges and the dance is
+	// danced out (every turn skipped, to lose it).
+	static void DanceInTownHall(bool lose = false)
 	{
 		DayJobTests.StandBefore("door_townhall");
 		PlayerHands.Tap("confirm");
@@ -38,7 +38,14 @@ public class TownProjectJobTests : GameTest
 		Assert.Contains("Dance challenge from", challenge.text.text);
 		PlayerHands.Press(challenge, "panel/box/yep");
 		BattleHands.BeginBattle(PlayerHands.WaitForPanel<UI_BattlePlanner>());
-		BattleHands.PlayBattle();
+		BattleHands.PlayBattle(skipAll: lose);
+	}
+
+	// The town hall's dance won, its seed taken and the thoughts read; returns once the task-ended
+	// card shows.
+	static UI_TinstleTaskEnded WinTownHall()
+	{
+		DanceInTownHall();
 		Assert.True(OobletManager.I().playerWonLastBattle, "the dance was lost");
 		BattleHands.TakeXP();
 		PlayerHands.Press(PlayerHands.WaitForPanel<UI_ConfirmationDialog>(3000), "panel/box/yep");
@@ -139,6 +146,27 @@ public class TownProjectJobTests : GameTest
 		Assert.True(GameHost.RunUntil(() => TownProjectState.Get(TownProjectTag.hankerbot).IsDone(), 600));
 		for (int i = 0; i < 6 && UIManager.I().GetOpenPanel<UI_TinstleTaskEnded>() == null; i++) { PlayerHands.Run(1f); PlayerHands.Tap("confirm"); }
 		PlayerHands.WaitForPanel<UI_TinstleTaskEnded>();
+		PlayerHands.AssertNoErrors();
+	}
+
+	// Job 33: losing the town hall's dance sends the player back to town, where the defeat thought
+	// (CutsceneLibrary.townHallCutscene3) is read; play goes on and the project waits for a retry.
+	[Fact]
+	public void LosingTheTownHallDanceSendsThePlayerBackToTown()
+	{
+		GameHost.Boot();
+		PlayerHands.StartNewGame("Tess");
+		BeginTownHall();
+
+		DanceInTownHall(lose: true);
+		Assert.False(OobletManager.I().playerWonLastBattle, "the dance was won");
+		var thought = PlayerHands.WaitForPanel<UI_DialogueBubble_Player_Zoom>(3000);
+		Assert.Equal(SceneTag.newBadgetown_whitebox, GameManager.I().currentScene);
+		Assert.Equal("Those ooblets out-danced us. We'll train up and try the town hall again.", thought.scrollingText.GetComponent<TMP_Text>().text);
+		Assert.True(GameHost.RunUntil(() => thought.scrollingText.IsComplete(), 600));
+		PlayerHands.Tap("confirm");
+		Assert.True(GameHost.RunUntil(() => GameManager.I().InNormalState() && NewCutsceneSystem.instance == null, 600), "the cutscene did not end; " + PlayerHands.Why());
+		Assert.Equal(TownProjectStatus.activeSeen, TownProjectState.Get(TownProjectTag.openTownHall).Status);
 		PlayerHands.AssertNoErrors();
 	}
 }
