@@ -13,6 +13,14 @@ public static partial class GameHost
 		new GameObject("badgetown_topLeft").transform.position = new Vector3(-20f, 0f, 20f);
 		new GameObject("badgetown_bottomRight").transform.position = new Vector3(20f, 0f, -20f);
 
+		BalloonBell();
+	}
+
+	// A balloon spot (town's and each place the balloon flies to): the bell east of the scene's
+	// middle that calls the balloon down from high above onto its landing place, with the spot
+	// the player boards from.
+	static void BalloonBell()
+	{
 		var bell = Inactive("balloonCaller", new Vector3(12f, 0f, 0f));
 		var caller = AddSceneComponent<HotAirBalloonCaller>(bell);
 		caller.balloon_groundTarget = Child(bell, "groundTarget").transform;

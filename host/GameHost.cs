@@ -94,6 +94,7 @@ public static partial class GameHost
 			case "townhall": BuildTownhall(); break;
 			case "laboratory": BuildLaboratory(); break;
 			case "mossprouts": BuildMossproutsClubhouse(); break;
+			case "nullwhereTrail": BuildNullwhereTrail(); break;
 		}
 	}
 
@@ -173,10 +174,11 @@ public static partial class GameHost
 		new GameObject("ring");
 	}
 
-	// The first game scene: its camera rig and its scene data with the entrance the player walks in by.
+	// The first game scene: its camera rig (starting from its setting, which a balloon's landing
+	// snaps to before any walk-in sets it) and its scene data with the entrance the player walks in by.
 	static void BuildBadgetown()
 	{
-		GameCameraRig();
+		GameCameraRig("CameraSettings/Badgetown");
 		SceneRoot("CameraSettings/Badgetown", new Vector3(0f, 0f, -8f));
 		BadgetownShops();
 		BadgetownFarmPath();

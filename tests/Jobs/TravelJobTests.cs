@@ -81,4 +81,38 @@ public class TravelJobTests : GameTest
 		Assert.Equal(SceneTag.newBadgetown_whitebox, GameManager.I().currentScene);
 		PlayerHands.AssertNoErrors();
 	}
+
+	// The balloon to Nullwhere: with Gimble's balloon mended, the town's Oobnet tower and Mamoonia's
+	// done and Nullwhere's tower under way (in the save), the player steps into the landed balloon's
+	// basket, thinks a line, picks Nullwhere and flies there; on landing the trail's event chain
+	// (EventChain_NullwhereTrail3, begun with the new game at meetNilda) plays Nilda's meeting and
+	// moves on to howurb, which waits for the player to walk up the trail.
+	[Fact]
+	public void BalloonFliesToNullwhereWhereNildaMeetsThePlayer()
+	{
+		SaveLoadTests.PlayFromSave(data, null, TownProjects.TownProjectTag.balloon, TownProjects.TownProjectTag.badgetownOobnetTower, TownProjects.TownProjectTag.mamooniaTower);
+		Assert.Equal(TownProjects.TownProjectStatus.available, TownProjectState.Get(TownProjects.TownProjectTag.nullwhereTower).Status);
+		Assert.Equal(EventChain_NullwhereTrail3.EventState.meetNilda, EventChain_NullwhereTrail3.GetES());
+		DayJobTests.StandBefore("basket");
+		PlayerHands.PressKey(KeyCode.Return);
+		var thought = PlayerHands.WaitForPanel<UI_DialogueBubble_Player_Zoom>();
+		Assert.True(GameHost.RunUntil(() => thought.scrollingText.IsComplete(), 600));
+		PlayerHands.Tap("confirm");
+		var picker = PlayerHands.WaitForPanel<UI_QuickRegionChange>();
+		PlayerHands.Run(0.3f);
+		var nullwhere = picker.lbh.uiList.items[1].transform;
+		Assert.Equal("Nullwhere", nullwhere.Find("btn/text").GetComponent<TMPro.TMP_Text>().text);
+		PlayerHands.Press(nullwhere.GetComponentInChildren<UnityEngine.UI.Button>());
+
+		var nilda = PlayerHands.WaitForPanel<UI_DialogueBubble_NPC_Zoom>(3000);
+		Assert.Equal(SceneTag.nullwhereTrail, GameManager.I().currentScene);
+		Assert.Equal(EventChain_NullwhereTrail3.EventState.howurb, EventChain_NullwhereTrail3.GetES());
+		Assert.StartsWith("A visitor, all the way out in Nullwhere? I'm Nilda.", nilda.scrollingText.GetComponent<TMPro.TMP_Text>().text);
+		Assert.True(GameHost.RunUntil(() => nilda.scrollingText.IsComplete(), 600));
+		PlayerHands.Tap("confirm");
+		Assert.True(GameHost.RunUntil(() => GameManager.I().InNormalState() && NewCutsceneSystem.instance == null, 600), "the meeting did not end; " + PlayerHands.Why());
+		PlayerHands.Run(2f);
+		Assert.Equal(EventChain_NullwhereTrail3.EventState.howurb, QuestManager.I().nullwhere_state);
+		PlayerHands.AssertNoErrors();
+	}
 }
