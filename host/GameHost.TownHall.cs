@@ -3,11 +3,17 @@ using UnityEngine;
 
 public static partial class GameHost
 {
-	// Badgetown: the town hall's door behind Tinstle's desk, and the lab's door west of it.
+	// Badgetown: the town hall's door behind Tinstle's desk, and the lab's door west of it; beside
+	// the treabie shrine its world unlock, set to the altar's project (paying its cost restores the
+	// shrine; it removes itself once the project is done).
 	static void BadgetownTownHall()
 	{
 		SceneDoor("door_townhall", new Vector3(4f, 0f, 2f), SceneTag.townhall, new Vector3(0f, 0f, 1f));
 		SceneDoor("door_laboratory", new Vector3(-3f, 0f, 3f), SceneTag.laboratory, new Vector3(0f, 0f, 1f));
+		var altar = Inactive("treabieShrineUnlock", new Vector3(-1f, 0f, 11f));
+		var unlock = AddSceneComponent<WorldUnlock>(altar);
+		Interactive(altar, unlock);
+		unlock.Init(TownProjectState.Get(TownProjects.TownProjectTag.legacy_treabieAltar));
 	}
 
 	// The town hall: camera rig, scene data with the entrance from town, the door back out behind

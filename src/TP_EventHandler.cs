@@ -30,10 +30,12 @@ public class TP_EventHandler
 	}
 
 	/// <summary>
-	/// By default a deposit opens the ingredient panel for that deposit.
+	/// By default a deposit opens the ingredient panel for that deposit; a world unlock's panel
+	/// passes no deposit, so there is none to open.
 	/// </summary>
 	public virtual void OpenedIngredientUI(DepositTest dp)
 	{
+		if (dp == null) return;
 		UIManager.I().GetPanel<UI_DepositTest>().Init(dp);
 	}
 

@@ -169,4 +169,34 @@ public class TownProjectJobTests : GameTest
 		Assert.Equal(TownProjectStatus.activeSeen, TownProjectState.Get(TownProjectTag.openTownHall).Status);
 		PlayerHands.AssertNoErrors();
 	}
+
+	// Job 33, world unlocks: with the treabie altar's project open (in the save), the unlock beside
+	// the shrine shows what restoring it costs; "unlock" and "yes" pay the gummies and the Sunbell,
+	// the project is done, the unlock is gone and the shrine takes offerings.
+	[Fact]
+	public void WorldUnlockRestoresTheTreabieShrine()
+	{
+		SaveLoadTests.PlayFromSave(data, save => SaveLoadTests.ProjectInSave(save, TownProjectTag.legacy_treabieAltar, TownProjectStatus.available));
+		var sunbell = FullItemLibrary.Get().GetItem("Sunbell");
+		int money = InventoryManager.I().money, sunbells = InventoryManager.PlayerInv().NumberOfThisItem(sunbell);
+		DayJobTests.StandBefore("treabieShrineUnlock");
+		PlayerHands.Tap("confirm");
+		var unlock = PlayerHands.WaitForPanel<UI_WorldUnlock>();
+		Assert.Equal("Treabie shrine", unlock.header.textComponent.text);
+		Assert.Equal(new[] { "gummies", "Sunbell" }, unlock.costLbh.uiList.items.Select(r => r.transform.Find("item").GetComponent<TMP_Text>().text));
+		PlayerHands.Press(unlock, "panel/box/unlock");
+		PlayerHands.Press(PlayerHands.WaitForPanel<UI_ConfirmationDialog>(), "panel/box/yep");
+
+		Assert.Equal(TownProjectStatus.done, TownProjectState.Get(TownProjectTag.legacy_treabieAltar).Status);
+		Assert.Equal(money - 100, InventoryManager.I().money);
+		Assert.Equal(sunbells - 1, InventoryManager.PlayerInv().NumberOfThisItem(sunbell));
+		PlayerHands.WaitForPanel<UI_TinstleTaskEnded>();
+		PlayerHands.Tap("cancel");
+		Assert.True(GameHost.RunUntil(() => GameManager.I().InNormalState() && UI_TinstleTaskEnded.instance == null, 600), "the card did not close; " + PlayerHands.Why());
+		Assert.Null(GameObject.Find("treabieShrineUnlock"));
+		PlayerHands.StepUpTo(Object.FindObjectOfType<TreabieShrine>().transform);
+		PlayerHands.PressKey(KeyCode.Return);
+		PlayerHands.WaitForPanel<UI_TreabieShrine>();
+		PlayerHands.AssertNoErrors();
+	}
 }
