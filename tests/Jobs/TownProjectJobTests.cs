@@ -27,9 +27,9 @@ public class TownProjectJobTests : GameTest
 		Assert.True(GameHost.RunUntil(() => GameManager.I().InNormalState() && NewCutsceneSystem.instance == null, 600), "the cutscene did not end; " + PlayerHands.Why());
 	}
 
-	// Through the town hall's door with the starter: the hall's ooblet challenges, the dance is won,
-	// its seed taken and the thoughts read; returns once the task-ended card shows.
-	static UI_TinstleTaskEnded WinTownHall()
+	// Through the town hall's door with the starter: the hall's ooblet challenges and the dance is
+	// danced out (every turn skipped, to lose it).
+	static void DanceInTownHall(bool lose = false)
 	{
 		DayJobTests.StandBefore("door_townhall");
 		PlayerHands.Tap("confirm");
@@ -38,7 +38,14 @@ public class TownProjectJobTests : GameTest
 		Assert.Contains("Dance challenge from", challenge.text.text);
 		PlayerHands.Press(challenge, "panel/box/yep");
 		BattleHands.BeginBattle(PlayerHands.WaitForPanel<UI_BattlePlanner>());
-		BattleHands.PlayBattle();
+		BattleHands.PlayBattle(skipAll: lose);
+	}
+
+	// The town hall's dance won, its seed taken and the thoughts read; returns once the task-ended
+	// card shows.
+	static UI_TinstleTaskEnded WinTownHall()
+	{
+		DanceInTownHall();
 		Assert.True(OobletManager.I().playerWonLastBattle, "the dance was lost");
 		BattleHands.TakeXP();
 		PlayerHands.Press(PlayerHands.WaitForPanel<UI_ConfirmationDialog>(3000), "panel/box/yep");
@@ -139,6 +146,57 @@ public class TownProjectJobTests : GameTest
 		Assert.True(GameHost.RunUntil(() => TownProjectState.Get(TownProjectTag.hankerbot).IsDone(), 600));
 		for (int i = 0; i < 6 && UIManager.I().GetOpenPanel<UI_TinstleTaskEnded>() == null; i++) { PlayerHands.Run(1f); PlayerHands.Tap("confirm"); }
 		PlayerHands.WaitForPanel<UI_TinstleTaskEnded>();
+		PlayerHands.AssertNoErrors();
+	}
+
+	// Job 33: losing the town hall's dance sends the player back to town, where the defeat thought
+	// (CutsceneLibrary.townHallCutscene3) is read; play goes on and the project waits for a retry.
+	[Fact]
+	public void LosingTheTownHallDanceSendsThePlayerBackToTown()
+	{
+		GameHost.Boot();
+		PlayerHands.StartNewGame("Tess");
+		BeginTownHall();
+
+		DanceInTownHall(lose: true);
+		Assert.False(OobletManager.I().playerWonLastBattle, "the dance was won");
+		var thought = PlayerHands.WaitForPanel<UI_DialogueBubble_Player_Zoom>(3000);
+		Assert.Equal(SceneTag.newBadgetown_whitebox, GameManager.I().currentScene);
+		Assert.Equal("Those ooblets out-danced us. We'll train up and try the town hall again.", thought.scrollingText.GetComponent<TMP_Text>().text);
+		Assert.True(GameHost.RunUntil(() => thought.scrollingText.IsComplete(), 600));
+		PlayerHands.Tap("confirm");
+		Assert.True(GameHost.RunUntil(() => GameManager.I().InNormalState() && NewCutsceneSystem.instance == null, 600), "the cutscene did not end; " + PlayerHands.Why());
+		Assert.Equal(TownProjectStatus.activeSeen, TownProjectState.Get(TownProjectTag.openTownHall).Status);
+		PlayerHands.AssertNoErrors();
+	}
+
+	// Job 33, world unlocks: with the treabie altar's project open (in the save), the unlock beside
+	// the shrine shows what restoring it costs; "unlock" and "yes" pay the gummies and the Sunbell,
+	// the project is done, the unlock is gone and the shrine takes offerings.
+	[Fact]
+	public void WorldUnlockRestoresTheTreabieShrine()
+	{
+		SaveLoadTests.PlayFromSave(data, save => SaveLoadTests.ProjectInSave(save, TownProjectTag.legacy_treabieAltar, TownProjectStatus.available));
+		var sunbell = FullItemLibrary.Get().GetItem("Sunbell");
+		int money = InventoryManager.I().money, sunbells = InventoryManager.PlayerInv().NumberOfThisItem(sunbell);
+		DayJobTests.StandBefore("treabieShrineUnlock");
+		PlayerHands.Tap("confirm");
+		var unlock = PlayerHands.WaitForPanel<UI_WorldUnlock>();
+		Assert.Equal("Treabie shrine", unlock.header.textComponent.text);
+		Assert.Equal(new[] { "gummies", "Sunbell" }, unlock.costLbh.uiList.items.Select(r => r.transform.Find("item").GetComponent<TMP_Text>().text));
+		PlayerHands.Press(unlock, "panel/box/unlock");
+		PlayerHands.Press(PlayerHands.WaitForPanel<UI_ConfirmationDialog>(), "panel/box/yep");
+
+		Assert.Equal(TownProjectStatus.done, TownProjectState.Get(TownProjectTag.legacy_treabieAltar).Status);
+		Assert.Equal(money - 100, InventoryManager.I().money);
+		Assert.Equal(sunbells - 1, InventoryManager.PlayerInv().NumberOfThisItem(sunbell));
+		PlayerHands.WaitForPanel<UI_TinstleTaskEnded>();
+		PlayerHands.Tap("cancel");
+		Assert.True(GameHost.RunUntil(() => GameManager.I().InNormalState() && UI_TinstleTaskEnded.instance == null, 600), "the card did not close; " + PlayerHands.Why());
+		Assert.Null(GameObject.Find("treabieShrineUnlock"));
+		PlayerHands.StepUpTo(Object.FindObjectOfType<TreabieShrine>().transform);
+		PlayerHands.PressKey(KeyCode.Return);
+		PlayerHands.WaitForPanel<UI_TreabieShrine>();
 		PlayerHands.AssertNoErrors();
 	}
 }
