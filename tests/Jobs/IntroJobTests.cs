@@ -88,7 +88,13 @@ public class IntroJobTests : GameTest
 		Assert.Equal(2, GameManager.I().day);
 		DayJobTests.StandBefore("door_playerFarm");
 		PlayerHands.PressKey(KeyCode.Return);
-		Thought("Morning! The crops look thirsty again.");
+		Thought("Morning! The crops look thirsty again.", false);
+		// Energy is explained, and from now on shown and spent.
+		PlayerHands.WaitForPanel<UI_InformationText>();
+		PlayerHands.Run(1.2f);
+		PlayerHands.Tap("confirm");
+		Assert.True(GameHost.RunUntil(() => GameManager.I().InNormalState() && NewCutsceneSystem.instance == null, 600), "the energy note stayed; " + PlayerHands.Why());
+		Assert.True(SystemToggle.Get().energyHUD && SystemToggle.Get().energyDeplete);
 		// The plamp grew overnight: it is picked, and the soil watered again.
 		Player.instance.transform.position = spot;
 		Player.instance.transform.rotation = facing;
@@ -118,11 +124,10 @@ public class IntroJobTests : GameTest
 		PlayerHands.Tap("confirm");
 		PlayerHands.Press(PlayerHands.WaitForPanel<UI_ConfirmationDialog>(), "panel/box/yep");
 		Assert.Equal(Clubhouse.frunbuns, InventoryManager.I().playerClub);
+		// The club's starter comes over; then a wild clomper challenges the player to the first dance.
 		Thought("I'm in a club now!", false);
 		Assert.Equal(SceneTag.newBadgetown_whitebox, GameManager.I().currentScene);
 		Assert.Equal(EventChain_NewIntroC.EventState.joinedClub, EventChain_NewIntroC.instance.GetES());
-
-		// The club's starter comes over; then a wild clomper challenges the player to the first dance.
 		Thought("My very own ooblet! Let's show this town a dance.");
 		var starter = Assert.Single(OobletManager.I().playerOoblets).stats;
 		Assert.Equal(1, starter.level);
