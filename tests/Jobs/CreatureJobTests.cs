@@ -8,14 +8,27 @@ using Xunit;
 // shrine; each starts from a save of the new game, edited in the save's own form.
 public class CreatureJobTests : GameTest
 {
-	// Job 28: from a save with an oobcoop in the pockets: on the farm, in farming mode, the coop held in the hotbar is put down on the
+	// Job 28: from a save with ten planklets in the pockets: the coop is built at the fabricuter; on the farm, in farming mode, the coop held in the hotbar is put down on the
 	// tile under the cursor; going into it opens the coop's panel, where the starter is put in its slot; back on the farm it works
 	// the tiles around the coop.
 	[Fact]
 	public void CoopOobletWorksTheFarm()
 	{
-		SaveLoadTests.PlayFromSave(data, save => InPocketsInSave(save, "item-oobcoop1"));
+		SaveLoadTests.PlayFromSave(data, save => InPocketsInSave(save, "item-planklet", 10));
 		var starter = OobletManager.I().playerOoblets[0].stats;
+		// The coop is built at the cafe's fabricuter from ten planklets.
+		GoThrough("door_cafe", SceneTag.cafe);
+		var station = Object.FindObjectOfType<StaticCraftingMachine>().transform.position;
+		Player.instance.Teleport(station + Vector3.right * 1.5f, Quaternion.LookRotation(Vector3.left));
+		PlayerHands.Run(0.2f);
+		PlayerHands.PressKey(KeyCode.Return);
+		PlayerHands.PressListItem(PlayerHands.WaitForPanel<UI_Oven>(), "panel/list", 2);
+		Assert.True(GameHost.RunUntil(() => FarmingJobTests.Count("oobcoop1") == 1, 600), "no coop was built; " + PlayerHands.Why());
+		PlayerHands.Pad().TapButton("cancel");
+		Assert.True(GameHost.RunUntil(() => GameManager.I().InNormalState(), 300));
+		DayJobTests.StandBefore("door_badgetown");
+		PlayerHands.PressKey(KeyCode.Return);
+		DayJobTests.ArriveIn(SceneTag.newBadgetown_whitebox);
 		PlayerHands.WalkTo(GameObject.Find("farmPath").transform.position, 0.2f, until: () => GameManager.I().currentScene != SceneTag.newBadgetown_whitebox);
 		DayJobTests.ArriveIn(SceneTag.playerFarm);
 		PlayerHands.PressKey(KeyCode.Q);
@@ -50,13 +63,13 @@ public class CreatureJobTests : GameTest
 	}
 
 	// One of an item in the first empty cell of the player's pockets, in the save's own form.
-	static void InPocketsInSave(JsonObject save, string uuid)
+	static void InPocketsInSave(JsonObject save, string uuid, int amount = 1)
 	{
 		int pockets = (int)save["listOfInventoryManager"][1]["playerInventory"];
 		var cells = save["listOfInventoryCell"].AsArray();
 		var empty = save["listOfInventoryContainer"][pockets]["itms"].AsArray().Select(i => cells[(int)i]).First(c => (string)c["template"] == "null");
 		empty["template"] = uuid;
-		empty["amt"] = 1;
+		empty["amt"] = amount;
 	}
 
 	// Walks through a Badgetown door and waits for the scene behind it.
