@@ -108,7 +108,6 @@ public class BattleRewarder : MonoBehaviour
 
     public void FeedChosenTreabie(CollectableItem item)
     {
-        Stats.Statistics.I().LogAction(Stats.ActionType.fedOoblet);
         StartCoroutine(FeedChosenTreabie_Routine(item));
     }
 

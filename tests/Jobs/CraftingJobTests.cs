@@ -19,11 +19,7 @@ public class CraftingJobTests : GameTest
 		var syrup = FullItemLibrary.Get().GetItem("SunbellSyrup");
 		Assert.Equal(1, InventoryManager.PlayerInv().NumberOfThisItem(sunbell));
 
-		var station = Object.FindObjectOfType<StaticCraftingMachine>().transform.position;
-		Player.instance.Teleport(station + Vector3.right * 1.5f, Quaternion.LookRotation(Vector3.left));
-		PlayerHands.Run(0.2f);
-		PlayerHands.PressKey(KeyCode.Return);
-		var oven = PlayerHands.WaitForPanel<UI_Oven>();
+		var oven = OpenFabricuter();
 		Assert.Equal(GameManager.GameState.cutscene, GameManager.I().currentState);
 		Assert.Equal("Fabricuter", oven.ovenName.textComponent.text);
 
@@ -35,6 +31,16 @@ public class CraftingJobTests : GameTest
 		PlayerHands.Pad().TapButton("cancel");
 		Assert.True(GameHost.RunUntil(() => UI_Oven.instance == null && GameManager.I().InNormalState(), 300), "the station did not close; " + PlayerHands.Why());
 		PlayerHands.AssertNoErrors();
+	}
+
+	// In the cafe: steps up to the fabricuter and interacts; its panel opens.
+	internal static UI_Oven OpenFabricuter()
+	{
+		var station = Object.FindObjectOfType<StaticCraftingMachine>().transform.position;
+		Player.instance.Teleport(station + Vector3.right * 1.5f, Quaternion.LookRotation(Vector3.left));
+		PlayerHands.Run(0.2f);
+		PlayerHands.PressKey(KeyCode.Return);
+		return PlayerHands.WaitForPanel<UI_Oven>();
 	}
 
 	// Job 14 (oven): at home the camper stove opens its cooking list; the cookie recipe takes the

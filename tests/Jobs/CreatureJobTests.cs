@@ -18,11 +18,7 @@ public class CreatureJobTests : GameTest
 		var starter = OobletManager.I().playerOoblets[0].stats;
 		// The coop is built at the cafe's fabricuter from ten planklets.
 		GoThrough("door_cafe", SceneTag.cafe);
-		var station = Object.FindObjectOfType<StaticCraftingMachine>().transform.position;
-		Player.instance.Teleport(station + Vector3.right * 1.5f, Quaternion.LookRotation(Vector3.left));
-		PlayerHands.Run(0.2f);
-		PlayerHands.PressKey(KeyCode.Return);
-		PlayerHands.PressListItem(PlayerHands.WaitForPanel<UI_Oven>(), "panel/list", 2);
+		PlayerHands.PressListItem(CraftingJobTests.OpenFabricuter(), "panel/list", 2);
 		Assert.True(GameHost.RunUntil(() => FarmingJobTests.Count("oobcoop1") == 1, 600), "no coop was built; " + PlayerHands.Why());
 		PlayerHands.Pad().TapButton("cancel");
 		Assert.True(GameHost.RunUntil(() => GameManager.I().InNormalState(), 300));

@@ -133,7 +133,7 @@ public class IntroJobTests : GameTest
 		Assert.Equal(1, starter.level);
 		var challenge = PlayerHands.WaitForPanel<UI_ConfirmationDialog>(600);
 		PlayerHands.Press(challenge, "panel/box/yep");
-		var battle = BattleHands.BeginBattle(PlayerHands.WaitForPanel<UI_BattlePlanner>());
+		BattleHands.BeginBattle(PlayerHands.WaitForPanel<UI_BattlePlanner>());
 		for (int i = 0; i < 4; i++)
 		{
 			Assert.True(GameHost.RunUntil(() => UI_TutorializedText.instance != null && UI_TutorializedText.instance.scrollingText.IsComplete(), 600), "no battle hint; " + PlayerHands.Why());
