@@ -53,11 +53,39 @@ public class CatchingJobTests : GameTest
 		Assert.Equal(1, Stats.Statistics.I().GetCountOfAction(Stats.ActionType.wildOobletDefeated));
 
 		int owned = OobletManager.I().playerOoblets.Count;
-		var farm = PlantSeed();
-		HarvestBulb(farm);
+		var farm = PlantSeed("shrumboSeed", OobletSpecies.shrumbo);
+		HarvestBulb(farm, "Shrumbo");
 		Assert.False(farm.cropPlanted);
 		Assert.Equal(owned + 1, OobletManager.I().playerOoblets.Count);
 		Assert.Equal(OobletSpecies.shrumbo, OobletManager.I().playerOoblets.Last().stats.oobletType.species);
+		PlayerHands.AssertNoErrors();
+	}
+
+	// Job 24 for another species: the clomper seed of the intro's first dance (in the pockets from
+	// the save) is planted on the farm; the game is saved and loaded back with the bulb in the
+	// ground, which grows and is harvested into a clomper.
+	[Fact]
+	public void AClomperSeedGrowsIntoAClomper()
+	{
+		SaveLoadTests.PlayFromSave(data, save => CreatureJobTests.InPocketsInSave(save, "item-clomperSeed"));
+		int owned = OobletManager.I().playerOoblets.Count;
+		PlantSeed("clomperSeed", OobletSpecies.clomper);
+		Vector3 spot = Player.instance.transform.position;
+		Quaternion facing = Player.instance.transform.rotation;
+		PlayerHands.PressKey(KeyCode.Q);
+		PlayerHands.PressListItem(SaveLoadTests.OpenLoadGame(SaveLoadTests.QuitToMainMenu()), "panel/saves", 0);
+		Assert.True(GameHost.RunUntil(() => GameManager.I().InNormalState() && Player.instance != null, 60 * 20), "not loaded; " + PlayerHands.Why());
+		PlayerHands.Run(0.5f);
+		Assert.Equal(SceneTag.playerFarm, GameManager.I().currentScene);
+		Player.instance.Teleport(spot, facing);
+		PlayerHands.PressKey(KeyCode.Q);
+		PlayerHands.Run(0.5f);
+		var farm = TileManager.I().FindTile(SceneTag.playerFarm, FarmingCursor.I().cursor).FarmData();
+		Assert.True(farm.cropPlanted);
+		Assert.Equal(OobletSpecies.clomper, farm.crop.associatedOoblet);
+		HarvestBulb(farm, "Clomper");
+		Assert.Equal(owned + 1, OobletManager.I().playerOoblets.Count);
+		Assert.Equal(OobletSpecies.clomper, OobletManager.I().playerOoblets.Last().stats.oobletType.species);
 		PlayerHands.AssertNoErrors();
 	}
 
@@ -68,13 +96,13 @@ public class CatchingJobTests : GameTest
 		BattleHands.PlayBattle();
 		BattleHands.TakeXP();
 		BattleHands.TakeSeed();
-		return PlantSeed();
+		return PlantSeed("shrumboSeed", OobletSpecies.shrumbo);
 	}
 
-	// Takes the won seed to the farm and plants it in a watered, hoed tile.
-	static TileObject_Farm PlantSeed()
+	// Takes the seed to the farm and plants it in a watered, hoed tile.
+	static TileObject_Farm PlantSeed(string seedName, OobletSpecies species)
 	{
-		Assert.Equal(1, FarmingJobTests.Count("shrumboSeed"));
+		Assert.Equal(1, FarmingJobTests.Count(seedName));
 
 		// From the herd's meadow straight onto the path out of town, which takes the player to the farm.
 		PlayerHands.WalkTo(GameObject.Find("farmPath").transform.position, 0.2f, until: () => GameManager.I().currentScene != SceneTag.newBadgetown_whitebox);
@@ -86,17 +114,17 @@ public class CatchingJobTests : GameTest
 		TileData tile = TileManager.I().FindTile(SceneTag.playerFarm, FarmingCursor.I().cursor);
 		FarmingJobTests.Select("hoe");
 		FarmingJobTests.Interact();
-		FarmingJobTests.Select("shrumboSeed");
+		FarmingJobTests.Select(seedName);
 		FarmingJobTests.Interact();
 		var farm = tile.FarmData();
 		Assert.Equal(WorldItemManager.CropTag.oobletBulb, farm.crop.cropTag);
-		Assert.Equal(OobletSpecies.shrumbo, farm.crop.associatedOoblet);
-		Assert.Equal(0, FarmingJobTests.Count("shrumboSeed"));
+		Assert.Equal(species, farm.crop.associatedOoblet);
+		Assert.Equal(0, FarmingJobTests.Count(seedName));
 		return farm;
 	}
 
 	// Waters the planted bulb, waits for it to grow and harvests it: the reveal card's "gimme!".
-	internal static void HarvestBulb(TileObject_Farm farm)
+	internal static void HarvestBulb(TileObject_Farm farm, string name = "Shrumbo")
 	{
 		FarmingJobTests.Select("WateringCan");
 		FarmingJobTests.Interact();
@@ -106,7 +134,7 @@ public class CatchingJobTests : GameTest
 		PlayerHands.PressKey(KeyCode.Return);
 		var card = PlayerHands.WaitForPanel<UI_OobletGet>(1200);
 		Assert.True(GameHost.RunUntil(() => card.gimmeButton.gameObject.activeInHierarchy, 600), "the card has no button");
-		Assert.Equal("it's Shrumbo!", card.itemName.textComponent.text);
+		Assert.Equal("it's " + name + "!", card.itemName.textComponent.text);
 		PlayerHands.Press(card.gimmeButton);
 		Assert.True(GameHost.RunUntil(() => UI_OobletGet.instance == null && GameManager.I().InNormalState(), 600), "the card did not close; " + PlayerHands.Why());
 	}
