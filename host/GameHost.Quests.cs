@@ -17,6 +17,7 @@ public static partial class GameHost
 	static void BuildMossproutsClubhouse()
 	{
 		TownInterior(SceneTag.mossprouts, "CameraSettings/Badgetown", -4f);
+		MossproutsShelf();
 
 		var board = Inactive("clubhouseQuests", new Vector3(0f, 0f, 2f));
 		var quests = AddSceneComponent<ClubhouseQuestInteractor>(board);

@@ -161,13 +161,24 @@ public class CreatureJobTests : GameTest
 		PlayerHands.AssertNoErrors();
 	}
 
-	// Job 23 (accessories): with a hat in the pockets (from the save), the journal's accessories
-	// view of the starter lists it; choosing it puts it on the starter and takes it from the pockets.
+	// Job 23 (accessories): with the Mossprouts clubhouse open, the player walks in by its door in
+	// town and buys the sprout hat from the club's shelf of accessories; the journal's accessories
+	// view of the starter lists it, and choosing it puts it on the starter, on its hat hook.
 	[Fact]
-	public void StarterWearsAHatFromThePockets()
+	public void StarterWearsAHatBoughtAtTheClubhouse()
 	{
-		SaveLoadTests.PlayFromSave(data, save => InPocketsInSave(save, "item-sproutHat"));
+		SaveLoadTests.PlayFromSave(data, save => save["listOfInventoryManager"][1]["money"] = 400, TownProjects.TownProjectTag.mossprouts);
+		PlayerHands.WalkTo(GameObject.Find("door_mossprouts").transform.position);
+		PlayerHands.PressKey(KeyCode.Return);
+		DayJobTests.ArriveIn(SceneTag.mossprouts);
+		Assert.Equal(new[] { "bowTie", "roundSpecs", "sproutHat", "twigWand" }, Object.FindObjectsOfType<PurchaseableItem>().Select(g => g.sellItem.item.name).OrderBy(n => n).ToArray());
 		var hat = FullItemLibrary.Get().GetItem("sproutHat") as OobletAccessory;
+		int money = InventoryManager.I().money;
+		ShopHands.Buy("sproutHat", 1);
+		Assert.Equal(money - hat.BuyPrice(), InventoryManager.I().money);
+		Assert.Equal(1, InventoryManager.PlayerInv().NumberOfThisItem(hat));
+		Assert.Equal(1, Stats.Statistics.I().GetCountOfAction(Stats.ActionType.buyFromClubhouse));
+
 		var starter = OobletManager.I().playerOoblets[0].stats;
 		var page = OobletPartyJobTests.ChooseFirstFollower();
 		PlayerHands.Press(page, "panel/info/menu/accessories");
@@ -176,6 +187,7 @@ public class CreatureJobTests : GameTest
 		PlayerHands.Run(0.3f);
 		Assert.Contains(hat, starter.accessories);
 		Assert.Equal(0, InventoryManager.PlayerInv().NumberOfThisItem(hat));
+		Assert.Equal(1, starter.oobletInWorld.transform.Find("root/accessoryHooks/hat").childCount);
 		PlayerHands.AssertNoErrors();
 	}
 }
