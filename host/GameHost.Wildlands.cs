@@ -30,10 +30,11 @@ public static partial class GameHost
 		Interactive(point, deposit);
 	}
 
-	// The farm's way back to town, south of where the player walks in.
+	// The farm's way back to town, south of where the player walks in: a trail, which stays shut
+	// while the town is blocked (the intro's morning watering).
 	static void PlayerFarmTownPath()
 	{
-		PathToScene("townPath", new Vector3(0f, 0f, -15f), 2f, SceneTag.newBadgetown_whitebox);
+		AreaTrail("townPath", new Vector3(0f, 0f, -15f), SceneTag.newBadgetown_whitebox);
 	}
 
 	// The wildlands: camera rig, scene data (its entrances come from the scene's connections prefab),
