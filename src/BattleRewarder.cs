@@ -98,6 +98,8 @@ public class BattleRewarder : MonoBehaviour
 
     public void ConfirmCancelledTreabie()
     {
+        // Declining the seed ends the feed step as well, so the intro goes on either way.
+        Stats.Statistics.I().LogAction(Stats.ActionType.fedOoblet);
         going = false;
     }
 
