@@ -48,6 +48,8 @@ public class EventChain_NewIntroD : WorldEventChain
             if (except.Contains(npc)) continue;
 
             DefaultSchedule(npc);
+            // The intro's greetings end with the intro.
+            NPCStatus.Get(npc).overridenPrimaryDialogue = null;
         }
     }
 

@@ -33,7 +33,8 @@ public class IntroJobTests : GameTest
 	// Job 37: a new game plays the intro from the arrival by boat: the three talks, the grumboire,
 	// the farm lesson and the night, the morning's watering, and in town the walk to Tinstle's desk,
 	// the club choice made in UI_ClubhouseChooser, the club's starter, the first dance, and Tinstle's
-	// goodbye, which begins the town hall project.
+	// goodbye, which begins the town hall project; past it, a walk off the farm before the watering,
+	// the seed declined, and the game saved after the intro and loaded back.
 	[Fact]
 	public void NewGamePlaysTheIntroToTheTownHallProject()
 	{
@@ -95,6 +96,16 @@ public class IntroJobTests : GameTest
 		PlayerHands.Tap("confirm");
 		Assert.True(GameHost.RunUntil(() => GameManager.I().InNormalState() && NewCutsceneSystem.instance == null, 600), "the energy note stayed; " + PlayerHands.Why());
 		Assert.True(SystemToggle.Get().energyHUD && SystemToggle.Get().energyDeplete);
+		// Walking off before the watering: the player thinks better of it and the way to town stays shut.
+		Vector3 exit = GameObject.Find("townPath").transform.position;
+		PlayerHands.WalkTo(exit, 0.2f, () => !GameManager.I().InNormalState());
+		var doubt = PlayerHands.WaitForPanel<UI_DialogueBubble_Player>();
+		Assert.Equal("I shouldn't wander off just yet.", doubt.scrollingText.GetComponent<TMP_Text>().text);
+		Assert.True(GameHost.RunUntil(() => doubt.scrollingText.IsComplete(), 600));
+		PlayerHands.Tap("confirm");
+		Assert.True(GameHost.RunUntil(() => GameManager.I().InNormalState(), 300), "the thought stayed; " + PlayerHands.Why());
+		PlayerHands.WalkTo(exit, 0.2f);
+		Assert.Equal(SceneTag.playerFarm, GameManager.I().currentScene);
 		// The plamp grew overnight: it is picked, and the soil watered again.
 		Player.instance.transform.position = spot;
 		Player.instance.transform.rotation = facing;
@@ -143,8 +154,9 @@ public class IntroJobTests : GameTest
 		BattleHands.PlayBattle();
 		Assert.True(OobletManager.I().playerWonLastBattle);
 		BattleHands.TakeXP();
-		BattleHands.TakeSeed(false);
-		Thought("What a dance! And a seed to plant, too.");
+		// The seed is declined; the intro goes on all the same.
+		PlayerHands.Press(PlayerHands.WaitForPanel<UI_ConfirmationDialog>(3000), "panel/box/nuh");
+		Thought("What a dance!");
 
 		// Tinstle says goodbye: the intro ends and the town hall project, the dance barn and the
 		// wild ooblets' challenges begin.
@@ -153,6 +165,16 @@ public class IntroJobTests : GameTest
 		Assert.True(EventChain_NewIntroD.instance == null);
 		Assert.True(TownProjectState.Get(TownProjects.TownProjectTag.openTownHall).HasBegun());
 		Assert.True(SystemToggle.Get().danceBarn);
+
+		// Saved and loaded from the menu: the villagers of Badgetown are on their own schedules,
+		// Tinstle and Padrig in town, and Padrig's intro greeting is over.
+		SaveLoadTests.QuitToMainMenu();
+		PlayerHands.PressListItem(SaveLoadTests.OpenLoadGame(PlayerHands.WaitForPanel<UI_NewMainMenu>()), "panel/saves", 0);
+		DayJobTests.ArriveIn(SceneTag.newBadgetown_whitebox);
+		foreach (var who in new[] { NPCName.bazil, NPCName.melda, NPCName.outgrid, NPCName.padrig, NPCName.tinstle })
+			Assert.True(StaticNPCData.Get(who).GetDefaultSchedule() == NPCStatus.Get(who).Sched(), who + " is not on its own schedule");
+		Assert.True(NPCController.Get(NPCName.tinstle) != null, "Tinstle is not in town");
+		Talk(NPCName.padrig, "Nice day, isn't it?");
 		PlayerHands.AssertNoErrors();
 	}
 }
