@@ -224,7 +224,8 @@ public class NpcJobTests : GameTest
 
 	// Job 30, stickers: with the print press project done and Meed at 75 points, today's talk adds
 	// 10; the 80 roll over into a sticker: after her greeting she says her sticker line and hands a
-	// sticker over, and 5 points are left.
+	// sticker over, and 5 points are left; the talk waits for the sticker's panel and then ends, so
+	// her next talk is a plain line.
 	[Fact]
 	public void MeedGivesAStickerWhenHerPointsRollOver()
 	{
@@ -242,6 +243,11 @@ public class NpcJobTests : GameTest
 		Assert.Equal(new[] { 0 }, meed.stickers);
 		Assert.Equal(5, meed.friendshipPoints);
 		Assert.Equal(1, Stats.Statistics.I().GetCountOfAction(Stats.ActionType.friendStickerGot));
+		PlayerHands.Run(2f);
+		Assert.True(UI_JunkGet_Simple.ClosedOrClosing() && GameManager.I().InNormalState(), "the talk went on after the sticker; " + PlayerHands.Why());
+		ConfirmLine(TalkTo(NPCController.Get(NPCName.meed)), "Nice day, isn't it?");
+		Assert.True(GameHost.RunUntil(() => GameManager.I().InNormalState() && UI_DialogueBubble_NPC.instance == null, 600), "the next talk did not end; " + PlayerHands.Why());
+		Assert.Equal(new[] { 0 }, meed.stickers);
 		PlayerHands.AssertNoErrors();
 	}
 
