@@ -120,7 +120,7 @@ public class UI_ClubhouseQuest : UI_Panel, IRecordInstance
         // twice.
         if (!acceptBtn.gameObject.activeInHierarchy || acceptBtn.IsDisabled())
             return;
-        QuestManager.I().InitiateQuest(NPCName.nobody, questToShow);
+        QuestManager.I().InitiateQuest(NPCName.nobody, questToShow, true);
         acceptBtn.Disable();
         // Assumes this clubhouse's interactor is the first one FindObjectOfType returns, with a
         // single interactor in the scene. Passing true plays the spawn effect on the new box.

@@ -41,30 +41,57 @@ public class QuestBoardJobTests : GameTest
 		PlayerHands.AssertNoErrors();
 	}
 
-	// With the Mossprouts clubhouse's project done the player walks in through its door in town,
-	// looks at the club's todoozie board and takes the quest it offers; the board's panel closes and
-	// the quest is the clubhouse's current one.
+	// With the Mossprouts clubhouse's project done and five plamps in the pockets, the player walks
+	// in through its door in town, looks at the club's todoozie board and takes the quest it offers:
+	// the quest runs, the club's deposit box appears, the plamps deposited there complete it and the
+	// board has no quest left to offer.
 	[Fact]
-	public void TakeTheClubhouseQuest()
+	public void TakeAndCompleteTheClubhouseQuest()
 	{
-		SaveLoadTests.PlayFromSave(data, null, TownProjectTag.mossprouts);
+		SaveLoadTests.PlayFromSave(data, save => CreatureJobTests.InPocketsInSave(save, "item-plamp", 5), TownProjectTag.mossprouts);
 		PlayerHands.WalkTo(GameObject.Find("door_mossprouts").transform.position);
 		PlayerHands.PressKey(KeyCode.Return);
 		DayJobTests.ArriveIn(SceneTag.mossprouts);
+		Assert.Null(Object.FindObjectOfType<DepositTest>());
 
-		PlayerHands.StepUpTo(GameObject.Find("clubhouseQuests").transform);
-		PlayerHands.Run(0.2f);
-		PlayerHands.Tap("confirm");
-		var todoozies = PlayerHands.WaitForPanel<UI_ClubhouseQuest>();
+		var todoozies = OpenTodoozies();
 		Assert.Equal("mossprouts todoozies", todoozies.header1.textComponent.text);
-		Assert.Equal("Harvest 5 crops", todoozies.questRoot.Find("bg/text").GetComponent<ContainedText>().textComponent.text);
+		Assert.StartsWith("Deposit", todoozies.questRoot.Find("bg/text").GetComponent<ContainedText>().textComponent.text);
 		Assert.False(todoozies.active.activeSelf);
-
 		PlayerHands.Press(todoozies, "panel/acceptRow/accept");
 		Assert.True(GameHost.RunUntil(() => UI_ClubhouseQuest.instance == null && GameManager.I().InNormalState(), 300), "the board stayed open; " + PlayerHands.Why());
 		var quest = WorldManager.I().GetClubhouseQuest(Clubhouse.mossprouts);
 		Assert.Equal("quest-mossprouts-todoozie1", quest.questData.referenceUUID);
+		Assert.Contains(quest, QuestManager.I().quests);
+
+		PlayerHands.Run(2f);
+		var box = Object.FindObjectOfType<DepositTest>();
+		Assert.True(box != null, "no deposit box; " + PlayerHands.Why());
+		DayJobTests.StandBefore(box.name);
+		PlayerHands.Tap("confirm");
+		var deposit = PlayerHands.WaitForPanel<UI_DepositTest>();
+		Assert.Equal("mossprouts toodoozie", deposit.depositName.textComponent.text);
+		PlayerHands.Press(deposit, "panel/depositAll");
+		Assert.Equal(0, InventoryManager.PlayerInv().NumberOfThisItem(FullItemLibrary.Get().GetItem("plamp")));
+		PlayerHands.Press(deposit, "panel/ready");
+		PlayerHands.Press(PlayerHands.WaitForPanel<UI_ConfirmationDialog>(), "panel/box/yep");
+		Assert.True(GameHost.RunUntil(() => !QuestManager.I().quests.Contains(quest) && Object.FindObjectOfType<DepositTest>() == null && GameManager.I().InNormalState(), 600), "the quest was not completed; " + PlayerHands.Why());
+		Assert.Null(WorldManager.I().GetClubhouseQuest(Clubhouse.mossprouts));
+
+		// Back at the board: nothing more to take.
+		todoozies = OpenTodoozies();
+		Assert.False(todoozies.questRoot.gameObject.activeSelf);
+		PlayerHands.Tap("cancel");
+		Assert.True(GameHost.RunUntil(() => UI_ClubhouseQuest.instance == null && GameManager.I().InNormalState(), 300), "the board stayed open; " + PlayerHands.Why());
 		PlayerHands.AssertNoErrors();
+	}
+
+	static UI_ClubhouseQuest OpenTodoozies()
+	{
+		PlayerHands.StepUpTo(GameObject.Find("clubhouseQuests").transform);
+		PlayerHands.Run(0.2f);
+		PlayerHands.Tap("confirm");
+		return PlayerHands.WaitForPanel<UI_ClubhouseQuest>();
 	}
 
 	// The board's answer to an order it can't take now, read and dismissed.
