@@ -110,6 +110,41 @@ public class CreatureJobTests : GameTest
 		PlayerHands.AssertNoErrors();
 	}
 
+	// Job 27: with the dance barn built, each hour its two practice spots take barn dancers who are
+	// not in today's tournament. The player goes in, talks to the dancer at the first spot and says
+	// yes to a practice dance: the planner opens against that dancer's ooblet, the dance is won and
+	// the dancer has a word on it. Talked to again, a "no" ends the talk.
+	[Fact]
+	public void PracticeMatchInTheDanceBarn()
+	{
+		SaveLoadTests.PlayFromSave(data, save => save["listOfSystemToggle"][1]["danceBarn"] = true, TownProjects.TownProjectTag.dancebarn);
+		Assert.True(GameHost.RunUntil(() => WorldManager.I().danceBarnPracticeMatches != null && WorldManager.I().danceBarnPracticeMatches.Length > 0, 60 * 600), "no practice spots; " + PlayerHands.Why());
+		var spots = WorldManager.I().danceBarnPracticeMatches;
+		Assert.All(spots, m => Assert.True(NPCStatus.Get(m.npc).canDanceBarn));
+		Assert.All(spots, m => Assert.DoesNotContain(m.npc, Tournament.Get().battleWhom));
+		GoThrough("door_danceBarn", SceneTag.danceBarn);
+		var dancer = NPCController.Get(spots[0].npc);
+		Assert.True(dancer != null && Vector3.Distance(dancer.transform.position, SceneInfo.Get(SceneTag.danceBarn).GetStandPoint("practice0").position) < 0.5f, "no dancer at the practice spot");
+
+		var bubble = NpcJobTests.TalkTo(dancer);
+		PlayerHands.Press(NpcJobTests.WaitForResponses(bubble)[0].GetComponent<Button>());
+		var battle = BattleHands.BeginBattle(PlayerHands.WaitForPanel<UI_BattlePlanner>());
+		Assert.Equal(BattlePlan.BattleType.npc, battle.BD().plan.battleType);
+		Assert.Equal(spots[0].npc, battle.BD().plan.npcName);
+		BattleHands.PlayBattle();
+		Assert.True(OobletManager.I().playerWonLastBattle);
+		BattleHands.TakeXP();
+		NpcJobTests.ConfirmLine(PlayerHands.WaitForPanel<UI_DialogueBubble_NPC>(3000), "Wow, you've got moves! Good practice.");
+		Assert.True(GameHost.RunUntil(() => GameManager.I().InNormalState() && UI_DialogueBubble_NPC.instance == null, 600), "the practice match did not end; " + PlayerHands.Why());
+		Assert.Equal(SceneTag.danceBarn, GameManager.I().currentScene);
+
+		bubble = NpcJobTests.TalkTo(dancer);
+		PlayerHands.Press(NpcJobTests.WaitForResponses(bubble)[1].GetComponent<Button>());
+		NpcJobTests.ConfirmLine(bubble, "Come back any time for a practice dance.");
+		Assert.True(GameHost.RunUntil(() => GameManager.I().InNormalState() && UI_DialogueBubble_NPC.instance == null, 600), "the talk did not end; " + PlayerHands.Why());
+		PlayerHands.AssertNoErrors();
+	}
+
 	// Job 27: with the treabie altar's project done, a plamp from the pockets is offered at the
 	// shrine north of the square; the player places it and three wild ooblets come to it. One
 	// challenges the player, who accepts and dances it down; its seed is taken and the shrine's

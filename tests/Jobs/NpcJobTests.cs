@@ -8,7 +8,7 @@ using Xunit;
 public class NpcJobTests : GameTest
 {
 	// The response rows the bubble shows once its line has finished scrolling.
-	static GameObject[] WaitForResponses(UI_NewDialogueBubble bubble)
+	internal static GameObject[] WaitForResponses(UI_NewDialogueBubble bubble)
 	{
 		GameObject[] rows = null;
 		bool shown = GameHost.RunUntil(() => (rows = bubble.responsesList.items == null ? new GameObject[0] : bubble.responsesList.items.Where(r => r.activeInHierarchy).ToArray()).Length > 0, 600);
@@ -86,7 +86,7 @@ public class NpcJobTests : GameTest
 	}
 
 	// Walks up to the NPC (a step in front, facing it) and presses confirm; returns the bubble.
-	static UI_DialogueBubble_NPC TalkTo(NPCController npc)
+	internal static UI_DialogueBubble_NPC TalkTo(NPCController npc)
 	{
 		Assert.True(GameHost.RunUntil(() => GameManager.I().InNormalState(), 600));
 		PlayerHands.Run(1.5f);
