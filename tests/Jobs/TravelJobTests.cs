@@ -6,6 +6,8 @@ using Xunit;
 public class TravelJobTests : GameTest
 {
 	// Out of the house by its door: the farm loads and the player comes out in front of the house.
+	// The settings' "stuck" puts her back at the farm's entrance, on the ground; from there she walks
+	// back through the door into the house.
 	[Fact]
 	public void HouseDoorBackToTheFarm()
 	{
@@ -19,6 +21,14 @@ public class TravelJobTests : GameTest
 		Assert.Equal(SceneTag.playerHouse, GameManager.I().sceneTransition._sceneFrom);
 		Assert.True(Vector3.Distance(GameObject.Find("houseDoor").transform.position, Player.instance.transform.position) < 5f,
 			"the player is at " + Player.instance.transform.position);
+
+		PlayerHands.PressKey(KeyCode.Escape);
+		PlayerHands.Press(PlayerHands.WaitForPanel<UI_PauseMenu>(), "panel/mainMenuGrp/settings");
+		PlayerHands.Press(PlayerHands.WaitForPanel<UI_Settings>(), "panel/stuck");
+		Assert.True(GameHost.RunUntil(() => GameManager.I().InNormalState() && UIManager.I().GetOpenPanel<UI_Settings>() == null, 300), "the settings stayed open");
+		Assert.Equal(0f, Player.instance.transform.position.y);
+		PlayerHands.WalkTo(new Vector3(-5f, 0f, 1f), 0f, () => GameManager.I().currentScene == SceneTag.playerHouse);
+		DayJobTests.ArriveIn(SceneTag.playerHouse);
 		PlayerHands.AssertNoErrors();
 	}
 

@@ -45,8 +45,10 @@ namespace UnityEngine
                 if (enabledFlag == value) return;
                 enabledFlag = value;
                 if (this is MonoBehaviour mb) Engine.EnabledChanged(mb);
+                else if (value) Enabled();
             }
         }
+        internal virtual void Enabled() { }
         public bool isActiveAndEnabled => enabledFlag && go != null && go.activeInHierarchy && !destroyed;
     }
 

@@ -1,4 +1,5 @@
 // Stand-in for UnityEngine.AI: there is no navmesh, so every point is walkable and agents move in straight lines.
+// An agent stands on the ground plane y = 0 (where the host lays out every scene): enabling or warping it puts it there, as Unity's agent snaps onto the mesh.
 using System.Collections.Generic;
 
 namespace UnityEngine.AI
@@ -123,9 +124,12 @@ namespace UnityEngine.AI
         // Clearing the path also lifts a stop, so the next path set is followed (the player stops its agent, then resets the path before pathing to a target).
         public void ResetPath() { hasPath = false; currentPath = new NavMeshPath(); isStopped = false; }
 
+        internal override void Enabled() { if (go != null) transform.position = OnMesh(transform.position); }
+        Vector3 OnMesh(Vector3 p) => new Vector3(p.x, baseOffset, p.z);
+
         public bool Warp(Vector3 newPosition)
         {
-            transform.position = newPosition;
+            transform.position = OnMesh(newPosition);
             ResetPath();
             velocityValue = Vector3.zero;
             return true;
