@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -29,6 +30,20 @@ public class MainMenuTests : GameTest
 		BootToMenu();
 		Assert.True(OobletsTOCHolder.instance.loaded && OobSave.OobletsTOC.Get().eulaAgreed);
 		Assert.Null(UIManager.I().GetOpenPanel<UI_Eula>());
+		PlayerHands.AssertNoErrors();
+	}
+
+	// On a pad: the EULA opens with "agree" selected, and the pad's confirm presses it (Unity's event
+	// system submits the selected button): the EULA closes, agreed.
+	[Fact]
+	public void PadConfirmPressesTheSelectedButton()
+	{
+		BootToMenu();
+		var eula = UIManager.I().GetOpenPanel<UI_Eula>();
+		Assert.Equal(eula.transform.Find("panel/agree").gameObject, EventSystem.current.currentSelectedGameObject);
+		PlayerHands.Pad().TapButton("confirm", new Rewired.Joystick(0, "pad"));
+		Assert.True(GameHost.RunUntil(() => UIManager.I().GetOpenPanel<UI_Eula>() == null, 120), "the EULA stayed open");
+		Assert.True(OobSave.OobletsTOC.Get().eulaAgreed);
 		PlayerHands.AssertNoErrors();
 	}
 
