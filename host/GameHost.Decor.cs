@@ -23,12 +23,14 @@ public static partial class GameHost
 		Interactive(shelf, group);
 	}
 
-	// The Oobnet tower's room: camera rig, scene data with the entrance from Badgetown, the door back
-	// out, the tower's lever (its first child is the arm that swings down), the signal the camera
+	// The Oobnet tower's room: camera rig, scene data with the entrance from Badgetown, the way back
+	// out (a trail behind the entrance, which a won tower battle blocks until the lever is pulled),
+	// the tower's lever (its first child is the arm that swings down), the signal the camera
 	// turns to once it is pulled, and the spot the tower's ooblets are shown at.
 	static void BuildTowerRoom()
 	{
-		TownInterior(SceneTag.badgetownTowerRoom, "CameraSettings/Badgetown", -4f);
+		TownInterior(SceneTag.badgetownTowerRoom, "CameraSettings/Badgetown", -4f, false);
+		AreaTrail("townPath", new Vector3(0f, 0f, -7.5f), SceneTag.newBadgetown_whitebox);
 
 		var lever = Inactive("oobnetLever", new Vector3(2f, 0f, 1f));
 		Child(lever, "arm");

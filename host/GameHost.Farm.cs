@@ -3,11 +3,11 @@ using UnityEngine;
 
 public static partial class GameHost
 {
-	// The path out of Badgetown to the player's farm, west of the entrance: walking into its radius
-	// and on through it loads the farm.
+	// The path out of Badgetown to the player's farm, west of the entrance: a trail, which the
+	// intro's chains block (AreaTriggerToScene3.BlockThisScene).
 	static void BadgetownFarmPath()
 	{
-		PathToScene("farmPath", new Vector3(-8f, 0f, -5f), 3f, SceneTag.playerFarm);
+		AreaTrail("farmPath", new Vector3(-8f, 0f, -5f), SceneTag.playerFarm);
 	}
 
 	// A way into another scene: walking into its radius (of the given size) and on through it loads the scene.

@@ -33,7 +33,7 @@ public static partial class GameHost
 	// The farm's way back to town, south of where the player walks in.
 	static void PlayerFarmTownPath()
 	{
-		PathToScene("townPath", new Vector3(0f, 0f, -15f), 2f, SceneTag.newBadgetown_whitebox);
+		AreaTrail("townPath", new Vector3(0f, 0f, -15f), SceneTag.newBadgetown_whitebox);
 	}
 
 	// The wildlands: camera rig, scene data (its entrances come from the scene's connections prefab),
@@ -48,7 +48,7 @@ public static partial class GameHost
 		var data = Inactive("SceneData");
 		AddSceneComponent<SceneData>(data).cameraSetting = Resources.Load<CameraSetting>("CameraSettings/Badgetown");
 		data.SetActive(true);
-		PathToScene("townPath", new Vector3(0f, 0f, -10f), 2f, SceneTag.newBadgetown_whitebox);
+		AreaTrail("townPath", new Vector3(0f, 0f, -10f), SceneTag.newBadgetown_whitebox);
 
 		var hooks = new GameObject("depositedOobletHooksRoot");
 		for (int i = 0; i < 4; i++)

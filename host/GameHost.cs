@@ -216,14 +216,14 @@ public static partial class GameHost
 	}
 
 	// A room in town: its camera rig and lighting, scene data with the entrance from town (at
-	// entranceZ), and the door back out to town behind it.
-	static void TownInterior(SceneTag scene, string cameraSetting, float entranceZ)
+	// entranceZ), and the door back out to town behind it (or none, where the room builds its own way out).
+	static void TownInterior(SceneTag scene, string cameraSetting, float entranceZ, bool door = true)
 	{
 		GameCameraRig();
 		LightingRig(scene);
 		SceneRoot(cameraSetting, new Vector3(0f, 0f, entranceZ));
 		UnityEngine.Object.FindObjectOfType<SceneEntrance>().connectedScene = SceneTag.newBadgetown_whitebox;
-		SceneDoor("door_badgetown", new Vector3(0f, 0f, -5.5f), SceneTag.newBadgetown_whitebox, new Vector3(0f, 0f, -1f));
+		if (door) SceneDoor("door_badgetown", new Vector3(0f, 0f, -5.5f), SceneTag.newBadgetown_whitebox, new Vector3(0f, 0f, -1f));
 	}
 
 	// The scene's lighting rig with its inspector fields: the sun, the camera whose colour ramp it

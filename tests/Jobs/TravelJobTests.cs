@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -123,6 +124,32 @@ public class TravelJobTests : GameTest
 		Assert.True(GameHost.RunUntil(() => GameManager.I().InNormalState() && NewCutsceneSystem.instance == null, 600), "the meeting did not end; " + PlayerHands.Why());
 		PlayerHands.Run(2f);
 		Assert.Equal(EventChain_NullwhereTrail3.EventState.howurb, QuestManager.I().nullwhere_state);
+		PlayerHands.AssertNoErrors();
+	}
+
+	// During the intro's first talks the farm is shut (EventChain_NewIntroA blocks it): walking to
+	// Arah over the path to the farm keeps the player in town, and Arah talks.
+	[Fact]
+	public void TheFarmPathIsShutDuringTheIntroTalks()
+	{
+		GameHost.Boot();
+		PlayerHands.CreatePlayer("Tess", m => PlayerHands.Press(m, "panel/newGame"));
+		PlayerHands.WaitForPanel<UI_BoatCutscene>(2400);
+		UI_DialogueBubble_Player_Zoom thought = null;
+		Assert.True(GameHost.RunUntil(() => (thought = UI_DialogueBubble_Player_Zoom.instance) != null && thought.scrollingText.IsComplete(), 60 * 120), "no landing; " + PlayerHands.Why());
+		PlayerHands.Tap("confirm");
+		Assert.True(GameHost.RunUntil(() => GameManager.I().InNormalState() && NewCutsceneSystem.instance == null, 600), PlayerHands.Why());
+		Assert.Equal(EventChain_NewIntroA.EventState.talkToThree, EventChain_NewIntroA.instance.GetES());
+
+		Func<bool> left = () => GameManager.I().currentScene != SceneTag.newBadgetown_whitebox;
+		PlayerHands.WalkTo(GameObject.Find("farmPath").transform.position, 0.2f, left);
+		var arah = NPCController.Get(NPCName.arah);
+		PlayerHands.WalkTo(arah.transform.position, 1.5f, left);
+		Assert.Equal(SceneTag.newBadgetown_whitebox, GameManager.I().currentScene);
+		Assert.True(GameHost.RunUntil(() => InputController.I().lookingAt == arah.GetComponent<Interactable>(), 120), "not facing Arah");
+		PlayerHands.Tap("confirm");
+		var bubble = PlayerHands.WaitForPanel<UI_DialogueBubble_NPC>();
+		Assert.Equal("Hi! I'm Arah. Welcome!", bubble.scrollingText.GetComponent<TMPro.TMP_Text>().text);
 		PlayerHands.AssertNoErrors();
 	}
 }
