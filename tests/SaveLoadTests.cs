@@ -114,6 +114,37 @@ public class SaveLoadTests : GameTest
 		PlayerHands.AssertNoErrors();
 	}
 
+	// With every save slot used (the table of contents lists the service's 100 games), the menu's new
+	// game button only says so; the menu stays, and a saved game still loads from it.
+	[Fact]
+	public void NewGameAtTheSaveSlotCapShowsTheCap()
+	{
+		GameHost.Boot();
+		PlayerHands.StartNewGame("Tess");
+		QuitToMainMenu();
+		string tocPath = Path.Combine(data, OobSave.NewSaveManager.oobletsTocPath);
+		var toc = JsonNode.Parse(File.ReadAllText(tocPath)).AsObject();
+		var games = toc["saveGames"].AsArray();
+		for (int i = games.Count; i < 100; i++)
+		{
+			var copy = games[0].DeepClone();
+			copy["gameName"] = "game" + i;
+			games.Add(copy);
+		}
+		File.WriteAllText(tocPath, toc.ToJsonString());
+
+		var menu = MainMenuTests.BootToMenu();
+		PlayerHands.Press(menu, "panel/newGame");
+		Assert.Equal("You have already made 100 games", System.Text.RegularExpressions.Regex.Replace(PlayerHands.WaitForPanel<UI_ErrorTip>().textContainer.textComponent.text, "<[^>]*>", ""));
+		PlayerHands.Run(1f);
+		Assert.Null(UIManager.I().GetOpenPanel<UI_NewOnScreenKeyboard>());
+		Assert.Same(menu, UIManager.I().GetOpenPanel<UI_NewMainMenu>());
+
+		PlayerHands.PressListItem(OpenLoadGame(menu), "panel/saves", 0);
+		DayJobTests.ArriveIn(SceneTag.newBadgetown_whitebox);
+		PlayerHands.AssertNoErrors();
+	}
+
 	[Fact]
 	public void MissingSaveFileShowsError()
 	{
