@@ -86,4 +86,48 @@ public class MainMenuTests : GameTest
 		Assert.Equal(((int)MetaManager.UserPreferences.Resolution._1024x576, 1024, 576), (MetaManager.I().UserPrefs().resolution, Screen.width, Screen.height));
 		PlayerHands.AssertNoErrors();
 	}
+
+	// Job 4 in a game: the settings' effects volume, turned down from the pause menu, is the level of
+	// the mixer group that effects and ambience play through: the town's birds, and the plop of an
+	// item picked up on the farm; the music's level stays.
+	[Fact]
+	public void EffectsVolumeSetsTheGroupEffectsPlayThrough()
+	{
+		GameHost.Boot();
+		PlayerHands.StartNewGame("Tess");
+		PlayerHands.PressKey(KeyCode.Escape);
+		PlayerHands.Press(PlayerHands.WaitForPanel<UI_PauseMenu>(), "panel/mainMenuGrp/settings");
+		var settings = PlayerHands.WaitForPanel<UI_Settings>();
+		PlayerHands.Press(settings, "panel/sfx/down");
+		PlayerHands.Press(settings, "panel/sfx/down");
+		Assert.Equal("92%", settings.sfxVolText.text);
+		PlayerHands.Press(settings, "panel/apply");
+		Assert.True(GameHost.RunUntil(() => UIManager.I().GetOpenPanel<UI_Settings>() == null, 300), "the settings stayed open");
+		PlayerHands.Tap("cancel");
+		Assert.True(GameHost.RunUntil(() => GameManager.I().InNormalState() && UIManager.I().GetOpenPanel<UI_PauseMenu>() == null, 300), "the pause menu stayed open");
+
+		var birds = AmbienceManager.I().currentAmbienceTrack;
+		Assert.Equal("birds", birds.clip.name);
+		AssertEffectsLevel(birds, -4f);
+		var music = UnityEngine.Object.FindObjectsOfType<AudioSource>().First(s => s.isPlaying && s.outputAudioMixerGroup != null && s.outputAudioMixerGroup.name == "MusicGroup");
+		music.outputAudioMixerGroup.audioMixer.GetFloat(UI_Settings.musicChannel, out float musicLevel);
+		Assert.Equal(0f, musicLevel);
+
+		FarmingJobTests.WalkToFarm();
+		StaticPickup pickup = RegionLog.Get(SceneTag.playerFarm).staticPickups[0].loadedInWorld;
+		PlayerHands.WalkTo(pickup.transform.position, 1.2f, maxFrames: 600);
+		FarmingJobTests.Interact();
+		var plop = UnityEngine.Object.FindObjectsOfType<AudioSource>().FirstOrDefault(s => s.clip != null && s.clip.name == "Plop");
+		Assert.True(plop != null, "no plop was played");
+		AssertEffectsLevel(plop, -4f);
+		PlayerHands.AssertNoErrors();
+	}
+
+	// The source plays through the effects group, whose mixer holds the effects volume.
+	static void AssertEffectsLevel(AudioSource source, float level)
+	{
+		Assert.Equal("SFXGroup", source.outputAudioMixerGroup?.name);
+		source.outputAudioMixerGroup.audioMixer.GetFloat(UI_Settings.sfxChannel, out float sfx);
+		Assert.Equal(level, sfx);
+	}
 }
