@@ -49,7 +49,7 @@ public static partial class GameHost
 		var data = Inactive("SceneData");
 		AddSceneComponent<SceneData>(data).cameraSetting = Resources.Load<CameraSetting>("CameraSettings/Badgetown");
 		data.SetActive(true);
-		PathToScene("townPath", new Vector3(0f, 0f, -10f), 2f, SceneTag.newBadgetown_whitebox);
+		AreaTrail("townPath", new Vector3(0f, 0f, -10f), SceneTag.newBadgetown_whitebox);
 
 		var hooks = new GameObject("depositedOobletHooksRoot");
 		for (int i = 0; i < 4; i++)

@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -6,6 +7,8 @@ using Xunit;
 public class TravelJobTests : GameTest
 {
 	// Out of the house by its door: the farm loads and the player comes out in front of the house.
+	// The settings' "stuck" puts her back at the farm's entrance, on the ground; from there she walks
+	// back through the door into the house.
 	[Fact]
 	public void HouseDoorBackToTheFarm()
 	{
@@ -19,6 +22,14 @@ public class TravelJobTests : GameTest
 		Assert.Equal(SceneTag.playerHouse, GameManager.I().sceneTransition._sceneFrom);
 		Assert.True(Vector3.Distance(GameObject.Find("houseDoor").transform.position, Player.instance.transform.position) < 5f,
 			"the player is at " + Player.instance.transform.position);
+
+		PlayerHands.PressKey(KeyCode.Escape);
+		PlayerHands.Press(PlayerHands.WaitForPanel<UI_PauseMenu>(), "panel/mainMenuGrp/settings");
+		PlayerHands.Press(PlayerHands.WaitForPanel<UI_Settings>(), "panel/stuck");
+		Assert.True(GameHost.RunUntil(() => GameManager.I().InNormalState() && UIManager.I().GetOpenPanel<UI_Settings>() == null, 300), "the settings stayed open");
+		Assert.Equal(0f, Player.instance.transform.position.y);
+		PlayerHands.WalkTo(new Vector3(-5f, 0f, 1f), 0f, () => GameManager.I().currentScene == SceneTag.playerHouse);
+		DayJobTests.ArriveIn(SceneTag.playerHouse);
 		PlayerHands.AssertNoErrors();
 	}
 
@@ -113,6 +124,32 @@ public class TravelJobTests : GameTest
 		Assert.True(GameHost.RunUntil(() => GameManager.I().InNormalState() && NewCutsceneSystem.instance == null, 600), "the meeting did not end; " + PlayerHands.Why());
 		PlayerHands.Run(2f);
 		Assert.Equal(EventChain_NullwhereTrail3.EventState.howurb, QuestManager.I().nullwhere_state);
+		PlayerHands.AssertNoErrors();
+	}
+
+	// During the intro's first talks the farm is shut (EventChain_NewIntroA blocks it): walking to
+	// Arah over the path to the farm keeps the player in town, and Arah talks.
+	[Fact]
+	public void TheFarmPathIsShutDuringTheIntroTalks()
+	{
+		GameHost.Boot();
+		PlayerHands.CreatePlayer("Tess", m => PlayerHands.Press(m, "panel/newGame"));
+		PlayerHands.WaitForPanel<UI_BoatCutscene>(2400);
+		UI_DialogueBubble_Player_Zoom thought = null;
+		Assert.True(GameHost.RunUntil(() => (thought = UI_DialogueBubble_Player_Zoom.instance) != null && thought.scrollingText.IsComplete(), 60 * 120), "no landing; " + PlayerHands.Why());
+		PlayerHands.Tap("confirm");
+		Assert.True(GameHost.RunUntil(() => GameManager.I().InNormalState() && NewCutsceneSystem.instance == null, 600), PlayerHands.Why());
+		Assert.Equal(EventChain_NewIntroA.EventState.talkToThree, EventChain_NewIntroA.instance.GetES());
+
+		Func<bool> left = () => GameManager.I().currentScene != SceneTag.newBadgetown_whitebox;
+		PlayerHands.WalkTo(GameObject.Find("farmPath").transform.position, 0.2f, left);
+		var arah = NPCController.Get(NPCName.arah);
+		PlayerHands.WalkTo(arah.transform.position, 1.5f, left);
+		Assert.Equal(SceneTag.newBadgetown_whitebox, GameManager.I().currentScene);
+		Assert.True(GameHost.RunUntil(() => InputController.I().lookingAt == arah.GetComponent<Interactable>(), 120), "not facing Arah");
+		PlayerHands.Tap("confirm");
+		var bubble = PlayerHands.WaitForPanel<UI_DialogueBubble_NPC>();
+		Assert.Equal("Hi! I'm Arah. Welcome!", bubble.scrollingText.GetComponent<TMPro.TMP_Text>().text);
 		PlayerHands.AssertNoErrors();
 	}
 }
