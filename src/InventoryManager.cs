@@ -316,7 +316,7 @@ public class InventoryManager : MonoBehaviour, SaveableClass
         {
             HelperMonkey.I().GummiesGet_Player();
 
-            PlayerInv().Add(item, quantity, allowDuplicateRows: true);
+            PlayerInv().Add(item, quantity, allowDuplicateRows: false);
             return;
         }
 
@@ -333,7 +333,7 @@ public class InventoryManager : MonoBehaviour, SaveableClass
         else
         {
             HelperMonkey.I().NewItemGet_Player(item, variationIfApplicable);
-            PlayerInv().Add(item, quantity, allowDuplicateRows: true);
+            PlayerInv().Add(item, quantity, allowDuplicateRows: false);
         }
 
 
@@ -363,7 +363,7 @@ public class InventoryManager : MonoBehaviour, SaveableClass
 
             if (cItem != null)
             {
-                PlayerInv().Add(cItem, 1, allowDuplicateRows: true);
+                PlayerInv().Add(cItem, 1, allowDuplicateRows: false);
             }
         }
         else

@@ -139,7 +139,8 @@ namespace Prime31.ZestKit
 				target.setTweenedValue(valueAt(elapsed));
 				return false;
 			}
-			target.setTweenedValue(legEnd());
+			// A leg ends where its curve ends (a hop curve comes back down); without one, at the leg's end.
+			target.setTweenedValue(animationCurve != null ? valueAt(duration) : legEnd());
 			if (loopsLeft > 0)
 			{
 				loopsLeft--;

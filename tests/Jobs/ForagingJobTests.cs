@@ -34,8 +34,8 @@ public class ForagingJobTests : GameTest
 	// Job 11 (wild things in town): the fallen branch and the nurny rock that grew on the town's
 	// growth hooks on day one, and the crumberry tree. Tapping the interact key snaps the branch
 	// into planklets and smashes the rock into nurnies (three taps each) and shakes the tree's
-	// crumberries down (four taps); planklets and nurnies drop beside the player and the branch and
-	// rock are gone.
+	// crumberries down (four taps); the five planklets and five nurnies spring out and land on the
+	// ground around the player, who walks to them and picks them all up; the branch and rock are gone.
 	[Fact]
 	public void SnapSmashAndShakeInTown()
 	{
@@ -45,12 +45,16 @@ public class ForagingJobTests : GameTest
 		Transform Grown(RegionLog.StaticPickupData.PickupType t) => region.staticPickups.Single(p => p.useHook && p.pickupType == t).loadedInWorld.transform;
 
 		var branch = Grown(RegionLog.StaticPickupData.PickupType.fallenBranch);
+		float ground = branch.position.y;
+		int planklets = FarmingJobTests.Count("planklet"), nurnies = FarmingJobTests.Count("nurny");
 		Tap(branch, () => branch == null);
-		Assert.Equal(5, Dropped("planklet"));
+		Gather("planklet", planklets + 5, ground);
 		var rock = Grown(RegionLog.StaticPickupData.PickupType.nurnyRock);
+		ground = rock.position.y;
 		Tap(rock, () => rock == null);
-		Assert.Equal(5, Dropped("nurny"));
+		Gather("nurny", nurnies + 5, ground);
 		Assert.DoesNotContain(region.staticPickups, p => p.useHook);
+		Assert.Empty(region.physicsPickups);
 		Tap(GameObject.Find("fruitTree").transform, () => region.fruitTrees[0].fruits == 0);
 		// The crumberries fall by the player's hand and are caught: the first ever found is shown,
 		// then all three are pocketed.
@@ -85,10 +89,25 @@ public class ForagingJobTests : GameTest
 		PlayerHands.AssertNoErrors();
 	}
 
-	static int Dropped(string itemName)
+	// The pieces that sprang out have landed (those lying still are on the ground); the first one ever
+	// found is shown (get), the ones in reach fly to the hand, and the player walks to the others
+	// until the pockets hold the given number.
+	static void Gather(string itemName, int total, float ground)
 	{
-		PlayerHands.Run(1f);
-		return Object.FindObjectsOfType<NewPhysicsPickup>().Count(p => p.item.name == itemName);
+		for (int i = 0; i < 8 && FarmingJobTests.Count(itemName) < total; i++)
+		{
+			PlayerHands.Run(1f);
+			if (UIManager.I().GetOpenPanel<UI_JunkGet_Simple>() is UI_JunkGet_Simple got)
+			{
+				PlayerHands.Press(got, "panel/get");
+				continue;
+			}
+			var lying = Object.FindObjectsOfType<NewPhysicsPickup>().Where(p => p.item.name == itemName && p.rb.isKinematic).ToArray();
+			Assert.All(lying, p => Assert.True(p.transform.position.y > ground - 0.1f && p.transform.position.y < ground + 0.5f, p.transform.position + " ground " + ground));
+			if (lying.Length > 0) PlayerHands.WalkTo(lying.OrderBy(p => Vector3.Distance(p.transform.position, Player.instance.transform.position)).First().transform.position, 0.5f);
+		}
+		Assert.True(FarmingJobTests.Count(itemName) == total, itemName + ": " + FarmingJobTests.Count(itemName) + " of " + total + " picked up; " + PlayerHands.Why());
+		Assert.DoesNotContain(Object.FindObjectsOfType<NewPhysicsPickup>(), p => p.item.name == itemName);
 	}
 
 	// Steps up to the thing and taps the interact key, a moment between taps, until done() holds

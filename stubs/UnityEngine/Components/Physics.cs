@@ -1,4 +1,8 @@
-// Stand-in for UnityEngine's colliders and Rigidbody: no physics is simulated; settings are kept.
+// Stand-in for UnityEngine's colliders and Rigidbody: settings are kept; a body that isn't kinematic moves by its
+// velocity (changed by the forces added, slowed by drag) each physics step. There is no ground or collision to rest on,
+// so gravity isn't applied: a body rests where it is put, as on the ground.
+using System.Collections.Generic;
+
 namespace UnityEngine
 {
     public enum RigidbodyConstraints { None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezePosition = 14, FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64, FreezeRotation = 112, FreezeAll = 126 }
@@ -59,12 +63,27 @@ namespace UnityEngine
         public void AddForce(Vector3 force, ForceMode mode)
         {
             if (isKinematic) return;
+            moving.Add(this);
             switch (mode)
             {
                 case ForceMode.Impulse: velocity += force / mass; break;
                 case ForceMode.VelocityChange: velocity += force; break;
                 case ForceMode.Force: velocity += force * Time.fixedDeltaTime / mass; break;
                 case ForceMode.Acceleration: velocity += force * Time.fixedDeltaTime; break;
+            }
+        }
+
+        static readonly HashSet<Rigidbody> moving = new HashSet<Rigidbody>();
+
+        // The physics step after FixedUpdate: the bodies that were pushed move by their velocity.
+        internal static void Simulate(float dt)
+        {
+            foreach (var rb in new List<Rigidbody>(moving))
+            {
+                if (!rb) { moving.Remove(rb); continue; }
+                if (rb.isKinematic || !rb.gameObject.activeInHierarchy) continue;
+                rb.velocity *= Mathf.Clamp01(1f - rb.drag * dt);
+                rb.transform.position += rb.velocity * dt;
             }
         }
     }

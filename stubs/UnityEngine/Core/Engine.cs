@@ -85,6 +85,7 @@ namespace UnityEngine
                 try
                 {
                     CallAll("FixedUpdate");
+                    Rigidbody.Simulate(Time.fixedDeltaTime);
                     ResumeCoroutines(w => w is WaitForFixedUpdate);
                 }
                 finally { Time.inFixedStep = false; }
