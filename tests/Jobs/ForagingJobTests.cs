@@ -92,7 +92,7 @@ public class ForagingJobTests : GameTest
 	// The pieces that sprang out have landed (those lying still are on the ground); the first one ever
 	// found is shown (get), the ones in reach fly to the hand, and the player walks to the others
 	// until the pockets hold the given number.
-	static void Gather(string itemName, int total, float ground)
+	internal static void Gather(string itemName, int total, float ground)
 	{
 		for (int i = 0; i < 8 && FarmingJobTests.Count(itemName) < total; i++)
 		{
@@ -112,7 +112,7 @@ public class ForagingJobTests : GameTest
 
 	// Steps up to the thing and taps the interact key, a moment between taps, until done() holds
 	// (the first press walks the player up to it).
-	static void Tap(Transform thing, System.Func<bool> done)
+	internal static void Tap(Transform thing, System.Func<bool> done)
 	{
 		PlayerHands.WalkTo(thing.position, 1.2f);
 		for (int i = 0; i < 6 && !done(); i++)

@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Text.Json.Nodes;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -158,5 +159,66 @@ public class InventoryJobTests : GameTest
 		bool back = GameHost.RunUntil(() => GameManager.I().InNormalState() && UI_Inventory.instance != null && !UI_Inventory.instance.closing && !UI_Inventory.instance.opening, 900);
 		Assert.True(back, "the journal did not come back; " + PlayerHands.Why());
 		PlayerHands.AssertNoErrors();
+	}
+
+	// Job 9 (pockets): from a save whose pockets hold one planklet and are full otherwise. The five
+	// planklets of a snapped branch join the planklet's row; the nurnies of a smashed rock find no
+	// room and stay on the ground, even when the player walks up to them; once a cell is freed
+	// (the trash deleted in the journal) the player walks to them and all five go into one row.
+	[Fact]
+	public void PickupsStackAndWaitForRoomInFullPockets()
+	{
+		SaveLoadTests.PlayFromSave(data, save => FillPocketsInSave(save, "item-planklet", "item-TrashItem", "item-oobsidian",
+			"item-fish_minnow", "item-plamp", "item-quib", "item-Cupcake", "item-SunbellSyrup", "item-clomperSeed", "item-shrumboSeed", "item-clickyclawsSeed", "item-GotsaponToken",
+			"item-crumberry", "item-clomperSeed_unusual",
+			"item-shrumboSeed_unusual", "item-clickyclawsSeed_unusual", "item-clomperSeed_gleamy"));
+		var inv = InventoryManager.PlayerInv();
+		int rows = inv.itms.Count, planklet = SlotOf("planklet");
+		Assert.True(inv.GetEmptyCell() == null, string.Join(",", inv.itms.Select(c => c.IsEmpty() ? "-" : c.template.name)));
+		var region = RegionLog.Get(SceneTag.newBadgetown_whitebox);
+		Transform Grown(RegionLog.StaticPickupData.PickupType t) => region.staticPickups.Single(p => p.useHook && p.pickupType == t).loadedInWorld.transform;
+
+		var branch = Grown(RegionLog.StaticPickupData.PickupType.fallenBranch);
+		ForagingJobTests.Tap(branch, () => branch == null);
+		ForagingJobTests.Gather("planklet", 6, branch.position.y);
+		Assert.Equal(6, inv.itms[planklet].amt);
+		Assert.Equal(rows, inv.itms.Count);
+
+		var rock = Grown(RegionLog.StaticPickupData.PickupType.nurnyRock);
+		float ground = rock.position.y;
+		ForagingJobTests.Tap(rock, () => rock == null);
+		PlayerHands.Run(1.5f);
+		var nurnies = Object.FindObjectsOfType<NewPhysicsPickup>().Where(p => p.item.name == "nurny").ToArray();
+		Assert.Equal(5, nurnies.Length);
+		PlayerHands.WalkTo(nurnies[0].transform.position, 0.3f);
+		PlayerHands.Run(1f);
+		Assert.Equal(5, Object.FindObjectsOfType<NewPhysicsPickup>().Count(p => p.item.name == "nurny"));
+		Assert.Equal(0, FarmingJobTests.Count("nurny"));
+
+		var menu = OpenCellMenu(SlotOf("TrashItem"));
+		Choose(menu, "delete");
+		PlayerHands.Press(PlayerHands.WaitForPanel<UI_ConfirmationDialog>(), "panel/box/yep");
+		Assert.True(GameHost.RunUntil(() => UI_ContextMenu.instance == null && UI_ConfirmationDialog.instance == null, 300), "the menu stayed");
+		PlayerHands.Tap("cancel");
+		Assert.True(GameHost.RunUntil(() => UIManager.I().GetOpenPanel<UI_Inventory>() == null, 300), "the journal did not close");
+		ForagingJobTests.Gather("nurny", 5, ground);
+		Assert.Equal(5, inv.itms[SlotOf("nurny")].amt);
+		Assert.Equal(rows, inv.itms.Count);
+		PlayerHands.AssertNoErrors();
+	}
+
+	// The given items, one each, in the empty cells of the player's pockets (in the save's own form)
+	// until none is empty.
+	static void FillPocketsInSave(JsonObject save, params string[] uuids)
+	{
+		int pockets = (int)save["listOfInventoryManager"][1]["playerInventory"];
+		var cells = save["listOfInventoryCell"].AsArray();
+		var empty = save["listOfInventoryContainer"][pockets]["itms"].AsArray().Select(i => cells[(int)i]).Where(c => (string)c["template"] == "null").ToArray();
+		Assert.True(empty.Length <= uuids.Length, empty.Length + " empty cells");
+		for (int i = 0; i < empty.Length; i++)
+		{
+			empty[i]["template"] = uuids[i];
+			empty[i]["amt"] = 1;
+		}
 	}
 }
