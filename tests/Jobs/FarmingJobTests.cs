@@ -1,3 +1,5 @@
+using System.Linq;
+using System.Text.Json.Nodes;
 using TileStuff;
 using UnityEngine;
 using Xunit;
@@ -57,6 +59,36 @@ public class FarmingJobTests : GameTest
 		Assert.True(farm.tilled);
 		Assert.Null(farm.crop);
 		Assert.Equal(2, Count("plamp"));
+		PlayerHands.AssertNoErrors();
+	}
+
+	// Job 10 (weeds): from a save whose farm has gone to weeds. In farming mode the confirm key on
+	// the weedy tile under the cursor pulls its weeds first (whatever the hand holds: here the hoe),
+	// spending energy and counting the weeding; the next press tills the cleared tile.
+	[Fact]
+	public void PullWeedsThenTill()
+	{
+		SaveLoadTests.PlayFromSave(data, save =>
+		{
+			foreach (var tile in save["listOfTileStuffTileData"].AsArray().Skip(1).Where(t => (int)t["scene"] == (int)SceneTag.playerFarm))
+				tile["weediness"] = 0;
+		});
+		PlayerHands.WalkTo(GameObject.Find("farmPath").transform.position, 0.2f, until: () => GameManager.I().currentScene != SceneTag.newBadgetown_whitebox);
+		DayJobTests.ArriveIn(SceneTag.playerFarm);
+		PlayerHands.PressKey(KeyCode.Q);
+		PlayerHands.Run(0.5f);
+		TileData weedy = TileManager.I().FindTile(SceneTag.playerFarm, FarmingCursor.I().cursor);
+		Assert.True(weedy != null && weedy.IsWeedy(), "no weeds under the cursor");
+
+		float energy = InventoryManager.I().currentPlayerEnergy;
+		Select("hoe");
+		Interact();
+		Assert.False(weedy.IsWeedy());
+		Assert.Equal(TileStatus.empty, weedy.status);
+		Assert.True(InventoryManager.I().currentPlayerEnergy < energy, "weeding took no energy");
+		Assert.Equal(1, Stats.Statistics.I().GetCountOfAction(Stats.ActionType.tileWeeded));
+		Interact();
+		Assert.True(weedy.FarmData().tilled);
 		PlayerHands.AssertNoErrors();
 	}
 
