@@ -243,6 +243,8 @@ public class UI_NewReconstitooter : UI_Panel, IRecordInstance
     {
         invRend.Refresh();
 
+        processingLbh.transform.parent.gameObject.SetActive(r.processingItems != null && r.processingItems.Count > 0);
+
         processingLbh.FillList(r.processingItems == null ? 0 : r.processingItems.Count);
 
         slurryCount.text = r.slurry.ToString();
@@ -259,8 +261,6 @@ public class UI_NewReconstitooter : UI_Panel, IRecordInstance
             barLevel = 3;
 
         baitsLbh.FillList(barLevel);
-
-        processingLbh.transform.parent.gameObject.SetActive(r.processingItems != null && r.processingItems.Count > 0);
 
         MyContentSizeFitter.RefitThese(fitters);
     }

@@ -106,13 +106,15 @@ public class CraftingJobTests : GameTest
 
 public class ReconstitooterJobTests : GameTest
 {
-	// Job 16: with its town project done (from a save), the reconstitooter in town seats the player
-	// and opens its panel: the pockets, no slurry and the first bait; a cookie is refused; cancel
-	// leaves the machine and play goes on.
+	// Job 16: with its town project done and two trash in the pockets (from a save), the
+	// reconstitooter in town seats the player and opens its panel: the pockets, no slurry and the
+	// first bait; a cookie is refused; a trash goes into the queue and, as the machine runs, turns
+	// into three slurry, which buy a bait; a second trash goes in and cancel leaves the machine
+	// running while play goes on.
 	[Fact]
 	public void UseTheReconstitooter()
 	{
-		SaveLoadTests.PlayFromSave(data, null, TownProjects.TownProjectTag.reconstitooterNew);
+		SaveLoadTests.PlayFromSave(data, save => CreatureJobTests.InPocketsInSave(save, "item-TrashItem", 2), TownProjects.TownProjectTag.reconstitooterNew);
 		DayJobTests.StandBefore("reconstitooter");
 		PlayerHands.PressKey(KeyCode.Return);
 		var panel = PlayerHands.WaitForPanel<UI_NewReconstitooter>();
@@ -123,9 +125,28 @@ public class ReconstitooterJobTests : GameTest
 		int cookie = InventoryManager.PlayerInv().itms.FindIndex(c => !c.IsEmpty() && c.template.name == "cookie");
 		PlayerHands.Press(InventoryJobTests.Row(panel, "panel/inv/grid", cookie).GetComponent<UnityEngine.UI.Button>());
 		Assert.Equal("Can't reconstitoot this!", PlayerHands.WaitForPanel<UI_ErrorTip>().textContainer.textComponent.text);
+
+		int trash = InventoryManager.PlayerInv().itms.FindIndex(c => !c.IsEmpty() && c.template.name == "TrashItem");
+		PlayerHands.Press(InventoryJobTests.Row(panel, "panel/inv/grid", trash).GetComponent<UnityEngine.UI.Button>());
+		Assert.Equal(1, FarmingJobTests.Count("TrashItem"));
+		Assert.True(panel.processingLbh.gameObject.activeInHierarchy, "the queue is hidden");
+		Assert.Single(panel.processingLbh.uiList.items, i => i.activeSelf);
+		var machine = RegionData.ReconstitooterData.Get(Object.FindObjectOfType<NewReconstitooter>().identifier);
+		Assert.True(GameHost.RunUntil(() => machine.slurry == 3 && machine.processingItems.Count == 0, 60 * 40), "no slurry: " + machine.slurry + "; " + PlayerHands.Why());
+		Assert.Equal("3", panel.slurryCount.text);
+		Assert.False(panel.processingLbh.gameObject.activeInHierarchy, "the empty queue shows");
+
+		int bait = FarmingJobTests.Count("bait_basicBait");
+		PlayerHands.Press(InventoryJobTests.Row(panel, "panel/baits/list", 0).GetComponent<UnityEngine.UI.Button>());
+		Assert.Equal(bait + 1, FarmingJobTests.Count("bait_basicBait"));
+		Assert.Equal("0", panel.slurryCount.text);
+		PlayerHands.Press(InventoryJobTests.Row(panel, "panel/inv/grid", trash).GetComponent<UnityEngine.UI.Button>());
+		Assert.Equal(0, FarmingJobTests.Count("TrashItem"));
 		PlayerHands.Run(0.5f);
 		PlayerHands.Pad().TapButton("cancel");
 		Assert.True(GameHost.RunUntil(() => UI_NewReconstitooter.instance == null && GameManager.I().InNormalState(), 300), "the machine did not let go; " + PlayerHands.Why());
+		PlayerHands.WaitForPanel<UI_ReconstitooterHUD>();
+		Assert.True(GameHost.RunUntil(() => machine.slurry == 1, 60 * 10), "the machine stopped; " + PlayerHands.Why());
 		PlayerHands.AssertNoErrors();
 	}
 }
