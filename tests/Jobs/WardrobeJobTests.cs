@@ -33,6 +33,24 @@ public class WardrobeJobTests : GameTest
 		Assert.DoesNotContain(scarf, InventoryManager.I().wornItems);
 		Assert.False(wardrobe.wardrobeLbh.uiList.items[0].transform.Find("check").gameObject.activeSelf);
 		Assert.Contains(scarf, InventoryManager.I().clothingInventory);
+
+		// Taking off the outfit's clothes one by one leaves the body in its under-shirt and
+		// under-shorts; clicking the first of them in the wardrobe wears it again.
+		var body = Player.instance.GetComponentInChildren<PlayerCreator>();
+		var clothes = InventoryManager.I().wornItems.Where(w => w.IsClothing()).ToArray();
+		Assert.NotEmpty(clothes);
+		foreach (var item in clothes)
+		{
+			PlayerHands.Press(InventoryJobTests.Row(wardrobe, "panel/worn/list", InventoryManager.I().wornItems.IndexOf(item)).GetComponent<Button>());
+			PlayerHands.Run(0.3f);
+			Assert.DoesNotContain(item, InventoryManager.I().wornItems);
+		}
+		Assert.Equal("underShirt", body.upperSkin.sharedMesh.name);
+		Assert.Equal("underShorts", body.lowerSkin.sharedMesh.name);
+		PlayerHands.Press(InventoryJobTests.Row(wardrobe, "panel/wardrobe", wardrobe.wardrobe.IndexOf(clothes[0])).GetComponent<Button>());
+		PlayerHands.Run(0.3f);
+		Assert.Contains(clothes[0], InventoryManager.I().wornItems);
+		Assert.NotEqual("underShirt", body.upperSkin.sharedMesh.name);
 		PlayerHands.AssertNoErrors();
 	}
 
