@@ -1,3 +1,4 @@
+using System.Linq;
 using TileStuff;
 using UnityEngine;
 using Xunit;
@@ -200,5 +201,24 @@ public class FarmingRulesTests : GameTest
 		farm.cropPlanted = false;
 		farm.cropGrowthProgress = 0;
 		Assert.Equal((false, -1), (farm.CanFertilize(), farm.CanAntifreeze()));
+	}
+
+	// A pulled weed drops something 9% of the time: about a third of those are nurnies, the rest one
+	// of the weeds' seeds (clothplant half of them, three or four at a time). Pulled while the player
+	// is in town, the drops wait in the farm's region log.
+	[Fact]
+	public void PulledWeedsSometimesDropNurniesOrTheWeedsSeeds()
+	{
+		GameHost.Boot();
+		PlayerHands.StartNewGame("Tess");
+		for (int i = 0; i < 1000; i++) WorldItemManager.I().WeedGoodies(Vector3.zero, SceneTag.playerFarm);
+		var drops = RegionLog.Get(SceneTag.playerFarm).backgroundPickups;
+		Assert.InRange(drops.Count, 60, 120);
+		var seeds = new[] { "clothplantSeed", "pompadootSeed", "flootiSeed", "sweetiebeetieSeed" };
+		Assert.All(drops, d => Assert.Contains(d.itm.name, seeds.Append("nurny")));
+		Assert.All(seeds.Append("nurny"), n => Assert.Contains(drops, d => d.itm.name == n));
+		Assert.All(drops.Where(d => d.itm.name == "clothplantSeed"), d => Assert.InRange(d.quantity, 3, 4));
+		Assert.InRange(drops.Count(d => d.itm.name == "nurny"), drops.Count / 5, drops.Count / 2);
+		Assert.True(drops.Count(d => d.itm.name == "clothplantSeed") > drops.Count(d => d.itm.name == "flootiSeed"));
 	}
 }
