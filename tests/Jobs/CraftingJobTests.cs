@@ -67,8 +67,8 @@ public class CraftingJobTests : GameTest
 	}
 
 	// Job 14 (recipe assembly): four recipe pieces lie about town (resource discoveries); the
-	// player picks each up, then in the journal the pieces' menu assembles them into a recipe not
-	// yet known, which is learned.
+	// player picks each up into one stack (the fourth tells the player to assemble them), then in
+	// the journal the pieces' menu assembles them into a recipe not yet known, which is learned.
 	[Fact]
 	public void AssembleARecipeFromPieces()
 	{
@@ -84,17 +84,9 @@ public class CraftingJobTests : GameTest
 			if (i == 0) PlayerHands.Press(PlayerHands.WaitForPanel<UI_JunkGet_Simple>(), "panel/get");
 			Assert.True(GameHost.RunUntil(() => FarmingJobTests.Count("recipePiece") == i + 1 && UI_JunkGet_Simple.instance == null && GameManager.I().InNormalState(), 600), "piece " + i + "; " + PlayerHands.Why());
 		}
-		// Picked-up things lie in cells of their own: in the journal the player picks up each piece
-		// and drops it on the first, making one stack of four, whose menu assembles them.
 		var cells = InventoryManager.PlayerInv().itms;
 		var pieces = Enumerable.Range(0, cells.Count).Where(c => !cells[c].IsEmpty() && cells[c].template.name == "recipePiece").ToArray();
-		Assert.Equal(4, pieces.Length);
-		var page = PlayerHands.OpenJournal();
-		foreach (int c in pieces.Skip(1))
-		{
-			PlayerHands.Press(InventoryJobTests.Row(page, "panel/invHolder/inv/grid", c).GetComponent<UnityEngine.UI.Button>());
-			PlayerHands.Press(InventoryJobTests.Row(page, "panel/invHolder/inv/grid", pieces[0]).GetComponent<UnityEngine.UI.Button>());
-		}
+		Assert.Single(pieces);
 		Assert.Equal(4, cells[pieces[0]].amt);
 		InventoryJobTests.Choose(InventoryJobTests.OpenCellMenu(pieces[0]), "assemble");
 		PlayerHands.Press(PlayerHands.WaitForPanel<UI_JunkGet_Simple>(), "panel/get");

@@ -186,11 +186,11 @@ public class MiscJobTests : GameTest
 		Assert.Null(UIManager.I().GetOpenPanel<UI_MiningUI>());
 		Assert.True(GameManager.I().InNormalState());
 
-		// The pieces lie where they dropped; walking onto one picks it up. The first nurny ever
-		// found is shown on the item-get panel and goes into the pockets when taken.
+		// The pieces lie where they dropped; walking up to one pulls it to the hand. The first nurny
+		// ever found is shown on the item-get panel and goes into the pockets when taken.
 		var piece = Object.FindObjectOfType<NewPhysicsPickup>();
 		Assert.Same(nurny, piece.item);
-		PlayerHands.WalkTo(piece.transform.position, 0.3f);
+		PlayerHands.WalkTo(piece.transform.position, 0.3f, until: () => UIManager.I().GetOpenPanel<UI_JunkGet_Simple>() != null);
 		var get = PlayerHands.WaitForPanel<UI_JunkGet_Simple>();
 		PlayerHands.Press(get, "panel/get");
 		bool got = GameHost.RunUntil(() => InventoryManager.PlayerInv().NumberOfThisItem(nurny) > had, 600);

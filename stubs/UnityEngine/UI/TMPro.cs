@@ -67,9 +67,11 @@ namespace TMPro
         public Vector2[] uvs0;
         public Color32[] colors32;
 
-        // Reorders the quads: quad i takes the geometry of quad sortingOrder[i].
+        // Reorders the quads: quad i takes the geometry of quad sortingOrder[i]; an order longer than
+        // the quads held is ignored, as TextMesh Pro does.
         public void SortGeometry(IList<int> sortingOrder)
         {
+            if (sortingOrder.Count * 4 > vertices.Length) return;
             int n = Math.Min(sortingOrder.Count, vertexCount / 4);
             Vector3[] v = (Vector3[])vertices.Clone();
             Vector2[] uv = (Vector2[])uvs0.Clone();
