@@ -88,6 +88,7 @@ public class CraftingJobTests : GameTest
 		var pieces = Enumerable.Range(0, cells.Count).Where(c => !cells[c].IsEmpty() && cells[c].template.name == "recipePiece").ToArray();
 		Assert.Single(pieces);
 		Assert.Equal(4, cells[pieces[0]].amt);
+		Assert.Contains(UIManager.I().alertQueue, a => a.msg.Contains("You have collected"));
 		InventoryJobTests.Choose(InventoryJobTests.OpenCellMenu(pieces[0]), "assemble");
 		PlayerHands.Press(PlayerHands.WaitForPanel<UI_JunkGet_Simple>(), "panel/get");
 		Assert.True(GameHost.RunUntil(() => recipe.IsUnlocked(), 600), "the recipe was not learned; " + PlayerHands.Why());
