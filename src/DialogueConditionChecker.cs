@@ -93,6 +93,10 @@ public class DialogueConditionChecker : MonoBehaviour
 			DialogueConditionChecker.balloonPersonTalkedToviaBell = false;
 			return result;
 		}
+		if (text == "BalloonIsRunning")
+		{
+			return TownProjectState.Get(TownProjects.TownProjectTag.balloon).IsDone();
+		}
 		return text == "PlayerIsOwedBadge" && Badges.BadgeManager.I().PlayerIsOwedBadge();
 	}
 

@@ -115,6 +115,18 @@ public class EventChain_Default : WorldEventChain
 		StartCoroutine(DialogueYieldWhileCutscene("BalloonUIRoutine"));
 	}
 
+	/// <summary>
+	/// The region picker, open until the player picks a place (the balloon takes off) or cancels.
+	/// </summary>
+	IEnumerator BalloonUIRoutine()
+	{
+		UIManager.I().GetPanel<UI_QuickRegionChange>();
+		while (UIManager.I().GetOpenPanel<UI_QuickRegionChange>() != null)
+		{
+			yield return null;
+		}
+	}
+
 	public void FlyAway()
 	{
 		// The coroutine waits until the dialogue state is left, so advancing the dialogue next is

@@ -8,7 +8,7 @@ using Xunit;
 public class NpcJobTests : GameTest
 {
 	// The response rows the bubble shows once its line has finished scrolling.
-	static GameObject[] WaitForResponses(UI_NewDialogueBubble bubble)
+	internal static GameObject[] WaitForResponses(UI_NewDialogueBubble bubble)
 	{
 		GameObject[] rows = null;
 		bool shown = GameHost.RunUntil(() => (rows = bubble.responsesList.items == null ? new GameObject[0] : bubble.responsesList.items.Where(r => r.activeInHierarchy).ToArray()).Length > 0, 600);

@@ -82,6 +82,48 @@ public class TravelJobTests : GameTest
 		PlayerHands.AssertNoErrors();
 	}
 
+	// Gimble at the bell once his balloon is mended (in the save, with the town's Oobnet tower done
+	// and Mamoonia's tower begun): his talk offers the flight; "Let's fly!" opens the places the
+	// balloon flies to, Mamoonia open and Nullwhere not yet; cancel leaves the player in town, and a
+	// second talk answered "Not today." ends with no flight.
+	[Fact]
+	public void GimbleOffersTheFlightOnceTheBalloonFlies()
+	{
+		SaveLoadTests.PlayFromSave(data, s => SaveLoadTests.ProjectInSave(s, TownProjects.TownProjectTag.mamooniaTower, TownProjects.TownProjectStatus.active),
+			TownProjects.TownProjectTag.balloon, TownProjects.TownProjectTag.badgetownOobnetTower);
+		string offer = "She's patched up and ready to fly, Tess! Where shall we go?";
+
+		DayJobTests.StandBefore("balloonCaller");
+		PlayerHands.PressKey(KeyCode.Return);
+		var bubble = PlayerHands.WaitForPanel<UI_DialogueBubble_NPC>();
+		Assert.True(GameHost.RunUntil(() => bubble.scrollingText.GetComponent<TMPro.TMP_Text>().text == offer, 300), "no offer; " + PlayerHands.Why());
+		var answers = NpcJobTests.WaitForResponses(bubble);
+		PlayerHands.Run(0.5f);
+		Assert.Equal(new[] { "Let's fly!", "Not today." }, answers.Select(r => r.GetComponentInChildren<TMPro.TMP_Text>().text));
+		PlayerHands.Press(answers[0].GetComponent<UnityEngine.UI.Button>());
+
+		var picker = PlayerHands.WaitForPanel<UI_QuickRegionChange>();
+		PlayerHands.Run(0.3f);
+		var rows = picker.lbh.uiList.items;
+		Assert.Equal(new[] { "Mamoonia", "Nullwhere", "Port Forward" }, rows.Select(r => r.transform.Find("btn/text").GetComponent<TMPro.TMP_Text>().text));
+		Assert.Equal(new[] { false, true, true }, rows.Select(r => r.GetComponentInChildren<AltButtonJuice2>().IsDisabled()));
+		PlayerHands.Tap("cancel");
+		Assert.True(GameHost.RunUntil(() => UIManager.I().GetOpenPanel<UI_QuickRegionChange>() == null && GameManager.I().InNormalState(), 300), "the list stayed open; " + PlayerHands.Why());
+		Assert.Equal(SceneTag.newBadgetown_whitebox, GameManager.I().currentScene);
+
+		DayJobTests.StandBefore("balloonCaller");
+		PlayerHands.PressKey(KeyCode.Return);
+		bubble = PlayerHands.WaitForPanel<UI_DialogueBubble_NPC>();
+		answers = NpcJobTests.WaitForResponses(bubble);
+		PlayerHands.Run(0.5f);
+		PlayerHands.Press(answers[1].GetComponent<UnityEngine.UI.Button>());
+		Assert.True(GameHost.RunUntil(() => GameManager.I().InNormalState() && UI_DialogueBubble_NPC.instance == null, 300), "the talk did not end; " + PlayerHands.Why());
+		PlayerHands.Run(1f);
+		Assert.Null(UIManager.I().GetOpenPanel<UI_QuickRegionChange>());
+		Assert.Equal(SceneTag.newBadgetown_whitebox, GameManager.I().currentScene);
+		PlayerHands.AssertNoErrors();
+	}
+
 	// The balloon to Nullwhere: with Gimble's balloon mended, the town's Oobnet tower and Mamoonia's
 	// done and Nullwhere's tower under way (in the save), the player steps into the landed balloon's
 	// basket, thinks a line, picks Nullwhere and flies there; on landing the trail's event chain
