@@ -171,7 +171,7 @@ public class NpcJobTests : GameTest
 	}
 
 	// The saved status of an NPC, in the save's own form.
-	static JsonObject SavedNpc(JsonObject save, NPCName npc) => save["listOfNPCStatus"].AsArray().Skip(1).Single(n => (int)n["npc"] == (int)npc).AsObject();
+	internal static JsonObject SavedNpc(JsonObject save, NPCName npc) => save["listOfNPCStatus"].AsArray().Skip(1).Single(n => (int)n["npc"] == (int)npc).AsObject();
 
 	// Job 30 in the cafe: Dubble stands at her counter by her schedule; the player walks in from town,
 	// talks to her, reads her greeting and confirms; the talk ends and they have met.

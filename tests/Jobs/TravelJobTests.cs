@@ -45,6 +45,38 @@ public class TravelJobTests : GameTest
 		PlayerHands.AssertNoErrors();
 	}
 
+	// The town map with Dubble met (in the save): she works in the cafe, out of the town's scene, so
+	// the map draws her where the cafe stands in town (its door), and the open task, the town hall,
+	// at the town hall's door; neither sits at the map's centre.
+	[Fact]
+	public void TheTownMapPlacesVillagersIndoorsAndTasksWhereTheyAre()
+	{
+		SaveLoadTests.PlayFromSave(data, s => NpcJobTests.SavedNpc(s, NPCName.dubble)["met"] = true);
+		DayJobTests.StandBefore("townMap");
+		PlayerHands.PressKey(KeyCode.Return);
+		var map = PlayerHands.WaitForPanel<UI_TownMap>();
+		PlayerHands.Run(0.5f);
+		Vector2 OnMap(string townObject)
+		{
+			Vector3 at = GameObject.Find(townObject).transform.position, topLeft = map.badgetown_topLeft.position, bottomRight = map.badgetown_bottomRight.position;
+			return new Vector2(map.map.sizeDelta.x * (at.x - topLeft.x) / (bottomRight.x - topLeft.x), -map.map.sizeDelta.y * (at.z - topLeft.z) / (bottomRight.z - topLeft.z));
+		}
+		Vector2 Marker(ListBehaviourHandler list, int index) => ((RectTransform)list.uiList.items[index].transform).anchoredPosition;
+
+		int dubble = map.befriendable.IndexOf(NPCName.dubble);
+		Assert.True(dubble >= 0, "Dubble is not on the map");
+		Assert.Equal(SceneTag.cafe, NPCStatus.Get(NPCName.dubble).currentScene);
+		Assert.Null(NPCController.Get(NPCName.dubble));
+		Assert.True((OnMap("door_cafe") - Marker(map.npcsList, dubble)).magnitude < 0.01f, "Dubble is drawn at " + Marker(map.npcsList, dubble));
+		int townHall = map.availableTownProjects.IndexOf(TownProjects.TownProjectTag.openTownHall);
+		Assert.True(townHall >= 0, "the town hall task is not on the map");
+		Assert.True((OnMap("door_townhall") - Marker(map.tinstleTasksList, townHall)).magnitude < 0.01f, "the task is drawn at " + Marker(map.tinstleTasksList, townHall));
+		Assert.NotEqual(new Vector2(map.map.sizeDelta.x / 2f, -map.map.sizeDelta.y / 2f), Marker(map.npcsList, dubble));
+		PlayerHands.Tap("cancel");
+		Assert.True(GameHost.RunUntil(() => UIManager.I().GetOpenPanel<UI_TownMap>() == null, 300), "the map stayed open");
+		PlayerHands.AssertNoErrors();
+	}
+
 	// The balloon's bell: its main button calls Gimble, who waits by the balloon spot while the
 	// balloon is broken and says so; the second button lists the places the balloon flies to; before
 	// the town's Oobnet tower is built none can be chosen (Port Forward is coming soon), and choosing
