@@ -95,6 +95,8 @@ public static partial class GameHost
 			case "laboratory": BuildLaboratory(); break;
 			case "mossprouts": BuildMossproutsClubhouse(); break;
 			case "nullwhereTrail": BuildNullwhereTrail(); break;
+			case "mamoonia": BuildMamoonia(); break;
+			case "mamoonia_towerRoom": BuildMamooniaTowerRoom(); break;
 		}
 	}
 

@@ -1,0 +1,32 @@
+// The root objects Mamoonia's event chain finds: Mamoonia reached by balloon and its tower's room.
+using UnityEngine;
+
+public static partial class GameHost
+{
+	// Mamoonia: camera rig, lighting, scene data with its entrance, the villagers' spots (their
+	// schedules name these hooks), and the balloon spot with its bell where the balloon lands.
+	static void BuildMamoonia()
+	{
+		GameCameraRig("CameraSettings/Badgetown");
+		LightingRig(SceneTag.mamoonia);
+		SceneRoot("CameraSettings/Badgetown", new Vector3(0f, 0f, -8f));
+		StandPointHooks(SceneTag.mamoonia);
+		BalloonBell();
+	}
+
+	// The tower's room (the chain's cutscene brings the player in): camera rig, lighting, scene data
+	// with its entrance, the door back out to Mamoonia behind it and the tower's lever.
+	static void BuildMamooniaTowerRoom()
+	{
+		GameCameraRig();
+		LightingRig(SceneTag.mamoonia_towerRoom);
+		SceneRoot("CameraSettings/Badgetown", new Vector3(0f, 0f, -4f));
+		Object.FindObjectOfType<SceneEntrance>().connectedScene = SceneTag.mamoonia;
+		SceneDoor("door_mamoonia", new Vector3(0f, 0f, -5.5f), SceneTag.mamoonia, new Vector3(0f, 0f, -1f));
+
+		var lever = Inactive("oobnetLever", new Vector3(2f, 0f, 1f));
+		Child(lever, "arm");
+		AddSceneComponent<OobnetLever>(lever).leverTag = "mamoonia";
+		Interactive(lever, lever.GetComponent<OobnetLever>());
+	}
+}
