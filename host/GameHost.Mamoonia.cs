@@ -4,13 +4,17 @@ using UnityEngine;
 public static partial class GameHost
 {
 	// Mamoonia: camera rig, lighting, scene data with its entrance, the villagers' spots (their
-	// schedules name these hooks), and the balloon spot with its bell where the balloon lands.
+	// schedules name these hooks), where its dance battles happen (the keycaps are won there, an
+	// open spot in the middle), and the balloon spot with its bell where the balloon lands.
 	static void BuildMamoonia()
 	{
 		GameCameraRig("CameraSettings/Badgetown");
 		LightingRig(SceneTag.mamoonia);
 		SceneRoot("CameraSettings/Badgetown", new Vector3(0f, 0f, -8f));
 		StandPointHooks(SceneTag.mamoonia);
+		var arena = new GameObject("arenaBattleHook");
+		arena.transform.position = new Vector3(0f, 0f, 4f);
+		Object.FindObjectOfType<SceneData>().arenaBattleHook = arena.transform;
 		BalloonBell();
 	}
 

@@ -45,6 +45,21 @@ public class MamooniaJobTests : GameTest
 		return b;
 	}
 
+	// After a won dance the XP panel fills the dancers' meters; a level-up card, if one comes, is taken.
+	static void TakeXP()
+	{
+		PlayerHands.WaitForPanel<UI_OobletEarnXP>();
+		Assert.True(GameHost.RunUntil(() => UIManager.I().GetOpenPanel<UI_OobletLevelUp>() != null || UI_DialogueBubble_NPC.instance != null, 3000), "the dance did not end; " + PlayerHands.Why());
+		var lvlUp = UIManager.I().GetOpenPanel<UI_OobletLevelUp>();
+		if (lvlUp == null) return;
+		Assert.True(GameHost.RunUntil(() => lvlUp.defaultButton.activeInHierarchy, 600), "the level-up card has no button");
+		PlayerHands.Press(lvlUp, "panel/done");
+		var move = UI_JunkGet_BattleMove.instance;
+		if (move != null) { PlayerHands.Run(1f); PlayerHands.Press(move, "panel/get"); Assert.True(GameHost.RunUntil(UI_JunkGet_BattleMove.ClosedOrClosing, 600)); }
+	}
+
+	static string ChallengeLine(NPCName dancer) => EventLibrary.Get().mamoonia.dialogueGroups2.Single(d => d.whose == dancer).dg.nodes[0].text;
+
 	static EventChain_Mamoonia.EventState State() => QuestManager.I().mamoonia_state;
 
 	static bool QuestOpen(QuestStatus q) => QuestManager.I().GetQuestByData(q.questData) != null;
@@ -67,6 +82,26 @@ public class MamooniaJobTests : GameTest
 		ReadCutscene("Hold it!", "Bryter, Pubrock");
 		Assert.Equal(EventChain_Mamoonia.EventState.goCollect, State());
 		Assert.True(QuestOpen(QuestLibrary.Get().mamoonia_fetchKeycaps));
+
+		// The four dancers: walking up to each starts the challenge, the dance is won and the
+		// keycap handed over; the quest counts Kropredy's for three.
+		var dancers = new[] { NPCName.mamoonia_bryter, NPCName.mamoonia_pubrock, NPCName.mamoonia_ottomatt, NPCName.mamoonia_kropredy };
+		for (int i = 0; i < dancers.Length; i++)
+		{
+			var dancer = NPCController.Get(dancers[i]);
+			Assert.True(dancer != null, dancers[i] + " is not in Mamoonia");
+			PlayerHands.WalkTo(dancer.transform.position, 1.5f, () => !GameManager.I().InNormalState(), 60 * 30);
+			NpcJobTests.ConfirmLine(PlayerHands.WaitForPanel<UI_DialogueBubble_NPC>(), ChallengeLine(dancers[i]));
+			BattleHands.BeginBattle(PlayerHands.WaitForPanel<UI_BattlePlanner>());
+			BattleHands.PlayBattle();
+			TakeXP();
+			NpcJobTests.ConfirmLine(PlayerHands.WaitForPanel<UI_DialogueBubble_NPC>(3000), "Fair's fair. Here's my keycap!");
+			Assert.True(GameHost.RunUntil(() => GameManager.I().InNormalState() && UI_DialogueBubble_NPC.instance == null, 600), "the talk did not end; " + PlayerHands.Why());
+			PlayerHands.Run(1f);
+		}
+		Assert.Equal(EventChain_Mamoonia.EventState.finishedCollect, State());
+		Assert.False(QuestOpen(QuestLibrary.Get().mamoonia_fetchKeycaps));
+		Assert.True(QuestOpen(QuestLibrary.Get().mamoonia_returnKeycaps));
 		PlayerHands.AssertNoErrors();
 	}
 }
