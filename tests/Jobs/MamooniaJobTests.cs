@@ -25,6 +25,12 @@ public class MamooniaJobTests : GameTest
 	// Reads a cutscene's lines to its end: each one is confirmed once it has scrolled out.
 	static void ReadCutscene(params string[] starts)
 	{
+		ReadLines(starts);
+		Assert.True(GameHost.RunUntil(() => GameManager.I().InNormalState() && NewCutsceneSystem.instance == null, 1200), "the cutscene did not end; state " + GameManager.I().currentState + " scene " + GameManager.I().currentScene + "; " + PlayerHands.Why());
+	}
+
+	static void ReadLines(params string[] starts)
+	{
 		foreach (string start in starts)
 		{
 			Assert.True(GameHost.RunUntil(() => CurrentBubble() != null && CurrentBubble().scrollingText.GetComponent<TMP_Text>().text.StartsWith(start), 3000),
@@ -33,7 +39,6 @@ public class MamooniaJobTests : GameTest
 			Assert.True(GameHost.RunUntil(() => bubble.scrollingText.IsComplete(), 600));
 			PlayerHands.Tap("confirm");
 		}
-		Assert.True(GameHost.RunUntil(() => GameManager.I().InNormalState() && NewCutsceneSystem.instance == null, 1200), "the cutscene did not end; " + PlayerHands.Why());
 	}
 
 	static UI_NewDialogueBubble CurrentBubble()
@@ -102,6 +107,28 @@ public class MamooniaJobTests : GameTest
 		Assert.Equal(EventChain_Mamoonia.EventState.finishedCollect, State());
 		Assert.False(QuestOpen(QuestLibrary.Get().mamoonia_fetchKeycaps));
 		Assert.True(QuestOpen(QuestLibrary.Get().mamoonia_returnKeycaps));
+
+		// Back at the tower Downmark takes the player in; inside, the lever is to be pulled, and
+		// walking out before that brings the player's own thought instead.
+		PlayerHands.WalkTo(new Vector3(0f, 0f, 13f), 1f, () => !GameManager.I().InNormalState(), 60 * 30);
+		ReadCutscene("All six keycaps!", "So this is the inside of Mamoonia's tower.");
+		Assert.Equal(SceneTag.mamoonia_towerRoom, GameManager.I().currentScene);
+		Assert.Equal(EventChain_Mamoonia.EventState.inTower_afterCutscene, State());
+		Assert.False(QuestOpen(QuestLibrary.Get().mamoonia_returnKeycaps));
+		Assert.True(QuestOpen(QuestLibrary.Get().mamoonia_turnLever));
+		PlayerHands.WalkTo(new Vector3(0f, 0f, -5.5f), 0.8f, () => !GameManager.I().InNormalState(), 60 * 10);
+		ReadCutscene("I shouldn't leave before pulling the tower's lever.");
+		Assert.Equal(SceneTag.mamoonia_towerRoom, GameManager.I().currentScene);
+
+		DayJobTests.StandBefore("oobnetLever");
+		PlayerHands.PressKey(KeyCode.Return);
+		ReadLines("The tower's humming!");
+		PlayerHands.WaitForPanel<UI_TinstleTaskEnded>();
+		PlayerHands.Tap("cancel");
+		Assert.True(GameHost.RunUntil(() => GameManager.I().InNormalState() && NewCutsceneSystem.instance == null && UI_TinstleTaskEnded.instance == null, 600), "the task's end did not close; " + PlayerHands.Why());
+		Assert.Equal(EventChain_Mamoonia.EventState.nearlyDone, State());
+		Assert.False(QuestOpen(QuestLibrary.Get().mamoonia_turnLever));
+		Assert.True(TownProjectState.Get(TownProjectTag.mamooniaTower).IsDone());
 		PlayerHands.AssertNoErrors();
 	}
 }
