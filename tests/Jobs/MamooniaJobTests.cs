@@ -129,6 +129,26 @@ public class MamooniaJobTests : GameTest
 		Assert.Equal(EventChain_Mamoonia.EventState.nearlyDone, State());
 		Assert.False(QuestOpen(QuestLibrary.Get().mamoonia_turnLever));
 		Assert.True(TownProjectState.Get(TownProjectTag.mamooniaTower).IsDone());
+
+		// Out by the door, Gimble flies the player home (Badgetown is the picker's last row); Tinstle
+		// meets the balloon and sends the player on to Badgetown's tower, where the chain ends.
+		DayJobTests.StandBefore("door_mamoonia");
+		PlayerHands.PressKey(KeyCode.Return);
+		DayJobTests.ArriveIn(SceneTag.mamoonia);
+		FlyWithGimble(2);
+		ReadCutscene("You did it!");
+		Assert.Equal(SceneTag.newBadgetown_whitebox, GameManager.I().currentScene);
+		Assert.Equal(EventChain_Mamoonia.EventState.runToBadgetownTower, State());
+		Assert.True(QuestOpen(QuestLibrary.Get().mamoonia_badgetownTower));
+
+		DayJobTests.StandBefore("door_tower");
+		PlayerHands.PressKey(KeyCode.Return);
+		ReadCutscene("Badgetown's tower is picking up Mamoonia");
+		Assert.Equal(SceneTag.badgetownTowerRoom, GameManager.I().currentScene);
+		Assert.Equal(EventChain_Mamoonia.EventState.done, State());
+		Assert.False(QuestOpen(QuestLibrary.Get().mamoonia_badgetownTower));
+		Assert.True(EventChain_Mamoonia.instance == null, "the chain still runs");
+		Assert.False(GameManager.I().eventChains[(int)EventChainType.mamoonia]);
 		PlayerHands.AssertNoErrors();
 	}
 }
