@@ -151,4 +151,70 @@ public class MamooniaJobTests : GameTest
 		Assert.False(GameManager.I().eventChains[(int)EventChainType.mamoonia]);
 		PlayerHands.AssertNoErrors();
 	}
+
+	// A save with Mamoonia's tower begun and its chain at the given state.
+	static void PlayFromSave(string data, EventChain_Mamoonia.EventState state, TownProjectStatus tower, bool chainRuns = true)
+	{
+		SaveLoadTests.PlayFromSave(data, s =>
+		{
+			SaveLoadTests.ProjectInSave(s, TownProjectTag.mamooniaTower, tower);
+			s["listOfQuestManager"].AsArray()[1]["mamoonia_state"] = (int)state;
+			s["listOfGameManager"].AsArray()[1]["eventChains"].AsArray()[(int)EventChainType.mamoonia] = chainRuns;
+		}, TownProjectTag.balloon, TownProjectTag.badgetownOobnetTower);
+	}
+
+	// A dance lost to Bryter wins no keycap: he says so and the chain stays at goCollect; walking
+	// up to him again brings the challenge back, and the rematch won gives his keycap.
+	[Fact]
+	public void ALostDanceLeavesTheKeycapForARematch()
+	{
+		PlayFromSave(data, EventChain_Mamoonia.EventState.goCollect, TownProjectStatus.active);
+		FlyWithGimble(0);
+		DayJobTests.ArriveIn(SceneTag.mamoonia);
+		Assert.True(GameHost.RunUntil(() => GameManager.I().InNormalState() && NPCController.Get(NPCName.mamoonia_bryter) != null, 600), "no landing; " + PlayerHands.Why());
+		var bryter = NPCController.Get(NPCName.mamoonia_bryter);
+
+		PlayerHands.WalkTo(bryter.transform.position, 1.5f, () => !GameManager.I().InNormalState(), 60 * 30);
+		NpcJobTests.ConfirmLine(PlayerHands.WaitForPanel<UI_DialogueBubble_NPC>(), ChallengeLine(NPCName.mamoonia_bryter));
+		BattleHands.BeginBattle(PlayerHands.WaitForPanel<UI_BattlePlanner>());
+		BattleHands.PlayBattle(skipAll: true);
+		Assert.False(OobletManager.I().playerWonLastBattle);
+		NpcJobTests.ConfirmLine(PlayerHands.WaitForPanel<UI_DialogueBubble_NPC>(3000), "Come back when you've practised!");
+		Assert.True(GameHost.RunUntil(() => GameManager.I().InNormalState() && UI_DialogueBubble_NPC.instance == null, 600), "the talk did not end; " + PlayerHands.Why());
+		Assert.False(QuestManager.I().CustomEventOccured("mamoonia_opponentA"));
+		Assert.Equal(EventChain_Mamoonia.EventState.goCollect, State());
+
+		PlayerHands.WalkTo(new Vector3(0f, 0f, 0f), 1.5f);
+		PlayerHands.WalkTo(bryter.transform.position, 1.5f, () => !GameManager.I().InNormalState(), 60 * 30);
+		NpcJobTests.ConfirmLine(PlayerHands.WaitForPanel<UI_DialogueBubble_NPC>(), ChallengeLine(NPCName.mamoonia_bryter));
+		BattleHands.BeginBattle(PlayerHands.WaitForPanel<UI_BattlePlanner>());
+		BattleHands.PlayBattle();
+		TakeXP();
+		NpcJobTests.ConfirmLine(PlayerHands.WaitForPanel<UI_DialogueBubble_NPC>(3000), "Fair's fair. Here's my keycap!");
+		Assert.True(GameHost.RunUntil(() => GameManager.I().InNormalState() && UI_DialogueBubble_NPC.instance == null, 600), "the talk did not end; " + PlayerHands.Why());
+		Assert.True(QuestManager.I().CustomEventOccured("mamoonia_opponentA"));
+		Assert.Equal(EventChain_Mamoonia.EventState.goCollect, State());
+		PlayerHands.AssertNoErrors();
+	}
+
+	// After the chain has ended (in the save), Mamoonia's tower is done: the balloon lands with no
+	// cutscene and Downmark talks of the tower humming again.
+	[Fact]
+	public void AfterItsChainDownmarkTalksOfTheTower()
+	{
+		PlayFromSave(data, EventChain_Mamoonia.EventState.done, TownProjectStatus.done, false);
+		Assert.True(EventChain_Mamoonia.instance == null);
+		FlyWithGimble(0);
+		DayJobTests.ArriveIn(SceneTag.mamoonia);
+		Assert.True(GameHost.RunUntil(() => GameManager.I().InNormalState() && NewCutsceneSystem.instance == null, 600), "no landing; " + PlayerHands.Why());
+		var downmark = NPCController.Get(NPCName.mamoonia_downmark);
+		Assert.True(downmark != null, "Downmark is not at the tower");
+		PlayerHands.WalkTo(downmark.transform.position + Vector3.back * 1.5f, 0.3f);
+		BattleHands.Face(downmark.transform);
+		PlayerHands.Tap("confirm");
+		NpcJobTests.ConfirmLine(PlayerHands.WaitForPanel<UI_DialogueBubble_NPC>(), "The tower's humming again, thanks to you. Mamoonia's on the Oobnet!");
+		Assert.True(GameHost.RunUntil(() => GameManager.I().InNormalState() && UI_DialogueBubble_NPC.instance == null, 600), "the talk did not end; " + PlayerHands.Why());
+		Assert.Equal(EventChain_Mamoonia.EventState.done, State());
+		PlayerHands.AssertNoErrors();
+	}
 }
