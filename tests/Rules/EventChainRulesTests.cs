@@ -9,7 +9,8 @@ public class EventChainRulesTests : GameTest
 {
 	static bool[] Chains(StartingScenario s) => s.GetEventChains();
 
-	// Each scenario the developer settings name flags the chains its name implies; a first-time load
+	// Each scenario the developer settings name flags the chains its name implies (and Mamoonia's,
+	// which waits for the balloon's landing there); a first-time load
 	// (Load with the forced trail) makes exactly the flagged chains, the halloween one only in season.
 	[Fact]
 	public void ScenariosLoadTheChainsTheirNamesImply()
@@ -18,7 +19,7 @@ public class EventChainRulesTests : GameTest
 		bool On(StartingScenario s, EventChainType t) => HelperMonkey.SafeFetch((int)t, Chains(s));
 		foreach (var s in new[] { dev.normalStart, dev.quickStart, dev.quickIntro })
 		{
-			Assert.True(On(s, EventChainType.normal) && On(s, EventChainType.townProjects), s.name);
+			Assert.True(On(s, EventChainType.normal) && On(s, EventChainType.townProjects) && On(s, EventChainType.mamoonia), s.name);
 			Assert.False(On(s, EventChainType.nullwhere) || On(s, EventChainType.newNullwhere), s.name);
 		}
 		Assert.True(On(dev.quickIntro, EventChainType.newIntroA) && On(dev.normalStart, EventChainType.newIntroA));
@@ -33,7 +34,7 @@ public class EventChainRulesTests : GameTest
 		GameManager.I().eventChains = Chains(dev.quickStart);
 		EventChainHelper.Load(true, true, false);
 		var made = WorldManager.I().currentEventChains.Select(c => c.GetType()).ToList();
-		Assert.Equal(new[] { typeof(EventChain_Default), typeof(EventChain_TownProjects), typeof(EventChain_NullwhereTrail3) }, made);
+		Assert.Equal(new[] { typeof(EventChain_Default), typeof(EventChain_TownProjects), typeof(EventChain_Mamoonia), typeof(EventChain_NullwhereTrail3) }, made);
 		Assert.Same(WorldManager.I().currentEventChains[1], EventChain_TownProjects.instance);
 	}
 
