@@ -70,7 +70,9 @@ public class MamooniaJobTests : GameTest
 	static bool QuestOpen(QuestStatus q) => QuestManager.I().GetQuestByData(q.questData) != null;
 
 	// With the town's Oobnet tower done and Mamoonia's tower begun (in the save), Gimble flies the
-	// player to Mamoonia; the landing thought plays, and at the tower Downmark asks for the keycaps.
+	// player to Mamoonia; the landing thought plays, and at the tower Downmark asks for the keycaps;
+	// the four dancers are beaten for them, Downmark takes the player into the tower, its lever is
+	// pulled, Gimble flies the player home and the chain ends in Badgetown's tower.
 	[Fact]
 	public void FlyToMamooniaAndPlayItsChain()
 	{
