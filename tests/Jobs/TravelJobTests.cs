@@ -56,6 +56,38 @@ public class TravelJobTests : GameTest
 		PlayerHands.AssertNoErrors();
 	}
 
+	// The town map with Dubble met (in the save): she works in the cafe, out of the town's scene, so
+	// the map draws her where the cafe stands in town (its door), and the open task, the town hall,
+	// at the town hall's door; neither sits at the map's centre.
+	[Fact]
+	public void TheTownMapPlacesVillagersIndoorsAndTasksWhereTheyAre()
+	{
+		SaveLoadTests.PlayFromSave(data, s => NpcJobTests.SavedNpc(s, NPCName.dubble)["met"] = true);
+		DayJobTests.StandBefore("townMap");
+		PlayerHands.PressKey(KeyCode.Return);
+		var map = PlayerHands.WaitForPanel<UI_TownMap>();
+		PlayerHands.Run(0.5f);
+		Vector2 OnMap(string townObject)
+		{
+			Vector3 at = GameObject.Find(townObject).transform.position, topLeft = map.badgetown_topLeft.position, bottomRight = map.badgetown_bottomRight.position;
+			return new Vector2(map.map.sizeDelta.x * (at.x - topLeft.x) / (bottomRight.x - topLeft.x), -map.map.sizeDelta.y * (at.z - topLeft.z) / (bottomRight.z - topLeft.z));
+		}
+		Vector2 Marker(ListBehaviourHandler list, int index) => ((RectTransform)list.uiList.items[index].transform).anchoredPosition;
+
+		int dubble = map.befriendable.IndexOf(NPCName.dubble);
+		Assert.True(dubble >= 0, "Dubble is not on the map");
+		Assert.Equal(SceneTag.cafe, NPCStatus.Get(NPCName.dubble).currentScene);
+		Assert.Null(NPCController.Get(NPCName.dubble));
+		Assert.True((OnMap("door_cafe") - Marker(map.npcsList, dubble)).magnitude < 0.01f, "Dubble is drawn at " + Marker(map.npcsList, dubble));
+		int townHall = map.availableTownProjects.IndexOf(TownProjects.TownProjectTag.openTownHall);
+		Assert.True(townHall >= 0, "the town hall task is not on the map");
+		Assert.True((OnMap("door_townhall") - Marker(map.tinstleTasksList, townHall)).magnitude < 0.01f, "the task is drawn at " + Marker(map.tinstleTasksList, townHall));
+		Assert.NotEqual(new Vector2(map.map.sizeDelta.x / 2f, -map.map.sizeDelta.y / 2f), Marker(map.npcsList, dubble));
+		PlayerHands.Tap("cancel");
+		Assert.True(GameHost.RunUntil(() => UIManager.I().GetOpenPanel<UI_TownMap>() == null, 300), "the map stayed open");
+		PlayerHands.AssertNoErrors();
+	}
+
 	// The balloon's bell: its main button calls Gimble, who waits by the balloon spot while the
 	// balloon is broken and says so; the second button lists the places the balloon flies to; before
 	// the town's Oobnet tower is built none can be chosen (Port Forward is coming soon), and choosing
@@ -89,6 +121,48 @@ public class TravelJobTests : GameTest
 		Assert.True(GameHost.RunUntil(() => UIManager.I().GetOpenPanel<UI_TutorializedText>() == null, 300), "the note stayed");
 		PlayerHands.Tap("cancel");
 		Assert.True(GameHost.RunUntil(() => UIManager.I().GetOpenPanel<UI_QuickRegionChange>() == null, 300), "the list stayed open");
+		Assert.Equal(SceneTag.newBadgetown_whitebox, GameManager.I().currentScene);
+		PlayerHands.AssertNoErrors();
+	}
+
+	// Gimble at the bell once his balloon is mended (in the save, with the town's Oobnet tower done
+	// and Mamoonia's tower begun): his talk offers the flight; "Let's fly!" opens the places the
+	// balloon flies to, Mamoonia open and Nullwhere not yet; cancel leaves the player in town, and a
+	// second talk answered "Not today." ends with no flight.
+	[Fact]
+	public void GimbleOffersTheFlightOnceTheBalloonFlies()
+	{
+		SaveLoadTests.PlayFromSave(data, s => SaveLoadTests.ProjectInSave(s, TownProjects.TownProjectTag.mamooniaTower, TownProjects.TownProjectStatus.active),
+			TownProjects.TownProjectTag.balloon, TownProjects.TownProjectTag.badgetownOobnetTower);
+		string offer = "She's patched up and ready to fly, Tess! Where shall we go?";
+
+		DayJobTests.StandBefore("balloonCaller");
+		PlayerHands.PressKey(KeyCode.Return);
+		var bubble = PlayerHands.WaitForPanel<UI_DialogueBubble_NPC>();
+		Assert.True(GameHost.RunUntil(() => bubble.scrollingText.GetComponent<TMPro.TMP_Text>().text == offer, 300), "no offer; " + PlayerHands.Why());
+		var answers = NpcJobTests.WaitForResponses(bubble);
+		PlayerHands.Run(0.5f);
+		Assert.Equal(new[] { "Let's fly!", "Not today." }, answers.Select(r => r.GetComponentInChildren<TMPro.TMP_Text>().text));
+		PlayerHands.Press(answers[0].GetComponent<UnityEngine.UI.Button>());
+
+		var picker = PlayerHands.WaitForPanel<UI_QuickRegionChange>();
+		PlayerHands.Run(0.3f);
+		var rows = picker.lbh.uiList.items;
+		Assert.Equal(new[] { "Mamoonia", "Nullwhere", "Port Forward" }, rows.Select(r => r.transform.Find("btn/text").GetComponent<TMPro.TMP_Text>().text));
+		Assert.Equal(new[] { false, true, true }, rows.Select(r => r.GetComponentInChildren<AltButtonJuice2>().IsDisabled()));
+		PlayerHands.Tap("cancel");
+		Assert.True(GameHost.RunUntil(() => UIManager.I().GetOpenPanel<UI_QuickRegionChange>() == null && GameManager.I().InNormalState(), 300), "the list stayed open; " + PlayerHands.Why());
+		Assert.Equal(SceneTag.newBadgetown_whitebox, GameManager.I().currentScene);
+
+		DayJobTests.StandBefore("balloonCaller");
+		PlayerHands.PressKey(KeyCode.Return);
+		bubble = PlayerHands.WaitForPanel<UI_DialogueBubble_NPC>();
+		answers = NpcJobTests.WaitForResponses(bubble);
+		PlayerHands.Run(0.5f);
+		PlayerHands.Press(answers[1].GetComponent<UnityEngine.UI.Button>());
+		Assert.True(GameHost.RunUntil(() => GameManager.I().InNormalState() && UI_DialogueBubble_NPC.instance == null, 300), "the talk did not end; " + PlayerHands.Why());
+		PlayerHands.Run(1f);
+		Assert.Null(UIManager.I().GetOpenPanel<UI_QuickRegionChange>());
 		Assert.Equal(SceneTag.newBadgetown_whitebox, GameManager.I().currentScene);
 		PlayerHands.AssertNoErrors();
 	}
