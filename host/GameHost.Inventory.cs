@@ -36,7 +36,8 @@ public static partial class GameHost
 		Child(entrance, "player");
 	}
 
-	// The player's house: camera rig, scene data with the entrance by the door (south wall), the
+	// The player's house, a scene for each size the shop sells (playerHouse, playerHouse_1,
+	// playerHouse_2): camera rig, scene data with the entrance by the door (south wall), the
 	// door out to the farm behind it and the hook the interior is rendered at
 	// (WorldItemManager.RenderPlayerHouseInterior).
 	static void BuildPlayerHouse()

@@ -88,6 +88,8 @@ public static partial class GameHost
 			case "badgetownTowerRoom": BuildTowerRoom(); break;
 			case "playerFarm": BuildPlayerFarm(); break;
 			case "playerHouse": BuildPlayerHouse(); break;
+			case "playerHouse_1": BuildPlayerHouse(); break;
+			case "playerHouse_2": BuildPlayerHouse(); break;
 			case "badgetownWilds": BuildBadgetownWilds(); break;
 			case "oobcoop": BuildOobCoop(); break;
 			case "danceBarn": BuildDanceBarn(); break;

@@ -102,6 +102,7 @@ public class FurnitureJobTests : GameTest
 
 	// Job 21: the furniture shop, by its door in the west of the town, sells the house upgrade;
 	// buying it makes the house bigger for its price, and the next upgrade becomes the one to buy.
+	// Back home the farm's door leads into the house of the new size, its furniture in place.
 	[Fact]
 	public void BuyHouseUpgrade()
 	{
@@ -117,6 +118,15 @@ public class FurnitureJobTests : GameTest
 		Assert.Equal(200, InventoryManager.I().money);
 		Assert.Equal(-1, WorldItemManager.PlayerBuildingTemplate.CanBuyThisUpgrade(upgrade));
 		Assert.Equal(0, WorldItemManager.PlayerBuildingTemplate.CanBuyThisUpgrade(ShopHands.OnShelf("houseUpgrade2").sellItem.item));
+
+		DayJobTests.StandBefore("door_badgetown");
+		PlayerHands.PressKey(KeyCode.Return);
+		DayJobTests.ArriveIn(SceneTag.newBadgetown_whitebox);
+		StorageJobTests.WalkHome();
+		DayJobTests.ArriveIn(SceneTag.playerHouse);
+		Assert.Equal("playerHouse_1", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+		Assert.Single(GameObject.Find("buildingHook").GetComponentsInChildren<Transform>(), t => t.name == "walls");
+		Assert.NotNull(TileStuff.TileManager.I().furniture.Single(f => f.item.name == "chest" && f.scene == SceneTag.playerHouse).interactor);
 		PlayerHands.AssertNoErrors();
 	}
 
