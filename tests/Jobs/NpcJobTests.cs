@@ -270,4 +270,47 @@ public class NpcJobTests : GameTest
 		Assert.True(GameHost.RunUntil(() => UI_GrumboireModal.instance == null && UI_AlmanacMain.instance == null && GameManager.I().InNormalState(), 300), "the journal stayed open; " + PlayerHands.Why());
 		PlayerHands.AssertNoErrors();
 	}
+
+	// Job 36: the almanac is the journal's last page: from the pockets the bumper turns back to it
+	// (its page number 6 of 6), on the species list; the triggers step through its tabs (crops,
+	// recipes, found), the bumper turns on past it to the pockets, and from the friends page the
+	// almanac's tab opens it again; Tab closes the journal.
+	[Fact]
+	public void JournalAlmanacPageShowsTheAlmanac()
+	{
+		GameHost.Boot();
+		PlayerHands.StartNewGame("Tess");
+		PlayerHands.PressKey(KeyCode.Tab);
+		var journal = PlayerHands.WaitForPanel<UI_GrumboireModal>();
+		PlayerHands.WaitForPanel<UI_Inventory>();
+		PlayerHands.Run(0.3f);
+		PlayerHands.Tap("hotbarDown");
+		var almanac = PlayerHands.WaitForPanel<UI_GrumboireAlmanac>();
+		PlayerHands.Run(0.5f);
+		Assert.True(UI_Inventory.instance == null, "the pockets stayed");
+		Assert.Equal("6", journal.pageNumber.text);
+		Assert.True(almanac.ooblets.gameObject.activeSelf);
+		Assert.Equal(OobletLibrary.Get().AppropriateOoblets().Count, almanac.ooblets.list.uiList.currentSize);
+
+		PlayerHands.Tap("gamepad_rightTrigger");
+		Assert.Equal(1, almanac.currentTab);
+		Assert.True(almanac.crops.gameObject.activeSelf && !almanac.ooblets.gameObject.activeSelf);
+		PlayerHands.Tap("gamepad_leftTrigger");
+		PlayerHands.Tap("gamepad_leftTrigger");
+		Assert.Equal(3, almanac.currentTab);
+		Assert.True(almanac.found.gameObject.activeSelf);
+
+		PlayerHands.Tap("hotbarUp");
+		PlayerHands.WaitForPanel<UI_Inventory>();
+		Assert.True(GameHost.RunUntil(() => UI_GrumboireAlmanac.instance == null, 300), "the almanac stayed; " + PlayerHands.Why());
+		Assert.Equal("1", journal.pageNumber.text);
+		PlayerHands.Tap("hotbarUp");
+		PlayerHands.WaitForPanel<UI_AlmanacFriends>();
+		PlayerHands.Press(journal, "panel/tabs/almanac");
+		PlayerHands.WaitForPanel<UI_GrumboireAlmanac>();
+		Assert.True(UI_AlmanacFriends.instance == null, "the friends page stayed");
+		PlayerHands.PressKey(KeyCode.Tab);
+		Assert.True(GameHost.RunUntil(() => UI_GrumboireModal.instance == null && GameManager.I().InNormalState(), 300), "the journal stayed open; " + PlayerHands.Why());
+		PlayerHands.AssertNoErrors();
+	}
 }

@@ -44,19 +44,6 @@ public class QuestPanelsTests : GameTest
 		Assert.NotEqual("", info.infoBox_desc.textComponent.text);
 		PlayerHands.PressKey(KeyCode.Tab);
 		Assert.True(GameHost.RunUntil(() => UI_BadgeInfo.instance == null && UI_GrumboireModal.instance == null, 300), "the badge info stayed; " + PlayerHands.Why());
-
-		// The almanac page opens on its species tab; each tab shows its own list.
-		UIManager.I().GetPanel<UI_GrumboireAlmanac>().Init();
-		var almanac = PlayerHands.WaitForPanel<UI_GrumboireAlmanac>();
-		Assert.True(almanac.ooblets.gameObject.activeSelf);
-		for (int tab = 1; tab < 4; tab++)
-		{
-			almanac.tabs.SelectTab(tab);
-			PlayerHands.Run(0.2f);
-			Assert.Equal(tab, almanac.currentTab);
-		}
-		Assert.True(almanac.found.gameObject.activeSelf && !almanac.ooblets.gameObject.activeSelf);
-		CloseAndWait(almanac);
 		PlayerHands.AssertNoErrors();
 	}
 
