@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -68,7 +69,7 @@ public class DailyChallengeJobTests : GameTest
 	// Job 32: the tool challenge counts the tiles the player tills with the hoe (nothing in the game
 	// counts a plain "tool used"). On the second day the player steps out of the house onto the farm
 	// and, in farming mode, tills tile after tile, stepping the cursor along, until the challenge is
-	// completed.
+	// completed; that night the day summary counts the tilled tiles.
 	[Fact]
 	public void TillTilesForTheToolChallenge()
 	{
@@ -97,6 +98,20 @@ public class DailyChallengeJobTests : GameTest
 		Assert.Equal(target, Stats.Statistics.I().GetCountOfAction(Stats.ActionType.tileTilled));
 		Assert.True(GameHost.RunUntil(() => daily.totallyComplete, 60 * 30), "the challenge was not completed; " + PlayerHands.Why());
 		Assert.DoesNotContain(daily.quest, QuestManager.I().quests);
+
+		// The zowies handed over, the player leaves farming mode and goes to bed: the night's summary counts the tilled
+		// tiles, and each row counts what the game logs (no "used tools 0 times").
+		PlayerHands.Press(PlayerHands.WaitForPanel<UI_JunkGet_Simple>(), "panel/get");
+		Assert.True(GameHost.RunUntil(() => UI_JunkGet_Simple.ClosedOrClosing() && GameManager.I().InNormalState(), 600), "the zowies were not handed over; " + PlayerHands.Why());
+		PlayerHands.PressKey(KeyCode.Q);
+		Assert.False(InputController.I().inPrecisionMode, "farming mode stayed on; " + GameManager.I().currentState);
+		DayJobTests.GoToBed();
+		var summary = PlayerHands.WaitForPanel<UI_DaySummary>(60 * 20);
+		PlayerHands.Run(8f);
+		var rows = summary.list.uiList.items.Select(r => r.GetComponentInChildren<ContainedText>().textComponent.text).ToList();
+		Assert.Contains(rows, t => t.StartsWith("tilled ") && t.Contains(">" + target + "<"));
+		Assert.DoesNotContain(rows, t => t.StartsWith("used tools"));
+		PlayerHands.Press(summary, "panel/done");
 		PlayerHands.AssertNoErrors();
 	}
 }
