@@ -25,7 +25,7 @@ public static partial class GameHost
 
 	// The Oobnet tower's room: camera rig, scene data with the entrance from Badgetown, the door back
 	// out, the tower's lever (its first child is the arm that swings down), the signal the camera
-	// turns to once it is pulled, and the spot the tower's ooblets are shown at.
+	// turns to once it is pulled, the spot the tower's ooblets are shown at and where they dance.
 	static void BuildTowerRoom()
 	{
 		TownInterior(SceneTag.badgetownTowerRoom, "CameraSettings/Badgetown", -4f);
@@ -37,5 +37,8 @@ public static partial class GameHost
 		Interactive(lever, oobnetLever);
 		new GameObject("signal1").transform.position = new Vector3(0f, 8f, 4f);
 		new GameObject("oobletSpotThing").transform.position = new Vector3(0f, 0f, 2f);
+		var arena = new GameObject("arenaBattleHook");
+		arena.transform.position = new Vector3(0f, 0f, 0f);
+		Object.FindObjectOfType<SceneData>().arenaBattleHook = arena.transform;
 	}
 }

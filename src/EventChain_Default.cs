@@ -110,6 +110,15 @@ public class EventChain_Default : WorldEventChain
 		StartCoroutine(DialogueYieldWhileCutscene("GiveMoneyCutscene"));
 	}
 
+	// The gummies handed over in the tower's cutscene after its ooblets are beaten; the flag is
+	// what the tower's lever waits for.
+	IEnumerator GiveMoneyCutscene()
+	{
+		SetBool(ValueKey.SCOOP_has_money_been_given, true);
+		var money = new Reward { rewardType = Reward.RewardType.money, quantity = 100 };
+		yield return StartCoroutine(DialogueMessageReciever.I().GiveItems(new Reward[] { money }));
+	}
+
 	public void BalloonUI()
 	{
 		StartCoroutine(DialogueYieldWhileCutscene("BalloonUIRoutine"));

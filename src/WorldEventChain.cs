@@ -450,7 +450,7 @@ public class WorldEventChain : MonoBehaviour
     public void PerformNextNodeOfCurrentNPC()
     {
         DialogueHandler.DialogueStatus d = DialogueGroup.currentDialogue;
-        d.dg.SetNextDialogueItem(d.dg.GetNode(d.node));
+        d.dg.SetNextDialogueItem(d.dg.GetNode(d.node), 0, true);
     }
 
     public void PerformCurrentNodeOfCurrentNPC()

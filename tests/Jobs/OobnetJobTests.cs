@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Text.Json.Nodes;
 using TownProjects;
 using UnityEngine;
 using Xunit;
@@ -40,26 +39,50 @@ public class OobnetJobTests : GameTest
 		PlayerHands.AssertNoErrors();
 	}
 
-	// Job 18, the tower: with its town project under way and the town's money given (both in the
-	// save), the player walks into the Oobnet tower and pulls its lever; the project is done and the
-	// player's thought about the signal closes the cutscene, and the task is shown as done.
+	// Job 18, the tower: with its town project open (in the save), the tower's door in town offers
+	// it; "yes" begins it with the player's thought. Through the door with the starter the tower's
+	// ooblets force a dance; won, the cutscene hands over the gummies they left (the flag the lever
+	// waits for). Walking back to the exit the player thinks better of leaving; the lever pulled,
+	// the project is done, the player's thought about the signal closes the cutscene and the task
+	// is shown as done.
 	[Fact]
 	public void PullTowerLever()
 	{
-		SaveLoadTests.PlayFromSave(data, save =>
-		{
-			SaveLoadTests.ProjectInSave(save, TownProjectTag.badgetownOobnetTower, TownProjectStatus.active);
-			save["listOfQuestManager"][1]["eventChain_customBools"] =
-				new JsonArray(Enumerable.Range(0, 100).Select(i => (JsonNode)(i == WorldEventChain.ValueKey.SCOOP_has_money_been_given)).ToArray());
-		});
+		SaveLoadTests.PlayFromSave(data, save => SaveLoadTests.ProjectInSave(save, TownProjectTag.badgetownOobnetTower, TownProjectStatus.available));
+		var state = TownProjectState.Get(TownProjectTag.badgetownOobnetTower);
 		PlayerHands.StepUpTo(GameObject.Find("door_tower").transform);
 		PlayerHands.PressKey(KeyCode.Return);
-		DayJobTests.ArriveIn(SceneTag.badgetownTowerRoom);
+		var prompt = PlayerHands.WaitForPanel<UI_TinstleTaskInitiate>();
+		Assert.Equal("Fix the Oobnet tower", prompt.tpheader.textComponent.text);
+		PlayerHands.Press(prompt, "panel/buttons/yes");
+		ReadThought();
+		Assert.Equal(TownProjectStatus.activeSeen, state.Status);
+
+		PlayerHands.StepUpTo(GameObject.Find("door_tower").transform);
+		PlayerHands.PressKey(KeyCode.Return);
+		var challenge = PlayerHands.WaitForPanel<UI_ConfirmationDialog>(3000);
+		Assert.Equal(SceneTag.badgetownTowerRoom, GameManager.I().currentScene);
+		PlayerHands.Press(challenge, "panel/box/yep");
+		BattleHands.BeginBattle(PlayerHands.WaitForPanel<UI_BattlePlanner>());
+		BattleHands.PlayBattle();
+		Assert.True(OobletManager.I().playerWonLastBattle, "the dance was lost");
+		BattleHands.TakeXP();
+		BattleHands.TakeSeed(backInScene: false);
+		int money = InventoryManager.I().money;
+		ReadThought();
+		Assert.True(WorldEventChain.GetBool(EventChain_TownProjects.towerOobletsDefeated));
+		Assert.True(WorldEventChain.GetBool(WorldEventChain.ValueKey.SCOOP_has_money_been_given));
+		Assert.Equal(money + 100, InventoryManager.I().money);
+
+		PlayerHands.WalkTo(GameObject.Find("door_badgetown").transform.position, 0f, () => !GameManager.I().InNormalState(), 300);
+		Assert.Equal("I shouldn't leave before the tower's lever is pulled.", UI_DialogueBubble_Player.instance.scrollingText.GetComponent<TMPro.TMP_Text>().text);
+		ReadThought();
+		Assert.Equal(SceneTag.badgetownTowerRoom, GameManager.I().currentScene);
 
 		var lever = UnityEngine.Object.FindObjectOfType<OobnetLever>();
 		PlayerHands.StepUpTo(lever.transform);
 		PlayerHands.PressKey(KeyCode.Return);
-		Assert.True(GameHost.RunUntil(() => TownProjectState.Get(TownProjectTag.badgetownOobnetTower).IsDone(), 300), "the lever was not pulled; " + PlayerHands.Why());
+		Assert.True(GameHost.RunUntil(() => state.IsDone(), 300), "the lever was not pulled; " + PlayerHands.Why());
 		Assert.True(WorldEventChain.GetBool(EventChain_TownProjects.leverPulled));
 
 		var thought = PlayerHands.WaitForPanel<UI_DialogueBubble_Player_Zoom>();
@@ -71,5 +94,19 @@ public class OobnetJobTests : GameTest
 		Assert.True(GameHost.RunUntil(() => GameManager.I().InNormalState() && NewCutsceneSystem.instance == null && UI_TinstleTaskEnded.instance == null, 600), "the cutscene did not end; " + PlayerHands.Why());
 		Assert.Equal(50f, lever.transform.GetChild(0).localEulerAngles.x, 1);
 		PlayerHands.AssertNoErrors();
+	}
+
+	// The player's thoughts read through (and a junk-get card taken) until play is back to normal.
+	static void ReadThought()
+	{
+		Assert.True(GameHost.RunUntil(() => GameManager.I().currentState == GameManager.GameState.dialogue, 3000), "no thought; " + PlayerHands.Why());
+		for (int i = 0; i < 20 && !(GameManager.I().InNormalState() && NewCutsceneSystem.instance == null); i++)
+		{
+			var junk = UIManager.I().GetOpenPanel<UI_JunkGet_Simple>();
+			if (junk != null && !junk.opening) PlayerHands.Press(junk, "panel/get");
+			else if (GameManager.I().currentState == GameManager.GameState.dialogue) PlayerHands.Tap("confirm");
+			PlayerHands.Run(1f);
+		}
+		Assert.True(GameManager.I().InNormalState() && NewCutsceneSystem.instance == null, "the thoughts did not end; " + PlayerHands.Why());
 	}
 }
