@@ -48,23 +48,8 @@ public class OobnetJobTests : GameTest
 	[Fact]
 	public void PullTowerLever()
 	{
-		SaveLoadTests.PlayFromSave(data, save => SaveLoadTests.ProjectInSave(save, TownProjectTag.badgetownOobnetTower, TownProjectStatus.available));
+		BeginTowerAndDance(data);
 		var state = TownProjectState.Get(TownProjectTag.badgetownOobnetTower);
-		PlayerHands.StepUpTo(GameObject.Find("door_tower").transform);
-		PlayerHands.PressKey(KeyCode.Return);
-		var prompt = PlayerHands.WaitForPanel<UI_TinstleTaskInitiate>();
-		Assert.Equal("Fix the Oobnet tower", prompt.tpheader.textComponent.text);
-		PlayerHands.Press(prompt, "panel/buttons/yes");
-		ReadThought();
-		Assert.Equal(TownProjectStatus.activeSeen, state.Status);
-
-		PlayerHands.StepUpTo(GameObject.Find("door_tower").transform);
-		PlayerHands.PressKey(KeyCode.Return);
-		var challenge = PlayerHands.WaitForPanel<UI_ConfirmationDialog>(3000);
-		Assert.Equal(SceneTag.badgetownTowerRoom, GameManager.I().currentScene);
-		PlayerHands.Press(challenge, "panel/box/yep");
-		BattleHands.BeginBattle(PlayerHands.WaitForPanel<UI_BattlePlanner>());
-		BattleHands.PlayBattle();
 		Assert.True(OobletManager.I().playerWonLastBattle, "the dance was lost");
 		BattleHands.TakeXP();
 		BattleHands.TakeSeed(backInScene: false);
@@ -93,6 +78,43 @@ public class OobnetJobTests : GameTest
 		PlayerHands.Tap("cancel");
 		Assert.True(GameHost.RunUntil(() => GameManager.I().InNormalState() && NewCutsceneSystem.instance == null && UI_TinstleTaskEnded.instance == null, 600), "the cutscene did not end; " + PlayerHands.Why());
 		Assert.Equal(50f, lever.transform.GetChild(0).localEulerAngles.x, 1);
+		PlayerHands.AssertNoErrors();
+	}
+
+	// From a save with the tower's project open: its door's prompt, "yes" and the thought; then
+	// through the door with the starter, the tower's ooblets' challenge taken and danced out (every
+	// turn skipped, to lose it).
+	static void BeginTowerAndDance(string data, bool lose = false)
+	{
+		SaveLoadTests.PlayFromSave(data, save => SaveLoadTests.ProjectInSave(save, TownProjectTag.badgetownOobnetTower, TownProjectStatus.available));
+		PlayerHands.StepUpTo(GameObject.Find("door_tower").transform);
+		PlayerHands.PressKey(KeyCode.Return);
+		var prompt = PlayerHands.WaitForPanel<UI_TinstleTaskInitiate>();
+		Assert.Equal("Fix the Oobnet tower", prompt.tpheader.textComponent.text);
+		PlayerHands.Press(prompt, "panel/buttons/yes");
+		ReadThought();
+		Assert.Equal(TownProjectStatus.activeSeen, TownProjectState.Get(TownProjectTag.badgetownOobnetTower).Status);
+
+		PlayerHands.StepUpTo(GameObject.Find("door_tower").transform);
+		PlayerHands.PressKey(KeyCode.Return);
+		var challenge = PlayerHands.WaitForPanel<UI_ConfirmationDialog>(3000);
+		Assert.Equal(SceneTag.badgetownTowerRoom, GameManager.I().currentScene);
+		PlayerHands.Press(challenge, "panel/box/yep");
+		BattleHands.BeginBattle(PlayerHands.WaitForPanel<UI_BattlePlanner>());
+		BattleHands.PlayBattle(skipAll: lose);
+	}
+
+	// Job 18, the tower: losing its ooblets' dance sends the player back to town, where the defeat
+	// thought is read; the project waits for a retry and the lever's flag is not set.
+	[Fact]
+	public void LosingTheTowerDanceSendsThePlayerBackToTown()
+	{
+		BeginTowerAndDance(data, lose: true);
+		Assert.False(OobletManager.I().playerWonLastBattle, "the dance was won");
+		ReadThought();
+		Assert.Equal(SceneTag.newBadgetown_whitebox, GameManager.I().currentScene);
+		Assert.Equal(TownProjectStatus.activeSeen, TownProjectState.Get(TownProjectTag.badgetownOobnetTower).Status);
+		Assert.False(WorldEventChain.GetBool(WorldEventChain.ValueKey.SCOOP_has_money_been_given));
 		PlayerHands.AssertNoErrors();
 	}
 
