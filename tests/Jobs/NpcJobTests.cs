@@ -271,10 +271,10 @@ public class NpcJobTests : GameTest
 		PlayerHands.AssertNoErrors();
 	}
 
-	// Job 36: the almanac is the journal's last page: from the pockets the bumper turns back to it
-	// (its page number 6 of 6), on the species list; the triggers step through its tabs (crops,
-	// recipes, found), the bumper turns on past it to the pockets, and from the friends page the
-	// almanac's tab opens it again; Tab closes the journal.
+	// Job 36: the almanac is the journal's page before the ooblets (the last): from the pockets the
+	// bumper turns back past the ooblets to it (page 5), on the species list; the triggers step
+	// through its tabs (crops, recipes, found), the bumper turns on to the ooblets, whose almanac
+	// tab opens it again; Tab closes the journal.
 	[Fact]
 	public void JournalAlmanacPageShowsTheAlmanac()
 	{
@@ -285,10 +285,13 @@ public class NpcJobTests : GameTest
 		PlayerHands.WaitForPanel<UI_Inventory>();
 		PlayerHands.Run(0.3f);
 		PlayerHands.Tap("hotbarDown");
+		PlayerHands.WaitForPanel<UI_GrumboireNewOoblets>();
+		PlayerHands.Run(0.3f);
+		PlayerHands.Tap("hotbarDown");
 		var almanac = PlayerHands.WaitForPanel<UI_GrumboireAlmanac>();
 		PlayerHands.Run(0.5f);
-		Assert.True(UI_Inventory.instance == null, "the pockets stayed");
-		Assert.Equal("6", journal.pageNumber.text);
+		Assert.True(UI_Inventory.instance == null && UI_GrumboireNewOoblets.instance == null, "the other pages stayed");
+		Assert.Equal("5", journal.pageNumber.text);
 		Assert.True(almanac.ooblets.gameObject.activeSelf);
 		Assert.Equal(OobletLibrary.Get().AppropriateOoblets().Count, almanac.ooblets.list.uiList.currentSize);
 
@@ -301,14 +304,12 @@ public class NpcJobTests : GameTest
 		Assert.True(almanac.found.gameObject.activeSelf);
 
 		PlayerHands.Tap("hotbarUp");
-		PlayerHands.WaitForPanel<UI_Inventory>();
+		PlayerHands.WaitForPanel<UI_GrumboireNewOoblets>();
 		Assert.True(GameHost.RunUntil(() => UI_GrumboireAlmanac.instance == null, 300), "the almanac stayed; " + PlayerHands.Why());
-		Assert.Equal("1", journal.pageNumber.text);
-		PlayerHands.Tap("hotbarUp");
-		PlayerHands.WaitForPanel<UI_AlmanacFriends>();
+		Assert.Equal("6", journal.pageNumber.text);
 		PlayerHands.Press(journal, "panel/tabs/almanac");
 		PlayerHands.WaitForPanel<UI_GrumboireAlmanac>();
-		Assert.True(UI_AlmanacFriends.instance == null, "the friends page stayed");
+		Assert.True(UI_GrumboireNewOoblets.instance == null, "the ooblets page stayed");
 		PlayerHands.PressKey(KeyCode.Tab);
 		Assert.True(GameHost.RunUntil(() => UI_GrumboireModal.instance == null && GameManager.I().InNormalState(), 300), "the journal stayed open; " + PlayerHands.Why());
 		PlayerHands.AssertNoErrors();
