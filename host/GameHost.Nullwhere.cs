@@ -1,17 +1,53 @@
-// The root objects the Nullwhere trail's event chain finds: the trail reached by balloon.
+// The root objects the Nullwhere trail's event chain finds: the trail reached by balloon and
+// Persimmy's tower room at its end.
 using UnityEngine;
 
 public static partial class GameHost
 {
-	// The Nullwhere trail: camera rig, lighting, scene data with its entrance, the balloon spot the
-	// balloon lands at (the stand hook Gimble and the player step out to) and its bell. The balloon's
-	// arrival snaps the camera before any walk-in sets it, so the rig starts from its setting.
+	// The Nullwhere trail: camera rig, lighting, scene data with its entrances (the trail's foot and
+	// the tower's door), the stand hooks (the balloon spot the balloon lands at, where Gimble and the
+	// player step out, and the villagers' spots up the trail), the balloon's bell, the spot east of
+	// Nibby where the lost Oogum waits, the spot the trail's dances are danced on, and the door into
+	// the tower at the trail's north end. The balloon's arrival snaps the camera before any walk-in
+	// sets it, so the rig starts from its setting.
 	static void BuildNullwhereTrail()
 	{
 		GameCameraRig("CameraSettings/Badgetown");
 		LightingRig(SceneTag.nullwhereTrail);
 		SceneRoot("CameraSettings/Badgetown", new Vector3(0f, 0f, -8f));
+		var fromTower = Child(Object.FindObjectOfType<SceneData>().sceneEntrances.gameObject, "sceneEntrance_1");
+		fromTower.transform.position = new Vector3(0f, 0f, 64f);
+		AddSceneComponent<SceneEntrance>(fromTower).connectedScene = SceneTag.nullwhere_towerRoom;
+		Child(fromTower, "player");
 		StandPointHooks(SceneTag.nullwhereTrail);
 		BalloonBell();
+		new GameObject("oogumSpot").transform.position = new Vector3(9f, 0f, 30f);
+		var arena = new GameObject("arenaBattleHook");
+		arena.transform.position = new Vector3(-6f, 0f, 30f);
+		Object.FindObjectOfType<SceneData>().arenaBattleHook = arena.transform;
+		SceneDoor("door_nullwhereTower", new Vector3(0f, 0f, 66f), SceneTag.nullwhere_towerRoom, new Vector3(0f, 0f, 1f));
+	}
+
+	// Persimmy's tower room: camera rig, lighting (the chain picks its schedule once the lever is
+	// pulled), scene data with the entrance from the trail, Persimmy's stand hook, the door back out,
+	// the spot the boss's dance is danced on, and the tower's lever.
+	static void BuildNullwhereTowerRoom()
+	{
+		GameCameraRig();
+		LightingRig(SceneTag.nullwhere_towerRoom);
+		Object.FindObjectOfType<LightingSystem>().sceneIfDefined = SceneTag.nullwhere_towerRoom;
+		SceneRoot("CameraSettings/Badgetown", new Vector3(0f, 0f, -4f));
+		Object.FindObjectOfType<SceneEntrance>().connectedScene = SceneTag.nullwhereTrail;
+		StandPointHooks(SceneTag.nullwhere_towerRoom);
+		SceneDoor("door_nullwhereTrail", new Vector3(0f, 0f, -5.5f), SceneTag.nullwhereTrail, new Vector3(0f, 0f, -1f));
+		var arena = new GameObject("arenaBattleHook");
+		arena.transform.position = new Vector3(0f, 0f, 0f);
+		Object.FindObjectOfType<SceneData>().arenaBattleHook = arena.transform;
+
+		var lever = Inactive("oobnetLever", new Vector3(3f, 0f, 2f));
+		Child(lever, "arm");
+		var oobnetLever = AddSceneComponent<OobnetLever>(lever);
+		oobnetLever.leverTag = "nullwhere";
+		Interactive(lever, oobnetLever);
 	}
 }

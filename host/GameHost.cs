@@ -95,6 +95,7 @@ public static partial class GameHost
 			case "laboratory": BuildLaboratory(); break;
 			case "mossprouts": BuildMossproutsClubhouse(); break;
 			case "nullwhereTrail": BuildNullwhereTrail(); break;
+			case "nullwhere_towerRoom": BuildNullwhereTowerRoom(); break;
 		}
 	}
 

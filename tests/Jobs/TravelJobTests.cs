@@ -90,6 +90,16 @@ public class TravelJobTests : GameTest
 	[Fact]
 	public void BalloonFliesToNullwhereWhereNildaMeetsThePlayer()
 	{
+		FlyToNullwhere(data);
+		PlayerHands.Run(2f);
+		Assert.Equal(EventChain_NullwhereTrail3.EventState.howurb, QuestManager.I().nullwhere_state);
+		PlayerHands.AssertNoErrors();
+	}
+
+	// From a save with the balloon and the towers before Nullwhere's done, the flight to Nullwhere
+	// and Nilda's meeting on landing.
+	internal static void FlyToNullwhere(string data)
+	{
 		SaveLoadTests.PlayFromSave(data, null, TownProjects.TownProjectTag.balloon, TownProjects.TownProjectTag.badgetownOobnetTower, TownProjects.TownProjectTag.mamooniaTower);
 		Assert.Equal(TownProjects.TownProjectStatus.available, TownProjectState.Get(TownProjects.TownProjectTag.nullwhereTower).Status);
 		Assert.Equal(EventChain_NullwhereTrail3.EventState.meetNilda, EventChain_NullwhereTrail3.GetES());
@@ -111,8 +121,5 @@ public class TravelJobTests : GameTest
 		Assert.True(GameHost.RunUntil(() => nilda.scrollingText.IsComplete(), 600));
 		PlayerHands.Tap("confirm");
 		Assert.True(GameHost.RunUntil(() => GameManager.I().InNormalState() && NewCutsceneSystem.instance == null, 600), "the meeting did not end; " + PlayerHands.Why());
-		PlayerHands.Run(2f);
-		Assert.Equal(EventChain_NullwhereTrail3.EventState.howurb, QuestManager.I().nullwhere_state);
-		PlayerHands.AssertNoErrors();
 	}
 }
