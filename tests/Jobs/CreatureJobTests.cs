@@ -59,7 +59,7 @@ public class CreatureJobTests : GameTest
 	}
 
 	// One of an item in the first empty cell of the player's pockets, in the save's own form.
-	static void InPocketsInSave(JsonObject save, string uuid, int amount = 1)
+	internal static void InPocketsInSave(JsonObject save, string uuid, int amount = 1)
 	{
 		int pockets = (int)save["listOfInventoryManager"][1]["playerInventory"];
 		var cells = save["listOfInventoryCell"].AsArray();

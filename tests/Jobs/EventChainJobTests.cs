@@ -31,13 +31,20 @@ public class EventChainJobTests : GameTest
 		PlayerHands.AssertNoErrors();
 	}
 
-	// Job 37, the Nullwhere trail from the balloon's landing to its end: Nilda, met on landing, has
-	// a word for the player; walking up the trail, each villager calls the player over: Howurb and
-	// Glarence dance the player (a dance lost to Howurb is danced again).
+	// Job 37, the Nullwhere trail from the balloon's landing to its end, with three bunglebuns in the
+	// pockets (in the save): Nilda, met on landing, has a word for the player; walking up the trail,
+	// each villager calls the player over. Howurb and Glarence dance the player (a dance lost to
+	// Howurb is danced again); Nibby asks for her lost Oogum, found in the trees east of her, and
+	// takes it back; Dreek dances; Spooky Steev asks for bunglebuns and takes the three; Ehrid dances;
+	// Scalissa sends the player into the tower, where Persimmy is met and danced down; the tower's
+	// lever lights it (Nullwhere's tower project is done). The balloon flies the player home, where
+	// Tinstle sends them up Badgetown's tower: the signal comes in and the chain ends.
 	[Fact]
 	public void NullwhereTrailFromArrivalToItsEnd()
 	{
-		TravelJobTests.FlyToNullwhere(data);
+		TravelJobTests.FlyToNullwhere(data, save => CreatureJobTests.InPocketsInSave(save, "item-bunglebun", 3));
+		var bunglebun = FullItemLibrary.Get().GetItem("Bunglebun");
+		Assert.Equal(3, InventoryManager.PlayerInv().NumberOfThisItem(bunglebun));
 		Talk(NPCName.nullwhere_nilda, "The trail winds north");
 		Assert.Equal(ES.howurb, EventChain_NullwhereTrail3.GetES());
 
@@ -47,15 +54,91 @@ public class EventChainJobTests : GameTest
 		Assert.Equal(ES.glarence, EventChain_NullwhereTrail3.GetES());
 		Dance(new Vector3(0f, 0f, 20f), "I'm Glarence.", "Hmph. Fine.");
 		Assert.Equal(ES.nibby, EventChain_NullwhereTrail3.GetES());
+
+		WalkUp(new Vector3(0f, 0f, 28f));
+		Line("Oh no, oh no! My Oogum wandered off");
+		BackInTheScene();
+		Assert.Equal(ES.findOogum, EventChain_NullwhereTrail3.GetES());
+		var quest = QuestManager.I().quests.Single(q => q.questData.referenceUUID == "quest-nullwhere-findOogum");
+		Assert.NotNull(GameObject.Find("nullwhereOogum"));
+		WalkUp(new Vector3(8f, 0f, 28f));
+		Assert.True(GameHost.RunUntil(() => EventChain_NullwhereTrail3.GetES() == ES.foundOogum, 300), "the Oogum was not found; " + PlayerHands.Why());
+		Assert.NotNull(GameObject.Find("nullwhereOogum").GetComponent<FollowBaby>());
+		Talk(NPCName.nullwhere_nibby, "My Oogum! You found it!");
+		Assert.DoesNotContain(quest, QuestManager.I().quests);
+		Assert.Equal(ES.dreek, EventChain_NullwhereTrail3.GetES());
+
+		Dance(new Vector3(0f, 0f, 36f), "Dreadful Dreek's the name", "Dreadful... for me.");
+		Assert.Equal(ES.spookySteev, EventChain_NullwhereTrail3.GetES());
+		WalkUp(new Vector3(0f, 0f, 44f));
+		Line("Spooky Steev here.");
+		Line("Bunglebuns! Spookily delicious.");
+		BackInTheScene();
+		Assert.Equal(ES.ehrid, EventChain_NullwhereTrail3.GetES());
+		Assert.Equal(0, InventoryManager.PlayerInv().NumberOfThisItem(bunglebun));
+		Dance(new Vector3(0f, 0f, 52f), "Eerie, isn't it?", "Eerie how well you move.");
+		Assert.Equal(ES.scalissa, EventChain_NullwhereTrail3.GetES());
+		WalkUp(new Vector3(0f, 0f, 60f));
+		Line("You've danced past the whole trail?");
+		BackInTheScene();
+		Assert.Equal(ES.meetPersimmyInTower, EventChain_NullwhereTrail3.GetES());
+
+		DayJobTests.StandBefore("door_nullwhereTower");
+		PlayerHands.PressKey(KeyCode.Return);
+		Line("Welcome to my tower, dancer.");
+		Assert.Equal(SceneTag.nullwhere_towerRoom, GameManager.I().currentScene);
+		Assert.Equal(ES.metPersimmyInTower, EventChain_NullwhereTrail3.GetES());
+		Dance(null, "So you're the one dancing through my trail.", "My Pezboot... beaten!", npc: NPCName.nullwhere_boss);
+		Assert.Equal(ES.defeatedPezboot, EventChain_NullwhereTrail3.GetES());
+		DayJobTests.StandBefore("oobnetLever");
+		PlayerHands.PressKey(KeyCode.Return);
+		Line("Nullwhere's tower is lit!");
+		PlayerHands.WaitForPanel<UI_TinstleTaskEnded>();
+		PlayerHands.Tap("cancel");
+		BackInTheScene();
+		Assert.Equal(ES.nearlyDone, EventChain_NullwhereTrail3.GetES());
+		Assert.True(TownProjectState.Get(TownProjects.TownProjectTag.nullwhereTower).IsDone());
+
+		// Out of the tower and home by balloon.
+		DayJobTests.StandBefore("door_nullwhereTrail");
+		PlayerHands.PressKey(KeyCode.Return);
+		DayJobTests.ArriveIn(SceneTag.nullwhereTrail);
+		DayJobTests.StandBefore("basket");
+		PlayerHands.PressKey(KeyCode.Return);
+		var thought = PlayerHands.WaitForPanel<UI_DialogueBubble_Player_Zoom>();
+		Assert.True(GameHost.RunUntil(() => thought.scrollingText.IsComplete(), 600));
+		PlayerHands.Tap("confirm");
+		var picker = PlayerHands.WaitForPanel<UI_QuickRegionChange>();
+		PlayerHands.Run(0.3f);
+		var home = picker.lbh.uiList.items.First(r => r.transform.Find("btn/text").GetComponent<TMPro.TMP_Text>().text == "Badgetown");
+		PlayerHands.Press(home.GetComponentInChildren<UnityEngine.UI.Button>());
+		Line("You lit Nullwhere's tower?");
+		Assert.Equal(SceneTag.newBadgetown_whitebox, GameManager.I().currentScene);
+		BackInTheScene();
+		Assert.True(GameHost.RunUntil(() => EventChain_NullwhereTrail3.GetES() == ES.runToBadgetownTower, 600), "the run to the tower did not begin");
+		var climb = EventLibrary.Get().nullwhere_badgetownTower.questData;
+		Assert.Contains(QuestManager.I().quests, q => q.questData == climb);
+		PlayerHands.StepUpTo(GameObject.Find("door_tower").transform);
+		PlayerHands.PressKey(KeyCode.Return);
+		Line("There it is, Nullwhere's signal!");
+		BackInTheScene();
+		Assert.Equal(SceneTag.badgetownTowerRoom, GameManager.I().currentScene);
+		Assert.Equal(ES.done, EventChain_NullwhereTrail3.GetES());
+		Assert.Null(QuestManager.I().GetQuestByData(climb));
+		Assert.DoesNotContain(QuestManager.I().quests, q => q.questData == climb);
+		Assert.DoesNotContain(WorldManager.I().currentEventChains, c => c is EventChain_NullwhereTrail3);
 		PlayerHands.AssertNoErrors();
 	}
 
-	// The line a villager says (its start), read to its end and confirmed.
+	// Walks up the trail until the villager there calls (the game leaves its normal state).
+	static void WalkUp(Vector3 to) => PlayerHands.WalkTo(to, 1f, () => !GameManager.I().InNormalState());
+
+	// The line a villager (or the player) says (its start), read to its end and confirmed.
 	static void Line(string start)
 	{
 		UI_NewDialogueBubble bubble = null;
 		string Text(UI_NewDialogueBubble b) => b == null ? "" : b.scrollingText.GetComponent<TMPro.TMP_Text>().text;
-		bool shown = GameHost.RunUntil(() => (bubble = (UI_NewDialogueBubble)UI_DialogueBubble_NPC.instance ?? UI_DialogueBubble_NPC_Zoom.instance) != null && Text(bubble).StartsWith(start), 3000);
+		bool shown = GameHost.RunUntil(() => (bubble = new UI_NewDialogueBubble[] { UI_DialogueBubble_NPC.instance, UI_DialogueBubble_NPC_Zoom.instance, UI_DialogueBubble_Player.instance, UI_DialogueBubble_Player_Zoom.instance }.FirstOrDefault(b => b != null)) != null && Text(bubble).StartsWith(start), 3000);
 		Assert.True(shown, "no line \"" + start + "\" (showing \"" + Text(bubble) + "\"); " + PlayerHands.Why());
 		Assert.True(GameHost.RunUntil(() => bubble.scrollingText.IsComplete(), 600));
 		PlayerHands.Tap("confirm");
@@ -89,7 +172,7 @@ public class EventChainJobTests : GameTest
 	static void Dance(Vector3? trigger, string challenge, string after, bool lose = false, NPCName npc = NPCName.nobody)
 	{
 		BackInTheScene();
-		if (trigger != null) PlayerHands.WalkTo(trigger.Value, 1f, () => !GameManager.I().InNormalState());
+		if (trigger != null) WalkUp(trigger.Value);
 		else TalkUp(npc);
 		Line(challenge);
 		BattleHands.BeginBattle(PlayerHands.WaitForPanel<UI_BattlePlanner>());

@@ -98,9 +98,9 @@ public class TravelJobTests : GameTest
 
 	// From a save with the balloon and the towers before Nullwhere's done, the flight to Nullwhere
 	// and Nilda's meeting on landing.
-	internal static void FlyToNullwhere(string data)
+	internal static void FlyToNullwhere(string data, System.Action<System.Text.Json.Nodes.JsonObject> edit = null)
 	{
-		SaveLoadTests.PlayFromSave(data, null, TownProjects.TownProjectTag.balloon, TownProjects.TownProjectTag.badgetownOobnetTower, TownProjects.TownProjectTag.mamooniaTower);
+		SaveLoadTests.PlayFromSave(data, edit, TownProjects.TownProjectTag.balloon, TownProjects.TownProjectTag.badgetownOobnetTower, TownProjects.TownProjectTag.mamooniaTower);
 		Assert.Equal(TownProjects.TownProjectStatus.available, TownProjectState.Get(TownProjects.TownProjectTag.nullwhereTower).Status);
 		Assert.Equal(EventChain_NullwhereTrail3.EventState.meetNilda, EventChain_NullwhereTrail3.GetES());
 		DayJobTests.StandBefore("basket");
