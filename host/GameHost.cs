@@ -86,6 +86,7 @@ public static partial class GameHost
 			case "furnitureShop": BuildFurnitureShop(); break;
 			case "figurineRoom": BuildFigurineRoom(); break;
 			case "badgetownTowerRoom": BuildTowerRoom(); break;
+			case "nullwhere_towerRoom": BuildNullwhereTowerRoom(); break;
 			case "playerFarm": BuildPlayerFarm(); break;
 			case "playerHouse": BuildPlayerHouse(); break;
 			case "badgetownWilds": BuildBadgetownWilds(); break;
@@ -95,7 +96,6 @@ public static partial class GameHost
 			case "laboratory": BuildLaboratory(); break;
 			case "mossprouts": BuildMossproutsClubhouse(); break;
 			case "nullwhereTrail": BuildNullwhereTrail(); break;
-			case "nullwhere_towerRoom": BuildNullwhereTowerRoom(); break;
 		}
 	}
 
