@@ -103,15 +103,7 @@ public class EventChainJobTests : GameTest
 		DayJobTests.StandBefore("door_nullwhereTrail");
 		PlayerHands.PressKey(KeyCode.Return);
 		DayJobTests.ArriveIn(SceneTag.nullwhereTrail);
-		DayJobTests.StandBefore("basket");
-		PlayerHands.PressKey(KeyCode.Return);
-		var thought = PlayerHands.WaitForPanel<UI_DialogueBubble_Player_Zoom>();
-		Assert.True(GameHost.RunUntil(() => thought.scrollingText.IsComplete(), 600));
-		PlayerHands.Tap("confirm");
-		var picker = PlayerHands.WaitForPanel<UI_QuickRegionChange>();
-		PlayerHands.Run(0.3f);
-		var home = picker.lbh.uiList.items.First(r => r.transform.Find("btn/text").GetComponent<TMPro.TMP_Text>().text == "Badgetown");
-		PlayerHands.Press(home.GetComponentInChildren<UnityEngine.UI.Button>());
+		TravelJobTests.Board("Badgetown");
 		Line("You lit Nullwhere's tower?");
 		Assert.Equal(SceneTag.newBadgetown_whitebox, GameManager.I().currentScene);
 		BackInTheScene();
@@ -127,6 +119,42 @@ public class EventChainJobTests : GameTest
 		Assert.Null(QuestManager.I().GetQuestByData(climb));
 		Assert.DoesNotContain(QuestManager.I().quests, q => q.questData == climb);
 		Assert.DoesNotContain(WorldManager.I().currentEventChains, c => c is EventChain_NullwhereTrail3);
+		PlayerHands.AssertNoErrors();
+	}
+
+	// Job 37, Persimmy's tower (from a save where Scalissa has sent the player in): the lever won't
+	// move before Persimmy is beaten; a dance lost to her keeps the tower dark and she offers another,
+	// which is won; she has no more to say, and walking for the door before the lever is pulled the
+	// player thinks better of it.
+	[Fact]
+	public void PersimmysTowerBeforeItsLever()
+	{
+		TravelJobTests.BalloonReady(data, save => save["listOfQuestManager"][1]["nullwhere_state"] = (int)ES.meetPersimmyInTower);
+		TravelJobTests.Board("Nullwhere");
+		Assert.True(GameHost.RunUntil(() => GameManager.I().currentScene == SceneTag.nullwhereTrail && GameManager.I().InNormalState(), 3600), "the balloon did not land; " + PlayerHands.Why());
+		DayJobTests.StandBefore("door_nullwhereTower");
+		PlayerHands.PressKey(KeyCode.Return);
+		Line("Welcome to my tower, dancer.");
+		BackInTheScene();
+
+		DayJobTests.StandBefore("oobnetLever");
+		PlayerHands.PressKey(KeyCode.Return);
+		PlayerHands.Run(1f);
+		Assert.True(GameManager.I().InNormalState());
+		Assert.Equal(ES.metPersimmyInTower, EventChain_NullwhereTrail3.GetES());
+
+		Dance(null, "So you're the one dancing through my trail.", "Ha! The tower stays dark.", lose: true, npc: NPCName.nullwhere_boss);
+		Assert.Equal(ES.metPersimmyInTower, EventChain_NullwhereTrail3.GetES());
+		Dance(null, "Back for another dance?", "My Pezboot... beaten!", npc: NPCName.nullwhere_boss);
+		Assert.Equal(ES.defeatedPezboot, EventChain_NullwhereTrail3.GetES());
+		TalkUp(NPCName.nullwhere_boss);
+		PlayerHands.Run(1f);
+		Assert.True(GameManager.I().InNormalState());
+
+		PlayerHands.WalkTo(new Vector3(0f, 0f, -5.2f), 0.5f, () => !GameManager.I().InNormalState());
+		Line("I shouldn't leave before I pull the tower's lever.");
+		BackInTheScene();
+		Assert.Equal(SceneTag.nullwhere_towerRoom, GameManager.I().currentScene);
 		PlayerHands.AssertNoErrors();
 	}
 

@@ -100,19 +100,9 @@ public class TravelJobTests : GameTest
 	// and Nilda's meeting on landing.
 	internal static void FlyToNullwhere(string data, System.Action<System.Text.Json.Nodes.JsonObject> edit = null)
 	{
-		SaveLoadTests.PlayFromSave(data, edit, TownProjects.TownProjectTag.balloon, TownProjects.TownProjectTag.badgetownOobnetTower, TownProjects.TownProjectTag.mamooniaTower);
-		Assert.Equal(TownProjects.TownProjectStatus.available, TownProjectState.Get(TownProjects.TownProjectTag.nullwhereTower).Status);
+		BalloonReady(data, edit);
 		Assert.Equal(EventChain_NullwhereTrail3.EventState.meetNilda, EventChain_NullwhereTrail3.GetES());
-		DayJobTests.StandBefore("basket");
-		PlayerHands.PressKey(KeyCode.Return);
-		var thought = PlayerHands.WaitForPanel<UI_DialogueBubble_Player_Zoom>();
-		Assert.True(GameHost.RunUntil(() => thought.scrollingText.IsComplete(), 600));
-		PlayerHands.Tap("confirm");
-		var picker = PlayerHands.WaitForPanel<UI_QuickRegionChange>();
-		PlayerHands.Run(0.3f);
-		var nullwhere = picker.lbh.uiList.items[1].transform;
-		Assert.Equal("Nullwhere", nullwhere.Find("btn/text").GetComponent<TMPro.TMP_Text>().text);
-		PlayerHands.Press(nullwhere.GetComponentInChildren<UnityEngine.UI.Button>());
+		Board("Nullwhere");
 
 		var nilda = PlayerHands.WaitForPanel<UI_DialogueBubble_NPC_Zoom>(3000);
 		Assert.Equal(SceneTag.nullwhereTrail, GameManager.I().currentScene);
@@ -121,5 +111,26 @@ public class TravelJobTests : GameTest
 		Assert.True(GameHost.RunUntil(() => nilda.scrollingText.IsComplete(), 600));
 		PlayerHands.Tap("confirm");
 		Assert.True(GameHost.RunUntil(() => GameManager.I().InNormalState() && NewCutsceneSystem.instance == null, 600), "the meeting did not end; " + PlayerHands.Why());
+	}
+
+	// From a save with the balloon mended and the towers before Nullwhere's done.
+	internal static void BalloonReady(string data, System.Action<System.Text.Json.Nodes.JsonObject> edit = null)
+	{
+		SaveLoadTests.PlayFromSave(data, edit, TownProjects.TownProjectTag.balloon, TownProjects.TownProjectTag.badgetownOobnetTower, TownProjects.TownProjectTag.mamooniaTower);
+		Assert.Equal(TownProjects.TownProjectStatus.available, TownProjectState.Get(TownProjects.TownProjectTag.nullwhereTower).Status);
+	}
+
+	// Steps into the landed balloon's basket, reads the player's thought and picks where to fly.
+	internal static void Board(string destination)
+	{
+		DayJobTests.StandBefore("basket");
+		PlayerHands.PressKey(KeyCode.Return);
+		var thought = PlayerHands.WaitForPanel<UI_DialogueBubble_Player_Zoom>();
+		Assert.True(GameHost.RunUntil(() => thought.scrollingText.IsComplete(), 600));
+		PlayerHands.Tap("confirm");
+		var picker = PlayerHands.WaitForPanel<UI_QuickRegionChange>();
+		PlayerHands.Run(0.3f);
+		var row = picker.lbh.uiList.items.Single(r => r.transform.Find("btn/text").GetComponent<TMPro.TMP_Text>().text == destination);
+		PlayerHands.Press(row.GetComponentInChildren<UnityEngine.UI.Button>());
 	}
 }
