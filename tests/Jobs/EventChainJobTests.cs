@@ -152,7 +152,7 @@ public class EventChainJobTests : GameTest
 		Assert.True(GameManager.I().InNormalState());
 
 		PlayerHands.WalkTo(new Vector3(0f, 0f, -5.2f), 0.5f, () => !GameManager.I().InNormalState());
-		Line("I shouldn't leave before I pull the tower's lever.");
+		Line("I shouldn't leave before the tower's lever is pulled.");
 		BackInTheScene();
 		Assert.Equal(SceneTag.nullwhere_towerRoom, GameManager.I().currentScene);
 		PlayerHands.AssertNoErrors();

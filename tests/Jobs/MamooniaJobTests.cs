@@ -119,7 +119,7 @@ public class MamooniaJobTests : GameTest
 		Assert.False(QuestOpen(QuestLibrary.Get().mamoonia_returnKeycaps));
 		Assert.True(QuestOpen(QuestLibrary.Get().mamoonia_turnLever));
 		PlayerHands.WalkTo(new Vector3(0f, 0f, -5.5f), 0.8f, () => !GameManager.I().InNormalState(), 60 * 10);
-		ReadCutscene("I shouldn't leave before pulling the tower's lever.");
+		ReadCutscene("I shouldn't leave before the tower's lever is pulled.");
 		Assert.Equal(SceneTag.mamoonia_towerRoom, GameManager.I().currentScene);
 
 		DayJobTests.StandBefore("oobnetLever");

@@ -59,7 +59,7 @@ public class OobnetJobTests : GameTest
 		Assert.True(WorldEventChain.GetBool(WorldEventChain.ValueKey.SCOOP_has_money_been_given));
 		Assert.Equal(money + 100, InventoryManager.I().money);
 
-		PlayerHands.WalkTo(GameObject.Find("door_badgetown").transform.position, 0f, () => !GameManager.I().InNormalState(), 300);
+		PlayerHands.WalkTo(GameObject.Find("townPath").transform.position, 0f, () => !GameManager.I().InNormalState(), 300);
 		Assert.Equal("I shouldn't leave before the tower's lever is pulled.", UI_DialogueBubble_Player.instance.scrollingText.GetComponent<TMPro.TMP_Text>().text);
 		ReadThought();
 		Assert.Equal(SceneTag.badgetownTowerRoom, GameManager.I().currentScene);
