@@ -31,18 +31,19 @@ public class EventChainJobTests : GameTest
 		PlayerHands.AssertNoErrors();
 	}
 
-	// Job 37, the Nullwhere trail from the balloon's landing to its end, with three bunglebuns in the
-	// pockets (in the save): Nilda, met on landing, has a word for the player; walking up the trail,
-	// each villager calls the player over. Howurb and Glarence dance the player (a dance lost to
-	// Howurb is danced again); Nibby asks for her lost Oogum, found in the trees east of her, and
-	// takes it back; Dreek dances; Spooky Steev asks for bunglebuns and takes the three; Ehrid dances;
-	// Scalissa sends the player into the tower, where Persimmy is met and danced down; the tower's
-	// lever lights it (Nullwhere's tower project is done). The balloon flies the player home, where
-	// Tinstle sends them up Badgetown's tower: the signal comes in and the chain ends.
+	// Job 37, the Nullwhere trail from the balloon's landing to its end, with three bunglebuns cooked
+	// at home before the flight (from sunbells, two of them in the save): Nilda, met on landing, has a
+	// word for the player; walking up the trail, each villager calls the player over. Howurb and
+	// Glarence dance the player (a dance lost to Howurb is danced again); Nibby asks for her lost
+	// Oogum, found in the trees east of her, and takes it back; Dreek dances; Spooky Steev asks for
+	// bunglebuns and takes the three; Ehrid dances; Scalissa sends the player into the tower, where
+	// Persimmy is met and danced down; the tower's lever lights it (Nullwhere's tower project is
+	// done). The balloon flies the player home, where Tinstle sends them up Badgetown's tower: the
+	// signal comes in and the chain ends.
 	[Fact]
 	public void NullwhereTrailFromArrivalToItsEnd()
 	{
-		TravelJobTests.FlyToNullwhere(data, save => CreatureJobTests.InPocketsInSave(save, "item-bunglebun", 3));
+		TravelJobTests.FlyToNullwhere(data, save => CreatureJobTests.InPocketsInSave(save, "item-Sunbell", 2), CookBunglebuns);
 		var bunglebun = FullItemLibrary.Get().GetItem("Bunglebun");
 		Assert.Equal(3, InventoryManager.PlayerInv().NumberOfThisItem(bunglebun));
 		Talk(NPCName.nullwhere_nilda, "The trail winds north");
@@ -156,6 +157,26 @@ public class EventChainJobTests : GameTest
 		BackInTheScene();
 		Assert.Equal(SceneTag.nullwhere_towerRoom, GameManager.I().currentScene);
 		PlayerHands.AssertNoErrors();
+	}
+
+	// At home the camper stove cooks a bunglebun from each of the three sunbells (the second row,
+	// after the cookie); then back to town.
+	static void CookBunglebuns()
+	{
+		StorageJobTests.WalkHome();
+		DayJobTests.StepUpToFurniture("camperStove");
+		PlayerHands.PressKey(KeyCode.Return);
+		var oven = PlayerHands.WaitForPanel<UI_Oven>();
+		for (int i = 1; i <= 3; i++)
+		{
+			PlayerHands.PressListItem(oven, "panel/list", 1);
+			Assert.True(GameHost.RunUntil(() => FarmingJobTests.Count("Bunglebun") == i, 600), "no bunglebun was cooked; " + PlayerHands.Why());
+		}
+		Assert.Equal(0, FarmingJobTests.Count("Sunbell"));
+		PlayerHands.Run(0.5f);
+		PlayerHands.Pad().TapButton("cancel");
+		Assert.True(GameHost.RunUntil(() => UI_Oven.instance == null && GameManager.I().InNormalState(), 300), "the stove did not close; " + PlayerHands.Why());
+		DayJobTests.WalkToTown();
 	}
 
 	// Walks up the trail until the villager there calls (the game leaves its normal state).

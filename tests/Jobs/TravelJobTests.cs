@@ -181,11 +181,12 @@ public class TravelJobTests : GameTest
 		PlayerHands.AssertNoErrors();
 	}
 
-	// From a save with the balloon and the towers before Nullwhere's done, the flight to Nullwhere
-	// and Nilda's meeting on landing.
-	internal static void FlyToNullwhere(string data, System.Action<System.Text.Json.Nodes.JsonObject> edit = null)
+	// From a save with the balloon and the towers before Nullwhere's done (and what the player does
+	// in town first), the flight to Nullwhere and Nilda's meeting on landing.
+	internal static void FlyToNullwhere(string data, System.Action<System.Text.Json.Nodes.JsonObject> edit = null, System.Action beforeFlight = null)
 	{
 		BalloonReady(data, edit);
+		beforeFlight?.Invoke();
 		Assert.Equal(EventChain_NullwhereTrail3.EventState.meetNilda, EventChain_NullwhereTrail3.GetES());
 		Board("Nullwhere");
 
