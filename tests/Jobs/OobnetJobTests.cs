@@ -39,8 +39,8 @@ public class OobnetJobTests : GameTest
 		PlayerHands.AssertNoErrors();
 	}
 
-	// Job 18, the tower: with its town project open (in the save), the tower's door in town offers
-	// it; "yes" begins it with the player's thought. Through the door with the starter the tower's
+	// Job 18, the tower: with its town project open (by the town hall's dance won), the tower's door
+	// in town offers it; "yes" begins it with the player's thought. Through the door with the starter the tower's
 	// ooblets force a dance; won, the cutscene hands over the gummies they left (the flag the lever
 	// waits for). Walking back to the exit the player thinks better of leaving; the lever pulled,
 	// the project is done, the player's thought about the signal closes the cutscene and the task
@@ -81,12 +81,21 @@ public class OobnetJobTests : GameTest
 		PlayerHands.AssertNoErrors();
 	}
 
-	// From a save with the tower's project open: its door's prompt, "yes" and the thought; then
-	// through the door with the starter, the tower's ooblets' challenge taken and danced out (every
-	// turn skipped, to lose it).
+	// A new game whose town hall dance is won, which opens the tower's project; back in town its
+	// door's prompt, "yes" and the thought; then through the door with the starter, the tower's
+	// ooblets' challenge taken and danced out (every turn skipped, to lose it).
 	static void BeginTowerAndDance(string data, bool lose = false)
 	{
-		SaveLoadTests.PlayFromSave(data, save => SaveLoadTests.ProjectInSave(save, TownProjectTag.badgetownOobnetTower, TownProjectStatus.available));
+		GameHost.Boot();
+		PlayerHands.StartNewGame("Tess");
+		TownProjectJobTests.BeginTownHall();
+		TownProjectJobTests.WinTownHall();
+		PlayerHands.Tap("cancel");
+		Assert.True(GameHost.RunUntil(() => GameManager.I().InNormalState() && UI_TinstleTaskEnded.instance == null, 600));
+		Assert.Equal(TownProjectStatus.available, TownProjectState.Get(TownProjectTag.badgetownOobnetTower).Status);
+		DayJobTests.StandBefore("door_badgetown");
+		PlayerHands.Tap("confirm");
+		DayJobTests.ArriveIn(SceneTag.newBadgetown_whitebox);
 		PlayerHands.StepUpTo(GameObject.Find("door_tower").transform);
 		PlayerHands.PressKey(KeyCode.Return);
 		var prompt = PlayerHands.WaitForPanel<UI_TinstleTaskInitiate>();

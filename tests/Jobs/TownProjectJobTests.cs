@@ -7,7 +7,7 @@ using Xunit;
 public class TownProjectJobTests : GameTest
 {
 	// Tinstle's desk offers the town hall project; "yes" begins it and its thought is read through.
-	static void BeginTownHall()
+	internal static void BeginTownHall()
 	{
 		var desk = Object.FindObjectOfType<EnvironmentalObject>();
 		Assert.True(desk != null && desk.objTag == EnvironmentalObject.ObjTag.cardboardDesk, "no desk in town");
@@ -43,7 +43,7 @@ public class TownProjectJobTests : GameTest
 
 	// The town hall's dance won, its seed taken and the thoughts read; returns once the task-ended
 	// card shows.
-	static UI_TinstleTaskEnded WinTownHall()
+	internal static UI_TinstleTaskEnded WinTownHall()
 	{
 		DanceInTownHall();
 		Assert.True(OobletManager.I().playerWonLastBattle, "the dance was lost");
@@ -83,7 +83,7 @@ public class TownProjectJobTests : GameTest
 	// Job 33: with the project begun, the town hall's door lets the player in with an ooblet; the
 	// hall's ooblet forces a dance (EventChain_TownProjects.TownhallLoaded); winning it plays the
 	// hall's cutscene, finishes the project (the task-ended card), makes the next projects available
-	// and sends Arah's letter; cancel closes the card and play goes on.
+	// (the Hanker Bot, the Oobnet tower) and sends Arah's letter; cancel closes the card and play goes on.
 	[Fact]
 	public void WinningTheTownHallDanceOpensTheHall()
 	{
@@ -95,6 +95,7 @@ public class TownProjectJobTests : GameTest
 		Assert.Equal(TownProjectStatus.done, TownProjectState.Get(TownProjectTag.openTownHall).Status);
 		Assert.Equal("Open the town hall", ended.tinstleTaskRenderer.Find("btn/bg/taskName_container/text").GetComponent<TMP_Text>().text);
 		Assert.Equal(TownProjectStatus.available, TownProjectState.Get(TownProjectTag.hankerbot).Status);
+		Assert.Equal(TownProjectStatus.available, TownProjectState.Get(TownProjectTag.badgetownOobnetTower).Status);
 		Assert.Contains(InventoryManager.I().mail2, m => m.mailTemplate == QuestLibrary.Get().scheduledMail_day2 && m.fromWhom == NPCName.arah);
 
 		PlayerHands.Tap("cancel");
