@@ -103,9 +103,9 @@ public class TownProjectJobTests : GameTest
 		PlayerHands.AssertNoErrors();
 	}
 
-	// Job 33: with the hall open, the journal's tasks list shows the Hanker Bot as available; in
-	// Rugnolia's lab the bot offers the project, "yes" begins it and its crate appears; the player
-	// deposits all and presses ready: the cookie goes in and the project is done.
+	// Job 33: with the hall open, the journal's tasks list shows the Hanker Bot as available (the
+	// tower next); in Rugnolia's lab the bot offers the project, "yes" begins it and its crate
+	// appears; the player deposits all and presses ready: the cookie goes in and the project is done.
 	[Fact]
 	public void DepositFinishesTheHankerBotProject()
 	{
@@ -121,6 +121,7 @@ public class TownProjectJobTests : GameTest
 		var row = tasks.lbh.uiList.items[0].transform;
 		Assert.Equal("Fix the Hanker Bot", row.Find("btn/bg/taskName_container/text").GetComponent<TMP_Text>().text);
 		Assert.Equal("available", row.Find("btn/bg/tag/text").GetComponent<TMP_Text>().text);
+		Assert.Equal("Fix the Oobnet tower", tasks.lbh.uiList.items[1].transform.Find("btn/bg/taskName_container/text").GetComponent<TMP_Text>().text);
 		PlayerHands.Tap("cancel");
 
 		DayJobTests.StandBefore("door_badgetown");
