@@ -60,9 +60,7 @@ public static partial class GameHost
 		var sheet = Inactive("tournamentSignup", new Vector3(3f, 0f, -2f));
 		Interactive(sheet, AddSceneComponent<TournamentInteractor>(sheet));
 		new GameObject("oobletSpotThing").transform.position = new Vector3(0f, 0f, 1f);
-		var arena = new GameObject("arenaBattleHook");
-		arena.transform.position = new Vector3(0f, 0f, 1f);
-		Object.FindObjectOfType<SceneData>().arenaBattleHook = arena.transform;
+		ArenaBattleHook(new Vector3(0f, 0f, 1f));
 		var npcHook = Inactive("battlePreview_npc", new Vector3(0f, 0f, 4f));
 		AddSceneComponent<InteractionHook>(npcHook).standType = InteractionHook.StandType.free;
 		npcHook.SetActive(true);

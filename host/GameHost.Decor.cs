@@ -32,15 +32,19 @@ public static partial class GameHost
 		TownInterior(SceneTag.badgetownTowerRoom, "CameraSettings/Badgetown", -4f, false);
 		AreaTrail("townPath", new Vector3(0f, 0f, -7.5f), SceneTag.newBadgetown_whitebox);
 
-		var lever = Inactive("oobnetLever", new Vector3(2f, 0f, 1f));
-		Child(lever, "arm");
-		var oobnetLever = AddSceneComponent<OobnetLever>(lever);
-		oobnetLever.leverTag = "badgetown";
-		Interactive(lever, oobnetLever);
+		TowerLever(new Vector3(2f, 0f, 1f), "badgetown");
 		new GameObject("signal1").transform.position = new Vector3(0f, 8f, 4f);
 		new GameObject("oobletSpotThing").transform.position = new Vector3(0f, 0f, 2f);
-		var arena = new GameObject("arenaBattleHook");
-		arena.transform.position = new Vector3(0f, 0f, 0f);
-		Object.FindObjectOfType<SceneData>().arenaBattleHook = arena.transform;
+		ArenaBattleHook(Vector3.zero);
+	}
+
+	// A tower's lever, tagged with its tower: its first child is the arm that swings down.
+	static void TowerLever(Vector3 at, string tower)
+	{
+		var lever = Inactive("oobnetLever", at);
+		Child(lever, "arm");
+		var oobnetLever = AddSceneComponent<OobnetLever>(lever);
+		oobnetLever.leverTag = tower;
+		Interactive(lever, oobnetLever);
 	}
 }

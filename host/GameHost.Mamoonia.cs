@@ -12,9 +12,7 @@ public static partial class GameHost
 		LightingRig(SceneTag.mamoonia);
 		SceneRoot("CameraSettings/Badgetown", new Vector3(0f, 0f, -8f));
 		StandPointHooks(SceneTag.mamoonia);
-		var arena = new GameObject("arenaBattleHook");
-		arena.transform.position = new Vector3(0f, 0f, 4f);
-		Object.FindObjectOfType<SceneData>().arenaBattleHook = arena.transform;
+		ArenaBattleHook(new Vector3(0f, 0f, 4f));
 		BalloonBell();
 	}
 
@@ -27,10 +25,6 @@ public static partial class GameHost
 		SceneRoot("CameraSettings/Badgetown", new Vector3(0f, 0f, -4f));
 		Object.FindObjectOfType<SceneEntrance>().connectedScene = SceneTag.mamoonia;
 		SceneDoor("door_mamoonia", new Vector3(0f, 0f, -5.5f), SceneTag.mamoonia, new Vector3(0f, 0f, -1f));
-
-		var lever = Inactive("oobnetLever", new Vector3(2f, 0f, 1f));
-		Child(lever, "arm");
-		AddSceneComponent<OobnetLever>(lever).leverTag = "mamoonia";
-		Interactive(lever, lever.GetComponent<OobnetLever>());
+		TowerLever(new Vector3(2f, 0f, 1f), "mamoonia");
 	}
 }

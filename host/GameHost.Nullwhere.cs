@@ -22,9 +22,7 @@ public static partial class GameHost
 		StandPointHooks(SceneTag.nullwhereTrail);
 		BalloonBell();
 		new GameObject("oogumSpot").transform.position = new Vector3(9f, 0f, 30f);
-		var arena = new GameObject("arenaBattleHook");
-		arena.transform.position = new Vector3(-6f, 0f, 30f);
-		Object.FindObjectOfType<SceneData>().arenaBattleHook = arena.transform;
+		ArenaBattleHook(new Vector3(-6f, 0f, 30f));
 		SceneDoor("door_nullwhereTower", new Vector3(0f, 0f, 66f), SceneTag.nullwhere_towerRoom, new Vector3(0f, 0f, 1f));
 	}
 
@@ -40,14 +38,7 @@ public static partial class GameHost
 		Object.FindObjectOfType<SceneEntrance>().connectedScene = SceneTag.nullwhereTrail;
 		StandPointHooks(SceneTag.nullwhere_towerRoom);
 		SceneDoor("door_nullwhereTrail", new Vector3(0f, 0f, -5.5f), SceneTag.nullwhereTrail, new Vector3(0f, 0f, -1f));
-		var arena = new GameObject("arenaBattleHook");
-		arena.transform.position = new Vector3(0f, 0f, 0f);
-		Object.FindObjectOfType<SceneData>().arenaBattleHook = arena.transform;
-
-		var lever = Inactive("oobnetLever", new Vector3(3f, 0f, 2f));
-		Child(lever, "arm");
-		var oobnetLever = AddSceneComponent<OobnetLever>(lever);
-		oobnetLever.leverTag = "nullwhere";
-		Interactive(lever, oobnetLever);
+		ArenaBattleHook(Vector3.zero);
+		TowerLever(new Vector3(3f, 0f, 2f), "nullwhere");
 	}
 }

@@ -27,9 +27,7 @@ public static partial class GameHost
 		Object.FindObjectOfType<SceneEntrance>().connectedScene = SceneTag.newBadgetown_whitebox;
 		SceneDoor("door_badgetown", new Vector3(0f, 0f, -5.5f), SceneTag.newBadgetown_whitebox, new Vector3(0f, 0f, -1f));
 		new GameObject("oobletSpotThing").transform.position = new Vector3(0f, 0f, 0f);
-		var arena = new GameObject("arenaBattleHook");
-		arena.transform.position = new Vector3(0f, 0f, 0f);
-		Object.FindObjectOfType<SceneData>().arenaBattleHook = arena.transform;
+		ArenaBattleHook(Vector3.zero);
 	}
 
 	// Rugnolia's lab: camera rig, scene data with the entrance from town, the door back out behind

@@ -191,7 +191,7 @@ public static partial class GameHost
 		BadgetownDay();
 		BadgetownNorthStreet();
 		BadgetownNpcs();
-		BadgetownBattle();
+		ArenaBattleHook(new Vector3(14f, 0f, 6f)); // an open spot east of the herd meadow
 		BadgetownInventory();
 		BadgetownWildlands();
 		BadgetownItems();
@@ -329,11 +329,11 @@ public static partial class GameHost
 		return go;
 	}
 
-	// Where the scene's dance battles happen: SceneData's arena hook, an open spot east of the herd meadow.
-	static void BadgetownBattle()
+	// Where the scene's dance battles happen: SceneData's arena hook.
+	static void ArenaBattleHook(Vector3 at)
 	{
 		var hook = new GameObject("arenaBattleHook");
-		hook.transform.position = new Vector3(14f, 0f, 6f);
+		hook.transform.position = at;
 		UnityEngine.Object.FindObjectOfType<SceneData>().arenaBattleHook = hook.transform;
 	}
 }
