@@ -10,8 +10,6 @@ namespace Rewired.Integration.UnityUI
 		[SerializeField] private int[] rewiredPlayerIds = new int[] { 0 };
 		[SerializeField] private string m_SubmitButton = "UISubmit";
 
-		public string SubmitButton { get => m_SubmitButton; set => m_SubmitButton = value; }
-
 		void Update()
 		{
 			EventSystem es = GetComponent<EventSystem>();
