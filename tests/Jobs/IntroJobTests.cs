@@ -30,6 +30,18 @@ public class IntroJobTests : GameTest
 		Assert.True(GameHost.RunUntil(() => GameManager.I().InNormalState(), 300), "the talk did not end; " + PlayerHands.Why());
 	}
 
+	// A new game from the menu's button: the boat lands in Badgetown and the player's first thought
+	// is read; the three talks come next.
+	internal static void LandByBoat()
+	{
+		GameHost.Boot();
+		PlayerHands.CreatePlayer("Tess", m => PlayerHands.Press(m, "panel/newGame"));
+		PlayerHands.WaitForPanel<UI_BoatCutscene>(2400);
+		Assert.True(GameHost.RunUntil(() => NewCutsceneSystem.instance != null, 60 * 90), "the boat did not land; " + PlayerHands.Why());
+		Thought("Land at last! This must be Badgetown.");
+		Assert.Equal(EventChain_NewIntroA.EventState.talkToThree, EventChain_NewIntroA.instance.GetES());
+	}
+
 	// Job 37: a new game plays the intro from the arrival by boat: the three talks, the grumboire,
 	// the farm lesson and the night, the morning's watering, and in town the walk to Tinstle's desk,
 	// the club choice made in UI_ClubhouseChooser, the club's starter, the first dance, and Tinstle's
@@ -38,12 +50,7 @@ public class IntroJobTests : GameTest
 	[Fact]
 	public void NewGamePlaysTheIntroToTheTownHallProject()
 	{
-		GameHost.Boot();
-		PlayerHands.CreatePlayer("Tess", m => PlayerHands.Press(m, "panel/newGame"));
-		PlayerHands.WaitForPanel<UI_BoatCutscene>(2400);
-		Assert.True(GameHost.RunUntil(() => NewCutsceneSystem.instance != null, 60 * 90), "the boat did not land; " + PlayerHands.Why());
-		Thought("Land at last! This must be Badgetown.");
-		Assert.Equal(EventChain_NewIntroA.EventState.talkToThree, EventChain_NewIntroA.instance.GetES());
+		LandByBoat();
 
 		Talk(NPCName.padrig, "Oh, a new face! I'm Padrig.");
 		Talk(NPCName.churles, "Churles, pleased to meet you.");
@@ -168,8 +175,7 @@ public class IntroJobTests : GameTest
 
 		// Saved and loaded from the menu: the villagers of Badgetown are on their own schedules,
 		// Tinstle and Padrig in town, and Padrig's intro greeting is over.
-		SaveLoadTests.QuitToMainMenu();
-		PlayerHands.PressListItem(SaveLoadTests.OpenLoadGame(PlayerHands.WaitForPanel<UI_NewMainMenu>()), "panel/saves", 0);
+		PlayerHands.PressListItem(SaveLoadTests.OpenLoadGame(SaveLoadTests.QuitToMainMenu()), "panel/saves", 0);
 		DayJobTests.ArriveIn(SceneTag.newBadgetown_whitebox);
 		foreach (var who in new[] { NPCName.bazil, NPCName.melda, NPCName.outgrid, NPCName.padrig, NPCName.tinstle })
 			Assert.True(StaticNPCData.Get(who).GetDefaultSchedule() == NPCStatus.Get(who).Sched(), who + " is not on its own schedule");

@@ -224,14 +224,7 @@ public class TravelJobTests : GameTest
 	[Fact]
 	public void TheFarmPathIsShutDuringTheIntroTalks()
 	{
-		GameHost.Boot();
-		PlayerHands.CreatePlayer("Tess", m => PlayerHands.Press(m, "panel/newGame"));
-		PlayerHands.WaitForPanel<UI_BoatCutscene>(2400);
-		UI_DialogueBubble_Player_Zoom thought = null;
-		Assert.True(GameHost.RunUntil(() => (thought = UI_DialogueBubble_Player_Zoom.instance) != null && thought.scrollingText.IsComplete(), 60 * 120), "no landing; " + PlayerHands.Why());
-		PlayerHands.Tap("confirm");
-		Assert.True(GameHost.RunUntil(() => GameManager.I().InNormalState() && NewCutsceneSystem.instance == null, 600), PlayerHands.Why());
-		Assert.Equal(EventChain_NewIntroA.EventState.talkToThree, EventChain_NewIntroA.instance.GetES());
+		IntroJobTests.LandByBoat();
 
 		Func<bool> left = () => GameManager.I().currentScene != SceneTag.newBadgetown_whitebox;
 		PlayerHands.WalkTo(GameObject.Find("farmPath").transform.position, 0.2f, left);
