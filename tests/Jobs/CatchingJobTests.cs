@@ -74,9 +74,7 @@ public class CatchingJobTests : GameTest
 		Quaternion facing = Player.instance.transform.rotation;
 		PlayerHands.PressKey(KeyCode.Q);
 		PlayerHands.PressListItem(SaveLoadTests.OpenLoadGame(SaveLoadTests.QuitToMainMenu()), "panel/saves", 0);
-		Assert.True(GameHost.RunUntil(() => GameManager.I().InNormalState() && Player.instance != null, 60 * 20), "not loaded; " + PlayerHands.Why());
-		PlayerHands.Run(0.5f);
-		Assert.Equal(SceneTag.playerFarm, GameManager.I().currentScene);
+		DayJobTests.ArriveIn(SceneTag.playerFarm);
 		Player.instance.Teleport(spot, facing);
 		PlayerHands.PressKey(KeyCode.Q);
 		PlayerHands.Run(0.5f);
