@@ -286,10 +286,8 @@ public class NpcJobTests : GameTest
 	{
 		GameHost.Boot();
 		PlayerHands.StartNewGame("Tess");
-		PlayerHands.PressKey(KeyCode.Tab);
+		PlayerHands.OpenJournal();
 		var journal = PlayerHands.WaitForPanel<UI_GrumboireModal>();
-		PlayerHands.WaitForPanel<UI_Inventory>();
-		PlayerHands.Run(0.3f);
 		PlayerHands.Tap("hotbarDown");
 		PlayerHands.WaitForPanel<UI_GrumboireNewOoblets>();
 		PlayerHands.Run(0.3f);
