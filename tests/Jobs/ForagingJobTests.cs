@@ -42,7 +42,6 @@ public class ForagingJobTests : GameTest
 		GameHost.Boot();
 		PlayerHands.StartNewGame("Tess");
 		var region = RegionLog.Get(SceneTag.newBadgetown_whitebox);
-		Transform Grown(RegionLog.StaticPickupData.PickupType t) => region.staticPickups.Single(p => p.useHook && p.pickupType == t).loadedInWorld.transform;
 
 		var branch = Grown(RegionLog.StaticPickupData.PickupType.fallenBranch);
 		float ground = branch.position.y;
@@ -88,6 +87,10 @@ public class ForagingJobTests : GameTest
 		Assert.Equal(1, Stats.Statistics.I().GetCountOfAction(Stats.ActionType.discovery));
 		PlayerHands.AssertNoErrors();
 	}
+
+	// The thing of that kind that grew on one of the town's growth hooks.
+	internal static Transform Grown(RegionLog.StaticPickupData.PickupType t) =>
+		RegionLog.Get(SceneTag.newBadgetown_whitebox).staticPickups.Single(p => p.useHook && p.pickupType == t).loadedInWorld.transform;
 
 	// The pieces that sprang out have landed (those lying still are on the ground); the first one ever
 	// found is shown (get), the ones in reach fly to the hand, and the player walks to the others

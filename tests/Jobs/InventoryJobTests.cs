@@ -175,16 +175,14 @@ public class InventoryJobTests : GameTest
 		var inv = InventoryManager.PlayerInv();
 		int rows = inv.itms.Count, planklet = SlotOf("planklet");
 		Assert.True(inv.GetEmptyCell() == null, string.Join(",", inv.itms.Select(c => c.IsEmpty() ? "-" : c.template.name)));
-		var region = RegionLog.Get(SceneTag.newBadgetown_whitebox);
-		Transform Grown(RegionLog.StaticPickupData.PickupType t) => region.staticPickups.Single(p => p.useHook && p.pickupType == t).loadedInWorld.transform;
 
-		var branch = Grown(RegionLog.StaticPickupData.PickupType.fallenBranch);
+		var branch = ForagingJobTests.Grown(RegionLog.StaticPickupData.PickupType.fallenBranch);
 		ForagingJobTests.Tap(branch, () => branch == null);
 		ForagingJobTests.Gather("planklet", 6, branch.position.y);
 		Assert.Equal(6, inv.itms[planklet].amt);
 		Assert.Equal(rows, inv.itms.Count);
 
-		var rock = Grown(RegionLog.StaticPickupData.PickupType.nurnyRock);
+		var rock = ForagingJobTests.Grown(RegionLog.StaticPickupData.PickupType.nurnyRock);
 		float ground = rock.position.y;
 		ForagingJobTests.Tap(rock, () => rock == null);
 		PlayerHands.Run(1.5f);
@@ -207,18 +205,9 @@ public class InventoryJobTests : GameTest
 		PlayerHands.AssertNoErrors();
 	}
 
-	// The given items, one each, in the empty cells of the player's pockets (in the save's own form)
-	// until none is empty.
+	// The given items, one each, in the empty cells of the player's pockets (in the save's own form).
 	static void FillPocketsInSave(JsonObject save, params string[] uuids)
 	{
-		int pockets = (int)save["listOfInventoryManager"][1]["playerInventory"];
-		var cells = save["listOfInventoryCell"].AsArray();
-		var empty = save["listOfInventoryContainer"][pockets]["itms"].AsArray().Select(i => cells[(int)i]).Where(c => (string)c["template"] == "null").ToArray();
-		Assert.True(empty.Length <= uuids.Length, empty.Length + " empty cells");
-		for (int i = 0; i < empty.Length; i++)
-		{
-			empty[i]["template"] = uuids[i];
-			empty[i]["amt"] = 1;
-		}
+		foreach (string uuid in uuids) CreatureJobTests.InPocketsInSave(save, uuid);
 	}
 }
