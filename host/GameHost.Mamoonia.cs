@@ -20,11 +20,7 @@ public static partial class GameHost
 	// with its entrance, the door back out to Mamoonia behind it and the tower's lever.
 	static void BuildMamooniaTowerRoom()
 	{
-		GameCameraRig();
-		LightingRig(SceneTag.mamoonia_towerRoom);
-		SceneRoot("CameraSettings/Badgetown", new Vector3(0f, 0f, -4f));
-		Object.FindObjectOfType<SceneEntrance>().connectedScene = SceneTag.mamoonia;
-		SceneDoor("door_mamoonia", new Vector3(0f, 0f, -5.5f), SceneTag.mamoonia, new Vector3(0f, 0f, -1f));
+		Interior(SceneTag.mamoonia_towerRoom, "CameraSettings/Badgetown", -4f, SceneTag.mamoonia, "door_mamoonia");
 		TowerLever(new Vector3(2f, 0f, 1f), "mamoonia");
 	}
 }

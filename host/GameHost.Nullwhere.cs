@@ -31,13 +31,9 @@ public static partial class GameHost
 	// the spot the boss's dance is danced on, and the tower's lever.
 	static void BuildNullwhereTowerRoom()
 	{
-		GameCameraRig();
-		LightingRig(SceneTag.nullwhere_towerRoom);
+		Interior(SceneTag.nullwhere_towerRoom, "CameraSettings/Badgetown", -4f, SceneTag.nullwhereTrail, "door_nullwhereTrail");
 		Object.FindObjectOfType<LightingSystem>().sceneIfDefined = SceneTag.nullwhere_towerRoom;
-		SceneRoot("CameraSettings/Badgetown", new Vector3(0f, 0f, -4f));
-		Object.FindObjectOfType<SceneEntrance>().connectedScene = SceneTag.nullwhereTrail;
 		StandPointHooks(SceneTag.nullwhere_towerRoom);
-		SceneDoor("door_nullwhereTrail", new Vector3(0f, 0f, -5.5f), SceneTag.nullwhereTrail, new Vector3(0f, 0f, -1f));
 		ArenaBattleHook(Vector3.zero);
 		TowerLever(new Vector3(3f, 0f, 2f), "nullwhere");
 	}

@@ -224,11 +224,17 @@ public static partial class GameHost
 	// entranceZ), and the door back out to town behind it (or none, where the room builds its own way out).
 	static void TownInterior(SceneTag scene, string cameraSetting, float entranceZ, bool door = true)
 	{
+		Interior(scene, cameraSetting, entranceZ, SceneTag.newBadgetown_whitebox, door ? "door_badgetown" : null);
+	}
+
+	// A room off the outside scene: the same, with the door (if named) back out to that scene.
+	static void Interior(SceneTag scene, string cameraSetting, float entranceZ, SceneTag outside, string door)
+	{
 		GameCameraRig();
 		LightingRig(scene);
 		SceneRoot(cameraSetting, new Vector3(0f, 0f, entranceZ));
-		UnityEngine.Object.FindObjectOfType<SceneEntrance>().connectedScene = SceneTag.newBadgetown_whitebox;
-		if (door) SceneDoor("door_badgetown", new Vector3(0f, 0f, -5.5f), SceneTag.newBadgetown_whitebox, new Vector3(0f, 0f, -1f));
+		UnityEngine.Object.FindObjectOfType<SceneEntrance>().connectedScene = outside;
+		if (door != null) SceneDoor(door, new Vector3(0f, 0f, -5.5f), outside, new Vector3(0f, 0f, -1f));
 	}
 
 	// The scene's lighting rig with its inspector fields: the sun, the camera whose colour ramp it
