@@ -203,9 +203,7 @@ public class CreatureJobTests : GameTest
 	public void StarterWearsAHatBoughtAtTheClubhouse()
 	{
 		SaveLoadTests.PlayFromSave(data, save => save["listOfInventoryManager"][1]["money"] = 400, TownProjects.TownProjectTag.mossprouts);
-		PlayerHands.WalkTo(GameObject.Find("door_mossprouts").transform.position);
-		PlayerHands.PressKey(KeyCode.Return);
-		DayJobTests.ArriveIn(SceneTag.mossprouts);
+		GoThrough("door_mossprouts", SceneTag.mossprouts);
 		Assert.Equal(new[] { "bowTie", "roundSpecs", "sproutHat", "twigWand" }, Object.FindObjectsOfType<PurchaseableItem>().Select(g => g.sellItem.item.name).OrderBy(n => n).ToArray());
 		var hat = FullItemLibrary.Get().GetItem("sproutHat") as OobletAccessory;
 		int money = InventoryManager.I().money;
