@@ -177,13 +177,14 @@ public class InventoryJobTests : GameTest
 		Assert.True(inv.GetEmptyCell() == null, string.Join(",", inv.itms.Select(c => c.IsEmpty() ? "-" : c.template.name)));
 
 		var branch = ForagingJobTests.Grown(RegionLog.StaticPickupData.PickupType.fallenBranch);
+		float ground = branch.position.y;
 		ForagingJobTests.Tap(branch, () => branch == null);
-		ForagingJobTests.Gather("planklet", 6, branch.position.y);
+		ForagingJobTests.Gather("planklet", 6, ground);
 		Assert.Equal(6, inv.itms[planklet].amt);
 		Assert.Equal(rows, inv.itms.Count);
 
 		var rock = ForagingJobTests.Grown(RegionLog.StaticPickupData.PickupType.nurnyRock);
-		float ground = rock.position.y;
+		ground = rock.position.y;
 		ForagingJobTests.Tap(rock, () => rock == null);
 		PlayerHands.Run(1.5f);
 		var nurnies = Object.FindObjectsOfType<NewPhysicsPickup>().Where(p => p.item.name == "nurny").ToArray();
