@@ -51,7 +51,8 @@ public class EventChain_NullwhereTrail3 : WorldEventChain
         instance = this;
 
         // Clearing schedules keeps these NPCs where the scene places them instead of having them
-        // walk a daily routine.
+        // walk a daily routine; Wilba on a practice shift in the dance barn keeps the barn's
+        // schedule till the shift lets her go.
         foreach (NPCName n in 
             new List<NPCName>()
             {
@@ -69,7 +70,8 @@ public class EventChain_NullwhereTrail3 : WorldEventChain
                 NPCName.nullwhere_scalissa,
             })
         {
-            NPCStatus.Get(n).currentSchedule = null;
+            if (!DanceBarnPracticeMatch.NPCIsUsedInDanceBarn(n))
+                NPCStatus.Get(n).currentSchedule = null;
         }
 
         // Covers both a fresh start and a save whose state was never moved off none.
@@ -637,7 +639,10 @@ public class EventChain_NullwhereTrail3 : WorldEventChain
                 return ET().nonDefaultDialogues[8];
 
             case NPCName.wilba:
-                return ET().nonDefaultDialogues[9];
+                // Wilba also dances in the barn at home, where the barn's practice line is hers.
+                if (NullwhereScene())
+                    return ET().nonDefaultDialogues[9];
+                return null;
 
         }
         return null;

@@ -111,20 +111,31 @@ public class CreatureJobTests : GameTest
 	}
 
 	// Job 27: with the dance barn built, each hour its two practice spots take barn dancers who are
-	// not in today's tournament. The player goes in, talks to the dancer at the first spot and says
-	// yes to a practice dance: the planner opens against that dancer's ooblet, the dance is won and
-	// the dancer has a word on it. Talked to again, a "no" ends the talk.
+	// not in today's tournament; the save holds Wilba (who also stands in Nullwhere) at the first
+	// spot for a shift till tomorrow, the second is free. The player goes in (the second spot has
+	// taken a dancer by then), talks to Wilba and says yes to a practice dance: the planner opens
+	// against her ooblet, the dance is won and she has a word on it. Talked to again, a "no" ends
+	// the talk.
 	[Fact]
 	public void PracticeMatchInTheDanceBarn()
 	{
-		SaveLoadTests.PlayFromSave(data, save => save["listOfSystemToggle"][1]["danceBarn"] = true, TownProjects.TownProjectTag.dancebarn);
-		Assert.True(GameHost.RunUntil(() => WorldManager.I().danceBarnPracticeMatches != null && WorldManager.I().danceBarnPracticeMatches.Length > 0, 60 * 600), "no practice spots; " + PlayerHands.Why());
+		SaveLoadTests.PlayFromSave(data, save =>
+		{
+			save["listOfSystemToggle"][1]["danceBarn"] = true;
+			JsonObject Spot(NPCName npc, int index) => new JsonObject { ["npc"] = (int)npc, ["untilDay"] = (int)save["listOfGameManager"][1]["day"] + 1, ["untilTime"] = 0, ["barnIndex"] = index };
+			save["listOfDanceBarnPracticeMatch"] = new JsonArray(null, Spot(NPCName.wilba, 0), Spot(NPCName.nobody, 1));
+			save["listOfWorldManager"][1]["danceBarnPracticeMatches"] = new JsonArray(1, 2);
+			save["listOfNPCStatus"].AsArray().Skip(1).Single(n => (int)n["npc"] == (int)NPCName.wilba)["currentSchedule"] = "sched-danceBarnPractice0";
+		}, TownProjects.TownProjectTag.dancebarn);
+		Assert.True(GameHost.RunUntil(() => WorldManager.I().danceBarnPracticeMatches[1].npc != NPCName.nobody, 60 * 600), "the second practice spot took no dancer; " + PlayerHands.Why());
 		var spots = WorldManager.I().danceBarnPracticeMatches;
-		Assert.All(spots, m => Assert.True(NPCStatus.Get(m.npc).canDanceBarn));
-		Assert.All(spots, m => Assert.DoesNotContain(m.npc, Tournament.Get().battleWhom));
+		Assert.Equal(NPCName.wilba, spots[0].npc);
+		Assert.True(NPCStatus.Get(spots[1].npc).canDanceBarn);
+		Assert.DoesNotContain(spots[1].npc, Tournament.Get().battleWhom);
 		GoThrough("door_danceBarn", SceneTag.danceBarn);
-		var dancer = NPCController.Get(spots[0].npc);
-		Assert.True(dancer != null && Vector3.Distance(dancer.transform.position, SceneInfo.Get(SceneTag.danceBarn).GetStandPoint("practice0").position) < 0.5f, "no dancer at the practice spot");
+		for (int i = 0; i < spots.Length; i++)
+			Assert.True(NPCController.Get(spots[i].npc) != null && Vector3.Distance(NPCController.Get(spots[i].npc).transform.position, SceneInfo.Get(SceneTag.danceBarn).GetStandPoint("practice" + i).position) < 0.5f, "no dancer at practice spot " + i);
+		var dancer = NPCController.Get(NPCName.wilba);
 
 		var bubble = NpcJobTests.TalkTo(dancer);
 		PlayerHands.Press(NpcJobTests.WaitForResponses(bubble)[0].GetComponent<Button>());

@@ -32,8 +32,9 @@ public class EventChainJobTests : GameTest
 	}
 
 	// Job 37, the Nullwhere trail from the balloon's landing to its end, with three bunglebuns cooked
-	// at home before the flight (from sunbells, two of them in the save): Nilda, met on landing, has a
-	// word for the player; walking up the trail, each villager calls the player over. Howurb and
+	// at home before the flight (from sunbells, two of them in the save): Nilda, met on landing, and
+	// Wilba beside her have a word for the player (Wilba again when the player is back down from the
+	// tower); walking up the trail, each villager calls the player over. Howurb and
 	// Glarence dance the player (a dance lost to Howurb is danced again); Nibby asks for her lost
 	// Oogum, found in the trees east of her, and takes it back; Dreek dances; Spooky Steev asks for
 	// bunglebuns and takes the three; Ehrid dances; Scalissa sends the player into the tower, where
@@ -47,6 +48,7 @@ public class EventChainJobTests : GameTest
 		var bunglebun = FullItemLibrary.Get().GetItem("Bunglebun");
 		Assert.Equal(3, InventoryManager.PlayerInv().NumberOfThisItem(bunglebun));
 		Talk(NPCName.nullwhere_nilda, "The trail winds north");
+		Talk(NPCName.wilba, "Nullwhere gives me the shivers.");
 		Assert.Equal(ES.howurb, EventChain_NullwhereTrail3.GetES());
 
 		Dance(new Vector3(0f, 0f, 12f), "Hooowl! Nobody walks past", "Hooowl! Come back when", lose: true);
@@ -104,6 +106,7 @@ public class EventChainJobTests : GameTest
 		DayJobTests.StandBefore("door_nullwhereTrail");
 		PlayerHands.PressKey(KeyCode.Return);
 		DayJobTests.ArriveIn(SceneTag.nullwhereTrail);
+		Talk(NPCName.wilba, "Nullwhere gives me the shivers.");
 		TravelJobTests.Board("Badgetown");
 		Line("You lit Nullwhere's tower?");
 		Assert.Equal(SceneTag.newBadgetown_whitebox, GameManager.I().currentScene);
