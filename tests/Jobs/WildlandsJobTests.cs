@@ -13,6 +13,26 @@ public class WildlandsJobTests : GameTest
 	{
 		GameHost.Boot();
 		PlayerHands.StartNewGame("Tess");
+		var panel = SendAShrumbo();
+
+		// The challenge the unlock offer began: "done" is clicked; it pays its 25 points only once
+		// the challenge's deposits are in.
+		var challenge = QuestManager.I().wildlandsChallenge;
+		Assert.NotNull(challenge);
+		Assert.True(panel.doneChallengeBtn.gameObject.activeInHierarchy);
+		bool ready = challenge.ReadyToBeDone();
+		Assert.Equal(ready, !panel.doneChallengeBtn.IsDisabled());
+		panel.doneChallengeBtn.GetComponent<Button>().onClick.Invoke();
+		PlayerHands.Run(1f);
+		Assert.True(ready == challenge.done, "type " + challenge.wildlandsChallengeType + " amount " + challenge.AmountDone() + "/" + challenge.targetAmount + " ready " + ready);
+		Assert.Equal(ready ? 25 : 0, WorldManager.I().wildlandsPoints + 25 * WorldManager.I().wildlandsLevel);
+		PlayerHands.AssertNoErrors();
+	}
+
+	// A wild shrumbo caught and grown, taken to the deposit point (the unlock offer taken on) and
+	// sent to the wildlands; the panel comes back listing it.
+	static UI_Wildlands SendAShrumbo()
+	{
 		CatchingJobTests.HarvestBulb(CatchingJobTests.PlantWildSeed());
 		Assert.Equal(2, OobletManager.I().playerOoblets.Count);
 		var shrumbo = OobletManager.I().playerOoblets.Last().stats;
@@ -60,18 +80,41 @@ public class WildlandsJobTests : GameTest
 		Assert.Single(OobletManager.I().playerOoblets);
 		Assert.Equal(new[] { shrumbo }, OobletManager.I().depositedOobletsInWildlands);
 		Assert.Contains(OobletSpecies.shrumbo, OobletManager.I().wildlandsHistory);
+		return panel;
+	}
 
-		// The challenge the unlock offer began: "done" is clicked; it pays its 25 points only once
-		// the challenge's deposits are in.
-		var challenge = QuestManager.I().wildlandsChallenge;
-		Assert.NotNull(challenge);
-		Assert.True(panel.doneChallengeBtn.gameObject.activeInHierarchy);
-		bool ready = challenge.ReadyToBeDone();
-		Assert.Equal(ready, !panel.doneChallengeBtn.IsDisabled());
+	// With 25 points in the save, the shrumbo's challenge done fills the meter to the first level:
+	// the level-up card, then the next level's reward on the panel; the first level's reward is the
+	// spicy scrub (an alert, no item). The panel closes on cancel, and through the gate the scrub is
+	// open; the player walks back to town.
+	[Fact]
+	public void TheFirstLevelIsReachedAndItsRewardGiven()
+	{
+		SaveLoadTests.PlayFromSave(data, s => s["listOfWorldManager"].AsArray()[1]["wildlandsPoints"] = 25);
+		var panel = SendAShrumbo();
+		Assert.True(QuestManager.I().wildlandsChallenge.ReadyToBeDone());
 		panel.doneChallengeBtn.GetComponent<Button>().onClick.Invoke();
+		var card = PlayerHands.WaitForPanel<UI_PlayerLevelUp>(60 * 20);
+		Assert.Equal(1, WorldManager.I().wildlandsLevel);
+		Assert.Equal(0, WorldManager.I().wildlandsPoints);
+		Assert.Equal("Level 2", card.msg.text);
+		Assert.Equal("Grow Potion", panel.rewardName2.text);
+		PlayerHands.Press(card, "panel/done");
 		PlayerHands.Run(1f);
-		Assert.True(ready == challenge.done, "type " + challenge.wildlandsChallengeType + " amount " + challenge.AmountDone() + "/" + challenge.targetAmount + " ready " + ready);
-		Assert.Equal(ready ? 25 : 0, WorldManager.I().wildlandsPoints + 25 * WorldManager.I().wildlandsLevel);
+		Assert.Null(UIManager.I().GetOpenPanel<UI_JunkGet_Simple>());
+		Assert.Contains(UIManager.I().alertQueue, a => a.msg == "A rare item can now be found in the wildlands!");
+		PlayerHands.Tap("cancel");
+		Assert.True(GameHost.RunUntil(() => UI_Wildlands.instance == null && GameManager.I().InNormalState(), 600), "the panel did not close; " + PlayerHands.Why());
+
+		var gate = GameObject.Find("wildlandsGate").transform;
+		PlayerHands.StepUpTo(gate);
+		BattleHands.Face(gate);
+		PlayerHands.PressKey(KeyCode.Return);
+		DayJobTests.ArriveIn(SceneTag.badgetownWilds);
+		Assert.True(Object.FindObjectOfType<WildlandsController>().spicy.enabled);
+		Assert.DoesNotContain(Object.FindObjectsOfType<WildlandsCone>(), c => c.unlock == "spicy");
+		PlayerHands.WalkTo(GameObject.Find("townPath").transform.position, 0.2f, until: () => GameManager.I().currentScene != SceneTag.badgetownWilds);
+		DayJobTests.ArriveIn(SceneTag.newBadgetown_whitebox);
 		PlayerHands.AssertNoErrors();
 	}
 
