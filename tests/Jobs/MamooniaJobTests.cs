@@ -166,7 +166,9 @@ public class MamooniaJobTests : GameTest
 	}
 
 	// A dance lost to Bryter wins no keycap: he says so and the chain stays at goCollect; walking
-	// up to him again brings the challenge back, and the rematch won gives his keycap.
+	// up to him again brings the challenge back, and the rematch won gives his keycap. Talked to
+	// after that, he says his after-line, again after a save loaded back, with no dance and no
+	// second keycap.
 	[Fact]
 	public void ALostDanceLeavesTheKeycapForARematch()
 	{
@@ -195,6 +197,21 @@ public class MamooniaJobTests : GameTest
 		NpcJobTests.ConfirmLine(PlayerHands.WaitForPanel<UI_DialogueBubble_NPC>(3000), "Fair's fair. Here's my keycap!");
 		Assert.True(GameHost.RunUntil(() => GameManager.I().InNormalState() && UI_DialogueBubble_NPC.instance == null, 600), "the talk did not end; " + PlayerHands.Why());
 		Assert.True(QuestManager.I().CustomEventOccured("mamoonia_opponentA"));
+		Assert.Equal(EventChain_Mamoonia.EventState.goCollect, State());
+
+		// The save made by the pause menu's "main menu" is loaded back between the two talks.
+		for (int talk = 0; talk < 2; talk++)
+		{
+			if (talk == 1)
+			{
+				PlayerHands.PressListItem(SaveLoadTests.OpenLoadGame(SaveLoadTests.QuitToMainMenu()), "panel/saves", 0);
+				DayJobTests.ArriveIn(SceneTag.mamoonia);
+			}
+			NpcJobTests.ConfirmLine(NpcJobTests.TalkTo(NPCController.Get(NPCName.mamoonia_bryter)), "You've already got my keycap. Nice dancing!");
+			Assert.True(GameHost.RunUntil(() => GameManager.I().InNormalState() && UI_DialogueBubble_NPC.instance == null, 600), "the talk did not end; " + PlayerHands.Why());
+			Assert.Null(UIManager.I().GetOpenPanel<UI_BattlePlanner>());
+		}
+		Assert.Equal(1, QuestManager.I().CustomEventOccured_Quantity("mamoonia_opponentA"));
 		Assert.Equal(EventChain_Mamoonia.EventState.goCollect, State());
 		PlayerHands.AssertNoErrors();
 	}
