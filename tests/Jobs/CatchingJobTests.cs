@@ -23,7 +23,7 @@ public class CatchingJobTests : GameTest
 		// Job 25: herd challenge -> planner -> BattleHandler.BeginBattle -> cards chosen and performed
 		// until the points target is reached -> results.
 		var planner = BattleHands.ChallengeWildHerd();
-		Assert.Equal("<color=#000000>Shrumbo</color> challenges you to a dance battle!", planner.challengeText.text);
+		Assert.Equal("<color=#FFB908>Shrumbo</color> challenges you to a dance battle!", planner.challengeText.text);
 		var battle = BattleHands.BeginBattle(planner);
 		Assert.True(BattleHandler.currentlyInBattle);
 		Assert.Equal(GameManager.GameState.battle, GameManager.I().currentState);

@@ -42,23 +42,20 @@ public class IntroJobTests : GameTest
 		Assert.Equal(EventChain_NewIntroA.EventState.talkToThree, EventChain_NewIntroA.instance.GetES());
 	}
 
-	// Job 37: a new game plays the intro from the arrival by boat: the three talks, the grumboire,
-	// the farm lesson and the night, the morning's watering, and in town the walk to Tinstle's desk,
-	// the club choice made in UI_ClubhouseChooser, the club's starter, the first dance, and Tinstle's
-	// goodbye, which begins the town hall project; past it, a walk off the farm before the watering,
-	// the seed declined, and the game saved after the intro and loaded back.
-	[Fact]
-	public void NewGamePlaysTheIntroToTheTownHallProject()
+	// The three talks after the boat, then the grumboire: the way to the farm opens.
+	static void MeetTheThree()
 	{
-		LandByBoat();
-
 		Talk(NPCName.padrig, "Oh, a new face! I'm Padrig.");
 		Talk(NPCName.churles, "Churles, pleased to meet you.");
 		Talk(NPCName.arah, "Hi! I'm Arah. Welcome!");
 		Thought("Rugnolia gave me a grumboire to keep notes in.");
 		Assert.True(SystemToggle.Get().grumboire);
 		Assert.Equal(EventChain_NewIntroA.EventState.goToFarm, EventChain_NewIntroA.instance.GetES());
+	}
 
+	// From town to the farm's lesson, the night and the watering morning; gives where the seed went in.
+	static (Vector3 position, Quaternion rotation) FarmLessonToTheWateringMorning()
+	{
 		// Tinstle follows the player to the farm, where the farming lesson begins.
 		PlayerHands.WalkTo(GameObject.Find("farmPath").transform.position, 0.2f, until: () => GameManager.I().currentScene != SceneTag.newBadgetown_whitebox);
 		Thought("So this is my farm. Meed says to start with the hoe.");
@@ -67,8 +64,7 @@ public class IntroJobTests : GameTest
 		// The farming lesson: the hoe, farming mode, a tilled tile and a seed; then the can, filled
 		// at the hose and emptied on the seed.
 		FarmingJobTests.Select("hoe");
-		Vector3 spot = Player.instance.transform.position;
-		Quaternion facing = Player.instance.transform.rotation;
+		var seed = (position: Player.instance.transform.position, rotation: Player.instance.transform.rotation);
 		PlayerHands.PressKey(KeyCode.Q);
 		PlayerHands.Run(0.5f);
 		FarmingJobTests.Interact();
@@ -79,8 +75,8 @@ public class IntroJobTests : GameTest
 		DayJobTests.StandBefore("waterHose");
 		FarmingJobTests.Select("WateringCan");
 		FarmingJobTests.Interact();
-		Player.instance.transform.position = spot;
-		Player.instance.transform.rotation = facing;
+		Player.instance.transform.position = seed.position;
+		Player.instance.transform.rotation = seed.rotation;
 		PlayerHands.PressKey(KeyCode.Q);
 		PlayerHands.Run(0.5f);
 		FarmingJobTests.Interact();
@@ -103,19 +99,14 @@ public class IntroJobTests : GameTest
 		PlayerHands.Tap("confirm");
 		Assert.True(GameHost.RunUntil(() => GameManager.I().InNormalState() && NewCutsceneSystem.instance == null, 600), "the energy note stayed; " + PlayerHands.Why());
 		Assert.True(SystemToggle.Get().energyHUD && SystemToggle.Get().energyDeplete);
-		// Walking off before the watering: the player thinks better of it and the way to town stays shut.
-		Vector3 exit = GameObject.Find("townPath").transform.position;
-		PlayerHands.WalkTo(exit, 0.2f, () => !GameManager.I().InNormalState());
-		var doubt = PlayerHands.WaitForPanel<UI_DialogueBubble_Player>();
-		Assert.Equal("I shouldn't wander off just yet.", doubt.scrollingText.GetComponent<TMP_Text>().text);
-		Assert.True(GameHost.RunUntil(() => doubt.scrollingText.IsComplete(), 600));
-		PlayerHands.Tap("confirm");
-		Assert.True(GameHost.RunUntil(() => GameManager.I().InNormalState(), 300), "the thought stayed; " + PlayerHands.Why());
-		PlayerHands.WalkTo(exit, 0.2f);
-		Assert.Equal(SceneTag.playerFarm, GameManager.I().currentScene);
+		return seed;
+	}
+
+	static void WaterAgain((Vector3 position, Quaternion rotation) seed)
+	{
 		// The plamp grew overnight: it is picked, and the soil watered again.
-		Player.instance.transform.position = spot;
-		Player.instance.transform.rotation = facing;
+		Player.instance.transform.position = seed.position;
+		Player.instance.transform.rotation = seed.rotation;
 		if (!InputController.I().inPrecisionMode) PlayerHands.PressKey(KeyCode.Q);
 		PlayerHands.Run(0.5f);
 		FarmingJobTests.Interact();
@@ -123,7 +114,11 @@ public class IntroJobTests : GameTest
 		FarmingJobTests.Interact();
 		PlayerHands.PressKey(KeyCode.Q);
 		Assert.True(GameHost.RunUntil(() => EventChain_NewIntroC.instance.GetES() == EventChain_NewIntroC.EventState.findTinstle, 300), "the crops are not watered; " + PlayerHands.Why());
+	}
 
+	// From the farm's way to town to Tinstle's goodbye, the seed after the first dance taken or declined.
+	static void TownToTheGoodbye(bool takeSeed)
+	{
 		// In town Tinstle waits at her desk; the rocks and weeds are back.
 		PlayerHands.WalkTo(GameObject.Find("townPath").transform.position, 0f, () => GameManager.I().currentScene != SceneTag.playerFarm);
 		Thought("Tinstle is waiting at the desk in the square.");
@@ -161,8 +156,9 @@ public class IntroJobTests : GameTest
 		BattleHands.PlayBattle();
 		Assert.True(OobletManager.I().playerWonLastBattle);
 		BattleHands.TakeXP();
-		// The seed is declined; the intro goes on all the same.
-		PlayerHands.Press(PlayerHands.WaitForPanel<UI_ConfirmationDialog>(3000), "panel/box/nuh");
+		// The seed is taken or declined; the intro goes on all the same.
+		if (takeSeed) BattleHands.TakeSeed(false);
+		else PlayerHands.Press(PlayerHands.WaitForPanel<UI_ConfirmationDialog>(3000), "panel/box/nuh");
 		Thought("What a dance!");
 
 		// Tinstle says goodbye: the intro ends and the town hall project, the dance barn and the
@@ -172,15 +168,67 @@ public class IntroJobTests : GameTest
 		Assert.True(EventChain_NewIntroD.instance == null);
 		Assert.True(TownProjectState.Get(TownProjects.TownProjectTag.openTownHall).HasBegun());
 		Assert.True(SystemToggle.Get().danceBarn);
+	}
+
+	// The pause menu's "main menu" saves; the save is loaded from the main menu.
+	static void SaveAndLoad() => PlayerHands.PressListItem(SaveLoadTests.OpenLoadGame(SaveLoadTests.QuitToMainMenu()), "panel/saves", 0);
+
+	// Job 37: a new game plays the intro from the arrival by boat: the three talks, the grumboire,
+	// the farm lesson and the night, the morning's watering, and in town the walk to Tinstle's desk,
+	// the club choice made in UI_ClubhouseChooser, the club's starter, the first dance, and Tinstle's
+	// goodbye, which begins the town hall project; past it, a walk off the farm before the watering,
+	// the seed declined, and the game saved after the intro and loaded back.
+	[Fact]
+	public void NewGamePlaysTheIntroToTheTownHallProject()
+	{
+		LandByBoat();
+		MeetTheThree();
+		var seed = FarmLessonToTheWateringMorning();
+
+		// Walking off before the watering: the player thinks better of it and the way to town stays shut.
+		Vector3 exit = GameObject.Find("townPath").transform.position;
+		PlayerHands.WalkTo(exit, 0.2f, () => !GameManager.I().InNormalState());
+		var doubt = PlayerHands.WaitForPanel<UI_DialogueBubble_Player>();
+		Assert.Equal("I shouldn't wander off just yet.", doubt.scrollingText.GetComponent<TMP_Text>().text);
+		Assert.True(GameHost.RunUntil(() => doubt.scrollingText.IsComplete(), 600));
+		PlayerHands.Tap("confirm");
+		Assert.True(GameHost.RunUntil(() => GameManager.I().InNormalState(), 300), "the thought stayed; " + PlayerHands.Why());
+		PlayerHands.WalkTo(exit, 0.2f);
+		Assert.Equal(SceneTag.playerFarm, GameManager.I().currentScene);
+		WaterAgain(seed);
+		TownToTheGoodbye(false);
 
 		// Saved and loaded from the menu: the villagers of Badgetown are on their own schedules,
 		// Tinstle and Padrig in town, and Padrig's intro greeting is over.
-		PlayerHands.PressListItem(SaveLoadTests.OpenLoadGame(SaveLoadTests.QuitToMainMenu()), "panel/saves", 0);
+		SaveAndLoad();
 		DayJobTests.ArriveIn(SceneTag.newBadgetown_whitebox);
 		foreach (var who in new[] { NPCName.bazil, NPCName.melda, NPCName.outgrid, NPCName.padrig, NPCName.tinstle })
 			Assert.True(StaticNPCData.Get(who).GetDefaultSchedule() == NPCStatus.Get(who).Sched(), who + " is not on its own schedule");
 		Assert.True(NPCController.Get(NPCName.tinstle) != null, "Tinstle is not in town");
 		Talk(NPCName.padrig, "Nice day, isn't it?");
+		PlayerHands.AssertNoErrors();
+	}
+
+	// Job 37 through saves: a game saved right after the boat and loaded from the menu goes on to the
+	// talks; saved again on the watering morning and loaded, the watering opens the way to town and
+	// the intro plays to Tinstle's goodbye, the seed taken; the next day the farm's way to town is open.
+	[Fact]
+	public void AGameSavedDuringTheIntroGoesOnAfterALoad()
+	{
+		LandByBoat();
+		SaveAndLoad();
+		DayJobTests.ArriveIn(SceneTag.newBadgetown_whitebox);
+		MeetTheThree();
+		var seed = FarmLessonToTheWateringMorning();
+		SaveAndLoad();
+		DayJobTests.ArriveIn(SceneTag.playerFarm);
+		WaterAgain(seed);
+		TownToTheGoodbye(true);
+		DayJobTests.GoToBed();
+		DayJobTests.ThroughSummaries();
+		DayJobTests.ReadDailyChallengeNotes();
+		Assert.Equal(3, GameManager.I().day);
+		DayJobTests.WalkToTown();
 		PlayerHands.AssertNoErrors();
 	}
 }
