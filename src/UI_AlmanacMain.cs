@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
 
-public class UI_AlmanacMain : UI_Panel, IRecordInstance
+public class UI_AlmanacMain : UI_Panel, IRecordInstance, IGrumboirePage
 {
     public static UI_AlmanacMain instance;
 
@@ -16,6 +16,7 @@ public class UI_AlmanacMain : UI_Panel, IRecordInstance
     {
         instance = this;
     }
+    public UILibrary.GrumboirePage PageOfGrumboire() { return UILibrary.GrumboirePage.main; }
     public float lastPortrait;
 
 

@@ -157,17 +157,14 @@ public class UI_GrumboireModal : UI_Panel, IRecordInstance
         // page.
         OpenPage((GrumboirePage)p);
         if (oldPage != null) oldPage.BeginInstantClose();
-        PageChanged();
-        AudioManager.I().PlaySequence(AudioLibrary.Get().grumboirePageTurnSound);
+        PageNumber(toPage);
     }
 
     public void OpenOnPage(GrumboirePage page)
     {
         switch (page)
         {
-            // The main page never sets currentPage, so after it the previous page stays recorded
-            // as current.
-            case GrumboirePage.main: UIManager.I().GetPanel<UI_AlmanacMain>().Init(); break;
+            case GrumboirePage.main: UIManager.I().GetPanel<UI_AlmanacMain>().Init(); currentPage = UI_AlmanacMain.instance; break;
             case GrumboirePage.friends: UIManager.I().GetPanel<UI_AlmanacFriends>().Init(); currentPage = UI_AlmanacFriends.instance; break;
             case GrumboirePage.inventory: UIManager.I().GetPanel<UI_Inventory>().Init(); currentPage = UI_Inventory.instance; break;
             case GrumboirePage.badges: UIManager.I().GetPanel<UI_GrumboireBadges>().Init(); currentPage = UI_GrumboireBadges.instance; break;
@@ -225,7 +222,7 @@ public class UI_GrumboireModal : UI_Panel, IRecordInstance
 
 
         UIPanelTween tw = UILibrary.Get().emptyTween;
-        if (page == GrumboirePage.main) UIManager.I().GetPanel<UI_AlmanacMain>(tw).Init();
+        if (page == GrumboirePage.main) { UIManager.I().GetPanel<UI_AlmanacMain>(tw).Init(); currentPage = UI_AlmanacMain.instance; }
         if (page == GrumboirePage.friends) { UIManager.I().GetPanel<UI_AlmanacFriends>(tw).Init(); currentPage = UI_AlmanacFriends.instance; }
         if (page == GrumboirePage.inventory) { UIManager.I().GetPanel<UI_Inventory>(tw).Init(); currentPage = UI_Inventory.instance; }
         if (page == GrumboirePage.badges) { UIManager.I().GetPanel<UI_GrumboireBadges>(tw).Init(); currentPage = UI_GrumboireBadges.instance; }

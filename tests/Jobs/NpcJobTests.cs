@@ -252,7 +252,8 @@ public class NpcJobTests : GameTest
 	}
 
 	// Job 36: from the friends page the journal's main tab opens its main page: the player's portrait and name and the
-	// quests running now (or a note that there are none); Tab closes the journal.
+	// quests running now (or a note that there are none); from main the almanac tab opens the almanac (page 5) and
+	// closes main, the main tab goes back, and the friends tab opens the friends (page 2) and closes main; Tab closes the journal.
 	[Fact]
 	public void JournalMainTabShowsThePlayerAndQuests()
 	{
@@ -272,8 +273,20 @@ public class NpcJobTests : GameTest
 		Assert.Equal(running == 0, main.noQuests.activeSelf);
 		Assert.Equal(running, main.questsLbh.uiList.items.Length);
 		Assert.True(main.portrait.texture != null, "no portrait; " + PlayerHands.Why());
+
+		PlayerHands.Press(journal, "panel/tabs/almanac");
+		PlayerHands.WaitForPanel<UI_GrumboireAlmanac>();
+		Assert.True(GameHost.RunUntil(() => UI_AlmanacMain.instance == null, 300), "main stayed under the almanac; " + PlayerHands.Why());
+		Assert.Equal("5", journal.pageNumber.text);
+		PlayerHands.Press(journal, "panel/tabs/main");
+		PlayerHands.WaitForPanel<UI_AlmanacMain>();
+		Assert.True(GameHost.RunUntil(() => UI_GrumboireAlmanac.instance == null, 300), "the almanac stayed; " + PlayerHands.Why());
+		PlayerHands.Press(journal, "panel/tabs/friends");
+		PlayerHands.WaitForPanel<UI_AlmanacFriends>();
+		Assert.True(GameHost.RunUntil(() => UI_AlmanacMain.instance == null, 300), "main stayed under the friends; " + PlayerHands.Why());
+		Assert.Equal("2", journal.pageNumber.text);
 		PlayerHands.PressKey(KeyCode.Tab);
-		Assert.True(GameHost.RunUntil(() => UI_GrumboireModal.instance == null && UI_AlmanacMain.instance == null && GameManager.I().InNormalState(), 300), "the journal stayed open; " + PlayerHands.Why());
+		Assert.True(GameHost.RunUntil(() => UI_GrumboireModal.instance == null && UI_AlmanacFriends.instance == null && GameManager.I().InNormalState(), 300), "the journal stayed open; " + PlayerHands.Why());
 		PlayerHands.AssertNoErrors();
 	}
 
