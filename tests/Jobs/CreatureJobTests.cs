@@ -69,7 +69,7 @@ public class CreatureJobTests : GameTest
 	}
 
 	// Walks through a Badgetown door and waits for the scene behind it.
-	static void GoThrough(string door, SceneTag to)
+	internal static void GoThrough(string door, SceneTag to)
 	{
 		PlayerHands.StepUpTo(GameObject.Find(door).transform);
 		PlayerHands.PressKey(KeyCode.Return);

@@ -251,6 +251,43 @@ public class NpcJobTests : GameTest
 		PlayerHands.AssertNoErrors();
 	}
 
+	// Job 30, stickers from a second villager: at 75 points Dubble's talk in the cafe rolls over into her
+	// sticker; the journal's friends page then shows it and, in the other five slots, the stickers she
+	// likes; her next talk is a plain line.
+	[Fact]
+	public void DubbleGivesAStickerAndTheFriendsPageShowsHerLikes()
+	{
+		SaveLoadTests.PlayFromSave(data, save => SavedNpc(save, NPCName.dubble)["friendshipPoints"] = 75, TownProjectTag.printyPress);
+		CreatureJobTests.GoThrough("door_cafe", SceneTag.cafe);
+		var bubble = TalkTo(NPCController.Get(NPCName.dubble));
+		ConfirmLine(bubble, "Welcome to the cafe, Tess! Bring me your goods any time.");
+		ConfirmLine(bubble, "For my best customer, a sticker!");
+		PlayerHands.Press(PlayerHands.WaitForPanel<UI_JunkGet_Simple>(), "panel/get");
+		Assert.True(GameHost.RunUntil(() => GameManager.I().InNormalState() && UI_JunkGet_Simple.ClosedOrClosing(), 600), "the sticker was not handed over; " + PlayerHands.Why());
+		var dubble = NPCStatus.Get(NPCName.dubble);
+		Assert.Equal(new[] { 0 }, dubble.stickers);
+		Assert.Equal(5, dubble.friendshipPoints);
+
+		PlayerHands.Run(1f);
+		PlayerHands.OpenJournal();
+		PlayerHands.Tap("hotbarUp");
+		var friends = PlayerHands.WaitForPanel<UI_AlmanacFriends>();
+		PlayerHands.Run(0.5f);
+		Assert.Equal("Dubble", friends.npcName.textComponent.text);
+		var slots = friends.stickersLbh.uiList.items;
+		Assert.Same(NPCLibrary.Get().stickers[0].Sprite, slots[0].transform.Find("sticker").GetComponent<UnityEngine.UI.Image>().sprite);
+		int[] likes = StaticNPCData.Get(NPCName.dubble).stickersILike;
+		for (int i = 1; i < 6; i++)
+			Assert.Same(NPCLibrary.Get().stickers[likes[i]].Sprite, slots[i].transform.Find("noSticker").GetComponent<UnityEngine.UI.Image>().sprite);
+		PlayerHands.PressKey(KeyCode.Tab);
+		Assert.True(GameHost.RunUntil(() => UI_GrumboireModal.instance == null && GameManager.I().InNormalState(), 300), "the journal stayed open; " + PlayerHands.Why());
+
+		ConfirmLine(TalkTo(NPCController.Get(NPCName.dubble)), "Nice day, isn't it?");
+		Assert.True(GameHost.RunUntil(() => GameManager.I().InNormalState() && UI_DialogueBubble_NPC.instance == null, 600), "the next talk did not end; " + PlayerHands.Why());
+		Assert.Equal(new[] { 0 }, dubble.stickers);
+		PlayerHands.AssertNoErrors();
+	}
+
 	// Job 36: from the friends page the journal's main tab opens its main page: the player's portrait and name and the
 	// quests running now (or a note that there are none); from main the almanac tab opens the almanac (page 5) and
 	// closes main, the main tab goes back, and the friends tab opens the friends (page 2) and closes main; Tab closes the journal.
