@@ -197,15 +197,24 @@ public class SaveLoadTests : GameTest
 		Assert.Single(DebugGUI.instance.oobletsExceptions);
 	}
 
-	// A save the disk refuses (every slot of the game is taken by a folder) reaches the save error;
+	// Every save slot of the game taken by a folder, so that the disk refuses the save; or the folders taken away again.
+	void BlockSaves(bool block)
+	{
+		for (int i = 0; i < ServiceManager.Service.GetNumberOfSavesPerSlot(); i++)
+		{
+			string slot = Path.Combine(data, "SaveData", MetaManager.I().gameName, i + ".sav");
+			if (block) Directory.CreateDirectory(slot); else Directory.Delete(slot);
+		}
+	}
+
+	// A save the disk refuses reaches the save error;
 	// "continue without saving" closes it and the game goes on.
 	[Fact]
 	public void FailedSaveShowsSaveErrorAndContinues()
 	{
 		GameHost.Boot();
 		PlayerHands.StartNewGame("Tess");
-		for (int i = 0; i < ServiceManager.Service.GetNumberOfSavesPerSlot(); i++)
-			Directory.CreateDirectory(Path.Combine(data, "SaveData", MetaManager.I().gameName, i + ".sav"));
+		BlockSaves(true);
 
 		var error = PlayerHands.WaitForPanel<UI_PlatformSaveError>(60 * 90);
 		Assert.True(error.continueBtnGrp.activeSelf && !error.repairBtnGrp.activeSelf);
@@ -214,6 +223,33 @@ public class SaveLoadTests : GameTest
 		PlayerHands.Press(error, "panel/continueGrp/continue");
 		Assert.True(GameHost.RunUntil(() => UI_PlatformSaveError.instance == null && GameManager.I().InNormalState(), 120), PlayerHands.Why());
 		Assert.NotNull(Player.instance);
+		PlayerHands.AssertNoErrors();
+	}
+
+	// A refused save retried while the disk still refuses it shows the error again; retried once the disk takes it,
+	// the game file and the index are written, and after a restart the menu lists the game and loads it.
+	[Fact]
+	public void SaveThatSucceedsOnRetryIsListedAfterARestart()
+	{
+		GameHost.Boot();
+		PlayerHands.StartNewGame("Tess");
+		string game = MetaManager.I().gameName;
+		BlockSaves(true);
+		var error = PlayerHands.WaitForPanel<UI_PlatformSaveError>(60 * 90);
+		PlayerHands.Press(error, "panel/retry");
+		Assert.True(GameHost.RunUntil(() => error == null && UI_PlatformSaveError.instance != null && !UI_PlatformSaveError.instance.opening, 300), "no second save error; " + PlayerHands.Why());
+		BlockSaves(false);
+		PlayerHands.Press(UI_PlatformSaveError.instance, "panel/retry");
+		string toc = Path.Combine(data, OobSave.NewSaveManager.oobletsTocPath);
+		Assert.True(GameHost.RunUntil(() => File.Exists(toc), 120), "the index was not written; " + PlayerHands.Why());
+		Assert.True(GameHost.RunUntil(() => UI_PlatformSaveError.instance == null && GameManager.I().InNormalState(), 120), PlayerHands.Why());
+
+		GameHost.Boot();
+		var menu = PlayerHands.WaitForPanel<UI_NewMainMenu>(1800);
+		Assert.True(menu.loadGameBtn.activeSelf, "the load button is hidden");
+		PlayerHands.PressListItem(OpenLoadGame(menu), "panel/saves", 0);
+		DayJobTests.ArriveIn(SceneTag.newBadgetown_whitebox);
+		Assert.Equal(game, MetaManager.I().gameName);
 		PlayerHands.AssertNoErrors();
 	}
 }

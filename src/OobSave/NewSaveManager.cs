@@ -75,11 +75,11 @@ namespace OobSave
         {
             string path = FOLDER_SAVEDATA + "/" + gameName + "/" + index.ToString() + ".sav";
 
-            // A retry writes to the same path with the same JSON but passes no successAction, so
-            // the index write is skipped when the retry succeeds.
+            // A retry writes to the same path with the same JSON and the same successAction, so
+            // the index is written when the retry succeeds.
             System.Action retryAction = () =>
             {
-                WriteFile_Game(gameName, index, json, logSave);
+                WriteFile_Game(gameName, index, json, logSave, successAction);
             };
 
             ServiceManager.Service.SaveFileAsync(path, json, (saveResult) =>
