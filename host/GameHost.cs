@@ -146,6 +146,8 @@ public static partial class GameHost
 	// The manager objects a scene carries (the audio manager with the mixer the music's group is part of, the game manager). The
 	// ones kept from an earlier scene stay and a scene's copies remove themselves on Awake, so only
 	// missing ones are made: after the game goes back to the menu (DebugGUI.RestartApp destroys them).
+	// Outside a game the game manager is in its nonGame state, so InputController keeps the player's
+	// controls (confirm, the pause menu) off until a game enters the normal state.
 	static void SceneManagers()
 	{
 		if (UnityEngine.Object.FindObjectOfType<AudioManager>() == null)
@@ -157,7 +159,7 @@ public static partial class GameHost
 		if (UnityEngine.Object.FindObjectOfType<GameManager>() == null)
 		{
 			var gm = Inactive("GameManager");
-			AddSceneComponent<GameManager>(gm);
+			AddSceneComponent<GameManager>(gm).currentState = GameManager.GameState.nonGame;
 			gm.SetActive(true);
 		}
 	}

@@ -47,6 +47,48 @@ public class MainMenuTests : GameTest
 		PlayerHands.AssertNoErrors();
 	}
 
+	// On a pad alone: the pad's confirm agrees to the EULA; a confirm with nothing selected does nothing; the stick held
+	// makes the game offer gamepad mode, which the confirm takes, and the menu selects its new game. The name is
+	// typed on the on-screen keys (the selection moved to each key, as the stick's navigation would; one letter is
+	// too short and the keyboard stays), the look, outfit and preview confirmed; the boat brings the player to Badgetown, where play begins.
+	[Fact]
+	public void PadAloneAgreesAndStartsANewGame()
+	{
+		BootToMenu();
+		var pad = new Rewired.Joystick(0, "pad");
+		void Confirm() { PlayerHands.Pad().TapButton("confirm", pad); PlayerHands.Run(0.5f); }
+		Confirm();
+		Assert.Null(UIManager.I().GetOpenPanel<UI_Eula>());
+		Confirm();
+		PlayerHands.Pad().SetAxis("movement_vert", 1f, pad);
+		PlayerHands.WaitForPanel<UI_ConfirmationDialog>(300);
+		PlayerHands.Pad().SetAxis("movement_vert", 0f, pad);
+		Confirm();
+		Assert.Equal(DeveloperSettings.ControlScheme.controller, MetaManager.I().ControlScheme());
+		Assert.Equal(UI_NewMainMenu.instance.transform.Find("panel/newGame").gameObject, EventSystem.current.currentSelectedGameObject);
+		Confirm();
+
+		var keyboard = PlayerHands.WaitForPanel<UI_NewOnScreenKeyboard>();
+		foreach (string key in new[] { "row2/j", "done", "row1/o", "done" })
+		{
+			EventSystem.current.SetSelectedGameObject(keyboard.transform.Find("panel/" + key).gameObject);
+			Confirm();
+		}
+		PlayerHands.WaitForPanel<UI_PlayerCreator>();
+		PlayerHands.Run(0.5f);
+		for (int step = 0; step < 3; step++) Confirm();
+		PlayerHands.WaitForPanel<UI_OutfitChooser>();
+		PlayerHands.Run(0.6f);
+		Confirm();
+		PlayerHands.WaitForPanel<UI_PreviewCharacter>();
+		Confirm();
+		PlayerHands.WaitForPanel<UI_BoatCutscene>(2400);
+		Assert.True(GameHost.RunUntil(() => NewCutsceneSystem.instance != null, 60 * 90), "the boat did not land; " + PlayerHands.Why());
+		IntroJobTests.Thought("Land at last! This must be Badgetown.");
+		Assert.Equal("Jo", InventoryManager.I().playerName);
+		PlayerHands.AssertNoErrors();
+	}
+
 	[Fact]
 	public void QuitButtonEndsTheRun()
 	{

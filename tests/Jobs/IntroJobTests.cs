@@ -5,7 +5,7 @@ using Xunit;
 public class IntroJobTests : GameTest
 {
 	// A cutscene's line in the player's own thoughts, read to its end and confirmed.
-	static void Thought(string text, bool last = true)
+	internal static void Thought(string text, bool last = true)
 	{
 		UI_DialogueBubble_Player_Zoom thought = null;
 		Assert.True(GameHost.RunUntil(() => (thought = UI_DialogueBubble_Player_Zoom.instance) != null && thought.scrollingText.GetComponent<TMP_Text>().text == text, 1800), "no thought \"" + text + "\"; " + PlayerHands.Why());
