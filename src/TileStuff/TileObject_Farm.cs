@@ -599,7 +599,8 @@ namespace TileStuff
                     {
                         for (int k = 0; k < td.furnitureOnMe.Length; k++)
                         {
-                            td.furnitureOnMe[k].RefreshOobcoopBonus();
+                            if (!TileObject_Furniture.CheckNull(td.furnitureOnMe[k]))
+                                td.furnitureOnMe[k].RefreshOobcoopBonus();
                         }
                     }
                 }

@@ -55,6 +55,28 @@ public class CreatureJobTests : GameTest
 
 		Assert.True(GameHost.RunUntil(() => starter.job != null && starter.job.jobState == PlayerOoblet.OobletJobState.doing, 60 * 60), "the coop ooblet took no job; " + PlayerHands.Why());
 		Assert.Contains(starter.job.jobLocation_tile, coop.NearbyTiles());
+
+		// A seed planted on the tile west of the coop, in its reach: the coop's tile is a neighbour,
+		// whose empty furniture layers are passed over, and the coop's bonus reaches the new crop.
+		PlayerHands.PressKey(KeyCode.Q);
+		PlayerHands.Run(0.5f);
+		var beside = coop.position + Vector3.left;
+		for (int i = 0; i < 20 && (FarmingCursor.I().cursor.x != beside.x || FarmingCursor.I().cursor.z != beside.z); i++)
+		{
+			var d = beside - FarmingCursor.I().cursor;
+			PlayerHands.Stick(System.Math.Sign(System.Math.Round(d.x)), d.x != 0 ? 0 : System.Math.Sign(System.Math.Round(d.z)));
+			PlayerHands.Run(0.05f);
+			PlayerHands.Stick(0, 0);
+			PlayerHands.Run(0.3f);
+		}
+		var tile = TileStuff.TileManager.I().FindTile(SceneTag.playerFarm, beside);
+		Assert.Same(tile.tileInWorld.GetComponent<Interactable>(), InputController.I().lookingAt);
+		FarmingJobTests.Select("hoe");
+		FarmingJobTests.Interact();
+		FarmingJobTests.Select("plampSeed");
+		FarmingJobTests.Interact();
+		Assert.True(tile.FarmData().cropPlanted);
+		Assert.Equal(5, tile.FarmData().bonus);
 		PlayerHands.AssertNoErrors();
 	}
 
