@@ -405,12 +405,12 @@ public class WorldItemManager : MonoBehaviour, SaveableClass {
         public static void UpgradeHouse(CollectableItem item) {
             switch (item.referenceUUID) {
                 case "db1c97f61a11f2c4cb60acd7a5e23b87":
-                    Stats.Statistics.I().LogAction(Stats.ActionType.increasedHouseSize, 1);
                     WorldItemManager.I().playerHouse.buildingSize = 1;
+                    Stats.Statistics.I().LogAction(Stats.ActionType.increasedHouseSize, 1);
                     return;
                 case "9b7c6d75128afea4fa285fdca20f7180":
-                    Stats.Statistics.I().LogAction(Stats.ActionType.increasedHouseSize, 1);
                     WorldItemManager.I().playerHouse.buildingSize = 2;
+                    Stats.Statistics.I().LogAction(Stats.ActionType.increasedHouseSize, 1);
                     return;
             }
         }

@@ -80,8 +80,9 @@ public class MiscJobTests : GameTest
 	}
 
 	// The journal opens on the page last read (the pockets at first); from the pockets the player
-	// pages (right/left arrow) the short way round to the badges. Returns the angler's row there.
-	static Transform BadgeRowInJournal()
+	// pages (right/left arrow) the short way round to the badges, a row for each badge in the list.
+	// Returns the badge's row there.
+	static Transform BadgeRowInJournal(Badges.BadgeTag tag)
 	{
 		PlayerHands.PressKey(KeyCode.Tab);
 		PlayerHands.WaitForPanel<UI_GrumboireModal>();
@@ -90,8 +91,28 @@ public class MiscJobTests : GameTest
 			TurnToBadges();
 		var page = PlayerHands.WaitForPanel<UI_GrumboireBadges>();
 		var rows = page.badgesLbh.uiList.items;
-		Assert.Single(rows);
-		return rows[0].transform;
+		var list = Badges.BadgeLibrary.Get().Badges();
+		Assert.Equal(list.Length, rows.Length);
+		return rows[System.Array.IndexOf(list, tag)].transform;
+	}
+
+	// The journal closes by its key; the courier comes once the player is free: a letter first (done
+	// skips the typing, then closes it), then the badge itself, taken.
+	static void TakeBadgeFromCourier(Badges.BadgeTag tag)
+	{
+		PlayerHands.PressKey(KeyCode.Tab);
+		Assert.True(GameHost.RunUntil(() => UIManager.I().GetOpenPanel<UI_GrumboireModal>() == null, 300), "the journal stayed open");
+		var letter = PlayerHands.WaitForPanel<UI_MailMessage>(2400);
+		Assert.NotNull(DeliveryOoblet.instance);
+		GameHost.RunUntil(() => { if (UI_MailMessage.instance != null && !letter.closing) PlayerHands.Press(letter, "panel/done"); return UI_MailMessage.instance == null; }, 600);
+		Assert.True(UI_MailMessage.instance == null, "letter still open: closing " + letter.closing + " canClose " + letter.canClose + " state " + GameManager.I().currentState + "; " + PlayerHands.Why());
+		var get = PlayerHands.WaitForPanel<UI_JunkGet_Simple>();
+		Assert.True(Badges.BadgeManager.I().BadgeIsGot(tag));
+		Assert.Equal(Badges.BadgeObject.Get(tag).badgeName, get.itemName_text.textComponent.text);
+		PlayerHands.Press(get, "panel/get");
+		bool back = GameHost.RunUntil(() => UI_JunkGet_Simple.ClosedOrClosing() && GameManager.I().InNormalState(), 600);
+		Assert.True(back, "the badge hand-over did not finish; " + PlayerHands.Why());
+		PlayerHands.Run(1f);
 	}
 
 	static void TurnToBadges()
@@ -129,30 +150,50 @@ public class MiscJobTests : GameTest
 		PlayerHands.Tap("cancel");
 		PlayerHands.Run(0.5f);
 
-		var row = BadgeRowInJournal();
+		var row = BadgeRowInJournal(angler);
 		Assert.False(row.Find("meter").gameObject.activeSelf);
 		Assert.True(row.Find("slot").gameObject.activeSelf);
 		Assert.False(row.Find("badge").gameObject.activeSelf);
-		PlayerHands.PressKey(KeyCode.Tab);
-		Assert.True(GameHost.RunUntil(() => UIManager.I().GetOpenPanel<UI_GrumboireModal>() == null, 300), "the journal stayed open");
-
-		// The courier comes once the player is free: a letter first (done skips the typing, then
-		// closes it), then the badge itself.
-		var letter = PlayerHands.WaitForPanel<UI_MailMessage>(2400);
-		Assert.NotNull(DeliveryOoblet.instance);
-		GameHost.RunUntil(() => { if (UI_MailMessage.instance != null && !letter.closing) PlayerHands.Press(letter, "panel/done"); return UI_MailMessage.instance == null; }, 600);
-		Assert.True(UI_MailMessage.instance == null, "letter still open: closing " + letter.closing + " canClose " + letter.canClose + " state " + GameManager.I().currentState + "; " + PlayerHands.Why());
-		var get = PlayerHands.WaitForPanel<UI_JunkGet_Simple>();
-		Assert.True(Badges.BadgeManager.I().BadgeIsGot(angler));
-		PlayerHands.Press(get, "panel/get");
-		bool back = GameHost.RunUntil(() => UI_JunkGet_Simple.ClosedOrClosing() && GameManager.I().InNormalState(), 600);
-		Assert.True(back, "the badge hand-over did not finish; " + PlayerHands.Why());
-		PlayerHands.Run(1f);
+		TakeBadgeFromCourier(angler);
 		Assert.Equal(1, Stats.Statistics.I().GetCountOfAction(Stats.ActionType.earnedAnyBadge));
 
-		row = BadgeRowInJournal();
+		row = BadgeRowInJournal(angler);
 		Assert.True(row.Find("badge").gameObject.activeSelf);
 		Assert.False(row.Find("slot").gameObject.activeSelf);
+		PlayerHands.AssertNoErrors();
+	}
+
+	// Job 34, a second badge: from a save in which one badge was handed over before, the house
+	// upgrade bought at the furniture shop earns the home improver's badge; the courier brings it
+	// with the next letter, and the badge page shows it got while the angler's still has its meter.
+	[Fact]
+	public void UpgradingTheHouseEarnsASecondBadge()
+	{
+		SaveLoadTests.PlayFromSave(data, save =>
+		{
+			save["listOfInventoryManager"][1]["money"] = 1200;
+			save["listOfBadgesBadgeManager"][1]["badgeGreetingsUsed"] = 1;
+		});
+		var home = Badges.BadgeTag.homeImprover;
+		PlayerHands.StepUpTo(GameObject.Find("door_furnitureShop").transform);
+		PlayerHands.PressKey(KeyCode.Return);
+		DayJobTests.ArriveIn(SceneTag.furnitureShop);
+		Assert.False(Badges.BadgeManager.I().BadgeIsAchieved(home));
+
+		ShopHands.Buy("houseUpgrade1", 1);
+		Assert.Contains(UIManager.I().alertQueue, a => a.msg.Contains("new badge"));
+		Assert.True(Badges.BadgeManager.I().BadgeIsAchieved(home));
+		PlayerHands.Run(1f);
+		var row = BadgeRowInJournal(home);
+		Assert.True(row.Find("slot").gameObject.activeSelf);
+		TakeBadgeFromCourier(home);
+		Assert.Equal(2, Badges.BadgeManager.I().badgeGreetingsUsed);
+
+		row = BadgeRowInJournal(home);
+		Assert.True(row.Find("badge").gameObject.activeSelf);
+		var angler = row.parent.GetChild(System.Array.IndexOf(Badges.BadgeLibrary.Get().Badges(), Badges.BadgeTag.collectingII));
+		Assert.True(angler.Find("meter").gameObject.activeSelf);
+		Assert.False(angler.Find("badge").gameObject.activeSelf);
 		PlayerHands.AssertNoErrors();
 	}
 
