@@ -46,10 +46,11 @@ public static partial class GameHost
 	}
 
 	// Badgetown, south-east: the street up to the north houses (walking near it turns the camera
-	// down the street, walking on into its end loads the street).
+	// down the street, walking on into its end loads the street), and the entrance back from it.
 	static void BadgetownNorthStreet()
 	{
 		AreaTrail("street_residentialNorth", new Vector3(8f, 0f, -18f), SceneTag.residential_north);
+		Entrance("sceneEntrance_residentialNorth", new Vector3(8f, 0f, -14.5f), Vector3.forward, SceneTag.residential_north);
 	}
 
 	// North Street: camera rig, scene data with the entrance from town, and the way back to town

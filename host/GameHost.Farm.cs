@@ -3,11 +3,15 @@ using UnityEngine;
 
 public static partial class GameHost
 {
-	// The path out of Badgetown to the player's farm, west of the entrance: a trail, which the
-	// intro's chains block (AreaTriggerToScene3.BlockThisScene).
+	// The path out of Badgetown to the player's farm, west of the square: a trail, which the
+	// intro's chains block (AreaTriggerToScene3.BlockThisScene); east of it the scene's first
+	// entrance, the one SceneData takes for the farm's (and for a way in that has none), facing into town.
 	static void BadgetownFarmPath()
 	{
 		AreaTrail("farmPath", new Vector3(-8f, 0f, -5f), SceneTag.playerFarm);
+		var farm = GameObject.Find("sceneEntrance_0");
+		farm.transform.rotation = Quaternion.LookRotation(Vector3.right);
+		farm.GetComponent<SceneEntrance>().connectedScene = SceneTag.playerFarm;
 	}
 
 	// A way into another scene: walking into its radius (of the given size) and on through it loads the scene.

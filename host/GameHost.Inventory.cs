@@ -29,11 +29,7 @@ public static partial class GameHost
 	static void PlayerFarmHouseDoor()
 	{
 		PathToScene("houseDoor", new Vector3(-5f, 0f, 1f), 1.5f, SceneTag.playerHouse);
-		var entrance = Child(Object.FindObjectOfType<SceneData>().sceneEntrances.gameObject, "sceneEntrance_house");
-		entrance.transform.position = new Vector3(-5f, 0f, -0.5f);
-		entrance.transform.rotation = Quaternion.LookRotation(Vector3.back);
-		AddSceneComponent<SceneEntrance>(entrance).connectedScene = SceneTag.playerHouse;
-		Child(entrance, "player");
+		Entrance("sceneEntrance_house", new Vector3(-5f, 0f, -0.5f), Vector3.back, SceneTag.playerHouse);
 	}
 
 	// The player's house, a scene for each size the shop sells (playerHouse, playerHouse_1,

@@ -15,10 +15,7 @@ public static partial class GameHost
 		GameCameraRig("CameraSettings/Badgetown");
 		LightingRig(SceneTag.nullwhereTrail);
 		SceneRoot("CameraSettings/Badgetown", new Vector3(0f, 0f, -8f));
-		var fromTower = Child(Object.FindObjectOfType<SceneData>().sceneEntrances.gameObject, "sceneEntrance_1");
-		fromTower.transform.position = new Vector3(0f, 0f, 64f);
-		AddSceneComponent<SceneEntrance>(fromTower).connectedScene = SceneTag.nullwhere_towerRoom;
-		Child(fromTower, "player");
+		Entrance("sceneEntrance_1", new Vector3(0f, 0f, 64f), Vector3.forward, SceneTag.nullwhere_towerRoom);
 		StandPointHooks(SceneTag.nullwhereTrail);
 		BalloonBell();
 		new GameObject("oogumSpot").transform.position = new Vector3(9f, 0f, 30f);

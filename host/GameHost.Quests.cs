@@ -9,7 +9,7 @@ public static partial class GameHost
 	{
 		var board = Inactive("questBoard", new Vector3(-3f, 0f, 7.5f));
 		Interactive(board, AddSceneComponent<Temp_QuestBoard>(board));
-		SceneDoor("door_mossprouts", new Vector3(6f, 0f, -3.5f), SceneTag.mossprouts, new Vector3(0f, 0f, 1f));
+		TownDoor("door_mossprouts", new Vector3(6f, 0f, -3.5f), SceneTag.mossprouts);
 	}
 
 	// The Mossprouts clubhouse: camera rig, scene data with the entrance from Badgetown, the door

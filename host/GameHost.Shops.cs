@@ -9,10 +9,10 @@ public static partial class GameHost
 	// wishy well.
 	static void BadgetownShops()
 	{
-		SceneDoor("door_cafe", new Vector3(0f, 0f, -3.5f), SceneTag.cafe, new Vector3(0f, 0f, 1f));
-		SceneDoor("door_furnitureShop", new Vector3(-12f, 0f, 2f), SceneTag.furnitureShop, new Vector3(0f, 0f, 1f));
-		SceneDoor("door_figurineRoom", new Vector3(-8f, 0f, 3f), SceneTag.figurineRoom, new Vector3(0f, 0f, 1f));
-		SceneDoor("door_tower", new Vector3(16f, 0f, -4f), SceneTag.badgetownTowerRoom, new Vector3(0f, 0f, 1f));
+		TownDoor("door_cafe", new Vector3(0f, 0f, -3.5f), SceneTag.cafe);
+		TownDoor("door_furnitureShop", new Vector3(-12f, 0f, 2f), SceneTag.furnitureShop);
+		TownDoor("door_figurineRoom", new Vector3(-8f, 0f, 3f), SceneTag.figurineRoom);
+		TownDoor("door_tower", new Vector3(16f, 0f, -4f), SceneTag.badgetownTowerRoom);
 
 		// The wishy well, south-west of the entrance, where zowies buy wishes.
 		var well = Inactive("wishyWell", new Vector3(-6f, 0f, -13f));

@@ -8,8 +8,8 @@ public static partial class GameHost
 	// shrine; it removes itself once the project is done).
 	static void BadgetownTownHall()
 	{
-		SceneDoor("door_townhall", new Vector3(4f, 0f, 2f), SceneTag.townhall, new Vector3(0f, 0f, 1f));
-		SceneDoor("door_laboratory", new Vector3(-3f, 0f, 3f), SceneTag.laboratory, new Vector3(0f, 0f, 1f));
+		TownDoor("door_townhall", new Vector3(4f, 0f, 2f), SceneTag.townhall);
+		TownDoor("door_laboratory", new Vector3(-3f, 0f, 3f), SceneTag.laboratory);
 		var altar = Inactive("treabieShrineUnlock", new Vector3(-1f, 0f, 11f));
 		var unlock = AddSceneComponent<WorldUnlock>(altar);
 		Interactive(altar, unlock);

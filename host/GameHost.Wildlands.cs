@@ -11,12 +11,7 @@ public static partial class GameHost
 	{
 		SceneDoor("wildlandsGate", new Vector3(-12f, 0f, 12f), SceneTag.badgetownWilds, new Vector3(0f, 0f, 1f));
 
-		var entrance = Child(UnityEngine.Object.FindObjectOfType<SceneData>().sceneEntrances.gameObject, "sceneEntrance_wilds");
-		entrance.SetActive(false);
-		entrance.transform.position = new Vector3(-12f, 0f, 10f);
-		AddSceneComponent<SceneEntrance>(entrance).connectedScene = SceneTag.badgetownWilds;
-		Child(entrance, "player");
-		entrance.SetActive(true);
+		Entrance("sceneEntrance_wilds", new Vector3(-12f, 0f, 10f), Vector3.forward, SceneTag.badgetownWilds);
 
 		var point = Inactive("oobletDeposit", new Vector3(-12f, 0f, 8f));
 		var deposit = AddSceneComponent<OobletDepositInteractor>(point);

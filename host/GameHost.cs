@@ -180,11 +180,13 @@ public static partial class GameHost
 	}
 
 	// The first game scene: its camera rig (starting from its setting, which a balloon's landing
-	// snaps to before any walk-in sets it) and its scene data with the entrance the player walks in by.
+	// snaps to before any walk-in sets it) and its scene data with the entrance from the farm and the one
+	// a new game (from the player creator) walks in by; each other way in adds its own.
 	static void BuildBadgetown()
 	{
 		GameCameraRig("CameraSettings/Badgetown");
-		SceneRoot("CameraSettings/Badgetown", new Vector3(0f, 0f, -8f));
+		SceneRoot("CameraSettings/Badgetown", new Vector3(-4.5f, 0f, -5f));
+		Entrance("sceneEntrance_playerCreator", new Vector3(0f, 0f, -8f), Vector3.forward, SceneTag.reuseableNonGameScenes);
 		BadgetownShops();
 		BadgetownFarmPath();
 		BadgetownMisc();
@@ -283,6 +285,27 @@ public static partial class GameHost
 		Child(door, "player");
 		data.sceneEntrances = entrances.transform;
 		root.SetActive(true);
+	}
+
+	// An entrance for the way in from the scene it names: the player is made at it ("player" child),
+	// facing the way she walks on into the scene.
+	static void Entrance(string name, Vector3 at, Vector3 facing, SceneTag from)
+	{
+		var entrance = Child(UnityEngine.Object.FindObjectOfType<SceneData>().sceneEntrances.gameObject, name);
+		entrance.SetActive(false);
+		entrance.transform.position = at;
+		entrance.transform.rotation = Quaternion.LookRotation(facing);
+		AddSceneComponent<SceneEntrance>(entrance).connectedScene = from;
+		Child(entrance, "player");
+		entrance.SetActive(true);
+	}
+
+	// A door of a town building and the town's entrance at it: coming back out, the player walks
+	// away from the door.
+	static void TownDoor(string name, Vector3 at, SceneTag to)
+	{
+		SceneDoor(name, at, to, new Vector3(0f, 0f, 1f));
+		Entrance("sceneEntrance_" + to, at, Vector3.back, to);
 	}
 
 	// A scene object comes out of deserialization: Unity leaves none of its serialized arrays, lists,

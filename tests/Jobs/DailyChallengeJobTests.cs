@@ -27,8 +27,9 @@ public class DailyChallengeJobTests : GameTest
 		}
 	}
 
-	[Fact]
-	public void VisitABuildingForTheDailyChallenge()
+	// A new game slept through its first night: the next morning's notes read, and down the farm's
+	// path into town.
+	internal static void SecondMorningInTown()
 	{
 		GameHost.Boot();
 		PlayerHands.StartNewGame("Tess");
@@ -36,6 +37,12 @@ public class DailyChallengeJobTests : GameTest
 		DayJobTests.ThroughSummaries();
 		DayJobTests.ReadDailyChallengeNotes();
 		DayJobTests.WalkToTown();
+	}
+
+	[Fact]
+	public void VisitABuildingForTheDailyChallenge()
+	{
+		SecondMorningInTown();
 
 		var daily = System.Array.Find(QuestManager.I().dailyChallenges, d => d.template.referenceUUID == "daily-badgetownBuildingEntered");
 		Assert.False(daily.totallyComplete);

@@ -170,6 +170,46 @@ public class NpcJobTests : GameTest
 		PlayerHands.AssertNoErrors();
 	}
 
+	// Job 30/31, the townsfolk with no dailyo: on the second day (after a night's sleep) each of the
+	// ten who live in Badgetown stands at their spot in town by their schedule. Polt, walked up to,
+	// says his stall is not open yet; they have met, and the town map (which always lists him)
+	// draws him where he stands, not at its centre. Rugnolia answers with the villagers' plain line.
+	[Fact]
+	public void TownsfolkStandInTownOnTheSecondDay()
+	{
+		DailyChallengeJobTests.SecondMorningInTown();
+
+		var town = SceneInfo.Get(SceneTag.newBadgetown_whitebox);
+		foreach (var who in new[] { NPCName.bazil, NPCName.melda, NPCName.millew, NPCName.outgrid, NPCName.polt, NPCName.rugnolia, NPCName.sprin, NPCName.taffy, NPCName.videon, NPCName.zuffle })
+		{
+			var npc = NPCController.Get(who);
+			Assert.True(npc != null, who + " is not in town; " + PlayerHands.Why());
+			Assert.True(Vector3.Distance(town.GetStandPoint(who + "_square").position, npc.transform.position) < 0.5f, who + " is at " + npc.transform.position);
+		}
+
+		var polt = NPCController.Get(NPCName.polt);
+		Assert.False(NPCStatus.Get(NPCName.polt).met);
+		ConfirmLine(TalkTo(polt), "Hi Tess, I'm Polt. My stall isn't open yet. Come back another day!");
+		Assert.True(GameHost.RunUntil(() => GameManager.I().InNormalState() && UI_DialogueBubble_NPC.instance == null, 300), "the talk did not end; " + PlayerHands.Why());
+		Assert.True(NPCStatus.Get(NPCName.polt).met);
+
+		DayJobTests.StandBefore("townMap");
+		PlayerHands.PressKey(KeyCode.Return);
+		var map = PlayerHands.WaitForPanel<UI_TownMap>();
+		PlayerHands.Run(0.5f);
+		int onMap = map.befriendable.IndexOf(NPCName.polt);
+		Vector2 marker = TravelJobTests.Marker(map.npcsList, onMap);
+		Assert.True((TravelJobTests.OnTheMap(map, polt.transform.position) - marker).magnitude < 0.01f, "Polt is drawn at " + marker);
+		Assert.NotEqual(new Vector2(map.map.sizeDelta.x / 2f, -map.map.sizeDelta.y / 2f), marker);
+		PlayerHands.Tap("cancel");
+		Assert.True(GameHost.RunUntil(() => UIManager.I().GetOpenPanel<UI_TownMap>() == null && GameManager.I().InNormalState(), 300), "the map stayed open");
+
+		ConfirmLine(TalkTo(NPCController.Get(NPCName.rugnolia)), "Nice day, isn't it?");
+		Assert.True(GameHost.RunUntil(() => GameManager.I().InNormalState() && UI_DialogueBubble_NPC.instance == null, 300), "the talk did not end; " + PlayerHands.Why());
+		Assert.True(NPCStatus.Get(NPCName.rugnolia).met);
+		PlayerHands.AssertNoErrors();
+	}
+
 	// The saved status of an NPC, in the save's own form.
 	internal static JsonObject SavedNpc(JsonObject save, NPCName npc) => save["listOfNPCStatus"].AsArray().Skip(1).Single(n => (int)n["npc"] == (int)npc).AsObject();
 
@@ -180,9 +220,7 @@ public class NpcJobTests : GameTest
 	{
 		GameHost.Boot();
 		PlayerHands.StartNewGame("Tess");
-		PlayerHands.WalkTo(GameObject.Find("door_cafe").transform.position);
-		PlayerHands.PressKey(KeyCode.Return);
-		DayJobTests.ArriveIn(SceneTag.cafe);
+		TravelJobTests.WalkIntoTheCafe();
 
 		var bubble = TalkTo(NPCController.Get(NPCName.dubble));
 		ConfirmLine(bubble, "Welcome to the cafe, Tess! Bring me your goods any time.");

@@ -67,12 +67,7 @@ public class TravelJobTests : GameTest
 		PlayerHands.PressKey(KeyCode.Return);
 		var map = PlayerHands.WaitForPanel<UI_TownMap>();
 		PlayerHands.Run(0.5f);
-		Vector2 OnMap(string townObject)
-		{
-			Vector3 at = GameObject.Find(townObject).transform.position, topLeft = map.badgetown_topLeft.position, bottomRight = map.badgetown_bottomRight.position;
-			return new Vector2(map.map.sizeDelta.x * (at.x - topLeft.x) / (bottomRight.x - topLeft.x), -map.map.sizeDelta.y * (at.z - topLeft.z) / (bottomRight.z - topLeft.z));
-		}
-		Vector2 Marker(ListBehaviourHandler list, int index) => ((RectTransform)list.uiList.items[index].transform).anchoredPosition;
+		Vector2 OnMap(string townObject) => OnTheMap(map, GameObject.Find(townObject).transform.position);
 
 		int dubble = map.befriendable.IndexOf(NPCName.dubble);
 		Assert.True(dubble >= 0, "Dubble is not on the map");
@@ -86,6 +81,44 @@ public class TravelJobTests : GameTest
 		PlayerHands.Tap("cancel");
 		Assert.True(GameHost.RunUntil(() => UIManager.I().GetOpenPanel<UI_TownMap>() == null, 300), "the map stayed open");
 		PlayerHands.AssertNoErrors();
+	}
+
+	// Where the town map places a spot of the town, between its corner markers.
+	internal static Vector2 OnTheMap(UI_TownMap map, Vector3 at)
+	{
+		Vector3 topLeft = map.badgetown_topLeft.position, bottomRight = map.badgetown_bottomRight.position;
+		return new Vector2(map.map.sizeDelta.x * (at.x - topLeft.x) / (bottomRight.x - topLeft.x), -map.map.sizeDelta.y * (at.z - topLeft.z) / (bottomRight.z - topLeft.z));
+	}
+
+	internal static Vector2 Marker(ListBehaviourHandler list, int index) => ((RectTransform)list.uiList.items[index].transform).anchoredPosition;
+
+	// Out of the cafe by its door: the player comes back to town at the cafe's door (its entrance in
+	// town, not the farm's), walking away from it; she turns round and walks back in.
+	[Fact]
+	public void CafeDoorBackToTown()
+	{
+		GameHost.Boot();
+		PlayerHands.StartNewGame("Tess");
+		WalkIntoTheCafe();
+
+		DayJobTests.StandBefore("door_badgetown");
+		PlayerHands.PressKey(KeyCode.Return);
+		DayJobTests.ArriveIn(SceneTag.newBadgetown_whitebox);
+		Assert.Equal(SceneTag.cafe, GameManager.I().sceneTransition._sceneFrom);
+		Vector3 door = GameObject.Find("door_cafe").transform.position;
+		Assert.Equal(door, SceneData.instance.GetSceneConnection(SceneTag.cafe).transform.position);
+		Assert.True(Vector3.Distance(door, Player.instance.transform.position) < 3.5f, "the player is at " + Player.instance.transform.position);
+		Assert.True(Player.instance.transform.position.z < door.z, "the player is behind the door, at " + Player.instance.transform.position);
+		WalkIntoTheCafe();
+		PlayerHands.AssertNoErrors();
+	}
+
+	// In town, the player walks up to the cafe's door and goes in.
+	internal static void WalkIntoTheCafe()
+	{
+		PlayerHands.WalkTo(GameObject.Find("door_cafe").transform.position);
+		PlayerHands.PressKey(KeyCode.Return);
+		DayJobTests.ArriveIn(SceneTag.cafe);
 	}
 
 	// The balloon's bell: its main button calls Gimble, who waits by the balloon spot while the
