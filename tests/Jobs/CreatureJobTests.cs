@@ -111,7 +111,7 @@ public class CreatureJobTests : GameTest
 	}
 
 	// Job 27: with the dance barn built, each hour its two practice spots take barn dancers who are
-	// not in today's tournament. The player goes in, talks to the dancer at the first spot and says
+	// not in today's tournament. The player goes in, talks to a dancer at a spot and says
 	// yes to a practice dance: the planner opens against that dancer's ooblet, the dance is won and
 	// the dancer has a word on it. Talked to again, a "no" ends the talk.
 	[Fact]
@@ -123,14 +123,17 @@ public class CreatureJobTests : GameTest
 		Assert.All(spots, m => Assert.True(NPCStatus.Get(m.npc).canDanceBarn));
 		Assert.All(spots, m => Assert.DoesNotContain(m.npc, Tournament.Get().battleWhom));
 		GoThrough("door_danceBarn", SceneTag.danceBarn);
-		var dancer = NPCController.Get(spots[0].npc);
-		Assert.True(dancer != null && Vector3.Distance(dancer.transform.position, SceneInfo.Get(SceneTag.danceBarn).GetStandPoint("practice0").position) < 0.5f, "no dancer at the practice spot");
+		// A dancer with an event chain's line (Wilba's of Nullwhere) says that first, so the player
+		// goes to one without.
+		var match = spots.First(m => WorldEventChain.OverrideDialogue(m.npc) == null);
+		var dancer = NPCController.Get(match.npc);
+		Assert.True(dancer != null && Vector3.Distance(dancer.transform.position, SceneInfo.Get(SceneTag.danceBarn).GetStandPoint("practice" + match.barnIndex).position) < 0.5f, "no dancer at the practice spot");
 
 		var bubble = NpcJobTests.TalkTo(dancer);
 		PlayerHands.Press(NpcJobTests.WaitForResponses(bubble)[0].GetComponent<Button>());
 		var battle = BattleHands.BeginBattle(PlayerHands.WaitForPanel<UI_BattlePlanner>());
 		Assert.Equal(BattlePlan.BattleType.npc, battle.BD().plan.battleType);
-		Assert.Equal(spots[0].npc, battle.BD().plan.npcName);
+		Assert.Equal(match.npc, battle.BD().plan.npcName);
 		BattleHands.PlayBattle();
 		Assert.True(OobletManager.I().playerWonLastBattle);
 		BattleHands.TakeXP();
