@@ -6,11 +6,13 @@ public class StorageJobTests : GameTest
 {
 	static bool InScene(SceneTag s) => GameManager.I().currentScene == s && GameManager.I().InNormalState() && Player.instance != null;
 
-	// From the first scene: the path west to the farm, then in through the house door.
+	// From the first scene: the path west to the farm, then up to the house door and on through it
+	// (the door takes the player once she is a step into it).
 	internal static void WalkHome()
 	{
 		PlayerHands.WalkTo(new Vector3(-8f, 0f, -5f), 0f, () => InScene(SceneTag.playerFarm));
-		PlayerHands.WalkTo(new Vector3(-5f, 0f, 1f), 0f, () => InScene(SceneTag.playerHouse));
+		PlayerHands.WalkTo(new Vector3(-5f, 0f, -0.5f), 0.3f);
+		PlayerHands.WalkTo(new Vector3(-5f, 0f, 3f), 0f, () => InScene(SceneTag.playerHouse));
 	}
 
 	// Job 9 (storage): in the house the chest the game placed on day one is used; its panel lists
