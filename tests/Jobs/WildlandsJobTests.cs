@@ -1,3 +1,4 @@
+using System.Text.Json.Nodes;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -83,14 +84,20 @@ public class WildlandsJobTests : GameTest
 		return panel;
 	}
 
-	// With 25 points in the save, the shrumbo's challenge done fills the meter to the first level:
+	// With 25 points and a live challenge for a shrumbo in the save (the offer keeps a live one), the
+	// shrumbo's challenge done fills the meter to the first level:
 	// the level-up card, then the next level's reward on the panel; the first level's reward is the
 	// spicy scrub (an alert, no item). The panel closes on cancel, and through the gate the scrub is
 	// open; the player walks back to town.
 	[Fact]
 	public void TheFirstLevelIsReachedAndItsRewardGiven()
 	{
-		SaveLoadTests.PlayFromSave(data, s => s["listOfWorldManager"].AsArray()[1]["wildlandsPoints"] = 25);
+		SaveLoadTests.PlayFromSave(data, s =>
+		{
+			s["listOfWorldManager"].AsArray()[1]["wildlandsPoints"] = 25;
+			s["listOfWildlandsChallenge"] = new JsonArray(null, new JsonObject { ["wildlandsChallengeType"] = (int)WildlandsChallenge.WildlandsChallengeType.specificOoblet, ["ooblet"] = (int)OobletSpecies.shrumbo, ["targetAmount"] = 1, ["endsOnDay"] = 9, ["customReward"] = -1 });
+			s["listOfQuestManager"].AsArray()[1]["wildlandsChallenge"] = 1;
+		});
 		var panel = SendAShrumbo();
 		Assert.True(QuestManager.I().wildlandsChallenge.ReadyToBeDone());
 		panel.doneChallengeBtn.GetComponent<Button>().onClick.Invoke();
