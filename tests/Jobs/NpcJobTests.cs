@@ -220,7 +220,7 @@ public class NpcJobTests : GameTest
 	{
 		GameHost.Boot();
 		PlayerHands.StartNewGame("Tess");
-		TravelJobTests.WalkIntoTheCafe();
+		CreatureJobTests.GoThrough("door_cafe", SceneTag.cafe);
 
 		var bubble = TalkTo(NPCController.Get(NPCName.dubble));
 		ConfirmLine(bubble, "Welcome to the cafe, Tess! Bring me your goods any time.");

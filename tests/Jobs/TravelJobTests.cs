@@ -99,7 +99,7 @@ public class TravelJobTests : GameTest
 	{
 		GameHost.Boot();
 		PlayerHands.StartNewGame("Tess");
-		WalkIntoTheCafe();
+		CreatureJobTests.GoThrough("door_cafe", SceneTag.cafe);
 
 		DayJobTests.StandBefore("door_badgetown");
 		PlayerHands.PressKey(KeyCode.Return);
@@ -109,16 +109,8 @@ public class TravelJobTests : GameTest
 		Assert.Equal(door, SceneData.instance.GetSceneConnection(SceneTag.cafe).transform.position);
 		Assert.True(Vector3.Distance(door, Player.instance.transform.position) < 3.5f, "the player is at " + Player.instance.transform.position);
 		Assert.True(Player.instance.transform.position.z < door.z, "the player is behind the door, at " + Player.instance.transform.position);
-		WalkIntoTheCafe();
+		CreatureJobTests.GoThrough("door_cafe", SceneTag.cafe);
 		PlayerHands.AssertNoErrors();
-	}
-
-	// In town, the player walks up to the cafe's door and goes in.
-	internal static void WalkIntoTheCafe()
-	{
-		PlayerHands.WalkTo(GameObject.Find("door_cafe").transform.position);
-		PlayerHands.PressKey(KeyCode.Return);
-		DayJobTests.ArriveIn(SceneTag.cafe);
 	}
 
 	// The balloon's bell: its main button calls Gimble, who waits by the balloon spot while the
