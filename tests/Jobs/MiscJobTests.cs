@@ -175,9 +175,7 @@ public class MiscJobTests : GameTest
 			save["listOfBadgesBadgeManager"][1]["badgeGreetingsUsed"] = 1;
 		});
 		var home = Badges.BadgeTag.homeImprover;
-		PlayerHands.StepUpTo(GameObject.Find("door_furnitureShop").transform);
-		PlayerHands.PressKey(KeyCode.Return);
-		DayJobTests.ArriveIn(SceneTag.furnitureShop);
+		CreatureJobTests.GoThrough("door_furnitureShop", SceneTag.furnitureShop);
 		Assert.False(Badges.BadgeManager.I().BadgeIsAchieved(home));
 
 		ShopHands.Buy("houseUpgrade1", 1);
