@@ -10,7 +10,7 @@ public static partial class GameHost
 	static void BadgetownCreatures()
 	{
 		SceneDoor("door_danceBarn", new Vector3(10f, 0f, 4f), SceneTag.danceBarn, new Vector3(0f, 0f, 1f));
-		Entrance("sceneEntrance_danceBarn", new Vector3(10f, 0f, 2.5f), Vector3.forward, SceneTag.danceBarn);
+		Entrance("sceneEntrance_danceBarn", new Vector3(10f, 0f, 2.5f), Vector3.back, SceneTag.danceBarn);
 
 		// The treabie shrine, north of the square: where the player stands to place a treabie, the
 		// hook it is shown on, where the ooblets it draws come from, and the camera move it plays.

@@ -11,7 +11,7 @@ public static partial class GameHost
 	{
 		SceneDoor("wildlandsGate", new Vector3(-12f, 0f, 12f), SceneTag.badgetownWilds, new Vector3(0f, 0f, 1f));
 
-		Entrance("sceneEntrance_wilds", new Vector3(-12f, 0f, 10f), Vector3.forward, SceneTag.badgetownWilds);
+		Entrance("sceneEntrance_wilds", new Vector3(-12f, 0f, 10f), Vector3.back, SceneTag.badgetownWilds);
 
 		var point = Inactive("oobletDeposit", new Vector3(-12f, 0f, 8f));
 		var deposit = AddSceneComponent<OobletDepositInteractor>(point);

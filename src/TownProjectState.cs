@@ -142,9 +142,9 @@ public class WildlandsChallenge : SaveableClass
     }
 
     /// <summary>
-    /// Fallback challenges grant only the custom item reward and return before done is set. Others
-    /// add 25 points one at a time, so the level target is rechecked after each point and several
-    /// levels can be gained in one call.
+    /// Fallback challenges grant only the custom item reward. Others add 25 points one at a time, so
+    /// the level target is rechecked after each point and several levels can be gained in one call.
+    /// Either way the challenge is done once it has paid.
     /// </summary>
     public void BeDone()
     {
@@ -154,7 +154,6 @@ public class WildlandsChallenge : SaveableClass
         if (fallbackChallenge)
         {
             UIManager.I().GetPanel<UI_JunkGet_Simple>().Go(new Reward[] { customReward}, NPCName.nobody, false);
-            return;
         }
         else
         {

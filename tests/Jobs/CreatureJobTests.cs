@@ -175,6 +175,12 @@ public class CreatureJobTests : GameTest
 		PlayerHands.Press(NpcJobTests.WaitForResponses(bubble)[1].GetComponent<Button>());
 		NpcJobTests.ConfirmLine(bubble, "Come back any time for a practice dance.");
 		Assert.True(GameHost.RunUntil(() => GameManager.I().InNormalState() && UI_DialogueBubble_NPC.instance == null, 600), "the talk did not end; " + PlayerHands.Why());
+
+		// Back out by the barn's door, the player stands on the town side of it.
+		DayJobTests.StandBefore("door_badgetown");
+		PlayerHands.PressKey(KeyCode.Return);
+		DayJobTests.ArriveIn(SceneTag.newBadgetown_whitebox);
+		Assert.True(Player.instance.transform.position.z < GameObject.Find("door_danceBarn").transform.position.z, "the player is past the barn's door, at " + Player.instance.transform.position);
 		PlayerHands.AssertNoErrors();
 	}
 

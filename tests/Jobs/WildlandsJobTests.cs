@@ -31,8 +31,9 @@ public class WildlandsJobTests : GameTest
 	}
 
 	// A wild shrumbo caught and grown, taken to the deposit point (the unlock offer taken on) and
-	// sent to the wildlands; the panel comes back listing it.
-	static UI_Wildlands SendAShrumbo()
+	// sent to the wildlands; the panel comes back listing it. Past level 2 the deposit point makes
+	// no offer.
+	static UI_Wildlands SendAShrumbo(bool offer = true)
 	{
 		CatchingJobTests.HarvestBulb(CatchingJobTests.PlantWildSeed());
 		Assert.Equal(2, OobletManager.I().playerOoblets.Count);
@@ -50,16 +51,18 @@ public class WildlandsJobTests : GameTest
 		// deposit point then opens the wildlands panel.
 		PlayerHands.Run(1f);
 		PlayerHands.PressKey(KeyCode.Return);
-		var offer = PlayerHands.WaitForPanel<UI_TinstleTaskInitiate>();
-		PlayerHands.Press(offer, "panel/buttons/yes");
-		var thought = PlayerHands.WaitForPanel<UI_DialogueBubble_Player_Zoom>();
-		Assert.True(GameHost.RunUntil(() => thought.scrollingText.IsComplete(), 600));
-		PlayerHands.Tap("confirm");
-		Assert.True(GameHost.RunUntil(() => GameManager.I().InNormalState() && NewCutsceneSystem.instance == null, 600), "the cutscene did not end; " + PlayerHands.Why());
-		Assert.NotEqual(TownProjects.TownProjectStatus.available, TownProjectState.Get(TownProjects.TownProjectTag.level2Wildlands).Status);
-		PlayerHands.StepUpTo(deposit.transform);
-		Assert.True(GameHost.RunUntil(() => InputController.I().lookingAt == deposit.GetComponent<Interactable>(), 60), "not looking at the deposit point");
-		PlayerHands.PressKey(KeyCode.Return);
+		if (offer)
+		{
+			PlayerHands.Press(PlayerHands.WaitForPanel<UI_TinstleTaskInitiate>(), "panel/buttons/yes");
+			var thought = PlayerHands.WaitForPanel<UI_DialogueBubble_Player_Zoom>();
+			Assert.True(GameHost.RunUntil(() => thought.scrollingText.IsComplete(), 600));
+			PlayerHands.Tap("confirm");
+			Assert.True(GameHost.RunUntil(() => GameManager.I().InNormalState() && NewCutsceneSystem.instance == null, 600), "the cutscene did not end; " + PlayerHands.Why());
+			Assert.NotEqual(TownProjects.TownProjectStatus.available, TownProjectState.Get(TownProjects.TownProjectTag.level2Wildlands).Status);
+			PlayerHands.StepUpTo(deposit.transform);
+			Assert.True(GameHost.RunUntil(() => InputController.I().lookingAt == deposit.GetComponent<Interactable>(), 60), "not looking at the deposit point");
+			PlayerHands.PressKey(KeyCode.Return);
+		}
 		var panel = PlayerHands.WaitForPanel<UI_Wildlands>();
 
 		PlayerHands.Press(panel, "panel/addOoblet");
@@ -95,8 +98,7 @@ public class WildlandsJobTests : GameTest
 		SaveLoadTests.PlayFromSave(data, s =>
 		{
 			s["listOfWorldManager"].AsArray()[1]["wildlandsPoints"] = 25;
-			s["listOfWildlandsChallenge"] = new JsonArray(null, new JsonObject { ["wildlandsChallengeType"] = (int)WildlandsChallenge.WildlandsChallengeType.specificOoblet, ["ooblet"] = (int)OobletSpecies.shrumbo, ["targetAmount"] = 1, ["endsOnDay"] = 9, ["customReward"] = -1 });
-			s["listOfQuestManager"].AsArray()[1]["wildlandsChallenge"] = 1;
+			ShrumboChallenge(s);
 		});
 		var panel = SendAShrumbo();
 		Assert.True(QuestManager.I().wildlandsChallenge.ReadyToBeDone());
@@ -122,6 +124,48 @@ public class WildlandsJobTests : GameTest
 		Assert.DoesNotContain(Object.FindObjectsOfType<WildlandsCone>(), c => c.unlock == "spicy");
 		PlayerHands.WalkTo(GameObject.Find("townPath").transform.position, 0.2f, until: () => GameManager.I().currentScene != SceneTag.badgetownWilds);
 		DayJobTests.ArriveIn(SceneTag.newBadgetown_whitebox);
+		Assert.True(Player.instance.transform.position.z < GameObject.Find("wildlandsGate").transform.position.z, "the player is past the gate, at " + Player.instance.transform.position);
+		PlayerHands.AssertNoErrors();
+	}
+
+	// A live challenge for a shrumbo in the save, in the save's own form.
+	static JsonObject ShrumboChallenge(JsonObject s)
+	{
+		var challenge = new JsonObject { ["wildlandsChallengeType"] = (int)WildlandsChallenge.WildlandsChallengeType.specificOoblet, ["ooblet"] = (int)OobletSpecies.shrumbo, ["targetAmount"] = 1, ["endsOnDay"] = 9, ["customReward"] = -1 };
+		s["listOfWildlandsChallenge"] = new JsonArray(null, challenge);
+		s["listOfQuestManager"].AsArray()[1]["wildlandsChallenge"] = 1;
+		return challenge;
+	}
+
+	// From level 9 a challenge is a fallback one, which pays an item and no points: the save holds
+	// one for a shrumbo paying two grow potions. Done pays them once and ends the challenge, so the
+	// next press of done gives nothing.
+	[Fact]
+	public void AFallbackChallengePaysOnce()
+	{
+		SaveLoadTests.PlayFromSave(data, s =>
+		{
+			s["listOfWorldManager"].AsArray()[1]["wildlandsLevel"] = 9;
+			var rewards = s["listOfReward"].AsArray();
+			rewards.Add(new JsonObject { ["rewardType"] = (int)Reward.RewardType.item, ["quantity"] = 2, ["item"] = "d847688daf98b874eba0986319b51383" });
+			var challenge = ShrumboChallenge(s);
+			challenge["fallbackChallenge"] = true;
+			challenge["customReward"] = rewards.Count - 1;
+		});
+		var panel = SendAShrumbo(false);
+		var potion = Resources.Load<CollectableItem>("Items/Potions/growPotion");
+		int potions = InventoryManager.PlayerInv().HowManyOfThis(potion);
+		var done = panel.doneChallengeBtn.GetComponent<Button>();
+		PlayerHands.Press(done);
+		PlayerHands.Press(PlayerHands.WaitForPanel<UI_JunkGet_Simple>(600), "panel/get");
+		PlayerHands.Run(1f);
+		Assert.Equal(potions + 2, InventoryManager.PlayerInv().HowManyOfThis(potion));
+		Assert.True(QuestManager.I().wildlandsChallenge.done);
+		Assert.Equal((9, 0), (WorldManager.I().wildlandsLevel, WorldManager.I().wildlandsPoints));
+		done.onClick.Invoke();
+		PlayerHands.Run(1f);
+		Assert.Null(UIManager.I().GetOpenPanel<UI_JunkGet_Simple>());
+		Assert.Equal(potions + 2, InventoryManager.PlayerInv().HowManyOfThis(potion));
 		PlayerHands.AssertNoErrors();
 	}
 
