@@ -43,6 +43,19 @@ public static class PlayerHands
 
 	public static void Run(float seconds) => GameHost.RunFrames((int)(seconds * 60));
 
+	// A mouse click on a panel's button: the left button goes down (a frame, as every reader of the
+	// mouse sees it) and comes up over the button, whose onClick then runs.
+	public static void Click(Component panel, string buttonPath) => Click(panel.transform.Find(buttonPath)?.GetComponent<Button>());
+
+	public static void Click(Button button)
+	{
+		Input.Press(KeyCode.Mouse0);
+		GameHost.RunFrames(1);
+		Input.Release(KeyCode.Mouse0);
+		Press(button);
+		GameHost.RunFrames(1);
+	}
+
 	public static Rewired.Player Pad() => Rewired.ReInput.players.GetPlayer(0);
 
 	// A Rewired action pressed for one frame, as InputController reads it.

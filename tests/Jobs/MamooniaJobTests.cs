@@ -9,17 +9,17 @@ using Xunit;
 // and the keycaps, the tower's lever, the flight home and the run to Badgetown's tower.
 public class MamooniaJobTests : GameTest
 {
-	// Talks to Gimble at the bell, answers "Let's fly!" and picks the place the picker lists at row.
+	// Talks to Gimble at the bell, clicks "Let's fly!" and clicks the place the picker lists at row.
 	static void FlyWithGimble(int row)
 	{
 		DayJobTests.StandBefore("balloonCaller");
 		PlayerHands.PressKey(KeyCode.Return);
 		var answers = NpcJobTests.WaitForResponses(PlayerHands.WaitForPanel<UI_DialogueBubble_NPC>());
 		PlayerHands.Run(0.5f);
-		PlayerHands.Press(answers[0].GetComponent<UnityEngine.UI.Button>());
+		PlayerHands.Click(answers[0].GetComponent<UnityEngine.UI.Button>());
 		var picker = PlayerHands.WaitForPanel<UI_QuickRegionChange>();
 		PlayerHands.Run(0.3f);
-		PlayerHands.Press(picker.lbh.uiList.items[row].GetComponentInChildren<UnityEngine.UI.Button>());
+		PlayerHands.Click(picker.lbh.uiList.items[row].GetComponentInChildren<UnityEngine.UI.Button>());
 	}
 
 	// Reads a cutscene's lines to its end: each one is confirmed once it has scrolled out.

@@ -262,8 +262,8 @@ public class NpcJobTests : GameTest
 
 	// Job 30, stickers: with the print press project done and Meed at 75 points, today's talk adds
 	// 10; the 80 roll over into a sticker: after her greeting she says her sticker line and hands a
-	// sticker over, and 5 points are left; the talk waits for the sticker's panel and then ends, so
-	// her next talk is a plain line.
+	// sticker over, and 5 points are left; the talk waits for the sticker's panel, taken by a click
+	// (which the talk must not also take), and then ends, so her next talk is a plain line.
 	[Fact]
 	public void MeedGivesAStickerWhenHerPointsRollOver()
 	{
@@ -273,8 +273,7 @@ public class NpcJobTests : GameTest
 		PlayerHands.Press(rows[0].GetComponent<UnityEngine.UI.Button>());
 		ConfirmLine(bubble, "Come and chat any time.");
 		ConfirmLine(bubble, "Here, have a sticker!");
-		var get = PlayerHands.WaitForPanel<UI_JunkGet_Simple>();
-		PlayerHands.Press(get, "panel/get");
+		PlayerHands.Click(PlayerHands.WaitForPanel<UI_JunkGet_Simple>(), "panel/get");
 		Assert.True(GameHost.RunUntil(() => GameManager.I().InNormalState() && UI_JunkGet_Simple.ClosedOrClosing(), 600), "the sticker was not handed over; " + PlayerHands.Why());
 
 		var meed = NPCStatus.Get(NPCName.meed);
@@ -290,8 +289,8 @@ public class NpcJobTests : GameTest
 	}
 
 	// Job 30, stickers from a second villager: at 75 points Dubble's talk in the cafe rolls over into her
-	// sticker; the journal's friends page then shows it and, in the other five slots, the stickers she
-	// likes; her next talk is a plain line.
+	// sticker, taken by confirm (one sticker, the talk closed); the journal's friends page then shows
+	// it and, in the other five slots, the stickers she likes; her next talk is a plain line.
 	[Fact]
 	public void DubbleGivesAStickerAndTheFriendsPageShowsHerLikes()
 	{
@@ -300,7 +299,8 @@ public class NpcJobTests : GameTest
 		var bubble = TalkTo(NPCController.Get(NPCName.dubble));
 		ConfirmLine(bubble, "Welcome to the cafe, Tess! Bring me your goods any time.");
 		ConfirmLine(bubble, "For my best customer, a sticker!");
-		PlayerHands.Press(PlayerHands.WaitForPanel<UI_JunkGet_Simple>(), "panel/get");
+		PlayerHands.WaitForPanel<UI_JunkGet_Simple>();
+		PlayerHands.Tap("confirm");
 		Assert.True(GameHost.RunUntil(() => GameManager.I().InNormalState() && UI_JunkGet_Simple.ClosedOrClosing(), 600), "the sticker was not handed over; " + PlayerHands.Why());
 		var dubble = NPCStatus.Get(NPCName.dubble);
 		Assert.Equal(new[] { 0 }, dubble.stickers);
