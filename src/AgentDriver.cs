@@ -162,7 +162,7 @@ public class AgentDriver : MonoBehaviour
         var g = new GameObject();
         var t = g.transform;
         t.position = pos;
-        SetDestination(t, DriveRotationMode.none);
+        SetDestination(t, DriveRotationMode.none, run);
     }
 
     public void SetDestination(Transform hook, DriveRotationMode mode = DriveRotationMode.none, bool run = false)
@@ -183,7 +183,7 @@ public class AgentDriver : MonoBehaviour
         }
         // The hook is stored even when the agent is off the mesh, so Update can still steer it by
         // velocity.
-        if(agent.isOnNavMesh) agent.SetDestination(hook.position);
+        if(agent.isOnNavMesh) { agent.isStopped = false; agent.SetDestination(hook.position); }
 
         dest = hook;
         currentRotationMode = mode;
