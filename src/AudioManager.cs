@@ -270,12 +270,14 @@ public class AudioManager : MonoBehaviour
 
     private void PlayWithDelay(AudioSource src, float delay)
     {
+        this.delayedSrcs.Add(src);
         base.StartCoroutine(this.PlayWithDelayRoutine(src, delay));
     }
 
     private IEnumerator PlayWithDelayRoutine(AudioSource src, float delay)
     {
         yield return new WaitForSecondsRealtime(delay);
+        this.delayedSrcs.Remove(src);
         src.Play();
         yield break;
     }
@@ -352,7 +354,7 @@ public class AudioManager : MonoBehaviour
                 {
                     return this.ReplaceDestroyedSrc(i, spatialMode);
                 }
-                if (!this.srcPool[i].isPlaying && this.SpatialMatch(spatialMode, this.srcPool[i]))
+                if (!this.srcPool[i].isPlaying && !this.delayedSrcs.Contains(this.srcPool[i]) && this.SpatialMatch(spatialMode, this.srcPool[i]))
                 {
                     return this.srcPool[i];
                 }
@@ -495,6 +497,8 @@ public class AudioManager : MonoBehaviour
     public AudioMixer audioMixer;
 
     private List<AudioSource> srcPool;
+
+    private HashSet<AudioSource> delayedSrcs = new HashSet<AudioSource>();
 
     private float lastPlop;
 
