@@ -46,7 +46,7 @@ public class BattleEffect
 		if(!inDefinite){
 			OffsetTurns(-1);
 		}
-		if(Turns()<=0){
+		if(!inDefinite && Turns()<=0){
 			End(whoImOn);
 		}
 		whoImOn.RefreshEffects();
