@@ -350,8 +350,8 @@ public class BattleTeam
 
         if (amPlayerTeam && BattleTeam.forceOneSignature)
         {
-            // The recursion ends only when a hand holds exactly one signature. A deck with no
-            // signature moves would keep re-dealing without end.
+            // The recursion ends when a hand holds exactly one signature, or when no deal from
+            // the filtered deck could hold exactly one.
             ForceOneSignature(_beats, _handSize);
         }
     }
@@ -389,6 +389,19 @@ public class BattleTeam
         { 
             BattleTeam.forceOneSignature = false;
             return; //return (don't re-deal)
+        }
+        List<MoveInBattle> filteredDeck = GetFilteredDeck();
+        int numSigInDeck = 0;
+        for(int i=0; i<filteredDeck.Count; i++)
+        {
+            if(filteredDeck[i].move.IsSignature())
+            {
+                numSigInDeck++;
+            }
+        }
+        if(hand.Count == 0 || numSigInDeck == 0 || filteredDeck.Count - numSigInDeck < hand.Count - 1)
+        {
+            return; //no deal from this deck can hold exactly one signature
         }
         // Re-dealing reapplies the modification counts for this turn, so the outcome is the same
         // as the first deal apart from the shuffle.
