@@ -4,7 +4,7 @@ using UnityEngine;
 
 /// <summary>
 /// Plays a cutscene coroutine named by the template, switching the game into the cutscene state
-/// until the routine calls RoutineEnded.
+/// until the routine finishes and RoutineEnded runs.
 /// </summary>
 public class CinematicEvent : MonoBehaviour
 {
@@ -88,6 +88,7 @@ public class CinematicEvent : MonoBehaviour
         yield return StartCoroutine(t.routineName);
 
         playing = false;
+        RoutineEnded();
     }
 
     /// <summary>
