@@ -42,7 +42,7 @@ public class ControlSchemeAssetToggler : MonoBehaviour
 					monoBehaviour.enabled = !flag;
 				}
 			}
-			else
+			else if (flag)
 			{
 				// With toggleComponents off, the components are destroyed and not just disabled. A
 				// later scheme switch cannot bring them back.
