@@ -161,6 +161,7 @@ public class DepositedOoblet : OobletBehaviour, IInteractable
     public void TottleOverThere(Transform target)
     {
         OC().NavAgent().enabled = true;
+        OC().NavAgent().isStopped = false;
         OC().animator.enabled = true;
 
         OC().NavAgent().speed = NumberLibrary.Get().herdingOobletVelocity;
