@@ -16,13 +16,14 @@ public class DialogueHandler : MonoBehaviour
     }
     public static DialogueHandler instance;
     /// <summary>
-    /// Survives scene loads; the count checked is of WorldManager objects, so this copy is
-    /// destroyed whenever that count is not exactly one.
+    /// Survives scene loads; this copy is destroyed when another handler is already the
+    /// instance.
     /// </summary>
     void SingletonBehaviour()
     {
+        if (instance != null && instance != this) { Destroy(gameObject); return; }
+        instance = this;
         DontDestroyOnLoad(gameObject);
-        if (FindObjectsOfType<WorldManager>().Length != 1) Destroy(gameObject);
     }
 
     private void Awake()
