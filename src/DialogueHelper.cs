@@ -209,7 +209,8 @@ public class DialogueHelper : MonoBehaviour
         if (node.type == NodeType.dialogue)
         {
             voiceTag = StaticDat().voiceTag;
-            soundSource = NPCHeadPosition(node).position;
+            if (NPC(node) != null)
+                soundSource = NPCHeadPosition(node).position;
 
             // A secondary speaker overrides the main speaker's voice.
             if (node.secondaryNPC != NPCName.nobody)
