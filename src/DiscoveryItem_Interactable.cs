@@ -231,7 +231,7 @@ public class DiscoveryItem_Interactable : MonoBehaviour , IInteractable,IStandHe
                 break;
 
             case RegionData.DiscoveryObject.DiscoveryType.resource : 
-                    CollectResource();
+                    if(giveItem) { CollectResource(); }
                 break;
 
             case RegionData.DiscoveryObject.DiscoveryType.container : 
