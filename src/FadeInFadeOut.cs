@@ -157,8 +157,9 @@ public class FadeInFadeOut : MonoBehaviour {
         {
             if (completeDelegate != null)
             {
-                completeDelegate();
+                CompleteDelegate d = completeDelegate;
                 completeDelegate = null;
+                d();
             }
         }
         catch(System.Exception e)
