@@ -52,7 +52,7 @@ public class FruitTree : MonoBehaviour,IInteractable, IStandHelper, IRepeatActio
         if(!SystemToggle.Get().pickupStuff){return;}
 
         // Trees with no fruit left, or no data found by Go, offer no action.
-        if(fruitTreeData.fruits <= 0){return;}
+        if(fruitTreeData == null || fruitTreeData.fruits <= 0){return;}
         if(i.btnPress == 0)
         {
             i.repeatAction = true;
