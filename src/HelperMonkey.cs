@@ -812,7 +812,7 @@ public class HelperMonkey : MonoBehaviour
 
         for (int i = arr.Length - 1; i > 0; i--)
         {
-            int r = UnityEngine.Random.Range(0, i);
+            int r = UnityEngine.Random.Range(0, arr.Length == 2 ? i : i + 1);
             T tmp = arr[i];
             arr[i] = arr[r];
             arr[r] = tmp;
@@ -836,7 +836,7 @@ public class HelperMonkey : MonoBehaviour
 
         for (int i = list.Count - 1; i > 0; i--)
         {
-            int r = UnityEngine.Random.Range(0, i);
+            int r = UnityEngine.Random.Range(0, list.Count == 2 ? i : i + 1);
             T tmp = list[i];
             list[i] = list[r];
             list[r] = tmp;
