@@ -67,9 +67,11 @@ public class HerdLog : SaveableClass
             if (os.oobletInWorld != null)
             {
                 GameObject.Destroy(os.oobletInWorld);
+                os.oobletInWorld = null;
             }
         }
 
+        defeated = false;
         // Event chain herds skip the checks in Spawn, which would refuse them, so they go straight
         // to ForceSpawn.
         OobletHerdData srcHerd = SceneInfo.Get(sceneIExistIn).OobletHerd(herdIndex);
