@@ -29,6 +29,9 @@ public class InventoryIconShooter : MonoBehaviour
 		startPosition = icn.transform.position;
 		endPosition = toPos;
 		HelperMonkey.I().SpriteSizeClamped(icn, 80);
+
+		speed = globalVel / Vector3.Distance(startPosition, endPosition);
+		StartCoroutine(DestroyWhenDone());
 	}
 
 	void Update()
@@ -36,7 +39,7 @@ public class InventoryIconShooter : MonoBehaviour
 		if (!go)
 			return;
 		// Unscaled time keeps the flight running while the game is paused or slowed; speed is set
-		// only by Go_New and GoWorldPosition, so after Go alone it stays zero.
+		// by Go, Go_New and GoWorldPosition when the flight starts.
 		value += Time.unscaledDeltaTime * speed;
 		AnimateScale(value);
 		AnimatePosition(value);
@@ -75,6 +78,13 @@ public class InventoryIconShooter : MonoBehaviour
 		Image img = root.GetComponentInChildren<Image>();
 		img.sprite = image;
 		HelperMonkey.I().SpriteSizeClamped(img, 80);
+
+		if (reverse)
+		{
+			Vector3 start = startPosition;
+			startPosition = endPosition;
+			endPosition = start;
+		}
 
 		// Dividing by distance gives a constant screen speed: with globalVel 1.7 and a 340 unit
 		// trip, progress grows 0.005 per second.
