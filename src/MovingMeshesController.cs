@@ -155,9 +155,8 @@ public class MovingMeshesController : MonoBehaviour
                 if (treeMesh == sceneActiveMeshFilters[i].sharedMesh)
                 {
                     hash.Add(sceneActiveMeshFilters[i].transform);
-                    // The world rotation is recorded but later combined into localRotation, so the
-                    // two match only for trees without a rotated parent.
-                    hash2.Add(sceneActiveMeshFilters[i].transform.rotation);
+                    // The local rotation is recorded, since it is later combined into localRotation.
+                    hash2.Add(sceneActiveMeshFilters[i].transform.localRotation);
                     break;
                 }
             }
