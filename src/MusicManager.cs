@@ -309,6 +309,7 @@ public class MusicManager : MonoBehaviour
     bool cancelPitchFade;
 
     bool fadingIn, fadingOut;
+    bool transitionPending;
     float currentFadeOut, currentFadeIn, currentDelay;
     public float currentBPM;
 
@@ -332,10 +333,13 @@ public class MusicManager : MonoBehaviour
         // An unknown BPM, or None, defaults to 120.
         if (currentBPM == 0) currentBPM = 120;
 
-        // If a fade-out is already running, no new transition starts here. The pending one reads
+        // If a transition is already pending, no new one starts here. The pending one reads
         // nextMusic, so the latest request wins.
-        if(fadingOut == false)
+        if(transitionPending == false)
+        {
+            transitionPending = true;
             StartCoroutine(TransitionToNextMusic());
+        }
     }
 
    
@@ -380,6 +384,7 @@ public class MusicManager : MonoBehaviour
         // Cancels any lost-battle pitch slide and resets pitch before the new track fades in.
         cancelPitchFade = true;
         Mixer().SetFloat("musicPitch", 1f);
+        transitionPending = false;
         BeginFadein((int)nextMusic);
     }
 }
