@@ -27,6 +27,7 @@ public class NavigationMagic : MonoBehaviour {
         target = t;
 
         path = new UnityEngine.AI.NavMeshPath();
+        StopAllCoroutines();
         StartCoroutine(PulseRoutine());
     }
 
