@@ -192,12 +192,13 @@ public class NeighbourAware : MonoBehaviour
 
     public void RemoveLastLayer()
     {
-        // This always takes out the layer at index 1 together with its mesh object, so it needs at
+        // This always takes out the last layer together with its mesh object, so it needs at
         // least two layers.
-        tileTypes = HelperMonkey.RemoveFromArray(tileTypes, 1);
-        GameObject g = updateMeshes[1].gameObject;
-        updateMeshes = HelperMonkey.RemoveFromArray(updateMeshes, 1);
-        indices = HelperMonkey.RemoveFromArray(indices, 1);
+        int last = tileTypes.Length - 1;
+        tileTypes = HelperMonkey.RemoveFromArray(tileTypes, last);
+        GameObject g = updateMeshes[last].gameObject;
+        updateMeshes = HelperMonkey.RemoveFromArray(updateMeshes, last);
+        indices = HelperMonkey.RemoveFromArray(indices, last);
         Destroy(g);
         RecalculateInclNeighbours();
     }
