@@ -245,8 +245,11 @@ public class NewCutsceneSystem : MonoBehaviour
         }
     }
 
+    bool revertingActors;
+
     void RevertActorsWhenCan(List<NPCName> exceptions)
     {
+        revertingActors = true;
         StartCoroutine(RevertActorsWhenCan_Routine(exceptions));
     }
 
@@ -262,6 +265,7 @@ public class NewCutsceneSystem : MonoBehaviour
         RevertActors(exceptions);
         yield return null;
         WorldManager.I().ForceLoadNPCsInScene(GameManager.I().WhatSceneAreWeIn());
+        revertingActors = false;
     }
 
     IEnumerator DialogueEnded()
@@ -304,6 +308,12 @@ public class NewCutsceneSystem : MonoBehaviour
         {
             if (endAction_afterFade != null)
                 endAction_afterFade();
+            if (instance == this)
+                instance = null;
+            while (revertingActors)
+            {
+                yield return null;
+            }
             Destroy(gameObject);
         }
     }
