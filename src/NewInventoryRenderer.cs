@@ -135,8 +135,8 @@ public class NewInventoryRenderer : MonoBehaviour
     /// <returns></returns>
     public static InventoryCell GummyCell()
     {
-        // Money is read only when the cell is first created. Every call then writes the cell's
-        // amount back into money, so edits to gummyCell.amt become money.
+        // Money changed since the last call is read into the cell. Otherwise the cell's
+        // amount is written back into money, so edits to gummyCell.amt become money.
         if (gummyCell == null)
         {
             gummyCell = new InventoryCell();
@@ -144,10 +144,14 @@ public class NewInventoryRenderer : MonoBehaviour
 
             gummyCell.amt = InventoryManager.I().money;
         }
+        else if (InventoryManager.I().money != lastSyncedMoney)
+            gummyCell.amt = InventoryManager.I().money;
 
         InventoryManager.I().money = gummyCell.amt;
+        lastSyncedMoney = gummyCell.amt;
         return gummyCell;
     }
+    static int lastSyncedMoney;
     public static void RenderCell(InventoryCell cell, Transform root, bool isGummyCell = false, string tooltip = "transfer")
     {
         Image icon_img = root.Find("btn/icon").GetComponent<Image>();
