@@ -214,7 +214,7 @@ namespace OobSave
         {
             // A null source throws here. The exception is logged, and execution carries on into
             // the next block, where the cast result is null and the first field read throws again.
-            // That second exception is also only logged.
+            // That second exception is logged and passed on to the caller.
             try
             {
                 if (source.isSaved)
@@ -228,8 +228,8 @@ namespace OobSave
             try
             {
                 // Any exception while copying fields skips SaveThis below. The record is then
-                // never stored, and the source keeps its old savedIndex. Nothing is rethrown to
-                // the caller.
+                // never stored, and the source keeps its old savedIndex. The exception is logged
+                // and rethrown to the caller.
                 InventoryManager castedSource = source as InventoryManager;
 
                 newFurnitureAlert = castedSource.newFurnitureAlert;
@@ -276,7 +276,7 @@ namespace OobSave
                 // record.
                 sparklePoints = castedSource.sparklePoints;
                 // The inner try lets a store or log failure be reported separately from a
-                // field-copy failure. Both are only logged.
+                // field-copy failure. A store or log failure is only logged.
                 try
                 {
                     castedSource.savedIndex = SM().SaveThis(SD().listOfInventoryManager, this);
@@ -290,6 +290,7 @@ namespace OobSave
             catch (Exception er)
             {
                 Debug.LogError("Save error: " + er);
+                throw;
             }
         }
         /// <summary>
