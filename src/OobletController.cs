@@ -688,7 +688,7 @@ public class OobletController : MonoBehaviour
             Destroy(gameObject);
         }
 
-        if( GetComponent<FollowBaby>() != null )
+        if( runningHome && GetComponent<FollowBaby>() != null )
             NewFollowbabyTest.S_FollowBabyWasDestroyed( GetComponent<FollowBaby>() );
     }
 
