@@ -146,6 +146,10 @@ public class OobletListRenderer : MonoBehaviour
             for (int i = 0; i < ooblets.Count; i++)
             {
                 OobletStats oobletType = ooblets[i];
+                if (oobletType == null)
+                {
+                    continue;
+                }
                 Transform hook = list.uiList.items[i].transform.Find("btn/mobletHook");
                 DrawOoblet(hook, oobletType);
             }
