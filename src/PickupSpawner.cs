@@ -117,6 +117,8 @@ public class PickupSpawner : MonoBehaviour
         // The pickup can be destroyed mid-arc, for example when collected.
         if(p == null) //fucking chained pickups
         {
+            Destroy(yHelper.gameObject);
+            Destroy(xzHelper.gameObject);
             yield break;
         }
         
@@ -124,6 +126,9 @@ public class PickupSpawner : MonoBehaviour
         finalPos = xzHelper.position;
         finalPos.y = yHelper.position.y;
         p.transform.position = finalPos;
+
+        Destroy(yHelper.gameObject);
+        Destroy(xzHelper.gameObject);
     }
 
     const float mass = 2;
