@@ -592,7 +592,7 @@ public class PlaceItemHelper : MonoBehaviour
 
         // Tiles are computed with the updated rotation, so wall items check the footprint facing
         // the wall.
-        tiles = GetTilePositions_New(footprintData, WorldItemManager.I().nextPlacedItemRotation, rootPoint.position);
+        tiles = GetTilePositions_New(footprintData, WorldItemManager.I().nextPlacedItemRotation % 4, rootPoint.position);
         canPlace = CanThisBePlaced(tiles, GameManager.I().WhatSceneAreWeIn(), placeItem.layer);
 
         this.DisplayTiles();
