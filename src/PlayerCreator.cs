@@ -453,9 +453,9 @@ public class PlayerCreator : MonoBehaviour
 
     public void WearHair()
     {
-        if (InventoryManager.I().hair == null)
-            return;
-        HairMesh h = InventoryManager.I().hair.hairMesh;
+        HairMesh h = null;
+        if (InventoryManager.I().hair != null)
+            h = InventoryManager.I().hair.hairMesh;
 
         // hat checker
         WearableItem hat = InventoryManager.I().GetWornItemInSlot(WearableType.hat);
@@ -469,14 +469,17 @@ public class PlayerCreator : MonoBehaviour
         // Hair
         Transform head = GetHook(WearableHook.head);
 
-        hair = HelperMonkey.MakeMesh(h.InstanceRecolouredMesh(InventoryManager.I().hairColor));
-        hair.transform.parent = head;
-        hair.transform.localPosition = h.pos;
-        hair.transform.localRotation = Quaternion.Euler(h.rot);
-        hair.transform.localScale = h.scale;
-        SetMaterial(hair, GraphicsLibrary.Get().hairMaterial);
-        if (inUI)
-            hair.layer = LayerMask.NameToLayer("UI");
+        if (h != null)
+        {
+            hair = HelperMonkey.MakeMesh(h.InstanceRecolouredMesh(InventoryManager.I().hairColor));
+            hair.transform.parent = head;
+            hair.transform.localPosition = h.pos;
+            hair.transform.localRotation = Quaternion.Euler(h.rot);
+            hair.transform.localScale = h.scale;
+            SetMaterial(hair, GraphicsLibrary.Get().hairMaterial);
+            if (inUI)
+                hair.layer = LayerMask.NameToLayer("UI");
+        }
 
         
         HairMesh hFacial = InventoryManager.I().facialHair == null ? null : InventoryManager.I().facialHair.hairMesh;
