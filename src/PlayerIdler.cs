@@ -35,9 +35,9 @@ public class PlayerIdler : MonoBehaviour
             OnInput();
         }
 
-        // Once the delay has passed this runs every frame, picking a new random clip each time;
+        // Once the delay has passed this picks one random clip and keeps it until input aborts the idle;
         // PlayLoopedAction only rebinds when the clip changes.
-        if (Time.time - mLastInputTime > secsTillIdleStart && GraphicsLibrary.Get().playerNoInputIdles.Length > 0)
+        if (!IsIdling() && Time.time - mLastInputTime > secsTillIdleStart && GraphicsLibrary.Get().playerNoInputIdles.Length > 0)
         {
             int choice = HelperMonkey.RandomIndexFromArray(GraphicsLibrary.Get().playerNoInputIdles);
 
