@@ -136,7 +136,7 @@ public class PlayerInteraction
         if (pretty)
         {
             InventoryCell cell = InventoryManager.I().SelectedHotbarItem();
-            string cellName = cell.IsEmpty() ? "" : cell.template.DisplayName(false);
+            string cellName = (cell == null || cell.IsEmpty()) ? "" : cell.template.DisplayName(false);
 
             str = str.Replace("[HOTBAR]", cellName);
         }
@@ -229,7 +229,7 @@ public class PlayerInteraction
         {
             return StandRequirement.none;
         }
-        else if (hotbarItem.IsPlaceable())
+        else if (hotbarItem != null && hotbarItem.IsPlaceable())
         {
             return StandRequirement.none;
         }
