@@ -801,6 +801,7 @@ public class QuestManager : MonoBehaviour, SaveableClass
                 }
             }
 
+            if (next.Count < goingFor) next.Add(null);
         }
 
         //rebuild
@@ -808,9 +809,9 @@ public class QuestManager : MonoBehaviour, SaveableClass
 
         for(int i = 0;i < replacements.Length; i++)
         {
+            // If no template fitted a slot, next holds null there and the slot is skipped.
+            if (next[i] == null) continue;
             replacements[i] = new DailyChallenge();
-            // If no template fitted a slot, next has fewer than three entries and this index
-            // throws.
             replacements[i].template = next[i];
             replacements[i].difficulty = i + 1;
             int important = replacements[i].NumberTarget();
@@ -824,7 +825,7 @@ public class QuestManager : MonoBehaviour, SaveableClass
             
         }
 
-        dailyChallenges = replacements;
+        dailyChallenges = replacements.Where(r => r != null).ToArray();
         
 
     }
