@@ -302,10 +302,10 @@ public class RegionLog : ScriptableObject, SaveableClass
    
     public void GrowWeed(int index, float percentChance)
     {
-        // The weed array is rebuilt, and all existing weeds lost, when it is missing or the index
-        // is outside the scene's weed hook count.
+        // The weed array is rebuilt, and all existing weeds lost, when it is missing, shorter than
+        // the scene's weed hook count, or the index is outside that count.
         int max = SceneInfo.Get(scene).weedHooks.Length;
-        if (weeds == null || HelperMonkey.OutOfRange(index, max))
+        if (weeds == null || weeds.Length < max || HelperMonkey.OutOfRange(index, max))
             weeds = new bool[max];
         if (!HelperMonkey.PercentBasedChance(percentChance))
             return;
