@@ -57,6 +57,10 @@ public class Scroller : MonoBehaviour {
 		FetchButtons();
 	}
 
+	void OnDisable () {
+		isScrolling = false;
+	}
+
 	public void FetchButtons() {
 		buttons = GetComponentsInChildren<UnityEngine.UI.Button>();
 	}
@@ -177,14 +181,17 @@ public class Scroller : MonoBehaviour {
 		        		StartCoroutine(BeginScroll(deltaPosition));
 		      		}
 						} else {
-								// The horizontal branch has no zero fallback, so a delta that
-								// rounds to 0 starts a scroll of distance 0.
+								// The horizontal branch snaps the same way, so a delta that
+								// rounds to 0 still moves one full cell.
 								if (ES().currentSelectedGameObject.transform.position.x > maxPosition.position.x) {
 								
 								float deltaPosition = ES().currentSelectedGameObject.transform.position.x - maxPosition.position.x;
 								deltaPosition /= cvs.scaleFactor * 0.01f;		//scale factor isnt 1 btw, it goes by 0.01
 
 		        		deltaPosition = Mathf.Round(deltaPosition / cellSize)* cellSize;
+
+		        		if (deltaPosition == 0f)
+		          			deltaPosition = cellSize;
 
 		        		StartCoroutine(BeginScroll(deltaPosition));
 		      		}
@@ -197,6 +204,9 @@ public class Scroller : MonoBehaviour {
 
 								//gimme the delta cell, then get the prefab's intended position, then move the scroll rect by that amount
 		        		deltaPosition = Mathf.Round(deltaPosition / cellSize)* cellSize;
+
+		        		if (deltaPosition == 0f)
+		          			deltaPosition = - cellSize;
 
 		        		StartCoroutine(BeginScroll(deltaPosition));
 		      		}
