@@ -36,6 +36,7 @@ public class ScrollingText_TMP : MonoBehaviour
     GameObject singleChar;
     bool animating = false;
     bool forceEnd = false;
+    Coroutine animateRoutine;
     private float characterWeveAnimatedUpTo = 0;
     public bool doDebug;
     public bool verticalCenter;
@@ -124,7 +125,11 @@ public class ScrollingText_TMP : MonoBehaviour
         textComponent.text = text;
 
         FillCharacterData();
-        this.StartCoroutine(AnimateEm());
+        if (animateRoutine != null)
+        {
+            StopCoroutine(animateRoutine);
+        }
+        animateRoutine = this.StartCoroutine(AnimateEm());
     }
     void FillCharacterData()
     {
@@ -137,7 +142,7 @@ public class ScrollingText_TMP : MonoBehaviour
         int characterCount = textInfo.characterCount;        
         TMP_MeshInfo[] cachedMeshInfoVertexData = textInfo.CopyMeshInfoVertexData();
 
-        if (verticalCenter && textInfo.lineCount != 1)
+        if (verticalCenter && textInfo.lineCount > 1)
         {
             // Half the distance between the first and last baselines moves multi-line text so its
             // middle line sits at centre.
