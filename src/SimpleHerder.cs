@@ -92,6 +92,7 @@ public class SimpleHerder : OobletBehaviour, IInteractable
     }
     public void PetOoblet(PlayerInteraction i)
     {
+        EnterState(State.paused);
         StartCoroutine(PetOobletRoutine());
     }
 
@@ -99,10 +100,12 @@ public class SimpleHerder : OobletBehaviour, IInteractable
     {
         // Pausing stops this herder's own coroutines, but this coroutine is started afterwards, so
         // the pet sequence still runs.
-        EnterState(State.paused);
         yield return StartCoroutine(OobletManager.I().PetOobletRoutine(OC()));
         yield return new WaitForSeconds(2);
-        EnterState(State.needTarget);
+        for (int i = 0; i < herd.ooblets.Length; i++)
+        {
+            herd.ooblets[i].oobletInWorld.GetComponent<SimpleHerder>().EnterState(State.needTarget);
+        }
     }
 
 
@@ -309,6 +312,7 @@ public void OpenChallengePopup(PlayerInteraction i)
 	public void TottleOverThere(Transform target)
     {
         OC().NavAgent().enabled = true;
+        OC().NavAgent().isStopped = false;
 		OC().animator.enabled = true;
 
 		OC().NavAgent().speed = NumberLibrary.Get().herdingOobletVelocity;
