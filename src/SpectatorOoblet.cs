@@ -12,7 +12,7 @@ public class SpectatorOoblet : OobletBehaviour
     int animationGroup = -1;
     GameObject hk;
 
-    int currentAnimation;
+    int currentAnimation = -1;
     public static int[] globalAnimation;
 
     bool leaving;
