@@ -31,11 +31,11 @@ public class SpinAThing : MonoBehaviour
         }
         else
         {
-            // Non-local mode adds to world euler angles instead of rotating about local axes.
+            // Non-local mode adds to world euler angles (x spins about the world x axis) instead of rotating about local axes.
             if (y)
                 transform.eulerAngles += Vector3.up * (useScaledTime ? Time.deltaTime : Time.unscaledDeltaTime) * speed;
             if (x)
-               transform.eulerAngles += Vector3.right * (useScaledTime ? Time.deltaTime : Time.unscaledDeltaTime) * speed;
+               transform.Rotate(Vector3.right * (useScaledTime ? Time.deltaTime : Time.unscaledDeltaTime) * speed, Space.World);
             if (z)
                 transform.eulerAngles += Vector3.forward * (useScaledTime ? Time.deltaTime : Time.unscaledDeltaTime) * speed;
         }
