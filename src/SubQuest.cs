@@ -145,9 +145,9 @@ public class SubQuest : SaveableClass
             string itmList = (this.itemGroup == null) ? "error" : this.itemGroup.GetItemList(true, (useDeposit)?InventoryManager.I().GetDeposit(this.depositID):null);
             return (this.customDescription + " " + itmList);
         }
-        // The deposit is looked up even if useDeposit is false, and a null deposit will throw when
-        // colour is applied.
-        return SubQuestDescription_FetchNew_Clever(true, this.itemGroup, InventoryManager.I().GetDeposit(this.depositID));
+        // The deposit is looked up only if useDeposit is true; otherwise the player's inventory is
+        // used when colour is applied.
+        return SubQuestDescription_FetchNew_Clever(true, this.itemGroup, (useDeposit) ? InventoryManager.I().GetDeposit(this.depositID) : InventoryManager.PlayerInv());
     }
 
     /// <summary>
