@@ -79,6 +79,7 @@ public class ToolJoint : MonoBehaviour
             // Clearing propName stops Update from posing a tool that is no longer meant to be
             // shown.
             propName = "";
+            HideTool();
             return;
         }
 
