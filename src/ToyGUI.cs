@@ -129,9 +129,17 @@ public GUIStyle style, btnStyle;
             }
 
             if (GUILayout.Button("delete")){
-                // Deleting during the loop shifts later sets, and queued indices may then point at
-                // different sets.
+                // Deleting during the loop shifts later sets, so queued indices are shifted to
+                // match and entries for the deleted set are dropped.
                 GetMat().DeleteSet(i);
+                if (Track().setQueue != null){
+                    Track().setQueue.RemoveAll(q => q == i);
+                    for (int j = 0; j < Track().setQueue.Count; j++) {
+                        if (Track().setQueue[j] > i){
+                            Track().setQueue[j]--;
+                        }
+                    }
+                }
 
             }
             GUILayout.EndHorizontal();
