@@ -203,10 +203,13 @@ public class TreabieShrine : MonoBehaviour, IInteractable {
 	
 	/// <summary>
 	/// Three weights passed to RandomizeVariation: uncommon puts 90 of 100 on the second slot,
-	/// gleamy 90 on the third. Unlike WhatBiome, treabie is dereferenced, so it must be non-null.
+	/// gleamy 90 on the third. Like WhatBiome, a null treabie falls back to the normal weights.
 	/// </summary>
 	int[] Likelies(HarvestedItem treabie) {
 		int[] normal = OobletStats.GetNormalLikelies();
+		if (treabie == null) {
+			return normal;
+		}
 		switch (treabie.treabieShrineEffect) {
 			case HarvestedItem.TreabieShrineEffect.uncommon:
 				return new int[] { 9, 90, 1 };
