@@ -145,7 +145,7 @@ public class UIOoblet : MonoBehaviour
     public void ParticleEffect(GameObject effect)
     {
         GameObject j = Instantiate(effect, uiOoblet.transform.position, uiOoblet.transform.rotation);
-        var children = GetComponentsInChildren<Transform>();
+        var children = j.GetComponentsInChildren<Transform>();
         j.layer = 5;
         for (int i = 0; i < children.Length; i++)
         {
