@@ -90,9 +90,8 @@ public class UI_AlmanacMain : UI_Panel, IRecordInstance, IGrumboirePage
 
         //Init list of Quests
         questsLbh.renderDelegate += RenderQuest;
-        // Reads the count from the live quest list rather than the cached field; if quests is null
-        // this throws even though the empty notice was just shown.
-        questsLbh.FillList(QuestManager.I().quests.Count);
+        // Reads the count from the cached quest list; a missing list fills no rows.
+        questsLbh.FillList(quests == null ? 0 : quests.Count);
     }
 
     
