@@ -77,7 +77,9 @@ public class UI_BattleOobletInfo : MonoBehaviour {
     }
     private System.Collections.IEnumerator HideRoutine(RectTransform root, float delay) {
         yield return new WaitForSeconds(delay);
-        root.ZKlocalScaleTo(Vector3.zero, dur).setEaseType(easeTypeB).start();
+        if (!oobletIsFocused) {
+            root.ZKlocalScaleTo(Vector3.zero, dur).setEaseType(easeTypeB).start();
+        }
     }
 
     public float dur = 0.3f;
