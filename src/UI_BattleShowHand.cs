@@ -138,7 +138,8 @@ public class UI_BattleShowHand : UI_Panel, IRecordInstance
 
         AudioLibrary.Get().cards_handScroll.PlayRandom();
 
-        cards[selectedCard].SetState(BattleCardInHand.CardState.available);
+        if (!HelperMonkey.OutOfRange(selectedCard, cards.Count))
+            cards[selectedCard].SetState(BattleCardInHand.CardState.available);
 
         selectedCard = newCard;
 
