@@ -116,11 +116,11 @@ public class UI_ClubhouseChooser : UI_Panel, IRecordInstance {
             }
         }
         if (InputController.I().ConfirmButton()) {
-            // The club is stored and the rings destroyed before the dialog answers, so both happen
-            // even if the player backs out of the dialog.
+            // The club is stored before the dialog answers, so it is set even if the player backs
+            // out of the dialog.
             InventoryManager.I().playerClub = (Clubhouse)(clubhouse + 1);
-            DestroyRings();
             if (instantConfirm) {
+                DestroyRings();
                 doneAction();
             } else {
                 var text = UI_ClubhouseChooser.GetClubhouseDeets(InventoryManager.I().playerClub)[0];
@@ -133,6 +133,7 @@ public class UI_ClubhouseChooser : UI_Panel, IRecordInstance {
     }
 
     void Done() {
+        DestroyRings();
         doneAction();
         BeginClose();
     }
