@@ -58,8 +58,8 @@ public class UI_DailyChallengesSection : MonoBehaviour
 		root.Find("bg/zowiesBg").gameObject.SetActive(!complete);
 		root.Find("bg/zowiesBgComplete").gameObject.SetActive(complete);;
 		
-		// A completed challenge shows an empty 0/1 meter and the completed zowies badge.
-		root.GetComponentInChildren<UI_LinearMeter>().SetValues(complete ? 0 : daily.NumberDone(), complete ? 1 : daily.NumberTarget());
+		// A completed challenge shows a full 1/1 meter and the completed zowies badge.
+		root.GetComponentInChildren<UI_LinearMeter>().SetValues(complete ? 1 : daily.NumberDone(), complete ? 1 : daily.NumberTarget());
 		Desc(root, daily);
 	}
 
