@@ -235,9 +235,9 @@ public class UI_HairColourChooser : UI_Panel, IRecordInstance {
 			.I()
 			.PlayerHasOwnedThis(availableColours[index]);
 
-		// A colour item is compared against the hair item, so this only matters when those are the
-		// same object.
-		bool playerIsUsingThis = availableColours[index] == originalHair;
+		// A colour item is current when its number matches the starting colour of the active tab.
+		bool playerIsUsingThis = availableColours[index].colour
+			== (changingFacialHair ? originalFacialHairColour : originalHairColour);
 		if (playerIsUsingThis)
 			playerHighlyAlreadyOwnsThis = true;
 
