@@ -29,6 +29,7 @@ public class UI_JunkGetScreen : UI_Panel, IRecordInstance
     public Transform meshHook;
     public Button gimmeButton;
     int showingIndex;
+    bool gettingItems;
     public int money;
     int numberOfItems;
     public Image modalTexture;
@@ -133,6 +134,7 @@ public class UI_JunkGetScreen : UI_Panel, IRecordInstance
         }
        
         itemName.text = c.template.DisplayName();
+        gettingItems = false;
 
         gimmeButton.gameObject.SetActive(true);
         InputController.I().SelectThis(gimmeButton.gameObject);
@@ -143,6 +145,7 @@ public class UI_JunkGetScreen : UI_Panel, IRecordInstance
         AudioManager.I().PlaySequence(AudioLibrary.Get().junkGet);
         GetComponentInChildren<RenderUIMesh>().Render(GraphicsLibrary.Get().gummiesMesh, GraphicsLibrary.Get().justForGummies);
         itemName.text = money.ToString() + " gummies";
+        gettingItems = false;
 
         gimmeButton.gameObject.SetActive(true);
         InputController.I().SelectThis(gimmeButton.gameObject);
@@ -150,6 +153,11 @@ public class UI_JunkGetScreen : UI_Panel, IRecordInstance
 
     public void GetItems()
     {
+        if (gettingItems)
+        {
+            return;
+        }
+        gettingItems = true;
         StartCoroutine(GetItemsRoutine());
     }
 
