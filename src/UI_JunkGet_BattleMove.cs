@@ -32,6 +32,7 @@ public class UI_JunkGet_BattleMove : UI_Panel, IRecordInstance
     public Transform meshHook;
     int showingIndex = 0;
     int numberOfItems;
+    bool advancing;
 
     public Image modalTexture;
 
@@ -55,6 +56,7 @@ public class UI_JunkGet_BattleMove : UI_Panel, IRecordInstance
         modalTexture.color = modalColors[Random.Range(0, modalColors.Length)];
 
         showingIndex = 0;
+        advancing = false;
 
         allMoves = moves;
         numberOfItems = moves.Length;
@@ -161,11 +163,12 @@ public class UI_JunkGet_BattleMove : UI_Panel, IRecordInstance
     {
         // Presses while opening or closing are ignored, so moves cannot be skipped during
         // transitions.
-        if (opening || closing)
+        if (opening || closing || advancing)
         {
             return;
         }
 
+        advancing = true;
         StartCoroutine(GetItemsRoutine());
     }
 
@@ -186,6 +189,7 @@ public class UI_JunkGet_BattleMove : UI_Panel, IRecordInstance
         else
         {
             ShowMove(allMoves[showingIndex]);
+            advancing = false;
         }
     }
 
