@@ -34,6 +34,7 @@ public class UI_JunkGet_Simple : UI_Panel, IRecordInstance
     public NPCName associatedNpc;
     public TMP_Text[] headerTexts;
     bool spin;
+    bool granting;
     public void RecordInstance()
     {
         instance = this;
@@ -122,6 +123,7 @@ public class UI_JunkGet_Simple : UI_Panel, IRecordInstance
         spin = spinOrFlap;
         associatedNpc = npc;
         showingIndex = 0;
+        granting = false;
         items = newList.ToArray();
         numberOfItems = items.Length;
         StartCoroutine(GoRoutine());
@@ -519,11 +521,12 @@ public class UI_JunkGet_Simple : UI_Panel, IRecordInstance
     }
 
     /// <summary>
-    /// Ignored while opening or closing so a confirm press cannot grant a reward twice.
+    /// Ignored while opening, closing or granting, so a confirm press cannot grant a reward twice
+    /// or grant one before it is shown.
     /// </summary>
     public void GetItems()
     {
-        if (opening || closing)
+        if (opening || closing || granting)
         {
             return;
         }
@@ -561,10 +564,12 @@ public class UI_JunkGet_Simple : UI_Panel, IRecordInstance
             BeginClose();
             yield break;
         }
+        granting = true;
         GetItem(items[showingIndex]);
         showingIndex++;
         // Short real-time pause between granting one reward and showing the next.
         yield return new WaitForSecondsRealtime(0.3f);
+        granting = false;
 
         if (showingIndex >= numberOfItems)
         {
