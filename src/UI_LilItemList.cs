@@ -48,7 +48,7 @@ public class UI_LilItemList : UI_Panel, IRecordInstance
         else { chosenItem = item.template; }
 
         // An empty cell shows an error and keeps the panel open; only a real item closes it.
-        if (item.IsEmpty())
+        if (item == null || item.IsEmpty())
         {
             UIManager.I().GetPanel<UI_ErrorTip>().Init("empty!");
             return;
