@@ -24,8 +24,8 @@ public class UI_OverworldIndicators : UI_Panel, IRecordInstance
     Camera cam;
 
     /// <summary>
-    /// Called by each trigger to register itself; the new meter is the last item, so its sprite is
-    /// set from the trigger just added.
+    /// Called by each trigger to register itself; the meter at the new trigger's index takes its
+    /// sprite from the trigger just added.
     /// </summary>
     public void MeImHere(OverworldLandingTrigger trig)
     {
@@ -37,7 +37,7 @@ public class UI_OverworldIndicators : UI_Panel, IRecordInstance
         landingTriggers.Add(trig);
         meters.ResizeTo(landingTriggers.Count);
 
-        meters.items[meters.items.Length - 1].transform.Find("sprite").GetComponent<Image>().sprite = trig.indicator;
+        meters.items[landingTriggers.Count - 1].transform.Find("sprite").GetComponent<Image>().sprite = trig.indicator;
         
         
     }
@@ -159,6 +159,10 @@ public class UI_OverworldIndicators : UI_Panel, IRecordInstance
         // Meters are resized to the pruned count so the pairing with landingTriggers holds again.
         landingTriggers = HelperMonkey.ClearNulls<OverworldLandingTrigger>(landingTriggers);
         meters.ResizeTo(landingTriggers.Count);
+        for (int i = 0; i < landingTriggers.Count; i++)
+        {
+            meters.items[i].transform.Find("sprite").GetComponent<Image>().sprite = landingTriggers[i].indicator;
+        }
     }
     public void RecordInstance()
     {
