@@ -81,6 +81,7 @@ public class UI_Panel : MonoBehaviour {
         // The default button must have a Button component, be interactable, be active and be
         // allowed by the manager; otherwise any button is picked.
         if (defaultButton != null 
+            && defaultButton.GetComponent<UnityEngine.UI.Button>() != null
             && defaultButton.GetComponent<UnityEngine.UI.Button>().IsInteractable() &&
             defaultButton.activeInHierarchy
             && UIManager.I().CanAutoSelectThisBtn(defaultButton))
@@ -111,7 +112,7 @@ public class UI_Panel : MonoBehaviour {
             SetCanvasGroupsInteractable(amIHighestModal);
         }
 
-        if (blockedByModals && !tutorialIsGuiding) {
+        if (blockedByModals && !tutorialIsGuiding && !closing) {
             SetCanvasGroupsInteractable(!butNotTheHighestModal);
         }
 
