@@ -34,6 +34,7 @@ public class UI_ProgressMeters : UI_Panel , IRecordInstance {
 		for (int i = 0; i < piis.Count; i++) {
 			if (piis[i] == null) {
 				anyNull = true;
+				meters.items[i].gameObject.SetActive(false);
 				continue;
 			}
 			MeterUpdate((RectTransform)meters.items[i].transform, piis[i]);
