@@ -116,12 +116,13 @@ public class UI_TinstleTaskInitiate : UI_Panel, IRecordInstance
 
         if (TownProject.Get(tag).DisplayUnlockRequirement())
         {
+            requirementContianer.gameObject.SetActive(true);
             requirementContianer.SetText(TownProject.Get(tag).GetRequirementText());
         }
         else
         {
-            // Without a displayed requirement the container is hidden; it is not shown again here,
-            // so reusing the panel for another task leaves it hidden.
+            // Without a displayed requirement the container is hidden; a task with a requirement
+            // shows it again.
             requirementContianer.gameObject.SetActive(false);
         }
 
