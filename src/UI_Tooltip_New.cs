@@ -81,8 +81,8 @@ public class UI_Tooltip_New : UI_Panel, IRecordInstance
             return;
         }
 
-        // The box width follows the aButton text.
-        UpdateText(box, text, src.aButton);
+        // The box width follows the aButton text, or the tooltip message when aButton is empty.
+        UpdateText(box, text, src.aButton != "" ? src.aButton : src.tooltipMessage);
         Pos();
         lastCall = Time.frameCount;
     }
