@@ -75,7 +75,12 @@ public class UnParent : MonoBehaviour {
         switch (activeType)
         {
             case ActiveType.disableGameObject:
-                gameObject.SetActive(toggle);
+                // This object stays active so Update keeps watching the target; its children and
+                // renderers are hidden instead.
+                foreach (Transform child in transform)
+                    child.gameObject.SetActive(toggle);
+                foreach (Renderer r in GetComponents<Renderer>())
+                    r.enabled = toggle;
                 activeToggle = toggle;
                 break;
             case ActiveType.disableRenderer:
