@@ -706,10 +706,10 @@ public class WorldManager : MonoBehaviour, SaveableClass
 		SceneInfo sceneInfo = SceneInfo.Get(s);
 		int num = (int)s;
 		// A missing array, or one too short for this tag, is rebuilt at full enum size. The
-		// rebuild drops every earlier visit flag.
+		// rebuild keeps every earlier visit flag.
 		if (scenesWeveBeenIn == null || HelperMonkey.OutOfRange(num, scenesWeveBeenIn.Length))
 		{
-			scenesWeveBeenIn = new bool[Enum.GetNames(typeof(SceneTag)).Length];
+			scenesWeveBeenIn = HelperMonkey.ResizeArray(scenesWeveBeenIn, Enum.GetNames(typeof(SceneTag)).Length);
 		}
 		bool firstTimeVisit = false;
 		if (!scenesWeveBeenIn[num])
