@@ -52,6 +52,7 @@ public class Door : MonoBehaviour
     public UnityEngine.AI.NavMeshObstacle obstacle;
 
     void Awake() {
+        this.startPosition_forSlide = transform.localPosition;
         this.obstacle = GetComponent<UnityEngine.AI.NavMeshObstacle>();
         if( this.obstacle != null ) {
             this.obstacle.enabled = true;
@@ -90,8 +91,8 @@ public class Door : MonoBehaviour
         if( this.mode == Mode.rotateOpen ) {
             tween = transform.ZKlocalEulersTo(new Vector3(0,rotation,0),0.25f).setEaseType(GraphicsLibrary.Get().doorEase);
         } else {
-            // Slide mode always targets start+offset, whatever the open or closed state.
-            tween = transform.ZKlocalPositionTo(this.startPosition_forSlide + this.offset_forSlide,0.5f).setEaseType(GraphicsLibrary.Get().doorSlideEase);
+            // Slide mode targets start+offset when open and the start position when closed.
+            tween = transform.ZKlocalPositionTo(this.isOpen ? this.startPosition_forSlide + this.offset_forSlide : this.startPosition_forSlide,0.5f).setEaseType(GraphicsLibrary.Get().doorSlideEase);
         }
         tween.start();
         return tween;
