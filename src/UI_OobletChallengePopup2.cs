@@ -70,9 +70,17 @@ public class UI_OobletChallengePopup2 : UI_Panel, IRecordInstance
     public static void RenderFavItem_S(int index, Transform root, List<CollectableItem> items)
     {
         root.Find("icon").GetComponent<Image>().sprite = items[index].Sprite;
-        // Item at index i counts as held when the player has at least i+1 of it, so a flat list
-        // with one entry per unit ticks off units in order.
-        bool greyout = InventoryManager.PlayerInv().HasItem(items[index], index + 1);
+        // Item at index i counts as held when the player has as many of it as the flat list holds
+        // up to i, so each unit of each item is ticked off in order.
+        int needed = 0;
+        for (int i = 0; i <= index; i++)
+        {
+            if (items[i] == items[index])
+            {
+                needed++;
+            }
+        }
+        bool greyout = InventoryManager.PlayerInv().HasItem(items[index], needed);
 
         GraphicsLibrary.GreyOut(root.Find("icon").gameObject, !greyout);
         root.Find("check").gameObject.SetActive(greyout);
