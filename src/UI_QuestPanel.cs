@@ -54,7 +54,7 @@ public class UI_QuestPanel : UI_Panel, IRecordInstance
     public static bool Applicable()
     {
         bool legacyQuestsShow = false;
-        int questsCount = QuestSection.GetQuests(QuestSection.ShowType.justHUD).Count;
+        int questsCount = QuestSection.GetQuests(QuestSection.ShowType.justHUD)?.Count ?? 0;
         if(questsCount != 0)
         {
             legacyQuestsShow = true;
