@@ -97,6 +97,17 @@ public class SaveLoadTests : GameTest
 		PlayerHands.AssertNoErrors();
 	}
 
+	// A save of an older version knows fewer scenes: the scenes it has been in stay visited when the
+	// player enters a scene past its end.
+	[Fact]
+	public void AnOlderSavesVisitsStayWhenANewSceneIsEntered()
+	{
+		PlayFromSave(data, s => s["listOfWorldManager"][1]["scenesWeveBeenIn"] = new JsonArray(Enumerable.Range(0, (int)SceneTag.newBadgetown_whitebox)
+			.Select(i => (JsonNode)(i == (int)SceneTag.residential_north)).ToArray()));
+		Assert.True(WorldManager.I().scenesWeveBeenIn[(int)SceneTag.residential_north], "the older save's visit was lost");
+		PlayerHands.AssertNoErrors();
+	}
+
 	// A game saved in the house loads, after a restart, into the house lit by its rig; the journal opens and closes there.
 	[Fact]
 	public void SavedInTheHouseLoadsThereAndOpensTheJournal()

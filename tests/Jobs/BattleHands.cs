@@ -23,6 +23,16 @@ public static class BattleHands
 	// interact; the challenge popup asks for its favourite food and confirm accepts: the planner opens.
 	public static UI_BattlePlanner ChallengeWildHerd()
 	{
+		MeetChallenger();
+		PlayerHands.Tap("confirm");
+		PlayerHands.WaitForPanel<UI_OobletChallengePopup2>();
+		PlayerHands.Tap("confirm");
+		return PlayerHands.WaitForPanel<UI_BattlePlanner>();
+	}
+
+	// Walks up to the herd's challenger, waits for it to come over happy and faces it.
+	public static SimpleHerder MeetChallenger()
+	{
 		var herder = Herd().GetChallenger();
 		Assert.NotNull(herder);
 		// (Walks up again if the player was still being moved when it first got there.)
@@ -35,10 +45,7 @@ public static class BattleHands
 		Assert.True(noticed, "the herd did not notice the player; state " + GameManager.I().currentState + " herder " + herder.currentState + " at " + herder.transform.position + " player " + Player.instance.transform.position + " modal " + UIManager.I().modalOpen);
 		PlayerHands.Run(1f);
 		Face(herder.transform);
-		PlayerHands.Tap("confirm");
-		PlayerHands.WaitForPanel<UI_OobletChallengePopup2>();
-		PlayerHands.Tap("confirm");
-		return PlayerHands.WaitForPanel<UI_BattlePlanner>();
+		return herder;
 	}
 
 	// Puts the first follow baby in the team and presses dance: the battle begins with the hand dealt.

@@ -61,6 +61,23 @@ public class CatchingJobTests : GameTest
 		PlayerHands.AssertNoErrors();
 	}
 
+	// The challenger can be petted instead (the pet key): the petting plays, and once the player
+	// has gone the herd wanders again, none of it left paused.
+	[Fact]
+	public void APettedChallengerWandersOnWithItsHerd()
+	{
+		GameHost.Boot();
+		PlayerHands.StartNewGame("Tess");
+		var herder = BattleHands.MeetChallenger();
+		PlayerHands.PressKey(KeyCode.E);
+		Assert.True(GameHost.RunUntil(() => GameManager.I().currentState == GameManager.GameState.cutscene, 300), "no petting; " + PlayerHands.Why());
+		Assert.True(GameHost.RunUntil(() => GameManager.I().InNormalState(), 1200), "the petting did not end; " + PlayerHands.Why());
+		Player.instance.Teleport(herder.transform.position + new Vector3(0, 0, -20), Quaternion.identity);
+		PlayerHands.Run(4f);
+		Assert.DoesNotContain(BattleHands.Herd().GetAllHerders(), h => h.currentState == SimpleHerder.State.paused);
+		PlayerHands.AssertNoErrors();
+	}
+
 	// Job 24 for another species: the clomper seed of the intro's first dance (in the pockets from
 	// the save) is planted on the farm; the game is saved and loaded back with the bulb in the
 	// ground, which grows and is harvested into a clomper.

@@ -52,7 +52,7 @@ public class DailyChallengeJobTests : GameTest
 		VisitBuildings(daily.template.numberOfTimes[daily.template.difficulty.IndexOf(daily.difficulty)]);
 
 		// The visit is counted; at the next tick of the clock the challenge is done: "Task Completed!"
-		// pops up and the HUD's row shows the zowies as earned.
+		// pops up and the HUD's row shows the zowies as earned and its meter full.
 		Assert.True(GameHost.RunUntil(() => daily.totallyComplete, 60 * 30), "the challenge was not completed; " + PlayerHands.Why());
 		Assert.DoesNotContain(daily.quest, QuestManager.I().quests);
 		var alert = UIManager.I().GetOpenPanel<UI_BetterLittleAlert>();
@@ -61,6 +61,8 @@ public class DailyChallengeJobTests : GameTest
 		Assert.Equal("Visit buildings in town", row.GetComponentInChildren<ContainedText>(true).textComponent.text);
 		Assert.True(row.Find("bg/zowiesBgComplete").gameObject.activeSelf);
 		Assert.False(row.Find("bg/zowiesBg").gameObject.activeSelf);
+		var meter = row.GetComponentInChildren<UI_LinearMeter>();
+		Assert.Equal(meter.maxValue, meter.value);
 
 		// Then the zowies are handed over.
 		var get = PlayerHands.WaitForPanel<UI_JunkGet_Simple>();

@@ -48,7 +48,8 @@ public class QuestPanelsTests : GameTest
 	}
 
 	// The intro's club picker opens in the character creator's scene: one card per club, the ring
-	// on the first club's spot; right steps to the next club; it closes again.
+	// on the first club's spot; right steps to the next club, also after a confirm answered no; it
+	// closes again.
 	[Fact]
 	public void ClubPickerShowsEachClubAndClosesAgain()
 	{
@@ -66,6 +67,14 @@ public class QuestPanelsTests : GameTest
 		PlayerHands.Stick(0, 0);
 		PlayerHands.Run(1f);
 		Assert.Equal(GameObject.Find("frunbuns").transform.position, picker.rings[(int)Clubhouse.frunbuns].position);
+		PlayerHands.Tap("confirm");
+		PlayerHands.Press(PlayerHands.WaitForPanel<UI_ConfirmationDialog>(), "panel/box/nuh");
+		PlayerHands.Stick(1, 0);
+		GameHost.RunFrames(1);
+		PlayerHands.Stick(0, 0);
+		PlayerHands.Run(1f);
+		Assert.True(picker.rings[(int)Clubhouse.peaksnubs] != null, "the rings were gone after the no");
+		Assert.Equal(GameObject.Find("peaksnubs").transform.position, picker.rings[(int)Clubhouse.peaksnubs].position);
 		CloseAndWait(picker);
 		PlayerHands.AssertNoErrors();
 	}
