@@ -6,7 +6,7 @@ public static partial class GameHost
 	// Badgetown: the town map board by the entrance, with the town's corner markers the map places
 	// what it shows between; east of the square the balloon spot: the bell that calls the balloon
 	// down from high above onto its landing place, with the spot the player boards from.
-	static void BadgetownDay()
+	static void BadgetownTravel()
 	{
 		var board = Inactive("townMap", new Vector3(3f, 0f, -10f));
 		Interactive(board, AddSceneComponent<TownMap_Interactor>(board));
@@ -83,7 +83,7 @@ public static partial class GameHost
 	}
 
 	// The cafe: the door back out to town, behind where the player walks in.
-	static void CafeDay()
+	static void CafeDoor()
 	{
 		SceneDoor("door_badgetown", new Vector3(0f, 0f, -5.5f), SceneTag.newBadgetown_whitebox, new Vector3(0f, 0f, -1f));
 	}

@@ -5,7 +5,7 @@ public static partial class GameHost
 {
 	// Badgetown, south of where the player walks in: the salon chair (the player sits on its hook,
 	// the camera looks at its camera hook and the player stands up at its stand hook).
-	static void BadgetownInventory()
+	static void BadgetownSalonChair()
 	{
 		SalonChair("salonChair", new Vector3(0f, 0f, -11f), false);
 	}

@@ -26,7 +26,7 @@ public static partial class GameHost
 		GameCameraRig();
 		SceneRoot("CameraSettings/Badgetown", new Vector3(0f, 0f, -4f));
 		Object.FindObjectOfType<SceneEntrance>().connectedScene = SceneTag.newBadgetown_whitebox;
-		CafeDay();
+		CafeDoor();
 
 		for (int i = 0; i < 2; i++)
 		{

@@ -10,9 +10,9 @@ public static partial class GameHost
 	{
 		TownDoor("door_townhall", new Vector3(4f, 0f, 2f), SceneTag.townhall);
 		TownDoor("door_laboratory", new Vector3(-3f, 0f, 3f), SceneTag.laboratory);
-		var altar = Inactive("treabieShrineUnlock", new Vector3(-1f, 0f, 11f));
-		var unlock = AddSceneComponent<WorldUnlock>(altar);
-		Interactive(altar, unlock);
+		var unlockSpot = Inactive("treabieShrineUnlock", new Vector3(-1f, 0f, 11f));
+		var unlock = AddSceneComponent<WorldUnlock>(unlockSpot);
+		Interactive(unlockSpot, unlock);
 		unlock.Init(TownProjectState.Get(TownProjects.TownProjectTag.legacy_treabieAltar));
 	}
 

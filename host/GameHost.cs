@@ -192,11 +192,11 @@ public static partial class GameHost
 		BadgetownShops();
 		BadgetownFarmPath();
 		BadgetownMisc();
-		BadgetownDay();
+		BadgetownTravel();
 		BadgetownNorthStreet();
 		BadgetownNpcs();
 		ArenaBattleHook(new Vector3(14f, 0f, 6f)); // an open spot east of the herd meadow
-		BadgetownInventory();
+		BadgetownSalonChair();
 		BadgetownWildlands();
 		BadgetownItems();
 		BadgetownCreatures();
