@@ -61,7 +61,7 @@ namespace UnityEngine
         // clip (the override controller's clip for the motion slot); the clip's events are sent to this
         // GameObject as its time passes them.
         AnimationClip eventClip;
-        float eventStart, eventDone;
+        float eventStart, eventsSentUntil;
         static readonly List<Animator> playingEvents = new List<Animator>();
         static readonly System.Action tickEvents = TickEvents;
 
@@ -78,7 +78,7 @@ namespace UnityEngine
                 Play(st.motion, 0, 0f);
                 eventClip = clip;
                 eventStart = Time.time;
-                eventDone = -1f;
+                eventsSentUntil = -1f;
                 if (clip != null && !playingEvents.Contains(this)) { playingEvents.Add(this); ModuleTicker.Ensure(tickEvents); }
                 return true;
             }
@@ -94,9 +94,9 @@ namespace UnityEngine
                 var clip = a.eventClip;
                 float t = Mathf.Min((Time.time - a.eventStart) * a.speed, clip.length);
                 foreach (var e in clip.events)
-                    if (e.time > a.eventDone && e.time <= t && !string.IsNullOrEmpty(e.functionName))
+                    if (e.time > a.eventsSentUntil && e.time <= t && !string.IsNullOrEmpty(e.functionName))
                         a.gameObject.SendMessage(e.functionName, null, SendMessageOptions.DontRequireReceiver);
-                a.eventDone = t;
+                a.eventsSentUntil = t;
                 if (t >= clip.length && a.eventClip == clip) { a.eventClip = null; playingEvents.Remove(a); }
             }
         }

@@ -105,7 +105,7 @@ namespace UnityEngine
             if (v is Object uo) return map.TryGetValue(uo, out var m) ? m : uo;
             var t = v.GetType();
             if (t.IsPrimitive || t.IsEnum || v is string || v is decimal) return v;
-            if (depth > 10) return v;
+            if (depth > SerialRules.MaxDepth) return v;
             if (v is Array arr)
             {
                 var et = t.GetElementType();

@@ -186,8 +186,7 @@ namespace UnityEngine
 
         static void CallAll(string name)
         {
-            var snapshot = behaviours.ToArray();
-            foreach (var mb in snapshot)
+            foreach (var mb in behaviours.ToArray())
             {
                 if (mb.destroyed || !mb.started || !mb.enabledFlag || Message(mb.GetType(), name) == null) continue;
                 if (!mb.go.activeInHierarchy) continue;
@@ -235,8 +234,7 @@ namespace UnityEngine
                     mb.startQueued = false;
                     if (mb.destroyed || mb.started || !mb.isActiveAndEnabled) continue;
                     mb.started = true;
-                    var r = Call(mb, "Start");
-                    if (r is IEnumerator e) StartCoroutine(mb, e, "Start");
+                    if (Call(mb, "Start") is IEnumerator e) StartCoroutine(mb, e, "Start");
                 }
             }
             finally { inStarts = false; }

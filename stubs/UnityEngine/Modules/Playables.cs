@@ -36,10 +36,10 @@ namespace UnityEngine.Playables
         }
         public void Stop()
         {
-            bool wasActive = playing.Remove(this);
+            bool wasPlaying = playing.Remove(this);
             state = PlayState.Paused;
             time = initialTime;
-            if (wasActive) stopped?.Invoke(this);
+            if (wasPlaying) stopped?.Invoke(this);
         }
 
         public void SetGenericBinding(Object key, Object value) { if (key != null) bindings[key] = value; }

@@ -1,4 +1,4 @@
-// Stand-in plumbing: a hidden object whose Update advances the engine parts that move on their own (NavMeshAgent, PlayableDirector).
+// Stand-in plumbing: a hidden object whose Update advances the engine parts that move on their own (NavMeshAgent, PlayableDirector, an Animator's clip events).
 using System;
 using System.Collections.Generic;
 

@@ -112,7 +112,7 @@ namespace TMPro
         }
     }
 
-    // Raised when a text component regenerates its text (text set, ForceMeshUpdate).
+    // A list of callbacks, each added once, called in the order added.
     public class FastAction<A>
     {
         private readonly List<Action<A>> delegates = new List<Action<A>>();
@@ -123,6 +123,7 @@ namespace TMPro
 
     public static class TMPro_EventManager
     {
+        // Raised when a text component regenerates its text (text set, ForceMeshUpdate).
         public static readonly FastAction<UnityEngine.Object> TEXT_CHANGED_EVENT = new FastAction<UnityEngine.Object>();
     }
 
