@@ -6,7 +6,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
-// Job 1 (main menu) and job 4 (settings), each run from the boot on the shipped prefabs.
+// The main menu and its settings, each run from the boot on the shipped prefabs.
 public class MainMenuTests : GameTest
 {
 	// Boots in the current data folder and runs frames until the main menu is open.
@@ -129,7 +129,7 @@ public class MainMenuTests : GameTest
 		PlayerHands.AssertNoErrors();
 	}
 
-	// Job 4 in a game: the settings' effects volume, turned down from the pause menu, is the level of
+	// In a game: the settings' effects volume, turned down from the pause menu, is the level of
 	// the mixer group that effects and ambience play through: the town's birds, and the plop of an
 	// item picked up on the farm; the music's level stays.
 	[Fact]

@@ -7,7 +7,7 @@ using OobSave;
 using UnityEngine;
 using Xunit;
 
-// Rules of the save system and the main menu (jobs 1 and 3), as the code's own comments state them.
+// Rules of the save system and the main menu, as the code's own comments state them.
 public class SaveRulesTests : GameTest
 {
 	static readonly FieldInfo LastSaveAttempt = typeof(NewSaveManager).GetField("lastTimeSaveAttempted", BindingFlags.Static | BindingFlags.NonPublic);

@@ -3,7 +3,7 @@ using TileStuff;
 using UnityEngine;
 using Xunit;
 
-// Jobs 24-26 in one play: a wild herd in the first game scene is challenged, the dance battle is
+// In one play: a wild herd in the first game scene is challenged, the dance battle is
 // played out from the hand of cards, the club starter earns XP and levels up, the beaten herd leaves
 // its seed, and the seed planted on the farm grows into a bulb whose harvest
 // (WorldItemManager.HarvestCreature -> UI_OobletGet) brings a new ooblet into the player's ooblets.
@@ -20,7 +20,7 @@ public class CatchingJobTests : GameTest
 		Assert.Equal((1, 0), (starter.level, starter.XP));
 		var wild = BattleHands.Herd().ooblets[0];
 
-		// Job 25: herd challenge -> planner -> BattleHandler.BeginBattle -> cards chosen and performed
+		// Herd challenge -> planner -> BattleHandler.BeginBattle -> cards chosen and performed
 		// until the points target is reached -> results.
 		var planner = BattleHands.ChallengeWildHerd();
 		Assert.Equal("<color=#FFB908>Shrumbo</color> challenges you to a dance battle!", planner.challengeText.text);
@@ -35,7 +35,7 @@ public class CatchingJobTests : GameTest
 		Assert.True(OobletManager.I().playerWonLastBattle);
 		Assert.True(battle.playerTeam.teamPoints >= battle.PointsTarget() && battle.enemyTeam.teamPoints < battle.PointsTarget());
 
-		// Job 26: the XP (enemy level x 40, shared by the team) takes the starter from level 1 to 2
+		// The XP (enemy level x 40, shared by the team) takes the starter from level 1 to 2
 		// with the rest carried over, shown on the level-up card.
 		var mine = battle.BD().GetPlayerOoblets()[0];
 		Assert.Equal(battle.BD().GetEnemyOoblets()[0].oob.level * 40, mine.XPEarned());
@@ -43,7 +43,7 @@ public class CatchingJobTests : GameTest
 		Assert.Equal((2, mine.XPEarned() - starter.oobletType.GetLevelInfo(2).xpRequiredToUnlock), (starter.level, starter.XP));
 		Assert.Equal("lvl 2", card.creatureLevel.text);
 
-		// Job 24: the primary wild ooblet leaves its seed and the herd leaves.
+		// The primary wild ooblet leaves its seed and the herd leaves.
 		BattleHands.TakeSeed();
 		SeedItem seed = wild.GetSeed_PostBattle();
 		Assert.Equal((OobletSpecies.shrumbo, wild.rarity), (seed.associatedOoblet, seed.oobletRarity));
@@ -78,7 +78,7 @@ public class CatchingJobTests : GameTest
 		PlayerHands.AssertNoErrors();
 	}
 
-	// Job 24 for another species: the clomper seed of the intro's first dance (in the pockets from
+	// Another species: the clomper seed of the intro's first dance (in the pockets from
 	// the save) is planted on the farm; the game is saved and loaded back with the bulb in the
 	// ground, which grows and is harvested into a clomper.
 	[Fact]

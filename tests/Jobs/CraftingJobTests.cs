@@ -4,7 +4,7 @@ using Xunit;
 
 public class CraftingJobTests : GameTest
 {
-	// Job 14: in the cafe the player steps up to the fabricuter and interacts: its panel lists the
+	// In the cafe the player steps up to the fabricuter and interacts: its panel lists the
 	// sunbell syrup recipe (known from day one); choosing it takes the sunbell and, once the machine
 	// has run, the syrup is in the pockets; cancel closes the station and play goes on.
 	[Fact]
@@ -43,7 +43,7 @@ public class CraftingJobTests : GameTest
 		return PlayerHands.WaitForPanel<UI_Oven>();
 	}
 
-	// Job 14 (oven): at home the camper stove opens its cooking list; the cookie recipe takes the
+	// Oven: at home the camper stove opens its cooking list; the cookie recipe takes the
 	// sunbell and the cookie comes out of the pot; cancel leaves the stove.
 	[Fact]
 	public void CookAtTheStove()
@@ -66,7 +66,7 @@ public class CraftingJobTests : GameTest
 		PlayerHands.AssertNoErrors();
 	}
 
-	// Job 14 (recipe assembly): four recipe pieces lie about town (resource discoveries); the
+	// Recipe assembly: four recipe pieces lie about town (resource discoveries); the
 	// player picks each up into one stack (the fourth tells the player to assemble them), then in
 	// the journal the pieces' menu assembles them into a recipe not yet known, which is learned.
 	[Fact]
@@ -99,7 +99,7 @@ public class CraftingJobTests : GameTest
 
 public class ReconstitooterJobTests : GameTest
 {
-	// Job 16: with its town project done and two trash in the pockets (from a save), the
+	// With its town project done and two trash in the pockets (from a save), the
 	// reconstitooter in town seats the player and opens its panel: the pockets, no slurry and the
 	// first bait; a cookie is refused; a trash goes into the queue and, as the machine runs, turns
 	// into three slurry, which buy a bait; a second trash goes in and cancel leaves the machine

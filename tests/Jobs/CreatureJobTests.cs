@@ -4,11 +4,11 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Jobs 27-28 from later in the game: the oobcoop, the tournament, the dance barn and the treabie
+// From later in the game: the oobcoop, the tournament, the dance barn and the treabie
 // shrine; each starts from a save of the new game, edited in the save's own form.
 public class CreatureJobTests : GameTest
 {
-	// Job 28: from a save with ten planklets in the pockets: the coop is built at the fabricuter; on the farm, in farming mode, the coop held in the hotbar is put down on the
+	// From a save with ten planklets in the pockets: the coop is built at the fabricuter; on the farm, in farming mode, the coop held in the hotbar is put down on the
 	// tile under the cursor; going into it opens the coop's panel, where the starter is put in its slot; back on the farm it works
 	// the tiles around the coop.
 	[Fact]
@@ -80,7 +80,7 @@ public class CreatureJobTests : GameTest
 		PlayerHands.AssertNoErrors();
 	}
 
-	// One of an item in the first empty cell of the player's pockets, in the save's own form.
+	// An amount of an item (one by default) in the first empty cell of the player's pockets, in the save's own form.
 	internal static void InPocketsInSave(JsonObject save, string uuid, int amount = 1)
 	{
 		int pockets = (int)save["listOfInventoryManager"][1]["playerInventory"];
@@ -90,7 +90,7 @@ public class CreatureJobTests : GameTest
 		empty["amt"] = amount;
 	}
 
-	// Walks through a Badgetown door and waits for the scene behind it.
+	// Steps up to a scene object (a door, the sign-up sheet), interacts and waits to be in the given scene.
 	internal static void GoThrough(string door, SceneTag to)
 	{
 		PlayerHands.StepUpTo(GameObject.Find(door).transform);
@@ -98,7 +98,7 @@ public class CreatureJobTests : GameTest
 		DayJobTests.ArriveIn(to);
 	}
 
-	// Job 27: with the dance barn built, the player goes in and reads the tournament's sign-up
+	// With the dance barn built, the player goes in and reads the tournament's sign-up
 	// sheet: the ledger lists today's three dancers (townsfolk who dance in the barn) and the week
 	// ahead; "let's go!" previews the first battle, and yes opens the battle planner against that
 	// dancer; the won battle is marked on today's tournament.
@@ -132,7 +132,7 @@ public class CreatureJobTests : GameTest
 		PlayerHands.AssertNoErrors();
 	}
 
-	// Job 27: with the dance barn built, each hour its two practice spots take barn dancers who are
+	// With the dance barn built, each hour its two practice spots take barn dancers who are
 	// not in today's tournament; the save holds Wilba (who also stands in Nullwhere) at the first
 	// spot for a shift till tomorrow, the second is free. The player goes in (the second spot has
 	// taken a dancer by then), talks to Wilba and says yes to a practice dance: the planner opens
@@ -184,7 +184,7 @@ public class CreatureJobTests : GameTest
 		PlayerHands.AssertNoErrors();
 	}
 
-	// Job 27: with the treabie altar's project done, a plamp from the pockets is offered at the
+	// With the treabie altar's project done, a plamp from the pockets is offered at the
 	// shrine north of the square; the player places it and three wild ooblets come to it. One
 	// challenges the player, who accepts and dances it down; its seed is taken and the shrine's
 	// ooblets go home.
@@ -220,7 +220,7 @@ public class CreatureJobTests : GameTest
 		PlayerHands.AssertNoErrors();
 	}
 
-	// Job 23 (research): in Rugnolia's laboratory the ooblet scanner, while its project is open,
+	// Research: in Rugnolia's laboratory the ooblet scanner, while its project is open,
 	// offers the project that fixes it up; taking it on begins the project.
 	[Fact]
 	public void ScannerOffersItsProject()
@@ -235,7 +235,7 @@ public class CreatureJobTests : GameTest
 		PlayerHands.AssertNoErrors();
 	}
 
-	// Job 23 (accessories): with the Mossprouts clubhouse open, the player walks in by its door in
+	// Accessories: with the Mossprouts clubhouse open, the player walks in by its door in
 	// town and buys the sprout hat from the club's shelf of accessories; the journal's accessories
 	// view of the starter lists it, and choosing it puts it on the starter, on its hat hook.
 	[Fact]

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Job 32, daily challenges: on the second day three challenges are set; the player does the easy
+// Daily challenges: on the second day three challenges are set; the player does the easy
 // one (visit a building in town: from the house back to town and into the cafe, as in the day's
 // round), it is completed with an alert and ticked off on the HUD, and its zowies are handed over.
 public class DailyChallengeJobTests : GameTest
@@ -75,7 +75,7 @@ public class DailyChallengeJobTests : GameTest
 		PlayerHands.AssertNoErrors();
 	}
 
-	// Job 32: the tool challenge counts the tiles the player tills with the hoe (nothing in the game
+	// The tool challenge counts the tiles the player tills with the hoe (nothing in the game
 	// counts a plain "tool used"). On the second day the player steps out of the house onto the farm
 	// and, in farming mode, tills tile after tile, stepping the cursor along, until the challenge is
 	// completed; that night the day summary counts the tilled tiles.

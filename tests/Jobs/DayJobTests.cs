@@ -101,7 +101,7 @@ public class DayJobTests : GameTest
 		Assert.True(GameManager.I().eventOccured_wishiesSplained);
 	}
 
-	// Job 8: the player looks into the cafe in the morning (the first visit to a town building) and
+	// The player looks into the cafe in the morning (the first visit to a town building) and
 	// goes to bed in the evening, sleeping until morning. On the new day at six the day summary
 	// counts the visit and its xp takes the player to level 2; after the level-up and the herds'
 	// summary the player is up with full energy.
@@ -151,7 +151,7 @@ public class DayJobTests : GameTest
 		PlayerHands.AssertNoErrors();
 	}
 
-	// Job 7: the clock moves a minute each second of play and stands still while the pause menu is
+	// The clock moves a minute each second of play and stands still while the pause menu is
 	// open; sleeping through midnight starts the next day with yesterday's forecast as its weather.
 	[Fact]
 	public void ClockAndNewDay()
@@ -190,7 +190,7 @@ public class DayJobTests : GameTest
 		PlayerHands.AssertNoErrors();
 	}
 
-	// Job 8: in the morning the bed answers that the player is not sleepy; ok closes the answer.
+	// In the morning the bed answers that the player is not sleepy; ok closes the answer.
 	[Fact]
 	public void NotSleepyInTheMorning()
 	{
@@ -206,7 +206,7 @@ public class DayJobTests : GameTest
 		PlayerHands.AssertNoErrors();
 	}
 
-	// Job 7: the player stays up in town: late in the evening the town is lit by the night of the
+	// The player stays up in town: late in the evening the town is lit by the night of the
 	// day's lighting preset, and at midnight the next day starts on its own: the clock runs on from
 	// zero, yesterday's weather moves back, the town's letter for the new day goes out and the
 	// HUD's clock shows the new day.
@@ -230,7 +230,7 @@ public class DayJobTests : GameTest
 		PlayerHands.AssertNoErrors();
 	}
 
-	// Job 8 (food): a cupcake bought in the cafe is eaten from the inventory page: its energy is
+	// Food: a cupcake bought in the cafe is eaten from the inventory page: its energy is
 	// added, its stamina effect is slotted and the HUD shows the effect's pill with its time left.
 	[Fact]
 	public void EatACupcake()
@@ -257,7 +257,7 @@ public class DayJobTests : GameTest
 		PlayerHands.AssertNoErrors();
 	}
 
-	// Job 22: the town's letter goes out on the second day and arrives the morning after; out of the
+	// The town's letter goes out on the second day and arrives the morning after; out of the
 	// house at the farm's glowing mailbox the player reads it and the mailbox is empty again (the letters sent on the
 	// third day come the day after).
 	[Fact]
@@ -302,7 +302,7 @@ public class DayJobTests : GameTest
 		PlayerHands.AssertNoErrors();
 	}
 
-	// Job 6: the player walks out of town up the street to the north houses: near it the camera turns
+	// The player walks out of town up the street to the north houses: near it the camera turns
 	// down the street, at its end North Street loads and the player walks in at its entrance; the way
 	// back leads to town.
 	[Fact]

@@ -5,7 +5,7 @@ using ES = EventChain_NullwhereTrail3.EventState;
 
 public class EventChainJobTests : GameTest
 {
-	// Job 37: beginning a new game creates the first day's event chains (CreateEventChains on the
+	// Beginning a new game creates the first day's event chains (CreateEventChains on the
 	// scenario's chain list plus the forced Nullwhere trail; the Halloween chain only in its months,
 	// though its flag is forced on): the town projects' chain runs, the Nullwhere trail runs from its
 	// first step, its cast's schedules cleared, and its flag is on in the game's chain list that the
@@ -31,7 +31,7 @@ public class EventChainJobTests : GameTest
 		PlayerHands.AssertNoErrors();
 	}
 
-	// Job 37, the Nullwhere trail from the balloon's landing to its end, with three bunglebuns cooked
+	// The Nullwhere trail from the balloon's landing to its end, with three bunglebuns cooked
 	// at home before the flight (from sunbells, two of them in the save): Nilda, met on landing, and
 	// Wilba beside her have a word for the player (Wilba again when the player is back down from the
 	// tower); walking up the trail, each villager calls the player over. Howurb and
@@ -126,7 +126,7 @@ public class EventChainJobTests : GameTest
 		PlayerHands.AssertNoErrors();
 	}
 
-	// Job 37, Persimmy's tower (from a save where Scalissa has sent the player in): the lever won't
+	// Persimmy's tower (from a save where Scalissa has sent the player in): the lever won't
 	// move before Persimmy is beaten; a dance lost to her keeps the tower dark and she offers another,
 	// which is won; she has no more to say, and walking for the door before the lever is pulled the
 	// player thinks better of it.

@@ -4,7 +4,7 @@ using TileStuff;
 using UnityEngine;
 using Xunit;
 
-// Job 10 (farming) through job 5 (InputController -> PlayerInteraction -> an IInteractable's action):
+// Farming through the interaction path (InputController -> PlayerInteraction -> an IInteractable's action):
 // on the farm the player fills the can at the hose, then in farming mode tills, plants, waters and,
 // once the crop has grown on the clock, harvests the tile under the cursor.
 public class FarmingJobTests : GameTest
@@ -62,7 +62,7 @@ public class FarmingJobTests : GameTest
 		PlayerHands.AssertNoErrors();
 	}
 
-	// Job 10 (weeds): from a save whose farm has gone to weeds. In farming mode the confirm key on
+	// Weeds: from a save whose farm has gone to weeds. In farming mode the confirm key on
 	// the weedy tile under the cursor pulls its weeds first (whatever the hand holds: here the hoe),
 	// spending energy and counting the weeding; the next press tills the cleared tile.
 	[Fact]

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Job 11 (foraging & pickups): a wild item lying on the farm is picked up the way the player does
+// Foraging & pickups: a wild item lying on the farm is picked up the way the player does
 // it (walk up to it, press confirm) and lands in the inventory, and the region forgets it.
 public class ForagingJobTests : GameTest
 {
@@ -31,7 +31,7 @@ public class ForagingJobTests : GameTest
 		PlayerHands.AssertNoErrors();
 	}
 
-	// Job 11 (wild things in town): the fallen branch and the nurny rock that grew on the town's
+	// Wild things in town: the fallen branch and the nurny rock that grew on the town's
 	// growth hooks on day one, and the crumberry tree. Tapping the interact key snaps the branch
 	// into planklets and smashes the rock into nurnies (three taps each) and shakes the tree's
 	// crumberries down (four taps); the five planklets and five nurnies spring out and land on the
@@ -62,7 +62,7 @@ public class ForagingJobTests : GameTest
 		PlayerHands.AssertNoErrors();
 	}
 
-	// Job 11 (sign and lore item): the town sign shows its words until ok; the founding stone in
+	// Sign and lore item: the town sign shows its words until ok; the founding stone in
 	// town tells its story in the lore panel; once read, cancel closes it and the player walks on,
 	// the discovery counted.
 	[Fact]

@@ -5,7 +5,7 @@ using Xunit;
 
 public class FurnitureJobTests : GameTest
 {
-	// Job 21: at home the inventory page's decorate button opens the furniture editor, which lists
+	// At home the inventory page's decorate button opens the furniture editor, which lists
 	// the furniture the player holds; choosing the chest starts placement at the player's feet and
 	// the confirm key puts it down on the house's tiles (it leaves the furniture inventory).
 	[Fact]
@@ -60,7 +60,7 @@ public class FurnitureJobTests : GameTest
 
 	static Vector3 Flat(Vector3 v) => new Vector3(v.x, 0f, v.z);
 
-	// Job 21: at home Q starts the edit mode; the cursor picks the chest the game placed, confirm
+	// At home Q starts the edit mode; the cursor picks the chest the game placed, confirm
 	// lifts it and puts it down two tiles west, E takes it back into the furniture inventory.
 	[Fact]
 	public void MoveAndRemovePlacedChest()
@@ -100,7 +100,7 @@ public class FurnitureJobTests : GameTest
 		PlayerHands.AssertNoErrors();
 	}
 
-	// Job 21: the furniture shop, by its door in the west of the town, sells the house upgrade;
+	// The furniture shop, by its door in the west of the town, sells the house upgrade;
 	// buying it makes the house bigger for its price, and the next upgrade becomes the one to buy.
 	// Back home the farm's door leads into the house of the new size, its furniture in place.
 	[Fact]
@@ -130,7 +130,7 @@ public class FurnitureJobTests : GameTest
 		PlayerHands.AssertNoErrors();
 	}
 
-	// Job 21, figurines: in the figurine room (its door is west of the cafe's) the shrumbo shelf
+	// Figurines: in the figurine room (its door is west of the cafe's) the shrumbo shelf
 	// takes the shrumbo figurine the player holds (in the save, in place of the cookies); the set is
 	// complete and Tinstle's thanks come by mail.
 	[Fact]

@@ -3,7 +3,7 @@ using Xunit;
 
 public class GotsaponJobTests : GameTest
 {
-	// Job 16: a gotsapon token bought at the cafe goes into the gotsapon: its panel shows the
+	// A gotsapon token bought at the cafe goes into the gotsapon: its panel shows the
 	// prizes and the player's one token; "get" spends the token and a prize comes out into the
 	// pockets; then play goes on.
 	[Fact]

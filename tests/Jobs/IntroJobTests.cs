@@ -173,7 +173,7 @@ public class IntroJobTests : GameTest
 	// The pause menu's "main menu" saves; the save is loaded from the main menu.
 	static void SaveAndLoad() => PlayerHands.PressListItem(SaveLoadTests.OpenLoadGame(SaveLoadTests.QuitToMainMenu()), "panel/saves", 0);
 
-	// Job 37: a new game plays the intro from the arrival by boat: the three talks, the grumboire,
+	// A new game plays the intro from the arrival by boat: the three talks, the grumboire,
 	// the farm lesson and the night, the morning's watering, and in town the walk to Tinstle's desk,
 	// the club choice made in UI_ClubhouseChooser, the club's starter, the first dance, and Tinstle's
 	// goodbye, which begins the town hall project; past it, a walk off the farm before the watering,
@@ -209,7 +209,7 @@ public class IntroJobTests : GameTest
 		PlayerHands.AssertNoErrors();
 	}
 
-	// Job 37 through saves: a game saved right after the boat and loaded from the menu goes on to the
+	// The intro through saves: a game saved right after the boat and loaded from the menu goes on to the
 	// talks; saved again on the watering morning and loaded, the watering opens the way to town and
 	// the intro plays to Tinstle's goodbye, the seed taken; the next day the farm's way to town is open.
 	[Fact]

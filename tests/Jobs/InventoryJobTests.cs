@@ -53,7 +53,7 @@ public class InventoryJobTests : GameTest
 		PlayerHands.Run(0.3f);
 	}
 
-	// Job 9: a click on a hotbar cell and the hotbar-up action select slots; in the journal's
+	// A click on a hotbar cell and the hotbar-up action select slots; in the journal's
 	// inventory page a right click on a cell opens its menu, "drop" puts the stack on the ground and
 	// "delete" (after the yes) removes it.
 	[Fact]
@@ -108,7 +108,7 @@ public class InventoryJobTests : GameTest
 		PlayerHands.AssertNoErrors();
 	}
 
-	// Job 8 (food): in the inventory page a right click on the cookies offers "consume"; eating one
+	// Food: in the inventory page a right click on the cookies offers "consume"; eating one
 	// takes it from the stack, gives its energy (up to the day's cap) and slots its run-speed effect.
 	[Fact]
 	public void EatFromInventory()
@@ -129,7 +129,7 @@ public class InventoryJobTests : GameTest
 		PlayerHands.AssertNoErrors();
 	}
 
-	// Job 8 (potions): a right click on the grow potion offers "use"; the ooblet picker lists the
+	// Potions: a right click on the grow potion offers "use"; the ooblet picker lists the
 	// ooblet following the player; choosing it and saying yes uses the potion on it (one size
 	// bigger), and after the little scene the journal comes back.
 	[Fact]
@@ -161,7 +161,7 @@ public class InventoryJobTests : GameTest
 		PlayerHands.AssertNoErrors();
 	}
 
-	// Job 9 (pockets): from a save whose pockets hold one planklet and are full otherwise. The five
+	// Pockets: from a save whose pockets hold one planklet and are full otherwise. The five
 	// planklets of a snapped branch join the planklet's row; the nurnies of a smashed rock find no
 	// room and stay on the ground, even when the player walks up to them; once a cell is freed
 	// (the trash deleted in the journal) the player walks to them and all five go into one row.

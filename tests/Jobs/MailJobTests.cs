@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Job 22, the letters the default event chain sends on the first days: each is read at the
+// The letters the default event chain sends on the first days: each is read at the
 // mailbox, and a letter with a gift hands it over when it is done.
 public class MailJobTests : GameTest
 {

@@ -4,7 +4,7 @@ using TownProjects;
 using UnityEngine;
 using Xunit;
 
-// Job 37, Mamoonia's event chain (EventChain_Mamoonia, begun with the new game at balloonLand):
+// Mamoonia's event chain (EventChain_Mamoonia, begun with the new game at balloonLand):
 // Gimble flies the player there once Mamoonia's tower is begun, the landing, Downmark at the tower
 // and the keycaps, the tower's lever, the flight home and the run to Badgetown's tower.
 public class MamooniaJobTests : GameTest

@@ -7,7 +7,7 @@ public class MiscJobTests : GameTest
 {
 	static bool DebugMenuShown() => (bool)typeof(DebugGUI).GetField("debugMenuEnabled", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(DebugGUI.instance);
 
-	// Job 40: the back-quote key toggles the developer overlay (the build counts as authorised; its
+	// The back-quote key toggles the developer overlay (the build counts as authorised; its
 	// developer pages stay shut without the developer token file), and the debug box in town opens
 	// its command list.
 	[Fact]
@@ -54,7 +54,7 @@ public class MiscJobTests : GameTest
 		return fishing;
 	}
 
-	// Job 12: walk to the pond's fishing spot, interact, choose the bait the player starts with, cast:
+	// Walk to the pond's fishing spot, interact, choose the bait the player starts with, cast:
 	// a minnow lands in the pockets, the bait is used up and the catch is logged.
 	[Fact]
 	public void FishingWithBait()
@@ -129,7 +129,7 @@ public class MiscJobTests : GameTest
 		}
 	}
 
-	// Jobs 34/35: catching a fish logs the statistic, which earns the angler badge: the alert comes
+	// Catching a fish logs the statistic, which earns the angler badge: the alert comes
 	// and the journal's badge page shows it achieved (meter gone, awaiting delivery); then the
 	// courier ooblet walks up with a letter and the badge, and the page shows the badge got.
 	[Fact]
@@ -163,7 +163,7 @@ public class MiscJobTests : GameTest
 		PlayerHands.AssertNoErrors();
 	}
 
-	// Job 34, a second badge: from a save in which one badge was handed over before, the house
+	// A second badge: from a save in which one badge was handed over before, the house
 	// upgrade bought at the furniture shop earns the home improver's badge; the courier brings it
 	// with the next letter, and the badge page shows it got while the angler's still has its meter.
 	[Fact]
@@ -195,7 +195,7 @@ public class MiscJobTests : GameTest
 		PlayerHands.AssertNoErrors();
 	}
 
-	// Job 13: walk to the rock face, interact to take up the pickaxe, swing (click) until pieces
+	// Walk to the rock face, interact to take up the pickaxe, swing (click) until pieces
 	// drop, and walk over them: nurnies in the pockets, energy spent, the swing logged; cancel
 	// leaves mining.
 	[Fact]

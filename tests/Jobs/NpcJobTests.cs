@@ -18,7 +18,7 @@ public class NpcJobTests : GameTest
 
 	static string BubbleText(UI_NewDialogueBubble b) => b.scrollingText.GetComponent<TMP_Text>().text;
 
-	// Job 30: Meed stands in town by her schedule; the player walks up and presses confirm: her
+	// Meed stands in town by her schedule; the player walks up and presses confirm: her
 	// dailyo greeting opens, the player picks a response, she answers, confirm ends the talk; they
 	// have met and today's dailyo is done (no points yet: friendship opens with a town project).
 	[Fact]
@@ -61,7 +61,7 @@ public class NpcJobTests : GameTest
 		PlayerHands.AssertNoErrors();
 	}
 
-	// Job 31: Meed's schedule has her by the fountain in the morning and by the board from 10:00;
+	// Meed's schedule has her by the fountain in the morning and by the board from 10:00;
 	// as the clock ticks past 600 she walks across town to the board's stand point.
 	[Fact]
 	public void MeedWalksToHerNextStandPointOnSchedule()
@@ -105,7 +105,7 @@ public class NpcJobTests : GameTest
 		PlayerHands.Tap("confirm");
 	}
 
-	// Job 32: Meed asks for a Sunbell in her greeting (BeginQuest from dialogue); the player carries
+	// Meed asks for a Sunbell in her greeting (BeginQuest from dialogue); the player carries
 	// the starter Sunbell, so the task is fulfilled; talking to her again hands it over
 	// (CompleteQuest): the Sunbell is taken and the reward, more energy, is unlocked.
 	[Fact]
@@ -113,7 +113,7 @@ public class NpcJobTests : GameTest
 	{
 		GameHost.Boot();
 		PlayerHands.StartNewGame("Tess");
-		var sunbell = FullItemLibrary.Get().GetItem("Sunbell") as CollectableItem;
+		var sunbell = FullItemLibrary.Get().GetItem("Sunbell");
 		Assert.Equal(1, InventoryManager.PlayerInv().NumberOfThisItem(sunbell));
 
 		var meed = NPCController.Get(NPCName.meed);
@@ -141,7 +141,7 @@ public class NpcJobTests : GameTest
 		PlayerHands.AssertNoErrors();
 	}
 
-	// Job 36: after meeting Meed, the journal (Tab) opens on its last page (the inventory); the
+	// After meeting Meed, the journal (Tab) opens on its last page (the inventory); the
 	// next-page button turns to the friends page, which lists Meed first (met) and shows her name and where she is.
 	[Fact]
 	public void JournalFriendsPageShowsMeed()
@@ -170,7 +170,7 @@ public class NpcJobTests : GameTest
 		PlayerHands.AssertNoErrors();
 	}
 
-	// Job 30/31, the townsfolk with no dailyo: on the second day (after a night's sleep) each of the
+	// The townsfolk with no dailyo: on the second day (after a night's sleep) each of the
 	// ten who live in Badgetown stands at their spot in town by their schedule. Polt, walked up to,
 	// says his stall is not open yet; they have met, and the town map (which always lists him)
 	// draws him where he stands, not at its centre. Rugnolia answers with the villagers' plain line.
@@ -213,7 +213,7 @@ public class NpcJobTests : GameTest
 	// The saved status of an NPC, in the save's own form.
 	internal static JsonObject SavedNpc(JsonObject save, NPCName npc) => save["listOfNPCStatus"].AsArray().Skip(1).Single(n => (int)n["npc"] == (int)npc).AsObject();
 
-	// Job 30 in the cafe: Dubble stands at her counter by her schedule; the player walks in from town,
+	// In the cafe: Dubble stands at her counter by her schedule; the player walks in from town,
 	// talks to her, reads her greeting and confirms; the talk ends and they have met.
 	[Fact]
 	public void TalkToDubbleInTheCafe()
@@ -230,7 +230,7 @@ public class NpcJobTests : GameTest
 		PlayerHands.AssertNoErrors();
 	}
 
-	// Job 30, gifts: with the hankerbot and print press projects done, Meed hankers for a cookie;
+	// Gifts: with the hankerbot and print press projects done, Meed hankers for a cookie;
 	// the player holds the starter cookie and gives it (E at Meed): it is taken, she thanks the
 	// player, the friendship HUD fills its meters to her 30 points and the gift is counted.
 	[Fact]
@@ -260,7 +260,7 @@ public class NpcJobTests : GameTest
 		PlayerHands.AssertNoErrors();
 	}
 
-	// Job 30, stickers: with the print press project done and Meed at 75 points, today's talk adds
+	// Stickers: with the print press project done and Meed at 75 points, today's talk adds
 	// 10; the 80 roll over into a sticker: after her greeting she says her sticker line and hands a
 	// sticker over, and 5 points are left; the talk waits for the sticker's panel, taken by a click
 	// (which the talk must not also take), and then ends, so her next talk is a plain line.
@@ -288,7 +288,7 @@ public class NpcJobTests : GameTest
 		PlayerHands.AssertNoErrors();
 	}
 
-	// Job 30, stickers from a second villager: at 75 points Dubble's talk in the cafe rolls over into her
+	// Stickers from a second villager: at 75 points Dubble's talk in the cafe rolls over into her
 	// sticker, taken by confirm (one sticker, the talk closed); the journal's friends page then shows
 	// it and, in the other five slots, the stickers she likes; her next talk is a plain line.
 	[Fact]
@@ -326,7 +326,7 @@ public class NpcJobTests : GameTest
 		PlayerHands.AssertNoErrors();
 	}
 
-	// Job 36: from the friends page the journal's main tab opens its main page: the player's portrait and name and the
+	// From the friends page the journal's main tab opens its main page: the player's portrait and name and the
 	// quests running now (or a note that there are none); from main the almanac tab opens the almanac (page 5) and
 	// closes main, the main tab goes back, and the friends tab opens the friends (page 2) and closes main; Tab closes the journal.
 	[Fact]
@@ -365,7 +365,7 @@ public class NpcJobTests : GameTest
 		PlayerHands.AssertNoErrors();
 	}
 
-	// Job 36: the almanac is the journal's page before the ooblets (the last): from the pockets the
+	// The almanac is the journal's page before the ooblets (the last): from the pockets the
 	// bumper turns back past the ooblets to it (page 5), on the species list; the triggers step
 	// through its tabs (crops, recipes, found), the bumper turns on to the ooblets, whose almanac
 	// tab opens it again; Tab closes the journal.

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Job 23: the club starter the new game gives is the party; in the journal's ooblets page the
+// The club starter the new game gives is the party; in the journal's ooblets page the
 // player chooses it, pets it, and sends it home.
 public class OobletPartyJobTests : GameTest
 {
@@ -54,7 +54,7 @@ public class OobletPartyJobTests : GameTest
 		PlayerHands.AssertNoErrors();
 	}
 
-	// Job 26: a won battle levels the starter up to 2, which teaches the next move of its set; in the
+	// A won battle levels the starter up to 2, which teaches the next move of its set; in the
 	// journal the moves button shows its cards, the learnt ones by name and the locked one as "?".
 	[Fact]
 	public void LevelUpTeachesAMoveShownInTheMovesViewer()
@@ -80,7 +80,7 @@ public class OobletPartyJobTests : GameTest
 		PlayerHands.AssertNoErrors();
 	}
 
-	// Job 23: sent home on the farm, the starter wanders there as a home buddy; talking to it asks
+	// Sent home on the farm, the starter wanders there as a home buddy; talking to it asks
 	// whether it joins the party, and "join!" makes it follow again and gives the game back.
 	[Fact]
 	public void HomeBuddyJoinsThePartyAgain()

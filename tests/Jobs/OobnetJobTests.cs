@@ -3,7 +3,7 @@ using TownProjects;
 using UnityEngine;
 using Xunit;
 
-// Job 18, the Oobnet: the tower's lever, and the computer in the player's house whose online store
+// The Oobnet: the tower's lever, and the computer in the player's house whose online store
 // lists the black backpack; buying it takes the price the store shows.
 public class OobnetJobTests : GameTest
 {
@@ -39,7 +39,7 @@ public class OobnetJobTests : GameTest
 		PlayerHands.AssertNoErrors();
 	}
 
-	// Job 18, the tower: with its town project open (by the town hall's dance won), the tower's door
+	// The tower: with its town project open (by the town hall's dance won), the tower's door
 	// in town offers it; "yes" begins it with the player's thought. Through the door with the starter the tower's
 	// ooblets force a dance; won, the cutscene hands over the gummies they left (the flag the lever
 	// waits for). Walking back to the exit the player thinks better of leaving; the lever pulled,
@@ -48,7 +48,7 @@ public class OobnetJobTests : GameTest
 	[Fact]
 	public void PullTowerLever()
 	{
-		BeginTowerAndDance(data);
+		BeginTowerAndDance();
 		var state = TownProjectState.Get(TownProjectTag.badgetownOobnetTower);
 		Assert.True(OobletManager.I().playerWonLastBattle, "the dance was lost");
 		BattleHands.TakeXP();
@@ -84,7 +84,7 @@ public class OobnetJobTests : GameTest
 	// A new game whose town hall dance is won, which opens the tower's project; back in town its
 	// door's prompt, "yes" and the thought; then through the door with the starter, the tower's
 	// ooblets' challenge taken and danced out (every turn skipped, to lose it).
-	static void BeginTowerAndDance(string data, bool lose = false)
+	static void BeginTowerAndDance(bool lose = false)
 	{
 		GameHost.Boot();
 		PlayerHands.StartNewGame("Tess");
@@ -113,12 +113,12 @@ public class OobnetJobTests : GameTest
 		BattleHands.PlayBattle(skipAll: lose);
 	}
 
-	// Job 18, the tower: losing its ooblets' dance sends the player back to town, where the defeat
+	// The tower: losing its ooblets' dance sends the player back to town, where the defeat
 	// thought is read; the project waits for a retry and the lever's flag is not set.
 	[Fact]
 	public void LosingTheTowerDanceSendsThePlayerBackToTown()
 	{
-		BeginTowerAndDance(data, lose: true);
+		BeginTowerAndDance(lose: true);
 		Assert.False(OobletManager.I().playerWonLastBattle, "the dance was won");
 		ReadThought();
 		Assert.Equal(SceneTag.newBadgetown_whitebox, GameManager.I().currentScene);

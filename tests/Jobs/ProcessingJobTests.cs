@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Job 15 (processing machines): the starter is sent home from the journal; in the house the
+// Processing machines: the starter is sent home from the journal; in the house the
 // crunchster the game placed on day one is used: the sunbell goes in, the ooblet at home is put
 // to work at it, the game clock's ticks turn the sunbell into syrup, and the syrup is taken out.
 public class ProcessingJobTests : GameTest

@@ -2,7 +2,7 @@ using TownProjects;
 using UnityEngine;
 using Xunit;
 
-// Job 32: the quest board in town and the clubhouse's todoozie board.
+// The quest board in town and the clubhouse's todoozie board.
 public class QuestBoardJobTests : GameTest
 {
 	// With the three-orders project done the board takes orders: the player walks up and presses

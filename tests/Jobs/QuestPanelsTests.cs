@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
 
-// The quest and journal panels of collection 19 that no job test above opens: each opens through
+// The quest and journal panels that no other job test opens: each opens through
 // UIManager as the game's code opens it, shows its views and closes again, with no error.
 public class QuestPanelsTests : GameTest
 {

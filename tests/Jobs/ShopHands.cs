@@ -21,7 +21,7 @@ public static class ShopHands
 		return goods[0];
 	}
 
-	// Face the shelf item from in front of it, interact, raise the quantity to n and buy.
+	// Steps up to the shelf item from in front of it and interacts: the purchase panel opens.
 	public static UI_Purchase_New2 OpenPurchase(string itemName)
 	{
 		PlayerHands.StepUpTo(OnShelf(itemName).transform, 1.4f);
@@ -30,6 +30,7 @@ public static class ShopHands
 		return PlayerHands.WaitForPanel<UI_Purchase_New2>();
 	}
 
+	// Opens the purchase panel, raises the quantity to n and buys.
 	public static void Buy(string itemName, int n)
 	{
 		var buy = OpenPurchase(itemName);

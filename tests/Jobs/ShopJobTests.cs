@@ -4,7 +4,7 @@ using Xunit;
 
 public class ShopJobTests : GameTest
 {
-	// Job 17: walk into the cafe, step up to the cupcakes on the shelf, take two and pay: the money
+	// Walk into the cafe, step up to the cupcakes on the shelf, take two and pay: the money
 	// goes down by twice the price, two cupcakes are in the pockets and one is left on the shelf.
 	[Fact]
 	public void BuyFromShop()
@@ -35,7 +35,7 @@ public class ShopJobTests : GameTest
 		PlayerHands.AssertNoErrors();
 	}
 
-	// Job 17: Dubble buys the player's goods at her counter: a cupcake bought is sold back, one
+	// Dubble buys the player's goods at her counter: a cupcake bought is sold back, one
 	// cupcake leaves the pockets and its merchant price is paid; then the last one.
 	[Fact]
 	public void SellToMerchant()

@@ -15,7 +15,7 @@ public class StorageJobTests : GameTest
 		PlayerHands.WalkTo(new Vector3(-5f, 0f, 3f), 0f, () => InScene(SceneTag.playerHouse));
 	}
 
-	// Job 9 (storage): in the house the chest the game placed on day one is used; its panel lists
+	// Storage: in the house the chest the game placed on day one is used; its panel lists
 	// the pockets and the chest; "deposit all" moves every stack the chest can hold, "take all"
 	// brings them back.
 	[Fact]

@@ -3,7 +3,7 @@ using Xunit;
 
 public class TooltipJobTests : GameTest
 {
-	// Job 5 (interaction): facing a placed thing, the HUD's tooltip names what the interact key
+	// Interaction: facing a placed thing, the HUD's tooltip names what the interact key
 	// does in words, not the method's name.
 	[Fact]
 	public void TooltipNamesTheInteractionInWords()

@@ -61,7 +61,7 @@ public class TownProjectJobTests : GameTest
 		return ended;
 	}
 
-	// Job 33: on the first day Tinstle's cardboard desk stands in town while the town hall project is
+	// On the first day Tinstle's cardboard desk stands in town while the town hall project is
 	// available; the player walks up and presses confirm: the task prompt shows the project; "yes"
 	// begins it (TownProjectState.Begin), which plays its opening cutscene (the player's thought),
 	// after which the project is active and seen.
@@ -80,7 +80,7 @@ public class TownProjectJobTests : GameTest
 		PlayerHands.AssertNoErrors();
 	}
 
-	// Job 33: with the project begun, the town hall's door lets the player in with an ooblet; the
+	// With the project begun, the town hall's door lets the player in with an ooblet; the
 	// hall's ooblet forces a dance (EventChain_TownProjects.TownhallLoaded); winning it plays the
 	// hall's cutscene, finishes the project (the task-ended card), makes the next projects available
 	// (the Hanker Bot, the Oobnet tower) and sends Arah's letter; cancel closes the card and play goes on.
@@ -103,7 +103,7 @@ public class TownProjectJobTests : GameTest
 		PlayerHands.AssertNoErrors();
 	}
 
-	// Job 33: with the hall open, the journal's tasks list shows the Hanker Bot as available (the
+	// With the hall open, the journal's tasks list shows the Hanker Bot as available (the
 	// tower next); in Rugnolia's lab the bot offers the project, "yes" begins it and its crate
 	// appears; the player deposits all and presses ready: the cookie goes in and the project is done.
 	[Fact]
@@ -151,7 +151,7 @@ public class TownProjectJobTests : GameTest
 		PlayerHands.AssertNoErrors();
 	}
 
-	// Job 33: losing the town hall's dance sends the player back to town, where the defeat thought
+	// Losing the town hall's dance sends the player back to town, where the defeat thought
 	// (CutsceneLibrary.townHallCutscene3) is read; play goes on and the project waits for a retry.
 	[Fact]
 	public void LosingTheTownHallDanceSendsThePlayerBackToTown()
@@ -172,7 +172,7 @@ public class TownProjectJobTests : GameTest
 		PlayerHands.AssertNoErrors();
 	}
 
-	// Job 33, world unlocks: with the treabie altar's project open (in the save), the unlock beside
+	// World unlocks: with the treabie altar's project open (in the save), the unlock beside
 	// the shrine shows what restoring it costs; "unlock" and "yes" pay the gummies and the Sunbell,
 	// the project is done, the unlock is gone and the shrine takes offerings.
 	[Fact]

@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Job 6, travel: the door out of the player's house, the town map board and the balloon's bell.
+// Travel: the door out of the player's house, the town map board and the balloon's bell.
 public class TravelJobTests : GameTest
 {
 	// Out of the house by its door: the farm loads and the player comes out in front of the house.

@@ -5,7 +5,7 @@ using Xunit;
 
 public class WardrobeJobTests : GameTest
 {
-	// Job 20 (wardrobe): the inventory page's clothing button opens the wardrobe; clicking the
+	// Wardrobe: the inventory page's clothing button opens the wardrobe; clicking the
 	// scarf wears it (listed as worn, checked), clicking it in the worn list takes it off.
 	[Fact]
 	public void WearAndTakeOffFromWardrobe()
@@ -54,7 +54,7 @@ public class WardrobeJobTests : GameTest
 		PlayerHands.AssertNoErrors();
 	}
 
-	// Job 20 (mirror): the mirror in the house opens the wardrobe with the player's clothes.
+	// Mirror: the mirror in the house opens the wardrobe with the player's clothes.
 	[Fact]
 	public void MirrorOpensWardrobe()
 	{
@@ -74,7 +74,7 @@ public class WardrobeJobTests : GameTest
 
 public class SalonJobTests : GameTest
 {
-	// Job 20 (hair salon): the player walks to the salon chair south of the entrance and uses it;
+	// Hair salon: the player walks to the salon chair south of the entrance and uses it;
 	// the hair chooser lists the current hairdo and the salon's; pointing at the new one tries it
 	// on, clicking it asks to buy it, yes pays; after the spray the player stands up with it.
 	[Fact]
@@ -118,7 +118,7 @@ public class SalonJobTests : GameTest
 
 public class HairColourJobTests : GameTest
 {
-	// Job 20 (salon colour): at the salon's colour chair the chooser lists the salon's dye; pointing
+	// Salon colour: at the salon's colour chair the chooser lists the salon's dye; pointing
 	// at it tries it on, clicking asks to buy it, yes pays; after the spray the new colour stays.
 	[Fact]
 	public void BuyHairColourAtSalon()

@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Job 29: with two ooblets the player sends one to the wildlands at the deposit point by the gate
+// With two ooblets the player sends one to the wildlands at the deposit point by the gate
 // (OobletDepositInteractor -> UI_Wildlands -> add an ooblet -> choose, confirm); the ooblet walks off,
 // is recorded in the wildlands and the panel comes back listing it.
 public class WildlandsJobTests : GameTest
@@ -169,7 +169,7 @@ public class WildlandsJobTests : GameTest
 		PlayerHands.AssertNoErrors();
 	}
 
-	// Job 29: through the gate's door the player walks into the wildlands; the spicy scrub is shut
+	// Through the gate's door the player walks into the wildlands; the spicy scrub is shut
 	// at level 1 and its traffic cone tells at which level it opens; the path south leads back to town.
 	[Fact]
 	public void TheWildlandsAreVisitedThroughTheGate()

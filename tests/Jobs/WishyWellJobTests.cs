@@ -5,7 +5,7 @@ using Xunit;
 
 public class WishyWellJobTests : GameTest
 {
-	// Job 19: at the wishy well the player sees the wishes zowies can buy and their own zowies; a
+	// At the wishy well the player sees the wishes zowies can buy and their own zowies; a
 	// new player has none, so choosing the wish is refused and nothing is granted; cancel leaves.
 	[Fact]
 	public void WishesNeedZowies()
@@ -38,7 +38,7 @@ public class WishyWellJobTests : GameTest
 		PlayerHands.AssertNoErrors();
 	}
 
-	// Job 19: the day's challenge to visit a building (one of the three set each morning) earns
+	// The day's challenge to visit a building (one of the three set each morning) earns
 	// zowies, which go to the well's balance, not the pockets; at the well the cupcake wish is bought
 	// with them. It was the last wish on offer, so the list is left empty and play goes on.
 	[Fact]

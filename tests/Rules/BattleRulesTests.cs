@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 using Do = BattleMove_New.BattleMoveDo;
 
-// Rules of the dance battle: enemy level matching, the points target, move power and the enemy's pick (job 25).
+// Rules of the dance battle: enemy level matching, the points target, move power and the enemy's pick.
 public class BattleRulesTests : GameTest
 {
 	static readonly FieldInfo MultiTurnEffect = typeof(BattleMove_New).GetField("currentMultiTurnMoveBeingApplied", BindingFlags.Static | BindingFlags.NonPublic);

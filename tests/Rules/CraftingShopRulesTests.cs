@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 using static InventoryRulesTests;
 
-// Rules of crafting, processing machines and shops (jobs 14, 15 and 17), as the code's own comments state them.
+// Rules of crafting, processing machines and shops, as the code's own comments state them.
 public class CraftingShopRulesTests : GameTest
 {
 	static CraftingRecipe Recipe(CollectableItem output, params (CollectableItem itm, int amt)[] ins)

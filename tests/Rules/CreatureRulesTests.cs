@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 using JobState = PlayerOoblet.OobletJobState;
 
-// Rules of the tournament (its dancers and its week) and of the coop ooblets' jobs (jobs 27, 28).
+// Rules of the tournament (its dancers and its week) and of the coop ooblets' jobs.
 public class CreatureRulesTests : GameTest
 {
 	// Every townsperson's status, with only the given ones dancing in the barn.

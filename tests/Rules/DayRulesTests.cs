@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 using DayTag = GameManager.DayTag;
 
-// Rules of the lighting and the new day (job 7), on the shipped day presets.
+// Rules of the lighting and the new day, on the shipped day presets.
 public class DayRulesTests : GameTest
 {
 	// Every weather finds its own outdoor preset, the preset covers every minute of the day, and the

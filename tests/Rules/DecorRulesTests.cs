@@ -4,7 +4,7 @@ using TileStuff;
 using UnityEngine;
 using Xunit;
 
-// Rules of the online store and of furniture in the house (jobs 18 and 21).
+// Rules of the online store and of furniture in the house.
 public class DecorRulesTests : GameTest
 {
 	// A listing costs its TotalCost (multiplier x base price x quantity, rounded down), which is the

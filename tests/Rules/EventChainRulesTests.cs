@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 using static InventoryRulesTests;
 
-// Rules of the scenarios' event chains and of a town project's deposit (jobs 33, 37).
+// Rules of the scenarios' event chains and of a town project's deposit.
 public class EventChainRulesTests : GameTest
 {
 	static bool[] Chains(StartingScenario s) => s.GetEventChains();

@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 using DayTag = GameManager.DayTag;
 
-// Rules of a farm tile (job 10): growth, watering, wilting, rain, frost and fertilizer, as the code's comments state them.
+// Rules of a farm tile: growth, watering, wilting, rain, frost and fertilizer, as the code's comments state them.
 public class FarmingRulesTests : GameTest
 {
 	static CropData Crop(int growTime = 100, int meshes = 5)

@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Rules of a storage container (job 9, not the player's inventory), as the code's own comments state them.
+// Rules of a storage container (not the player's inventory), as the code's own comments state them.
 public class InventoryRulesTests : GameTest
 {
 	internal static CollectableItem Item(string name, float basePrice = 0)

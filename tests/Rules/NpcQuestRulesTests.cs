@@ -5,11 +5,11 @@ using Xunit;
 using Block = NPCSchedule.ScheduleBlocking;
 
 // Rules of NPCs, quests, event chains and text: friendship, dialogue nodes, schedules, journeys, quest board,
-// quest steps, forced event chains and fractions (jobs 30, 31, 32, 37, 39).
+// quest steps, forced event chains and fractions.
 public class NpcQuestRulesTests : GameTest
 {
 	static DialogueGroup.DialogueNode Node(int id, string label = null) =>
-		new DialogueGroup.DialogueNode(null, (DialogueGroup.NodeType)0, id) { helperLabel = label };
+		new DialogueGroup.DialogueNode(null, DialogueGroup.NodeType.dialogue, id) { helperLabel = label };
 
 	static Block B(int start, int end, SceneTag scene = SceneTag.mamoonia) => new Block { startTime = start, endTime = end, scene = scene };
 
@@ -49,11 +49,11 @@ public class NpcQuestRulesTests : GameTest
 	{
 		foreach (var set in NPCLibrary.Get().hankers)
 			foreach (var want in set.items) Assert.True(want.itm.IsGiftable(), want.itm.name + " is hankered for but can't be given");
-		var sunbell = FullItemLibrary.Get().GetItem("Sunbell") as CollectableItem;
+		var sunbell = FullItemLibrary.Get().GetItem("Sunbell");
 		Assert.False(sunbell.IsGiftable());
 
 		var status = NPCStatus.Get(NPCName.meed);
-		status.hanker = FullItemLibrary.Get().GetItem("cookie") as CollectableItem;
+		status.hanker = FullItemLibrary.Get().GetItem("cookie");
 		var held = new InventoryCell { template = sunbell, amt = 1 };
 		Assert.False(status.GiveHanker(new PlayerInteraction(null, held, 1)));
 		Assert.Equal(1, held.amt);

@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 using Rarity = OobletSpeciesData.SpeciesVariation.Rarity;
 
-// Rules of the ooblet records: rarity draws, consolation, seeds, cloning, XP and levels, herd lineups, move upgrades (jobs 23, 24, 26).
+// Rules of the ooblet records: rarity draws, consolation, seeds, cloning, XP and levels, herd lineups, move upgrades.
 public class OobletRulesTests : GameTest
 {
 	static OobletSpeciesData Species(params int[] xpPerLevel)

@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 using DayTag = GameManager.DayTag;
 
-// Rules of the clock, weather, sleep and energy (jobs 7 and 8), as the code's own comments state them.
+// Rules of the clock, weather, sleep and energy, as the code's own comments state them.
 public class TimeRulesTests : GameTest
 {
 	[Fact]

@@ -8,7 +8,7 @@ using Xunit;
 using Rarity = OobletSpeciesData.SpeciesVariation.Rarity;
 using Type = WildlandsChallenge.WildlandsChallengeType;
 
-// Rules of wildlands challenges, town projects, badges and statistics (jobs 29, 33, 34, 35).
+// Rules of wildlands challenges, town projects, badges and statistics.
 public class TownRulesTests : GameTest
 {
 	// Every project hidden with no unlock requirements, and a scenario badge list of two badges out of reach.
@@ -172,11 +172,11 @@ public class TownRulesTests : GameTest
 		Assert.Equal(1, Badge(BadgeTag.homeImprover, 7).Target());
 		Assert.Equal(OobletLibrary.Get().biome_badgetown.Length, Badge(BadgeTag.oobletObtainer, 7).Target());
 
-		var harvest = Badge(BadgeTag.cropCollector, 3);
+		var cropCollector = Badge(BadgeTag.cropCollector, 3);
 		stats.LogAction(ActionType.harvestCrop, 2);
-		Assert.Equal((2, false), (harvest.ValAchieved(), harvest.IsAchieved()));
+		Assert.Equal((2, false), (cropCollector.ValAchieved(), cropCollector.IsAchieved()));
 		stats.LogAction(ActionType.harvestCrop);
-		Assert.Equal((3, true), (harvest.ValAchieved(), harvest.IsAchieved()));
+		Assert.Equal((3, true), (cropCollector.ValAchieved(), cropCollector.IsAchieved()));
 		Assert.Equal(0, Badge(BadgeTag.nullBadge, 0).ValAchieved());
 
 		var home = Badge(BadgeTag.homeImprover, 0);
@@ -200,15 +200,15 @@ public class TownRulesTests : GameTest
 	{
 		Town();
 		var stats = Statistics.I();
-		var seed = ScriptableObject.CreateInstance<CollectableItem>();
+		var item = ScriptableObject.CreateInstance<CollectableItem>();
 		stats.LogAction(ActionType.fish, 2);
 		stats.LogAction(ActionType.fish);
 		stats.LogAction_SpecificDetails(ActionType.fish, 4);
-		stats.LogAction_SpecificItem(ActionType.fish, seed, 5);
+		stats.LogAction_SpecificItem(ActionType.fish, item, 5);
 		Assert.Equal(3, stats.GetCountOfAction(ActionType.fish));
 		Assert.Equal(1, stats.GetCountOfAction(ActionType.fish, 4));
 		Assert.Equal(0, stats.GetCountOfAction(ActionType.fish, 5));
-		Assert.Equal(5, stats.GetCountOfAction(ActionType.fish, -1, seed));
+		Assert.Equal(5, stats.GetCountOfAction(ActionType.fish, -1, item));
 		Assert.Equal(0, stats.GetCountOfAction(ActionType.fish, -1, ScriptableObject.CreateInstance<CollectableItem>()));
 		Assert.Equal(0, stats.GetCountOfAction(ActionType.mine));
 		Assert.Equal(3, stats.GetCountOfAction_SinceSleep(ActionType.fish));

@@ -7,7 +7,7 @@ using Xunit;
 using DayTag = GameManager.DayTag;
 using Preset = SceneDataLibrary.GrowthPreset;
 
-// Rules of foraging regrowth, fishing odds, furniture placement, house upgrades and mail (jobs 11, 12, 21, 22).
+// Rules of foraging regrowth, fishing odds, furniture placement, house upgrades and mail.
 public class WorldRulesTests : GameTest
 {
 	[Fact]
