@@ -263,7 +263,7 @@ public class BattlePlan
         bool sameSpecies = HelperMonkey.PercentBasedChance(30f, 100f);
         plannedOpponents = new BattleableOoblet[numberOfParticipants];
         spawnJustForBattle = new bool[plannedOpponents.Length];
-        // am_trebie is fixed at true, so the lead is always wildTreabie.
+        // am_trebie is fixed at true, so the lead is always primaryWild_fromShrine.
         plannedOpponents[0] = new BattleableOoblet(srcOoblet, 1, am_trebie ? BattleableOoblet.BattleOobletType.primaryWild_fromShrine : BattleableOoblet.BattleOobletType.primaryAgressor);
         for (int i = 1; i < numberOfParticipants; i++)
         {

@@ -80,11 +80,11 @@ public class BattleSpectatorSystem : MonoBehaviour
         suspendSpectators = false;
         for (int i = 0; i < spectatorHooks.Length; i++)
         {
-            GameObject poot = spectatorHooks[i];
+            GameObject hook = spectatorHooks[i];
             // Every hook, occupied or not, is marked "ready" and spawned on at once, so spectators
             // can appear on screen this time.
-            poot.name = "ready";
-            TryToSpawn(poot, false);
+            hook.name = "ready";
+            TryToSpawn(hook, false);
 
         }
 
@@ -116,13 +116,13 @@ public class BattleSpectatorSystem : MonoBehaviour
         // F1 to F9 map to 1 to 9, and F10 maps to 0.
         for (int i = 0; i < kCodes.Length; i++)
         {
-            int iii = i;
-            iii++;
+            int digit = i;
+            digit++;
             if (i == 9)
-                iii = 0;
+                digit = 0;
 
             if (Input.GetKeyDown(kCodes[i]))
-                Numpad(iii);
+                Numpad(digit);
 
         }
 
@@ -138,16 +138,16 @@ public class BattleSpectatorSystem : MonoBehaviour
         {
             DiscoLightSystem dls = DiscoLightSystem.BattleArena();
             dls.Pause();
-            Transform tranny = GameObject.Find("animatedBoombox (1)").transform;
+            Transform boombox = GameObject.Find("animatedBoombox (1)").transform;
             // A paused state lowers both boomboxes to y = -20, out of view. Unpausing puts them
             // back at 0.06.
-            tranny.position = new Vector3(tranny.position.x, dls.paused ? -20 : 0.06f, tranny.position.z);
+            boombox.position = new Vector3(boombox.position.x, dls.paused ? -20 : 0.06f, boombox.position.z);
 
-            tranny = GameObject.Find("animatedBoombox").transform;
-            tranny.position = new Vector3(tranny.position.x, dls.paused ? -20 : 0.06f, tranny.position.z);
+            boombox = GameObject.Find("animatedBoombox").transform;
+            boombox.position = new Vector3(boombox.position.x, dls.paused ? -20 : 0.06f, boombox.position.z);
 
-            GameObject[] jsd = { GameObject.Find("musicalNotesA"), GameObject.Find("musicalNotesB"), GameObject.Find("musicalNotesC") };
-            foreach (GameObject g in jsd)
+            GameObject[] musicalNotes = { GameObject.Find("musicalNotesA"), GameObject.Find("musicalNotesB"), GameObject.Find("musicalNotesC") };
+            foreach (GameObject g in musicalNotes)
             {
                 if (g == null)
                     continue;
@@ -161,44 +161,44 @@ public class BattleSpectatorSystem : MonoBehaviour
         }
         if (i == 4)
         {
-            OobletController[] effohs = FindObjectsOfType<OobletController>();
-            foreach (OobletController e in effohs)
+            OobletController[] ooblets = FindObjectsOfType<OobletController>();
+            foreach (OobletController e in ooblets)
                 e.OverrideIdle(OobletLibrary.Get().standardIdles[0], 1);
         }
         if (i == 5)
         {
-            OobletController[] effohs = FindObjectsOfType<OobletController>();
-            foreach (OobletController e in effohs)
+            OobletController[] ooblets = FindObjectsOfType<OobletController>();
+            foreach (OobletController e in ooblets)
                 e.OverrideIdle(OobletLibrary.Get().standardIdles[1], 1);
         }
         if (i == 6)
         {
-            OobletController[] effohs = FindObjectsOfType<OobletController>();
-            foreach (OobletController e in effohs)
+            OobletController[] ooblets = FindObjectsOfType<OobletController>();
+            foreach (OobletController e in ooblets)
                 e.OverrideIdle(OobletLibrary.Get().danceIdles[0], 1);
         }
         if (i == 7)
         {
-            OobletController[] effohs = FindObjectsOfType<OobletController>();
-            foreach (OobletController e in effohs)
+            OobletController[] ooblets = FindObjectsOfType<OobletController>();
+            foreach (OobletController e in ooblets)
                 e.OverrideIdle(OobletLibrary.Get().danceIdles[1], 1);
         }
         if (i == 8)
         {
-            OobletController[] effohs = FindObjectsOfType<OobletController>();
-            foreach (OobletController e in effohs)
+            OobletController[] ooblets = FindObjectsOfType<OobletController>();
+            foreach (OobletController e in ooblets)
                 e.AnimateFaceAndThenRevert(e.stats.oobletType.happyFace, 5);
         }
         if (i == 9)
         {
-            OobletController[] effohs = FindObjectsOfType<OobletController>();
-            foreach (OobletController e in effohs)
+            OobletController[] ooblets = FindObjectsOfType<OobletController>();
+            foreach (OobletController e in ooblets)
                 e.AnimateFaceAndThenRevert(e.stats.oobletType.perturbedFace, 5);
         }
         if (i == 0)
         {
-            OobletController[] effohs = FindObjectsOfType<OobletController>();
-            foreach (OobletController e in effohs)
+            OobletController[] ooblets = FindObjectsOfType<OobletController>();
+            foreach (OobletController e in ooblets)
                 e.AnimateFaceAndThenRevert(e.stats.oobletType.neutralFace, 5);
         }
     }

@@ -14,7 +14,7 @@ public class BounceNotification : MonoBehaviour
 
 	public void OnEnable()
 	{
-		Ssstart();
+		StartBounce();
 	}
 
 	public void OnDisable()
@@ -22,7 +22,7 @@ public class BounceNotification : MonoBehaviour
         Stop();
 	}
 
-    void Ssstart()
+    void StartBounce()
     {
         RectTransform rt = this.transform as RectTransform;
         switch (bounceType)

@@ -334,8 +334,7 @@ public class CollectableItem : OobletsItem
                 g.name = att.name;
                 return g;
             }
-            GameObject gg = HelperMonkey.MakeMesh_CustomMaterial(att as Mesh, GraphicsLibrary.Get().biggerSwatch);
-            return gg;
+            return HelperMonkey.MakeMesh_CustomMaterial(att as Mesh, GraphicsLibrary.Get().biggerSwatch);
         }
     }
 }

@@ -45,7 +45,7 @@ public class CraftingRecipe : OobletsItem
         }
         for (int i = 0; i < inItems.Length; i++)
         {
-            if (c.HasItem( (CollectableItem) inItems [i].itm, inItems[i].amt)) {
+            if (c.HasItem( inItems[i].itm, inItems[i].amt)) {
             }
             else {
                 return false;

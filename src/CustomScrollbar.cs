@@ -9,7 +9,7 @@ public class CustomScrollbar : MonoBehaviour {
 	/// <summary>
 	/// Starts true so the first frame that needs no bar still switches the images off.
 	/// </summary>
-	bool enabledd=true;
+	bool barShown=true;
 
     public Scroller scroller;
     public SimpleScroller simpleScroller;
@@ -32,11 +32,11 @@ public class CustomScrollbar : MonoBehaviour {
         var dontNeedInThis = scroller.totalRows <= scroller.rowsOnScreen;
 
         // The images are only touched when the needed state flips, not every frame.
-        if (enabledd != !dontNeedInThis)
+        if (barShown != !dontNeedInThis)
         {
             bar.GetComponent<UnityEngine.UI.Image>().enabled = !dontNeedInThis;
             bg.GetComponent<UnityEngine.UI.Image>().enabled = !dontNeedInThis;
-            enabledd = !dontNeedInThis;
+            barShown = !dontNeedInThis;
         }
 
         if (dontNeedInThis)
@@ -51,15 +51,15 @@ public class CustomScrollbar : MonoBehaviour {
         bar.sizeDelta = new Vector2(bar.sizeDelta.x, barSize);
 
         var position = scroller.scrollRect.anchoredPosition.y / scroller.HeightOfScrollRect();
-        float positionn = bg.sizeDelta.y * position;
+        float barOffset = bg.sizeDelta.y * position;
 
         // Scrolling up gives a positive anchored y. This flips it and caps it at 0, so the bar
         // never moves above the top of the background.
-        positionn = -positionn;
-        if (positionn > 0)
-            positionn = 0;
+        barOffset = -barOffset;
+        if (barOffset > 0)
+            barOffset = 0;
 
-        bar.anchoredPosition = new Vector2(bar.anchoredPosition.x, -positionn);
+        bar.anchoredPosition = new Vector2(bar.anchoredPosition.x, -barOffset);
     }
 
     private void Update_SimpleScroller()
@@ -69,11 +69,11 @@ public class CustomScrollbar : MonoBehaviour {
         // visible.
         var dontNeedInThis = simpleScroller.MaskHeight() > simpleScroller.scrollRect.sizeDelta.y;
 
-        if (enabledd != !dontNeedInThis)
+        if (barShown != !dontNeedInThis)
         {
             bar.GetComponent<UnityEngine.UI.Image>().enabled = !dontNeedInThis;
             bg.GetComponent<UnityEngine.UI.Image>().enabled = !dontNeedInThis;
-            enabledd = !dontNeedInThis;
+            barShown = !dontNeedInThis;
         }
 
         if (dontNeedInThis)
@@ -86,13 +86,13 @@ public class CustomScrollbar : MonoBehaviour {
         bar.sizeDelta = new Vector2(bar.sizeDelta.x, barSize);
 
         var position = simpleScroller.scrollRect.anchoredPosition.y / simpleScroller.scrollRect.sizeDelta.y;
-        float positionn = bg.sizeDelta.y * position;
+        float barOffset = bg.sizeDelta.y * position;
 
-        positionn = -positionn;
-        if (positionn > 0)
-            positionn = 0;
+        barOffset = -barOffset;
+        if (barOffset > 0)
+            barOffset = 0;
 
-        bar.anchoredPosition = new Vector2(bar.anchoredPosition.x, -positionn);
+        bar.anchoredPosition = new Vector2(bar.anchoredPosition.x, -barOffset);
     }
 
     private void Update_SimpleScroller2()
@@ -104,11 +104,11 @@ public class CustomScrollbar : MonoBehaviour {
         if (!dontNeedInThis && !simpleScroller2.enabled)
             dontNeedInThis = true;
 
-        if (enabledd != !dontNeedInThis)
+        if (barShown != !dontNeedInThis)
         {
             bar.GetComponent<UnityEngine.UI.Image>().enabled = !dontNeedInThis;
             bg.GetComponent<UnityEngine.UI.Image>().enabled = !dontNeedInThis;
-            enabledd = !dontNeedInThis;
+            barShown = !dontNeedInThis;
         }
 
         if (dontNeedInThis)
@@ -121,16 +121,16 @@ public class CustomScrollbar : MonoBehaviour {
         bar.sizeDelta = new Vector2(bar.sizeDelta.x, barSize);
 
         var position = simpleScroller2.scrollRect.anchoredPosition.y / simpleScroller2.scrollRect.sizeDelta.y;
-        float positionn = bg.sizeDelta.y * position;
+        float barOffset = bg.sizeDelta.y * position;
 
-        positionn = -positionn;
-        if (positionn > 0)
-            positionn = 0;
+        barOffset = -barOffset;
+        if (barOffset > 0)
+            barOffset = 0;
 
 
         // Unlike the other two methods, the y is not negated again here, so the bar sits at a
         // negative y below the top.
-        bar.anchoredPosition = new Vector2(bar.anchoredPosition.x, positionn);
+        bar.anchoredPosition = new Vector2(bar.anchoredPosition.x, barOffset);
 
 
         // The bar is shortened so it ends at the bottom of the background instead of running past

@@ -137,9 +137,9 @@ public class DebugGUI : MonoBehaviour
 		// Music is ended before its objects are destroyed below.
 		MusicManager.I().ManualEnd();
 			
-		var asd = FindObjectsOfType(typeof(MonoBehaviour));
+		var behaviours = FindObjectsOfType(typeof(MonoBehaviour));
 
-		foreach (var a in asd)
+		foreach (var a in behaviours)
 		{
 			if (a.GetType() == typeof(ServiceManager)) continue;
 			if (a.GetType() == typeof(InputController)) continue;
@@ -400,8 +400,8 @@ public class DebugGUI : MonoBehaviour
 
 		if (GUILayout.Button("test"))
 		{
-			Transform zzz = HelperMonkey.CopyTransform(Player.instance.transform, true, true, true);
-			NPCController.Get(NPCName.bazil).WalkToHere(zzz, false, HelperMonkey.PercentBasedChance(50, 100));
+			Transform walkTarget = HelperMonkey.CopyTransform(Player.instance.transform, true, true, true);
+			NPCController.Get(NPCName.bazil).WalkToHere(walkTarget, false, HelperMonkey.PercentBasedChance(50, 100));
 		}
 
 		if (GUILayout.Button("energyDeplete = <color=yellow>bool</color>".Replace("bool", SystemToggle.Get().energyDeplete ? "true" : "false")))
@@ -527,16 +527,16 @@ public class DebugGUI : MonoBehaviour
 		for (int i = 0; i < queue.Length; i++)
 		{
 			
-			var asd = queue[i];
-			oc.animator.SetFloat("battleAnimationSpeed", asd.speed);
+			var queued = queue[i];
+			oc.animator.SetFloat("battleAnimationSpeed", queued.speed);
 
-			oc.OverrideAnimation(asd.clip, srcAnimationName);
+			oc.OverrideAnimation(queued.clip, srcAnimationName);
 			
-			oc.PlayOnceInitialized(asd.speed);
+			oc.PlayOnceInitialized(queued.speed);
 
 			// Waits for the clip's real duration at the given speed. For example, a 2 s clip at
 			// speed 0.5 waits 4 s. A speed of 0 would make the wait infinite.
-			yield return new WaitForSeconds(asd.clip.length * (1f / asd.speed));
+			yield return new WaitForSeconds(queued.clip.length * (1f / queued.speed));
 		}
 		// Resets the animator speed so later animations are unaffected.
 		oc.animator.SetFloat("battleAnimationSpeed", 1f);
@@ -584,8 +584,8 @@ public class DebugGUI : MonoBehaviour
 	{
 		// Applies the current flag and then flips it, so the first call disables every canvas
 		// because the field starts false.
-		var zzz = FindObjectsOfType<Canvas>();
-		foreach (var a in zzz)
+		var canvases = FindObjectsOfType<Canvas>();
+		foreach (var a in canvases)
 		{
 			a.enabled = canvasesEnabled;
 		}

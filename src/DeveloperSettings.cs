@@ -69,7 +69,7 @@ public class DeveloperSettings : ScriptableObject
     }
     /// <summary>
     /// Achievements need a Steam build type and also must not be disabled at runtime on
-    /// AchievementController.
+    /// AchievementManager.
     /// </summary>
     public static bool UseAchievements() {return SteamBuild() && AchievementManager.disableAchievements == false;}
 

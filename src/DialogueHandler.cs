@@ -168,8 +168,7 @@ public class DialogueHandler : MonoBehaviour
 
     bool PlayerIsNearPoint(Vector3 position)
     {
-        bool result = HelperMonkey.FlattenedDistance(Player.instance.transform.position, position) < 0.6f;
-        return result;
+        return HelperMonkey.FlattenedDistance(Player.instance.transform.position, position) < 0.6f;
     }
 
     /// <summary>

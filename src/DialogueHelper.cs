@@ -313,7 +313,7 @@ public class DialogueHelper : MonoBehaviour
     {
         yield return new WaitForSeconds(1f);
         CameraSetting newCamZoom = CameraLerp.instance.cameraSetting;
-        newCamZoom = Instantiate(newCamZoom) as CameraSetting;
+        newCamZoom = Instantiate(newCamZoom);
         newCamZoom.instanced = true;
         newCamZoom.name = CameraLerp.instance.cameraSetting.name;
         newCamZoom.zoom = newCamZoom.zoom + GraphicsLibrary.Get().testZoomAmount;
@@ -412,7 +412,7 @@ public class DialogueHelper : MonoBehaviour
     }
 
     /// <summary>
-    /// Any zoom mode other than noZoom uses the zoom bubbles; only NPC bubbles get response
+    /// Any zoom mode other than none uses the zoom bubbles; only NPC bubbles get response
     /// buttons.
     /// </summary>
     IEnumerator WriteDialogueTextForCurrentNode(string text, bool player, NPCName who)

@@ -498,9 +498,9 @@ public class DialogueMessageReciever : MonoBehaviour
         reward.quantity = 1;
         reward.rewardType = Reward.RewardType.sticker;
 
-        Reward[] lul = new Reward[] { reward };
+        Reward[] stickerRewards = new Reward[] { reward };
 
-        StartCoroutine(DialogueYieldWhileRoutine(GiveItems(lul, DialogueGroup.whoIsCurrentlyTalking)));
+        StartCoroutine(DialogueYieldWhileRoutine(GiveItems(stickerRewards, DialogueGroup.whoIsCurrentlyTalking)));
     }
 
 

@@ -19,11 +19,10 @@ public class EventChain_Cola_C : WorldEventChain
 
     /// <summary>
     /// The state is stored in QuestManager, not on this object, so it outlives the chain object.
-    /// The cast only works while the stored number follows this enum's order.
     /// </summary>
     public EventState GetES()
     {
-        return (EventState)QuestManager.I().cola_C_state;
+        return QuestManager.I().cola_C_state;
     }
 
     //safe setter

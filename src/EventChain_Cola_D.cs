@@ -21,7 +21,7 @@ public class EventChain_Cola_D : WorldEventChain
     /// </summary>
     public EventState GetES()
     {
-        return (EventState)QuestManager.I().cola_D_state;
+        return QuestManager.I().cola_D_state;
     }
 
     //safe setter

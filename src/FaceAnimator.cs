@@ -357,7 +357,7 @@ public class FaceAnimator : MonoBehaviour
         ShowEyes((int)currentRoutine.eyeRoutine[0]);
 
         if (!characterHasNoEyebrows)
-            ShowEyebrows((int)currentRoutine.browRoutine[0]);
+            ShowEyebrows(currentRoutine.browRoutine[0]);
 
         ShowMouth((int)currentRoutine.mouthRoutine[0]);
 

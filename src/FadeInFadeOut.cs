@@ -82,9 +82,9 @@ public class FadeInFadeOut : MonoBehaviour {
         SetValue(0);
         // The alpha of a spare CanvasGroup serves only as a 0 to 1 tween driver, and the visuals
         // are rebuilt from tweenValue in Calculate.
-        var dog = tweenHelper.ZKalphaTo(1, time).setIsTimeScaleIndependent().setEaseType(EaseType.Linear);
-        dog.start();
-        while(dog.isRunning())
+        var tween = tweenHelper.ZKalphaTo(1, time).setIsTimeScaleIndependent().setEaseType(EaseType.Linear);
+        tween.start();
+        while(tween.isRunning())
         {
             tweenValue = tweenHelper.alpha;
             yield return null;
@@ -141,9 +141,9 @@ public class FadeInFadeOut : MonoBehaviour {
         alreadyFading = true;
         SetValue(1);
         yield return new WaitForSecondsRealtime(delay);
-        var dog = tweenHelper.ZKalphaTo(0, time).setIsTimeScaleIndependent().setEaseType(EaseType.Linear);
-        dog.start();
-        while (dog.isRunning())
+        var tween = tweenHelper.ZKalphaTo(0, time).setIsTimeScaleIndependent().setEaseType(EaseType.Linear);
+        tween.start();
+        while (tween.isRunning())
         {
             tweenValue = tweenHelper.alpha;
             yield return null;

@@ -73,7 +73,7 @@ public class FootSteps : MonoBehaviour
         // The ground is sampled at each step so surface changes are picked up mid-walk. Without
         // SceneData the last tag is kept, and before any sample it defaults to grass.
         CheckGroundTag();
-        if ((int)footTag == (int)FootTag.grass)
+        if (footTag == FootTag.grass)
         {
             // Sprinting plays steps at 1.3x pitch or speed. This is the same for every surface.
             AudioManager.Play3DClip(grassSounds[Random.Range(0, grassSounds.Length)], transform.position, volume, Player.playerIsSprinting ? 1.3f : 1);

@@ -778,8 +778,8 @@ public class GameManager : MonoBehaviour, SaveableClass
 
 	void InitializeCustomGameBehaviours()
 	{
-		MonoBehaviour[] alllll = FindObjectsOfType<MonoBehaviour>();
-		foreach(MonoBehaviour monoBehav in alllll)
+		MonoBehaviour[] allBehaviours = FindObjectsOfType<MonoBehaviour>();
+		foreach(MonoBehaviour monoBehav in allBehaviours)
 		{
 			if(monoBehav is ICustomGameBehaviour)
 			{

@@ -585,21 +585,21 @@ public class HelperMonkey : MonoBehaviour
     /// </summary>
     public static GameObject MakeMesh_CustomMaterial(Mesh mesh, Material mat)
     {
-        GameObject shrek = new GameObject();
+        GameObject meshObject = new GameObject();
 
         // something is wrong with your asset import, it's not a big deal
         if (mesh == null)
         {
-            return shrek;
+            return meshObject;
         }
 
-        shrek.name = mesh.name;
-        MeshFilter mf = shrek.AddComponent<MeshFilter>();
-        MeshRenderer rend = shrek.AddComponent<MeshRenderer>();
+        meshObject.name = mesh.name;
+        MeshFilter mf = meshObject.AddComponent<MeshFilter>();
+        MeshRenderer rend = meshObject.AddComponent<MeshRenderer>();
         mf.sharedMesh = mesh;
         rend.sharedMaterial = mat;
 
-        return shrek;
+        return meshObject;
     }
 
     public static GameObject MakeMesh(Mesh mesh)
@@ -1407,9 +1407,9 @@ public class HelperMonkey : MonoBehaviour
         msh.AddComponent<SpinAThing>().speed = -120;
         msh.transform.position = target.position + Vector3.up;
         msh.transform.localScale = originalScale * 0.4f;
-        ITween<Vector3> behemoth = msh.transform.ZKlocalScaleTo(originalScale, 0.25f).setEaseType(EaseType.BackOut);
-        behemoth.start();
-        while (behemoth.isRunning())
+        ITween<Vector3> scaleTween = msh.transform.ZKlocalScaleTo(originalScale, 0.25f).setEaseType(EaseType.BackOut);
+        scaleTween.start();
+        while (scaleTween.isRunning())
         {
             yield return null;
         }
@@ -1417,9 +1417,9 @@ public class HelperMonkey : MonoBehaviour
         BounceObject(2, msh.transform);
         yield return new WaitForSeconds(0.6f);
         Instantiate(GraphicsLibrary.Get().getPoof, msh.transform.position, Quaternion.identity);
-        behemoth = msh.transform.ZKlocalScaleTo(Vector3.zero, 0.15f).setEaseType(EaseType.SineIn);
-        behemoth.start();
-        while (behemoth.isRunning())
+        scaleTween = msh.transform.ZKlocalScaleTo(Vector3.zero, 0.15f).setEaseType(EaseType.SineIn);
+        scaleTween.start();
+        while (scaleTween.isRunning())
         {
             yield return null;
         }

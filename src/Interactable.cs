@@ -223,12 +223,12 @@ public class Interactable : MonoBehaviour
         int index = -1;
         // _renderers and defaultMaterials are parallel arrays; a new renderer and its material are
         // appended together to keep indices aligned.
-        var rre = HelperMonkey.ArrayToList(_renderers);
-        index = rre.IndexOf(r);
+        var rendererList = HelperMonkey.ArrayToList(_renderers);
+        index = rendererList.IndexOf(r);
         if (index == -1)
         {
-            rre.Add(r);
-            _renderers = rre.ToArray();
+            rendererList.Add(r);
+            _renderers = rendererList.ToArray();
             defaultMaterials = HelperMonkey.NewPushToArray(defaultMaterials, mat);
         }
         else

@@ -222,7 +222,7 @@ public class InventoryManager : MonoBehaviour, SaveableClass
         int oldLevel = water_fillLevel;
         // Filling always sets the level to full capacity, not by an increment; the old level is
         // kept only for the UI animation.
-        water_fillLevel = (int)Mathf.RoundToInt(cap);
+        water_fillLevel = Mathf.RoundToInt(cap);
 
         UIManager.I().GetPanel<UI_FarmingIndicators>().ShowWaterLevelOnWateringCan(water_fillLevel, 2.5f, oldLevel, cap);
     }

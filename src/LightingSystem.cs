@@ -500,7 +500,7 @@ public class LightingSystem : MonoBehaviour
         Player player = FindObjectOfType<Player>();
         if (player != null)
         {
-            playerLight = (Instantiate(DataLibrary.Get().playerLightPrefab) as GameObject).GetComponent<Light>();
+            playerLight = Instantiate(DataLibrary.Get().playerLightPrefab).GetComponent<Light>();
             playerLight.transform.parent = player.transform;
             playerLight.transform.localPosition = new Vector3(0, 2, 1);
             return true;

@@ -607,8 +607,7 @@ public class NPCStatus : ScriptableObject ,SaveableClass
 		// instead of the schedule's stand hook.
 		if(currentJourney != null && !currentJourney.journeyCompleted)
 		{
-			var hook = currentJourney.GetSegmentStartPoint_SceneLoaded(scene);
-			return hook;
+			return currentJourney.GetSegmentStartPoint_SceneLoaded(scene);
 		}
 
 		var standHook = GetCurrentStandHook();
@@ -624,7 +623,7 @@ public class NPCStatus : ScriptableObject ,SaveableClass
 	}
     public NPCSchedule Sched()
     {
-		// An override schedule takes priority over the default one in StaticNPCData; NPCName.none
+		// An override schedule takes priority over the default one in StaticNPCData; NPCName.nobody
 		// has no default.
 		if (currentSchedule != null)
 		{	

@@ -328,8 +328,7 @@ public class OobletDepositInteractor : MonoBehaviour, IInteractable, IStandHelpe
 
     public NumberLibrary.MinMax GetStandDistance()
     {
-        NumberLibrary.MinMax minmax = new NumberLibrary.MinMax(0, 0);
-        return minmax;
+        return new NumberLibrary.MinMax(0, 0);
     }
     public PlayerInteraction.StandRequirement GetStandRequirement()
     {

@@ -607,8 +607,7 @@ public class Player : MonoBehaviour, IFollowee
         {
             return 1;
         }
-        var result = DataLibrary.Get().sprintMultiplier;
-        return result;
+        return DataLibrary.Get().sprintMultiplier;
     }
 
     private float GetOverallSpeedMultiplier()
@@ -629,8 +628,7 @@ public class Player : MonoBehaviour, IFollowee
         // speed.
         float speedMultiplierFromAffectModifier = InventoryManager.I().playerCharacterProperties.WalkSpeedModifier + 1;
 
-        var result = overalSpeedMultiplier * groggyMultiplier * speedFoodMultiplier * speedMultiplierFromAffectModifier;
-        return result;
+        return overalSpeedMultiplier * groggyMultiplier * speedFoodMultiplier * speedMultiplierFromAffectModifier;
     }
 
     private float GetStaminaDepletionRate()
@@ -639,8 +637,7 @@ public class Player : MonoBehaviour, IFollowee
         float staminaMultiplier = InventoryManager.I().GetFoodEffectMultiplier(HarvestedItem.ItemConsumeEffect.incSprintDuration);
         // A food multiplier of 2 halves the drain rate, doubling sprint time; a multiplier of zero
         // would give an infinite rate.
-        var result = baseResultDivider * (1 / staminaMultiplier);
-        return result;
+        return baseResultDivider * (1 / staminaMultiplier);
     }
 
     public PlayerInteraction Interaction()

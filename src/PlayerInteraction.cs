@@ -210,8 +210,7 @@ public class PlayerInteraction
         IStandHelper stand = target.interactor as IStandHelper;
         if(stand != null)
         {
-            NumberLibrary.MinMax output = stand.GetStandDistance();
-            return output;
+            return stand.GetStandDistance();
         }
         else if(target.interactor.GetType() == typeof(TileInteractor))
         {

@@ -71,9 +71,7 @@ public class SceneDataLibrary : ScriptableObject
             if(sceneInfo[i].sceneActualNames == null || sceneInfo[i].sceneActualNames.Length == 0)
                 continue;
             if(sceneInfo[i].sceneActualNames[0].ToLower() == s.ToLower()) {
-                SceneInfo ret = sceneInfo[i];
-
-                return ret;
+                return sceneInfo[i];
             }
         }
 

@@ -123,11 +123,11 @@ public class SceneInfo : ScriptableObject
         // oobletHerds throws here.
         switch (sceneTag) {
             case SceneTag.badgetownWilds:
-                OobletHerdData[] nah = new OobletHerdData[Mathf.Clamp(WorldManager.I().wildlandsLevel + 1, 1, 15)];
-                for (int i = 0; i < nah.Length; i++) {
-                    nah[i] = oobletHerds[0];
+                OobletHerdData[] herds = new OobletHerdData[Mathf.Clamp(WorldManager.I().wildlandsLevel + 1, 1, 15)];
+                for (int i = 0; i < herds.Length; i++) {
+                    herds[i] = oobletHerds[0];
                 }
-                return nah;
+                return herds;
             default:
                 break;
         }
@@ -257,16 +257,16 @@ public class SceneInfo : ScriptableObject
             return cachedStandPoints;
         }
 
-        List<SceneInfo.StandPoint> lulz = new List<SceneInfo.StandPoint>();
+        List<SceneInfo.StandPoint> allStandPoints = new List<SceneInfo.StandPoint>();
 
         for (int i = 0; i < standPointGroups.Length; i++) {
             for (int j = 0; j < standPointGroups[i].standPoints.Length; j++) {
                 standPointGroups[i].standPoints[j].scene = sceneTag;
-                lulz.Add(standPointGroups[i].standPoints[j]);
+                allStandPoints.Add(standPointGroups[i].standPoints[j]);
             }
         }
 
-        cachedStandPoints = lulz.ToArray();
+        cachedStandPoints = allStandPoints.ToArray();
 
         return cachedStandPoints;
     }

@@ -311,7 +311,7 @@ public class Scroller : MonoBehaviour {
 	/// </summary>
 	EventSystem ES() {
 		if (es==null)
-			es = FindObjectOfType<EventSystem>() as EventSystem;
+			es = FindObjectOfType<EventSystem>();
 		return es;
 	}
 }

@@ -482,15 +482,15 @@ public class ShopManager : MonoBehaviour, SaveableClass
     /// </summary>
     public GameObject CreatePaintTin(CollectableItem item, Transform hook) {
         var swatch = HelperMonkey.MakeMesh_OldSwatch(GraphicsLibrary.Get().paintTinMeshes[0]);
-        var glug = HelperMonkey.MakeMesh_OldSwatch(GraphicsLibrary.Get().paintTinMeshes[1]);
+        var patternMesh = HelperMonkey.MakeMesh_OldSwatch(GraphicsLibrary.Get().paintTinMeshes[1]);
         var mat = GraphicsLibrary.Get().GenerateMat(
             ((DecorativeItem)item).decorData.texture,
             ((DecorativeItem)item).decorData.textureOffset);
 
         swatch.GetComponent<MeshRenderer>().sharedMaterial = GraphicsLibrary.Get().biggerSwatch;
-        glug.GetComponent<MeshRenderer>().sharedMaterial = mat;
+        patternMesh.GetComponent<MeshRenderer>().sharedMaterial = mat;
 
-        glug.transform.SetParent(swatch.transform, false);
+        patternMesh.transform.SetParent(swatch.transform, false);
         swatch.transform.SetParent(hook, false);
 
         return swatch;
@@ -510,7 +510,7 @@ public class ShopManager : MonoBehaviour, SaveableClass
     /// </summary>
     public GameObject CreateWallpaperOrFlooring(DecorativeItem item, Transform hook, Mesh[] meshes) {
         var swatch = HelperMonkey.MakeMesh_OldSwatch(meshes[0]);
-        var glug = HelperMonkey.MakeMesh_OldSwatch(meshes[1]);
+        var patternMesh = HelperMonkey.MakeMesh_OldSwatch(meshes[1]);
         var mat = GraphicsLibrary.Get().GenerateMat(
             item.decorData.texture,
             item.decorData.textureOffset);
@@ -519,9 +519,9 @@ public class ShopManager : MonoBehaviour, SaveableClass
 
         swatch.GetComponent<MeshRenderer>().sharedMaterial =
             GraphicsLibrary.Get().biggerSwatch;
-        glug.GetComponent<MeshRenderer>().sharedMaterial = mat;
+        patternMesh.GetComponent<MeshRenderer>().sharedMaterial = mat;
 
-        glug.transform.SetParent(swatch.transform, false);
+        patternMesh.transform.SetParent(swatch.transform, false);
         swatch.transform.SetParent(hook, false);
 
         return swatch;

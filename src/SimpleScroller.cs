@@ -98,7 +98,7 @@ public class SimpleScroller : MonoBehaviour {
 	EventSystem es;
 	EventSystem ES() {
 		if (es==null)
-			es = FindObjectOfType<EventSystem>() as EventSystem;
+			es = FindObjectOfType<EventSystem>();
 		return es;
 	}
 }

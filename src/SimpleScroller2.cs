@@ -87,7 +87,7 @@ public class SimpleScroller2 : MonoBehaviour {
 				scrollRect.anchoredPosition = stahp;
 				return;
 			}
-			GameObject g = ES().currentSelectedGameObject as GameObject;
+			GameObject g = ES().currentSelectedGameObject;
 			if (g == null)
 				return;
 
@@ -210,7 +210,7 @@ public class SimpleScroller2 : MonoBehaviour {
 		EventSystem es;
 		EventSystem ES() {
 			if (es==null)
-				es = FindObjectOfType<EventSystem>() as EventSystem;
+				es = FindObjectOfType<EventSystem>();
 			return es;
 		}
 }

@@ -224,10 +224,10 @@ public class TocRepairHandler : MonoBehaviour
             }
 
             //Create it
-            var gargage = new TocRepairer_SaveFile();
-            gargage.gameName = gameName;
-            saveFiles.Add(gargage);
-            return gargage;
+            var saveFile = new TocRepairer_SaveFile();
+            saveFile.gameName = gameName;
+            saveFiles.Add(saveFile);
+            return saveFile;
         }
     }
     [Serializable]

@@ -697,7 +697,7 @@ public class TownProjectState : SaveableClass
         {
             WorldManager.I().townProjects = HelperMonkey.ResizeArray<TownProjectState>(WorldManager.I().townProjects, Enum.GetNames(typeof(TownProjectTag)).Length);
             state = new TownProjectState();
-            state.id = (TownProjectTag)tag;
+            state.id = tag;
             state.status = TownProjectStatus.hidden;
             WorldManager.I().townProjects[(int)tag] = state;
         }

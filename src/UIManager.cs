@@ -206,7 +206,7 @@ public class UIManager : MonoBehaviour
 
 		if (uiCam == null)
 		{
-			GameObject go = Instantiate(UILibrary.Get().uiCamera) as GameObject;
+			GameObject go = Instantiate(UILibrary.Get().uiCamera);
 			go.transform.parent = transform;
 			uiCam = go.GetComponent<Camera>();
 			camInstanced = true;

@@ -58,7 +58,7 @@ public class UINPC : MonoBehaviour {
 	public static UINPC Get(NPCName whom, Transform hook) {
 		if (uiNPCs == null || uiNPCs.Length == 0) {
 			// The array is sized once to the number of NPCName entries.
-			uiNPCs = new UINPC[(int)System.Enum.GetNames(typeof(NPCName)).Length];
+			uiNPCs = new UINPC[System.Enum.GetNames(typeof(NPCName)).Length];
 		}
 
 		if (uiNPCs[(int)whom] != null ) {

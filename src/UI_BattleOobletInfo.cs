@@ -191,7 +191,6 @@ public class UI_BattleOobletInfo : MonoBehaviour {
             return new Vector3(0, 0, 0);
         }
 
-        Vector3 op = cam.WorldToScreenPoint(worldPosition);
-        return op;
+        return cam.WorldToScreenPoint(worldPosition);
     }
 }

@@ -51,12 +51,12 @@ public class UI_ContextMenu : UI_Panel, IRecordInstance {
     public void WriteButton(int index, Transform root) {
         // The index one past the last label is the cancel row.
         if (index == menuLabels.Length) {
-            ((TMP_Text)root.Find("label").GetComponent<TMP_Text>()).text = "cancel";
+            root.Find("label").GetComponent<TMP_Text>().text = "cancel";
         } else {
             if (!menuActionsEnabled[index]) {
                 root.GetComponentInChildren<AltButtonJuice2>().Disable();
             }
-            ((TMP_Text)root.Find("label").GetComponent<TMP_Text>()).text = menuLabels[index];
+            root.Find("label").GetComponent<TMP_Text>().text = menuLabels[index];
         }
     }
 

@@ -41,7 +41,7 @@ public class UI_EnergyHUD : UI_Panel, IRecordInstance {
     private void Update() {
         // Ticks over 1440 give the fraction of a day, so 1440 ticks are one day; 720 ticks gives
         // 0.5, a half turn of the hand.
-        float i = ((float)GameManager.I().ticksAsFloat) / 1440;
+        float i = GameManager.I().ticksAsFloat / 1440;
         if( !GameManager.I().gameRunning) {
             // While paused, the whole-tick time of day is used instead of the smooth float.
             i = GameManager.I().timeOfDayInTicks / 1f;

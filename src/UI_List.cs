@@ -138,7 +138,7 @@ public class UI_List : MonoBehaviour
 	{
 		for (int i = currentQuantity; i < desiredQuantity; i++)
 		{
-			GameObject newItem = GameObject.Instantiate(sourceItem) as GameObject;
+			GameObject newItem = GameObject.Instantiate(sourceItem);
 			newItem.transform.SetParent(sourceItem.transform.parent, false);
 			newItem.SetActive(true);
 

@@ -51,7 +51,7 @@ public class UI_ListTypeB : MonoBehaviour
 
 	private GameObject GetNew()
 	{
-		GameObject g = Instantiate(prefab) as GameObject;
+		GameObject g = Instantiate(prefab);
 		g.transform.SetParent(prefab.transform.parent, false);
 
 		// Both lists are recreated together so items and disused always keep the same length.

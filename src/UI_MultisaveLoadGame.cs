@@ -74,7 +74,7 @@ public class UI_MultisaveLoadGame : UI_Panel, IRecordInstance
 
         long millisec = helper.GetDateOfSave();
         // The stored value is used directly as DateTime ticks and compared against UtcNow.
-        System.DateTime dt = new System.DateTime((long)millisec);
+        System.DateTime dt = new System.DateTime(millisec);
 
         var sinceSave = UI_NewMainMenu.GetTimeSpan(System.DateTime.UtcNow - dt);
         SetText("date", root, "Last Played: <color=white>[n]</color>".Replace("[n]", sinceSave));
@@ -157,7 +157,7 @@ public class UI_MultisaveLoadGame : UI_Panel, IRecordInstance
 
         public System.TimeSpan GetTimeSinceSave()
         {
-            System.DateTime dt = new System.DateTime((long)GetDateOfSave());
+            System.DateTime dt = new System.DateTime(GetDateOfSave());
             return System.DateTime.UtcNow - dt;
         }
         public long GetDateOfSave()

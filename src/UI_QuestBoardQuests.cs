@@ -58,10 +58,10 @@ public class UI_QuestBoardQuests : UI_Panel, IRecordInstance {
 		selectedOrder= quests[index];
 
 		tooltip.transform.position = root.Find("tooltipHook").position;
-		var moo = quests[index] ;
+		var order = quests[index] ;
 		var aTextBox =tooltip.Find("aButton_text").GetComponent<TMPro.TMP_Text>();
 		var xTextBox =tooltip.Find("xButton_text").GetComponent<TMPro.TMP_Text>();
-		if (moo.accepted) {
+		if (order.accepted) {
 			aTextBox.text = "complete";
 			xTextBox.text = "cancel";
 		}

@@ -197,9 +197,9 @@ public class UI_Seller : UI_Panel, IRecordInstance
             itemsLbh.Reset();
             Init(SceneInfo.Get(GameManager.I().WhatSceneAreWeIn()).merchant);
 
-        Scroller eee = GetComponentInChildren<Scroller>();
-        if (eee)
-            eee.FetchButtons();
+        Scroller scroller = GetComponentInChildren<Scroller>();
+        if (scroller)
+            scroller.FetchButtons();
     }
 
 

@@ -41,7 +41,7 @@ public class UI_TinstleTasks_New : UI_Panel, IRecordInstance
     public static List<TownProjectTag> GetShowThese()
     {
         // Reads the list from the prefab, not from an open instance.
-        return ((GameObject)UIManager.I().GetPanelPrefabByType(typeof(UI_TinstleTasks_New))).GetComponent<UI_TinstleTasks_New>().showThese;
+        return UIManager.I().GetPanelPrefabByType(typeof(UI_TinstleTasks_New)).GetComponent<UI_TinstleTasks_New>().showThese;
     }
 
     private int Compare(TownProjectTag x, TownProjectTag y)
@@ -88,7 +88,7 @@ public class UI_TinstleTasks_New : UI_Panel, IRecordInstance
 
     public static void RenderTP_S(TownProjectTag tag, Transform root)
     {
-        UI_TinstleTasks_New ttnew = ((GameObject)UIManager.I().GetPanelPrefabByType(typeof(UI_TinstleTasks_New))).GetComponent<UI_TinstleTasks_New>();
+        UI_TinstleTasks_New ttnew = UIManager.I().GetPanelPrefabByType(typeof(UI_TinstleTasks_New)).GetComponent<UI_TinstleTasks_New>();
         RenderTP_S(tag, root, ttnew.bgColors, ttnew.tagColors, ttnew.textColors);
     }
 

@@ -50,8 +50,8 @@ public class UI_TooltipHUD : UI_Panel, IRecordInstance {
         if (instance == null) { return; }
         // Wording follows the current precision state, so this must be called again whenever that
         // state flips.
-        string duh = InputController.I().inPrecisionMode ? "exit" : "enter";
-        instance.farmingModeTooltip.GetComponentInChildren<ContainedText>().SetText("[action] farming mode".Replace("[action]", duh));
+        string enterOrExit = InputController.I().inPrecisionMode ? "exit" : "enter";
+        instance.farmingModeTooltip.GetComponentInChildren<ContainedText>().SetText("[action] farming mode".Replace("[action]", enterOrExit));
     }
     void Update() {
 

@@ -428,8 +428,7 @@ public class WorldEventChain : MonoBehaviour
     /// </summary>
     public bool Trigger(string triggerName, TriggerList triggerList)
     {
-        bool go = triggerList.Get(triggerName).IsTriggeredNow();
-        return go;
+        return triggerList.Get(triggerName).IsTriggeredNow();
     }
 
     public Transform FindTransform(string n)
@@ -439,9 +438,7 @@ public class WorldEventChain : MonoBehaviour
 
     public NPCController GetNPC(NPCName whom)
     {
-        NPCController n = NPCController.Get(whom);
-
-        return n;
+        return NPCController.Get(whom);
     }
 
     /// <summary>
