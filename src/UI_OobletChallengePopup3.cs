@@ -59,19 +59,7 @@ public class UI_OobletChallengePopup3 : UI_Panel,IRecordInstance
 
     public static void RenderFavItem_S(int index, Transform root, List<CollectableItem> items)
     {
-        root.Find("icon").GetComponent<Image>().sprite = items[index].Sprite;
-        int needed = 0;
-        for (int i = 0; i <= index; i++)
-        {
-            if (items[i] == items[index])
-            {
-                needed++;
-            }
-        }
-        bool greyout = InventoryManager.PlayerInv().HasItem(items[index], needed);
-
-        GraphicsLibrary.GreyOut(root.Find("icon").gameObject, !greyout);
-        root.Find("check").gameObject.SetActive(greyout);
+        UI_OobletChallengePopup2.RenderFavItem_S(index, root, items);
     }
 
     public static bool ClosingOrClosed()
