@@ -79,6 +79,15 @@ public static class PlayerHands
 		Pad().SetAxis("movement_vert", vert);
 	}
 
+	// The stick pushed right for one frame and let go, then a second for what it moved to settle.
+	public static void StepRight()
+	{
+		Stick(1, 0);
+		GameHost.RunFrames(1);
+		Stick(0, 0);
+		Run(1f);
+	}
+
 	// Walks toward a point the way a player steers with the stick: each frame the stick points at it
 	// through the camera's view (stick right = camera right, up = camera forward) until the player is
 	// within stop of it on the ground, or until() holds (checked first; e.g. a scene change took over).

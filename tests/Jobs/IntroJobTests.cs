@@ -130,10 +130,7 @@ public class IntroJobTests : GameTest
 		// The club picker: one step right, confirm and yes; the player joins and is back in town.
 		PlayerHands.WaitForPanel<UI_ClubhouseChooser>(1800);
 		PlayerHands.Run(1f);
-		PlayerHands.Stick(1, 0);
-		GameHost.RunFrames(1);
-		PlayerHands.Stick(0, 0);
-		PlayerHands.Run(1f);
+		PlayerHands.StepRight();
 		PlayerHands.Tap("confirm");
 		PlayerHands.Press(PlayerHands.WaitForPanel<UI_ConfirmationDialog>(), "panel/box/yep");
 		Assert.Equal(Clubhouse.frunbuns, InventoryManager.I().playerClub);
