@@ -674,7 +674,7 @@ public class MetaManager : MonoBehaviour, SaveableClass
         form.AddField("key", PlayerPrefs.GetString("Ooblets_key_", ""));
         form.AddField("steamid64", "unknown");
 
-        using (UnityWebRequest www = UnityWebRequest.Post("http://terms-server.example:8083//agreedtoterms", form))
+        using (UnityWebRequest www = UnityWebRequest.Post("https://terms-server.example:8083//agreedtoterms", form))
         {
             yield return www.Send();
 
