@@ -230,8 +230,8 @@ public class BattlePlan
     }
 
     /// <summary>
-    /// This overload never assigns spawnJustForBattle or npcName, so whatever values they already
-    /// hold stay in place.
+    /// This overload never assigns npcName, so whatever value it already holds stays in place. The
+    /// challenger is already in the world; its friends are spawned just for the battle.
     /// </summary>
     public void CreateBattlePlan(OobletStats srcOoblet, HerdLog herd)
     {
@@ -240,10 +240,12 @@ public class BattlePlan
         battleType = BattleType.voluntaryWild;
         OobletStats[] opponents = herd.GetBattleOpponents(srcOoblet);
         plannedOpponents = new BattleableOoblet[opponents.Length];
+        spawnJustForBattle = new bool[plannedOpponents.Length];
         for (int i = 0; i < opponents.Length; i++)
         {
             plannedOpponents[i] = new BattleableOoblet(opponents[i],
                 1, i == 0 ? BattleableOoblet.BattleOobletType.primaryAgressor : BattleableOoblet.BattleOobletType.wildFriend);
+            spawnJustForBattle[i] = i != 0;
         }
     }
 
@@ -536,12 +538,14 @@ public class BattlePlan
         newGuy.position = Player.instance.transform.position;
 
         Vector3[] lilPos = FindPosition(newGuy);
-        // This retries with a fresh random spot until all three hooks reach the path. It never
-        // gives up, so it can loop forever if no spot works.
-        while (lilPos == null)
+        // This retries with a fresh random spot until all three hooks reach the path. After 100
+        // spots that fail, the hooks keep their places in the layout.
+        int tries = 1;
+        while (lilPos == null && tries++ < 100)
         {
             lilPos = FindPosition(newGuy);
         }
+        if (lilPos == null) return newGuy;
 
         for (int i = 0; i < 3; i++)  
         {
