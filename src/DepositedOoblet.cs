@@ -292,7 +292,7 @@ public class DepositedOoblet : OobletBehaviour, IInteractable
         }
 
         bool needToRunAway = NearPlayer(3);
-        // Greeting interrupts any state, including paused during petting or the retrieve dialog.
+        // Greeting interrupts any state but paused, which petting and the retrieve dialog hold.
         if (!ReactingToPlayer() && needToRunAway)
         {
             EnterState(State.happyToSeePlayer);
@@ -316,7 +316,7 @@ public class DepositedOoblet : OobletBehaviour, IInteractable
 
     bool ReactingToPlayer()
     {
-        return currentState == State.happyToSeePlayer;
+        return currentState == State.happyToSeePlayer || currentState == State.paused;
     }
 
     public Transform debugCube;

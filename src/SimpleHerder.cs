@@ -490,8 +490,8 @@ public void OpenChallengePopup(PlayerInteraction i)
         }
 
 
-        // Player checks are skipped while already reacting. The states below then decide when to
-        // leave, with a wider 10-unit range for fleeing.
+        // Player checks are skipped while already reacting or paused. The states below then decide
+        // when to leave, with a wider 10-unit range for fleeing.
         if (!ReactingToPlayer())
         {
             if (timid)
@@ -549,7 +549,7 @@ public void OpenChallengePopup(PlayerInteraction i)
     }
     bool ReactingToPlayer()
     {
-        return currentState == State.happyToSeePlayer || currentState == State.fleeingFromPlayer;
+        return currentState == State.happyToSeePlayer || currentState == State.fleeingFromPlayer || currentState == State.paused;
     }
 
 

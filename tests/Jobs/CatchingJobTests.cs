@@ -61,8 +61,8 @@ public class CatchingJobTests : GameTest
 		PlayerHands.AssertNoErrors();
 	}
 
-	// The challenger can be petted instead (the pet key): the petting plays, and once the player
-	// has gone the herd wanders again, none of it left paused.
+	// The challenger can be petted instead (the pet key): the petting plays, the challenger stays
+	// paused a moment after it, and once the player has gone the herd wanders again, none of it left paused.
 	[Fact]
 	public void APettedChallengerWandersOnWithItsHerd()
 	{
@@ -72,6 +72,8 @@ public class CatchingJobTests : GameTest
 		PlayerHands.PressKey(KeyCode.E);
 		Assert.True(GameHost.RunUntil(() => GameManager.I().currentState == GameManager.GameState.cutscene, 300), "no petting; " + PlayerHands.Why());
 		Assert.True(GameHost.RunUntil(() => GameManager.I().InNormalState(), 1200), "the petting did not end; " + PlayerHands.Why());
+		PlayerHands.Run(0.5f);
+		Assert.Equal(SimpleHerder.State.paused, herder.currentState);
 		Player.instance.Teleport(herder.transform.position + new Vector3(0, 0, -20), Quaternion.identity);
 		PlayerHands.Run(4f);
 		Assert.DoesNotContain(BattleHands.Herd().GetAllHerders(), h => h.currentState == SimpleHerder.State.paused);

@@ -91,7 +91,7 @@ public class WildlandsJobTests : GameTest
 	// shrumbo's challenge done fills the meter to the first level:
 	// the level-up card, then the next level's reward on the panel; the first level's reward is the
 	// spicy scrub (an alert, no item). The panel closes on cancel, and through the gate the scrub is
-	// open; the player walks back to town.
+	// open; the shrumbo there is petted and stays paused a moment after it; the player walks back to town.
 	[Fact]
 	public void TheFirstLevelIsReachedAndItsRewardGiven()
 	{
@@ -122,6 +122,15 @@ public class WildlandsJobTests : GameTest
 		DayJobTests.ArriveIn(SceneTag.badgetownWilds);
 		Assert.True(Object.FindObjectOfType<WildlandsController>().spicy.enabled);
 		Assert.DoesNotContain(Object.FindObjectsOfType<WildlandsCone>(), c => c.unlock == "spicy");
+		var shrumbo = Object.FindObjectOfType<DepositedOoblet>();
+		PlayerHands.StepUpTo(shrumbo.transform);
+		Assert.True(GameHost.RunUntil(() => shrumbo.currentState == DepositedOoblet.State.happyToSeePlayer, 300), "the shrumbo did not notice the player");
+		BattleHands.Face(shrumbo.transform);
+		PlayerHands.PressKey(KeyCode.E);
+		Assert.True(GameHost.RunUntil(() => GameManager.I().currentState == GameManager.GameState.cutscene, 300), "no petting; " + PlayerHands.Why());
+		Assert.True(GameHost.RunUntil(() => GameManager.I().InNormalState(), 1200), "the petting did not end; " + PlayerHands.Why());
+		PlayerHands.Run(0.5f);
+		Assert.Equal(DepositedOoblet.State.paused, shrumbo.currentState);
 		PlayerHands.WalkTo(GameObject.Find("townPath").transform.position, 0.2f, until: () => GameManager.I().currentScene != SceneTag.badgetownWilds);
 		DayJobTests.ArriveIn(SceneTag.newBadgetown_whitebox);
 		Assert.True(Player.instance.transform.position.z < GameObject.Find("wildlandsGate").transform.position.z, "the player is past the gate, at " + Player.instance.transform.position);
