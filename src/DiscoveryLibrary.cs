@@ -32,12 +32,12 @@ public class DiscoveryLibrary : ScriptableObject
     }
 
     /// <summary>
-    /// subsForModals is read as pairs: an original followed by its substitute. A match on the last
-    /// entry reads past the end of the array, and an unmatched mesh is returned unchanged.
+    /// subsForModals is read as pairs: an original followed by its substitute. A mesh that is no
+    /// pair's original is returned unchanged.
     /// </summary>
     public Mesh GetSub(Mesh msh)
     {
-        for (int i = 0; i < subsForModals.Length; i++) {if (subsForModals[i] == msh) {return subsForModals[i+1];}}
+        for (int i = 0; i + 1 < subsForModals.Length; i += 2) {if (subsForModals[i] == msh) {return subsForModals[i+1];}}
 
         return msh;
     }
