@@ -107,12 +107,13 @@ public class ListBehaviourHandler : MonoBehaviour
 
     /// <summary>
     /// Picks the item at index if it is active; otherwise it falls back to the last active item
-    /// before it, or the last active item overall if index is past the end.
+    /// before it (the first one after it if there is none before), or the last active item
+    /// overall if index is past the end.
     /// </summary>
     public void TryToSelectIndex_FallBacktoClosest(int index)
     {
         GameObject closest = null;
-        for(int i = 0; i < uiList.items.Length; i++)
+        for(int i = 0; i < uiList.items.Length && (i <= index || closest == null); i++)
         {
             if (uiList.items[i].activeInHierarchy)
             {
@@ -143,8 +144,8 @@ public class ListBehaviourHandler : MonoBehaviour
 
 
         // Selection tracking is skipped when no one listens, so lastSelectedGameObject can go
-        // stale until a select, deselect or right-click listener is added.
-        if(selectDelegate == null && deselectDelegate == null && rightClickDelegate == null)
+        // stale until a select, deselect, right-click or X-button listener is added.
+        if(selectDelegate == null && deselectDelegate == null && rightClickDelegate == null && xButtonDelegate == null)
             return;
 
         if (ES().currentSelectedGameObject == null)

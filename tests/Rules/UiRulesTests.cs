@@ -74,4 +74,35 @@ public class UiRulesTests : GameTest
 		}
 		PlayerHands.AssertNoErrors();
 	}
+
+	// A list's fallback selection takes the item asked for if it shows, else the closest shown one
+	// before it, else the first after it; past the end, the last shown one.
+	[Fact]
+	public void ListSelectionFallsBackToTheClosestShownItem()
+	{
+		MainMenuTests.BootToMenu();
+		var items = Enumerable.Range(0, 4).Select(i => new GameObject("item" + i, typeof(UnityEngine.UI.Button))).ToArray();
+		var lbh = new GameObject("list", typeof(UI_List), typeof(ListBehaviourHandler)).GetComponent<ListBehaviourHandler>();
+		lbh.uiList = lbh.GetComponent<UI_List>();
+		lbh.uiList.items = items;
+		items[0].SetActive(false);
+		items[2].SetActive(false);
+		GameObject Pick(int index)
+		{
+			lbh.TryToSelectIndex_FallBacktoClosest(index);
+			return InputController.I().GetEventSystem().currentSelectedGameObject;
+		}
+		Assert.Equal(new[] { items[1], items[1], items[1], items[3] }, new[] { Pick(1), Pick(2), Pick(0), Pick(9) });
+	}
+
+	// The lore panel's mesh substitutes are read as pairs, an original then its substitute: an
+	// original gives its substitute, and any other mesh, a substitute included, gives itself.
+	[Fact]
+	public void LoreMeshSubstitutesAreReadInPairs()
+	{
+		var meshes = Enumerable.Range(0, 4).Select(i => new Mesh()).ToArray();
+		var library = ScriptableObject.CreateInstance<DiscoveryLibrary>();
+		library.subsForModals = meshes;
+		Assert.Equal(new[] { meshes[1], meshes[1], meshes[3], meshes[3] }, meshes.Select(library.GetSub));
+	}
 }
