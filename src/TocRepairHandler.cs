@@ -70,10 +70,12 @@ public class TocRepairHandler : MonoBehaviour
         var toc = new OobletsTOC();
         toc.saveGames = new List<OobletsTOC.SaveGame>();
 
-        // Each game slot gets one entry built from its newest readable save.
+        // Each game slot gets one entry built from its newest readable save; a game none of whose
+        // saves has meta data gets none.
         for (int sg = 0; sg < tocRepairer.saveFiles.Count; sg++)
         {
             tocRepairer.saveFiles[sg].GetNewest();
+            if (tocRepairer.saveFiles[sg].newestData == null) continue;
             toc.saveGames.Add(tocRepairer.saveFiles[sg].GenerateTocEntry());
         }
 
@@ -82,25 +84,26 @@ public class TocRepairHandler : MonoBehaviour
     }
 
     /// <summary>
-    /// Done is signalled by the callback for the last file of the last directory; this relies on
-    /// that callback running last, and a last directory holding no files never sets it.
+    /// Done is signalled once every directory has been listed and every file in it read, in
+    /// whatever order the callbacks run; with no directories it is done at once.
     /// </summary>
     public void RepairToc_ProcessDirectories(string[] directories)
     {
-        repairToc_collectionDone = false;
+        int pending = directories.Length;
+        repairToc_collectionDone = pending == 0;
         for (int i = 0; i < directories.Length; i++)
         {
             string targetPath = directories[i];
-            int dirIndex = i;
 
             ServiceManager.Service.GetFiles(targetPath,
                 pathsToIndividualAutoSaves =>
                 {
-
+                    // This directory's listing is done and each of its files is still to be read.
+                    pending += pathsToIndividualAutoSaves.Length - 1;
+                    if (pending == 0) repairToc_collectionDone = true;
                     for (int j = 0; j < pathsToIndividualAutoSaves.Length; j++)
                     {
                         string pathToIndividualAutoSave = pathsToIndividualAutoSaves[j];
-                        int fileIndex = j;
 
                         ServiceManager.Service.LoadFileAsync(pathToIndividualAutoSave,
                             (result, content) =>
@@ -114,7 +117,7 @@ public class TocRepairHandler : MonoBehaviour
                                     Debug.LogError("could not load" + pathToIndividualAutoSave);
                                 }
 
-                                if (dirIndex == directories.Length - 1 && fileIndex == pathsToIndividualAutoSaves.Length - 1)
+                                if (--pending == 0)
                                 {
                                     repairToc_collectionDone = true;
                                 }
@@ -261,7 +264,7 @@ public class TocRepairHandler : MonoBehaviour
 
         /// <summary>
         /// Picks the save with the highest saveIndex from its meta data; saves without meta data
-        /// are ignored.
+        /// are ignored, and with none left newestData stays null.
         /// </summary>
         public void GetNewest()
         {
@@ -281,8 +284,8 @@ public class TocRepairHandler : MonoBehaviour
                 }
             }
 
+            if (index == -1) return;
             // Reduces the index to a slot position, e.g. index 13 with 5 saves per slot gives 3.
-            // If no save had meta data, index stays -1 and the datas lookup throws.
             newest = most % ServiceManager.Service.GetNumberOfSavesPerSlot();
             newestData = datas[index];
         }

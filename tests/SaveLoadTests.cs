@@ -183,6 +183,7 @@ public class SaveLoadTests : GameTest
 
 	// A crash while the index was written leaves it cut short: the next boot shows the save error
 	// with repair; repairing rebuilds the index from the save files and the menu opens with the game.
+	// A game folder whose save has no meta data, and an empty last folder, are passed over.
 	[Fact]
 	public void DamagedIndexIsRepairedFromTheMenu()
 	{
@@ -192,6 +193,9 @@ public class SaveLoadTests : GameTest
 		string toc = Path.Combine(data, OobSave.NewSaveManager.oobletsTocPath);
 		string text = File.ReadAllText(toc);
 		File.WriteAllText(toc, text.Substring(0, text.Length / 2));
+		Directory.CreateDirectory(Path.Combine(data, "SaveData", "a"));
+		File.WriteAllText(Path.Combine(data, "SaveData", "a", "0.sav"), "{}");
+		Directory.CreateDirectory(Path.Combine(data, "SaveData", "zz"));
 
 		GameHost.Boot();
 		var error = PlayerHands.WaitForPanel<UI_PlatformSaveError>();
@@ -202,6 +206,7 @@ public class SaveLoadTests : GameTest
 		PlayerHands.WaitForPanel<UI_NewMainMenu>(1800);
 		Assert.Null(UIManager.I().GetOpenPanel<UI_PlatformSaveError>());
 		Assert.Equal("Tess", OobSave.OobletsTOC.Get().GetSave(game, false).playerName);
+		Assert.Single(OobSave.OobletsTOC.Get().saveGames);
 		Assert.Contains(game, File.ReadAllText(toc));
 		// The one error is the cut-short index's, shown by the game's error overlay.
 		Assert.Equal(0, Engine.ExceptionCount);
