@@ -30,7 +30,7 @@ public class UI_Settings : UI_Panel
 
     /// <summary>
     /// On platforms that cannot change graphics settings, the PC-only rows are hidden and the
-    /// desired scheme, quality, windowed and resolution values are left as they are.
+    /// desired quality, windowed and resolution values are left as they are.
     /// </summary>
     public void Init(bool onLaunchScreen)
     {
@@ -43,7 +43,6 @@ public class UI_Settings : UI_Panel
         }
         else
         {
-            desiredCS = MetaManager.I().ControlScheme();
             desiredGraphicsQuality = QualitySettings.GetQualityLevel();
             desiredWindowed = MetaManager.I().UserPrefs().windowed;
 
@@ -56,6 +55,7 @@ public class UI_Settings : UI_Panel
             desiredResolution = (MetaManager.UserPreferences.Resolution)MetaManager.I().UserPrefs().resolution;
         }
 
+        desiredCS = MetaManager.I().ControlScheme();
         desiredFarmToggled = MetaManager.I().UserPrefs().farmToggle;
         DisplayText();
         clearSaveBtn.SetActive(false);
