@@ -16,6 +16,16 @@ public static class BattleHands
 		GameHost.RunFrames(2);
 	}
 
+	// Presses the pet key at the creature faced and waits out the petting's cutscene, and half a
+	// second more.
+	public static void Pet()
+	{
+		PlayerHands.PressKey(KeyCode.E);
+		Assert.True(GameHost.RunUntil(() => GameManager.I().currentState == GameManager.GameState.cutscene, 300), "no petting; " + PlayerHands.Why());
+		Assert.True(GameHost.RunUntil(() => GameManager.I().InNormalState(), 1200), "the petting did not end; " + PlayerHands.Why());
+		PlayerHands.Run(0.5f);
+	}
+
 	// The wild herd of the first game scene (its challenger leads it).
 	public static HerdLog Herd() => RegionLog.Get(SceneTag.newBadgetown_whitebox).herdLogs[0];
 

@@ -69,10 +69,7 @@ public class CatchingJobTests : GameTest
 		GameHost.Boot();
 		PlayerHands.StartNewGame("Tess");
 		var herder = BattleHands.MeetChallenger();
-		PlayerHands.PressKey(KeyCode.E);
-		Assert.True(GameHost.RunUntil(() => GameManager.I().currentState == GameManager.GameState.cutscene, 300), "no petting; " + PlayerHands.Why());
-		Assert.True(GameHost.RunUntil(() => GameManager.I().InNormalState(), 1200), "the petting did not end; " + PlayerHands.Why());
-		PlayerHands.Run(0.5f);
+		BattleHands.Pet();
 		Assert.Equal(SimpleHerder.State.paused, herder.currentState);
 		Player.instance.Teleport(herder.transform.position + new Vector3(0, 0, -20), Quaternion.identity);
 		PlayerHands.Run(4f);

@@ -126,10 +126,7 @@ public class WildlandsJobTests : GameTest
 		PlayerHands.StepUpTo(shrumbo.transform);
 		Assert.True(GameHost.RunUntil(() => shrumbo.currentState == DepositedOoblet.State.happyToSeePlayer, 300), "the shrumbo did not notice the player");
 		BattleHands.Face(shrumbo.transform);
-		PlayerHands.PressKey(KeyCode.E);
-		Assert.True(GameHost.RunUntil(() => GameManager.I().currentState == GameManager.GameState.cutscene, 300), "no petting; " + PlayerHands.Why());
-		Assert.True(GameHost.RunUntil(() => GameManager.I().InNormalState(), 1200), "the petting did not end; " + PlayerHands.Why());
-		PlayerHands.Run(0.5f);
+		BattleHands.Pet();
 		Assert.Equal(DepositedOoblet.State.paused, shrumbo.currentState);
 		PlayerHands.WalkTo(GameObject.Find("townPath").transform.position, 0.2f, until: () => GameManager.I().currentScene != SceneTag.badgetownWilds);
 		DayJobTests.ArriveIn(SceneTag.newBadgetown_whitebox);
